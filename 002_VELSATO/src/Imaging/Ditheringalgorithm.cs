@@ -1,0 +1,14 @@
+namespace VELSATO.Imaging
+{
+    public enum Ditheringalgorithm : long
+    {
+        /// <summary>
+        /// With None, CreatePrintDC copies the resized image without dithering.
+        /// </summary>
+        None,
+        FloydSteinberg,
+        Fans,
+        Jarvis,
+        Stucki
+    }
+}

@@ -1,0 +1,20 @@
+namespace VELSATO
+{
+    public enum RecordItemType
+    {
+        /// <summary>
+        /// The numeric values are fixed explicitly and should stay stable if they are stored or
+        /// exchanged.
+        /// </summary>
+        Text = 0,
+        Base64Image = 1,
+        BasicTypeEntry = 2
+    }
+
+    public enum RecordOutputType
+    {
+        XML = 0,
+        XMLwithType = 1,
+        XMLwithValueAttribute = 2
+    }
+}
