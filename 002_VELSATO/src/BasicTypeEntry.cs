@@ -168,6 +168,178 @@ namespace VELSATO
     }
 
     /// <summary>
+    /// Int16Entry object
+    /// </summary>
+    public class Int16Entry : BasicTypeEntry
+    {
+        /// <summary>
+        /// Standard constructor
+        /// </summary>
+        /// <param name="Name">Name of the entry</param>
+        public Int16Entry(string Name)
+        {
+            _Name = Name;
+            Value = (short)-1;
+            _Type = "System.Int16";
+        }
+
+        /// <summary>
+        /// clears the value variable
+        /// </summary>
+        public override void Clear()
+        {
+            Value = (short)-1;
+        }
+
+        /// <summary>
+        /// gets the string value of the value variable
+        /// </summary>
+        /// <returns>Value of the entry</returns>
+        public override string GetValueString()
+        {
+            return Convert.ToInt16(_Value).ToString();
+        }
+
+        /// <summary>
+        /// gets the string type of the XML datatype
+        /// </summary>
+        /// <returns>type string of this entry</returns>
+        public override string GetXMLTypeString()
+        {
+            return "short";
+        }
+    }
+
+    /// <summary>
+    /// Int64Entry object
+    /// </summary>
+    public class Int64Entry : BasicTypeEntry
+    {
+        /// <summary>
+        /// Standard constructor
+        /// </summary>
+        /// <param name="Name">Name of the entry</param>
+        public Int64Entry(string Name)
+        {
+            _Name = Name;
+            Value = -1L;
+            _Type = "System.Int64";
+        }
+
+        /// <summary>
+        /// clears the value variable
+        /// </summary>
+        public override void Clear()
+        {
+            Value = -1L;
+        }
+
+        /// <summary>
+        /// gets the string value of the value variable
+        /// </summary>
+        /// <returns>Value of the entry</returns>
+        public override string GetValueString()
+        {
+            return Convert.ToInt64(_Value).ToString();
+        }
+
+        /// <summary>
+        /// gets the string type of the XML datatype
+        /// </summary>
+        /// <returns>type string of this entry</returns>
+        public override string GetXMLTypeString()
+        {
+            return "long";
+        }
+    }
+
+    /// <summary>
+    /// BooleanEntry object
+    /// </summary>
+    public class BooleanEntry : BasicTypeEntry
+    {
+        /// <summary>
+        /// Standard constructor
+        /// </summary>
+        /// <param name="Name">Name of the entry</param>
+        public BooleanEntry(string Name)
+        {
+            _Name = Name;
+            Value = false;
+            _Type = "System.Boolean";
+        }
+
+        /// <summary>
+        /// clears the value variable
+        /// </summary>
+        public override void Clear()
+        {
+            Value = false;
+        }
+
+        /// <summary>
+        /// gets the string value of the value variable
+        /// </summary>
+        /// <returns>Value of the entry</returns>
+        public override string GetValueString()
+        {
+            return Convert.ToBoolean(_Value).ToString();
+        }
+
+        /// <summary>
+        /// gets the string type of the XML datatype
+        /// </summary>
+        /// <returns>type string of this entry</returns>
+        public override string GetXMLTypeString()
+        {
+            return "boolean";
+        }
+    }
+
+    /// <summary>
+    /// DoubleEntry object
+    /// </summary>
+    public class DoubleEntry : BasicTypeEntry
+    {
+        /// <summary>
+        /// Standard constructor
+        /// </summary>
+        /// <param name="Name">Name of the entry</param>
+        public DoubleEntry(string Name)
+        {
+            _Name = Name;
+            Value = 0d;
+            _Type = "System.Double";
+        }
+
+        /// <summary>
+        /// clears the value variable
+        /// </summary>
+        public override void Clear()
+        {
+            Value = 0d;
+        }
+
+        /// <summary>
+        /// gets the string value of the value variable
+        /// </summary>
+        /// <returns>Value of the entry</returns>
+        public override string GetValueString()
+        {
+            return Convert.ToDouble(_Value).ToString();
+        }
+
+        /// <summary>
+        /// gets the string type of the XML datatype
+        /// </summary>
+        /// <returns>type string of this entry</returns>
+        public override string GetXMLTypeString()
+        {
+            return "double";
+        }
+    }
+
+    /// <summary>
     /// DateEntry Object
     /// </summary>
     public class DateEntry : BasicTypeEntry

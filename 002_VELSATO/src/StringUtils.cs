@@ -183,6 +183,28 @@ namespace VELSATO
     }
 
 
+    public static Byte[] StringToByteArray(string str)
+    {
+      Byte[] bData = new Byte[str.Length];
+      StringToByteArray(str, ref bData);
+      return bData;
+    }
+
+    public static Byte[] HexStringToByte(string HexString)
+    {
+      Byte[] bData = new Byte[HexString.Length / 2];
+      for (int i = 0; i < bData.Length; i++)
+      {
+        bData[i] = Convert.ToByte(HexString.Substring(i * 2, 2), 16);
+      }
+      return bData;
+    }
+
+    public static string ByteArrayToHexString(Byte[] bData)
+    {
+      return ConvertDataToHexStringWo0x(bData, bData.Length).ToUpper();
+    }
+
     public static Int32 ConvertAsciiHexString2ByteArray(ref Byte[] bData, String DataString)
     {
       try
@@ -284,6 +306,26 @@ namespace VELSATO
       }
       return result;
     }
-    
+
+    public static string GetNameFromNameValuePair(string NameValuePair, string[] Delimiter)
+    {
+      return GetPartOfNameValuePair(NameValuePair, Delimiter, 0);
+    }
+
+    public static string GetValueFromNameValuePair(string NameValuePair, string[] Delimiter)
+    {
+      return GetPartOfNameValuePair(NameValuePair, Delimiter, 1);
+    }
+
+    public static string GetElseValueFromNameValuePair(string NameValuePair, string[] Delimiter)
+    {
+      return GetPartOfNameValuePair(NameValuePair, Delimiter, 2);
+    }
+
+    private static string GetPartOfNameValuePair(string NameValuePair, string[] Delimiter, int Index)
+    {
+      string[] parts = (NameValuePair ?? string.Empty).Split(Delimiter, StringSplitOptions.RemoveEmptyEntries);
+      return Index < parts.Length ? parts[Index] : string.Empty;
+    }
   }
 }

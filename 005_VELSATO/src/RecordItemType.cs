@@ -8,13 +8,18 @@ namespace VELSATO
         /// </summary>
         Text = 0,
         Base64Image = 1,
-        BasicTypeEntry = 2
+        BasicTypeEntry = 2,
+        Rec = Text,
+        ImageData = Base64Image
     }
 
     public enum RecordOutputType
     {
         XML = 0,
         XMLwithType = 1,
-        XMLwithValueAttribute = 2
+        XMLwithValueAttribute = 2,
+        NoType = XML,
+        WithoutType = XML,
+        WithType = XMLwithType
     }
 }

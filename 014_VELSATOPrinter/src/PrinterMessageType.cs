@@ -105,11 +105,12 @@ namespace VELSATO.Printer
         NONE,
         EPS3_DISPLAY,
         T1_DISPLAY,
-        T2_DISPLAY
+        T2_DISPLAY,
+        DISPLAY_DATE
     } //CARD DISPLAY MODE
 
     [Serializable]
-    public enum TrwMaterialType { UNKNOWN_TYPE = '0', BLUE_TYPE_1, BLACK_TYPE_1, BLACK_TYPE_2, HIGH_QUALITY, HIGH_QUALITY_BT1 }; // TRW CARD MATERIAL
+    public enum TrwMaterialType { UNKNOWN_TYPE = '0', BLUE_TYPE_1, BLACK_TYPE_1, BLACK_TYPE_2, HIGH_QUALITY, HIGH_QUALITY_BT1, IDENTIS_90_TRW }; // TRW CARD MATERIAL
 
     public enum PrinterFonts
     {
@@ -120,7 +121,8 @@ namespace VELSATO.Printer
         /// </summary>
         Small = 0, SmallDoubleWidth, SmallDoubleHeight, SmallDoubleAll,  // 00h ~ 03h   SMALL FONT
         Medium, MediumDoubleWidth, MediumDoubleHeight, MediumDoubleAll,  // 04h ~ 07h   MIDDLE FONT
-        Large, LargeDoubleWidth, LargeDoubleHeight, LargeDoubleAll	// 08h ~ 0Bh   LARGE FONT
+        Large, LargeDoubleWidth, LargeDoubleHeight, LargeDoubleAll,	// 08h ~ 0Bh   LARGE FONT
+        Font7x9 // 0Ch   printer's built-in font, no font command
     };  // PRINTER FONES
 
     public enum PrinterFunc

@@ -61,5 +61,20 @@ namespace VELSATO.Crypto
             Byte[] decryptedData = DecryptString(cipherBytes, pdb.GetBytes(32), pdb.GetBytes(16));
             return System.Text.Encoding.Unicode.GetString(decryptedData);
         }
+
+        /// <summary>
+        /// Encrypts a byte array with a password
+        /// </summary>
+        public static byte[] EncryptByteArray(byte[] clearData, string Password)
+        {
+            PasswordDeriveBytes pdb = new PasswordDeriveBytes(Password, new Byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
+            return EncryptString(clearData, pdb.GetBytes(32), pdb.GetBytes(16));
+        }
+
+        public static byte[] DecryptByteArray(byte[] cipherData, string Password)
+        {
+            PasswordDeriveBytes pdb = new PasswordDeriveBytes(Password, new Byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
+            return DecryptString(cipherData, pdb.GetBytes(32), pdb.GetBytes(16));
+        }
     }
 }

@@ -7,6 +7,9 @@ namespace VELSATO.Imaging
         //Ditheringarray das die Helligkeitswerte und/oder die geänderten enthält.
         public int[,] DitheringArray; 
 
+        //Schwellwertmatrix für Ordered4x4 (Bayer).
+        private static readonly int[,] Bayer4x4 = { { 0, 8, 2, 10 }, { 12, 4, 14, 6 }, { 3, 11, 1, 9 }, { 15, 7, 13, 5 } };
+
         /* Hauptfunktion Dithering.
          *  übergibt das originalbild und den gewählten Algorithmus
          */
@@ -217,7 +220,13 @@ namespace VELSATO.Imaging
                 StattDurch = 42; // Stucki
             }
 
-            if (DitheringArray[Zeile, Spalte] < 128)
+            int Schwelle = 128;
+            if (lDithering == Ditheringalgorithm.Ordered4x4)
+            {
+                Schwelle = Bayer4x4[Zeile % 4, Spalte % 4] * 16 + 8;
+            }
+
+            if (DitheringArray[Zeile, Spalte] < Schwelle)
             {
                 Faktor = DitheringArray[Zeile, Spalte] / StattDurch;
                 DitheringArray[Zeile, Spalte] = 0;

@@ -9,6 +9,9 @@ namespace VELSATO.Imaging
         FloydSteinberg,
         Fans,
         Jarvis,
-        Stucki
+        Stucki,
+        Ordered4x4,
+        NODITHERING = None,
+        NoDitherUsed = None
     }
 }

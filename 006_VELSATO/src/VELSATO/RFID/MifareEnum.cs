@@ -14,6 +14,9 @@ namespace VELSATO.RFID
         /// Indicator for access type KeyB.
         /// </summary>
         KeyB = 0x01,
+
+        MIFARE_KEY_A = KeyA,
+        MIFARE_KEY_B = KeyB,
     };
 
     /// <summary>

@@ -20,6 +20,8 @@ namespace VELSATO.RFID
         LEGIC_CARD_NR,          // Legic-Kartennummer
         LEGIC_SN,               // Legic-Seriennummer
         LEGIC_SN_HEX,           // Legic-Kartennform-Hexawert
+        CHIPID,                 // Chip-ID
+        CardNr,                 // Kartennummer
     }
 
     /// <summary>
