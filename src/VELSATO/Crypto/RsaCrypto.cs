@@ -15,8 +15,9 @@ namespace VELSATO.Crypto
             RSACryptoServiceProvider RSA = new RSACryptoServiceProvider();
             RSA.FromXmlString(RSAParameter);
 
+            Signature = Signature ?? "";
             byte[] SignatureBArray = new byte[Signature.Length / 2];
-            if (StringUtils.ConvertAsciiHexString2ByteArray(ref SignatureBArray, Signature) != 0)
+            if (SignatureBArray.Length == 0 || StringUtils.ConvertAsciiHexString2ByteArray(ref SignatureBArray, Signature) != 0)
                 return false;
 
             return RSA.VerifyData(StringUtils.StringToByteArray(Data), new SHA1CryptoServiceProvider(), SignatureBArray);

@@ -618,6 +618,7 @@ namespace VELSATO.Files
             // NullReferenceException.
             VELSATO_GlobalConfig config = (VELSATO_GlobalConfig)c;
 
+            base.CopyData(c);
             this._NetworkConfig.SendUdpStatus = config.NetworkConfig.SendUdpStatus;
             this._NetworkConfig.UdpServerAddress = config.NetworkConfig.UdpServerAddress;
             this._NetworkConfig.UdpServerPort = config.NetworkConfig.UdpServerPort;

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// internal classes (XMLDecoder, ...) are tested directly
+[assembly: InternalsVisibleTo("VELSATO.Tests")]
