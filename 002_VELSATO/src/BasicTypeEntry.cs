@@ -90,6 +90,16 @@ namespace VELSATO
         }
 
         /// <summary>
+        /// Constructor with a value
+        /// </summary>
+        /// <param name="Name">Name of the entry</param>
+        /// <param name="Value">Value of the entry</param>
+        public StringEntry(string Name, string Value) : this(Name)
+        {
+            this.Value = Value;
+        }
+
+        /// <summary>
         /// Clears the value variable
         /// </summary>
         public override void Clear()
