@@ -31,7 +31,22 @@ namespace VELSATO.WebService
         TELDEVOService,
         SOLROLIAService,
         QUATALIN_WS,
-        HsIxnetiaRestService
+        HsIxnetiaRestService,
+        QUATALIN,
+        VelsatoUnicard,
+        // The service's name for UniCardServiceV2, the type the editor writes and offers the
+        // search field for; one value, so the XML carries the first name.
+        UniCardV2 = UniCardServiceV2,
+        Ixnetia = HsIxnetiaRestService + 3,
+        CampusCard,
+        UniGarmeza,
+        AlroTia,
+        StudierendenAusweis,
+        FENTAZA,
+        Tallerio,
+        WELTARIO,
+        CyraVo,
+        DbWebService
     }
 
     public enum RestErrors
@@ -59,7 +74,11 @@ namespace VELSATO.WebService
     {
         walletIDField = 0,
         chipIDField = 1,
-        rfIDField = 2
+        rfIDField = 2,
+        // The names UniCardV2 compares with; the same values, so the XML carries the names above.
+        WalletID = walletIDField,
+        ChipID = chipIDField,
+        CardNumber = 3
     }
 
     public class BasicCardData

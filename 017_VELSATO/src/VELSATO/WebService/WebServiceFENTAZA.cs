@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-
+using VELSATO.WebService.FENTAZAWS;
 using System.Net;
 using System.Net.Security;
 

@@ -155,7 +155,7 @@ namespace VELSATO.WebService
             return blnError;
         }
 
-        public override Boolean SetCardData(VELSATO.BasicCardData CardData)
+        public override Boolean SetCardData(VELSATO.WebService.BasicCardData CardData)
         {
             Boolean blnError = false;
             return blnError;

@@ -188,7 +188,7 @@ namespace VELSATO.WebService
             return blnError;
         }
 
-        public override Boolean SetCardData(VELSATO.BasicCardData CardData)
+        public override Boolean SetCardData(VELSATO.WebService.BasicCardData CardData)
         {
             Boolean blnError = base.SetCardData(CardData);
             String CardID = CardData.CardUID;

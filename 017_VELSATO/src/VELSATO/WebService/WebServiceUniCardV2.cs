@@ -859,7 +859,7 @@ namespace VELSATO.WebService
 
             for (int i = 0; i < tziarray.Length; i++)
             {
-                if (tziarray.ElementAt(i).DisplayName.Contains("Berlin"))
+                if (tziarray.ElementAt(i).DisplayName.Contains("Berlin") || tziarray.ElementAt(i).Id.Contains("Berlin"))
                 {
                     tzi = tziarray.ElementAt(i);
                 }

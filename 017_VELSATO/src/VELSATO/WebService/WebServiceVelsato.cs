@@ -254,7 +254,7 @@ namespace VELSATO.WebService
             return blnResult;
         }
 
-        public override Boolean SetCardData(VELSATO.BasicCardData CardData)
+        public override Boolean SetCardData(VELSATO.WebService.BasicCardData CardData)
         {
             Boolean blnResult = base.SetCardData(CardData);
             try

@@ -69,7 +69,7 @@ namespace VELSATO.WebService.CyraVo
                     // _PathToGlobalConfig may be a file or a folder; the settings file is looked
                     // for in that folder.
                     if (System.IO.File.Exists(_PathToGlobalConfig)) { pathonly = System.IO.Path.GetDirectoryName(_PathToGlobalConfig); }
-                    string settingsfilename = pathonly.TrimEnd(new char[] { '\\', '/', ' ' }) + "\\ws_settings.ini";
+                    string settingsfilename = System.IO.Path.Combine(pathonly.TrimEnd(new char[] { '\\', '/', ' ' }), "ws_settings.ini");
                     // If the file is missing, a template with placeholder values is written for
                     // the installer to fill in; until then the service calls go to the placeholder
                     // URLs.

@@ -145,7 +145,7 @@ namespace VELSATO.WebService.Ixnetia
                     {
                         strCheckini = Path.GetDirectoryName(_PathToGlobalConfig);
                     }
-                    string strInifile = strCheckini.TrimEnd(new char[] { '\\', '/', ' ' }) + "\\ws_settings.ini";
+                    string strInifile = Path.Combine(strCheckini.TrimEnd(new char[] { '\\', '/', ' ' }), "ws_settings.ini");
 
                     if (!File.Exists(strInifile))
                     {
