@@ -1,0 +1,112 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using VELSATO.WebService;
+using Xunit;
+
+namespace VELSATO.Tests
+{
+    /// <summary>Starts the web-service stand-in (stubs/webservice/server.py) once for the web-service tests.</summary>
+    public sealed class WebServiceStandIn : IDisposable
+    {
+        private readonly Process _Server;
+        public readonly string Url;
+        public readonly string Dir;
+
+        public WebServiceStandIn()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "stubs")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            _Server = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(root, "stubs", "webservice", "server.py") + "\" 0")
+                { UseShellExecute = false, RedirectStandardOutput = true });
+            Url = "http://127.0.0.1:" + _Server.StandardOutput.ReadLine().Trim() + "/";
+            Dir = Path.Combine(Path.GetTempPath(), "ws" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Dir);
+        }
+
+        public void Dispose()
+        {
+            _Server.Kill();
+        }
+    }
+
+    public class WebServiceTests : IClassFixture<WebServiceStandIn>
+    {
+        private const string Known = "1234567";
+        private const string Unknown = "7654321";
+        private readonly WebServiceStandIn _StandIn;
+
+        public WebServiceTests(WebServiceStandIn standIn)
+        {
+            _StandIn = standIn;
+        }
+
+        /// <summary>The client as BaseCardValidation.InitializeWebService creates it for the type.</summary>
+        private BasicWebService Create(WebServiceTypes type)
+        {
+            string url = _StandIn.Url, user = "terminal", pwd = "secret";
+            BasicWebService ws;
+            switch (type)
+            {
+                case WebServiceTypes.QUATALIN: ws = new WebServiceQUATALINWs(url, user, pwd); break;
+                case WebServiceTypes.VelsatoUnicard: ws = new WebServiceVelsatoUnicardWs(url, user, pwd); break;
+                case WebServiceTypes.UniCardV2:
+                    ws = new WebServiceUniCardV2(url, user, pwd);
+                    ws.CardType = "STA";
+                    ws.RequestType = CardByIDRequestType.rfIDField;
+                    break;
+                case WebServiceTypes.Ixnetia: ws = new VELSATO.WebService.Ixnetia.WebServiceIxnetia(url, user, pwd); break;
+                case WebServiceTypes.CampusCard: ws = new WebServiceCampusCard(url, user, pwd); break;
+                case WebServiceTypes.UniGarmeza: ws = new WebServiceUniGarmeza(url, user, pwd); break;
+                case WebServiceTypes.AlroTia: ws = new WebServiceAlroTia(url, user, pwd); break;
+                case WebServiceTypes.StudierendenAusweis: ws = new WebServiceStudierendenAusweis(url, user, pwd); break;
+                case WebServiceTypes.RewriteService: ws = new WebServiceRewriteService(url, user, pwd); break;
+                case WebServiceTypes.DbSvc: ws = new WebServiceDbSvc(url, user, pwd) { UseHybridData = true }; break;
+                case WebServiceTypes.SoldaVia: ws = new WebServiceSoldaVia(url, user, pwd); break;
+                case WebServiceTypes.Paycaso: ws = new VELSATO.WebService.Paycaso.WebServicePaycasoSvc(url, user, pwd); break;
+                case WebServiceTypes.FENTAZA: ws = new WebServiceFENTAZA(url, user, pwd); break;
+                case WebServiceTypes.Tallerio: ws = new WebServiceTallerio(url, user, pwd); break;
+                case WebServiceTypes.WELTARIO: ws = new WebServiceWELTARIO(url, user, pwd); break;
+                default: ws = new VELSATO.WebService.CyraVo.WebServiceUCard(url, user, pwd); break;
+            }
+            ws.PathToGlobalConfig = Path.Combine(_StandIn.Dir, "GlobalConfig.xml");
+            return ws;
+        }
+
+        // Each type: the date the stand-in holds for the known card (cards.csv: 2027-09-30) in the form the
+        // client hands on, and the client's own result for a card the service does not know.
+        [Theory]
+        [InlineData(WebServiceTypes.QUATALIN, "30.09.2027", "")]
+        [InlineData(WebServiceTypes.VelsatoUnicard, "30.09.2027", "")]
+        [InlineData(WebServiceTypes.UniCardV2, null, "ANCARDUNKNOWN")]
+        [InlineData(WebServiceTypes.CampusCard, "30.09.2027", "")]
+        [InlineData(WebServiceTypes.UniGarmeza, "30.09.2027", "")]
+        [InlineData(WebServiceTypes.AlroTia, "30.09.2027", "")]
+        [InlineData(WebServiceTypes.StudierendenAusweis, "30.09.2027", "")]
+        [InlineData(WebServiceTypes.RewriteService, "30.09.", "")]
+        [InlineData(WebServiceTypes.DbSvc, "30.09.2027", "CARDERROR")]
+        [InlineData(WebServiceTypes.SoldaVia, "30.09.2027", "")]
+        [InlineData(WebServiceTypes.FENTAZA, "30.09.2027", "")]
+        [InlineData(WebServiceTypes.Tallerio, "30.09.2027", "")]
+        [InlineData(WebServiceTypes.WELTARIO, "30.09.2027", "CARDERROR")]
+        public void ValidDateFromTheService(WebServiceTypes type, string date, string notFound)
+        {
+            BasicWebService ws = Create(type);
+            Assert.Equal(date ?? new DateTime(2027, 9, 30).ToShortDateString(), ws.GetValidDateString(Known));
+            Assert.Equal(notFound, ws.GetValidDateString(Unknown));
+        }
+
+        [Theory]
+        [InlineData(WebServiceTypes.StudierendenAusweis)]
+        [InlineData(WebServiceTypes.Tallerio)]
+        public void SetValidationDoneConfirmsTheToken(WebServiceTypes type)
+        {
+            BasicWebService ws = Create(type);
+            ws.GetValidDateString(Known);
+            Assert.True(ws.SetValidationDone(Known));
+            Assert.NotEqual("", new WebClient().DownloadString(_StandIn.Url + "confirmed"));
+        }
+    }
+}
