@@ -4,10 +4,13 @@
 One small HTTP server on 127.0.0.1. It answers the SOAP operations that the clients in
 017_VELSATO/src/VELSATO/WebService call when they look a card up or confirm a validation, and looks the
 card up in its own data file (cards.csv beside this file: card id, valid-until date, person fields).
-An unknown card gets the answer a card service gives for that. Start: python3 server.py [port] [cards.csv];
+An unknown card gets the answer a card service gives for that. The JSON services (Ixnetia, CyraVo) are
+served under /ixnetia/ and /ucard/, the CyraVo OAuth token under /oauth/token; the Paycaso login and the
+OAuth client check the terminal logins in logins.csv. Start: python3 server.py [port] [cards.csv];
 it prints the port it listens on (0 or no port: a free one). GET /confirmed lists the confirmed validation tokens.
 """
-import csv, os, sys, uuid, html
+import csv, json, os, sys, uuid, html
+from urllib.parse import urlparse, parse_qs
 import xml.etree.ElementTree as ET
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
@@ -15,6 +18,8 @@ HERE = os.path.dirname(os.path.abspath(__file__))
 CARDS = {}
 TOKENS = {}
 CONFIRMED = []
+LOGINS = {}
+SESSIONS = set()
 SOAP = "http://schemas.xmlsoap.org/soap/envelope/"
 
 
@@ -25,6 +30,20 @@ def load(path):
             y, m, d = until.split("-")
             CARDS[cid] = dict(id=cid, iso=until, de="%s.%s.%s" % (d, m, y), daymonth="%s.%s." % (d, m), year=y,
                               first=first, last=last, matnr=matnr, pid=pid)
+
+
+def load_logins(path):
+    with open(path, encoding="utf-8") as f:
+        for row in csv.reader((l for l in f if l.strip() and not l.startswith("#")), delimiter=";"):
+            LOGINS[row[0].strip()] = row[1].strip()
+
+
+def session(user, password):
+    if not user or LOGINS.get(user) != password:
+        return None
+    tok = uuid.uuid4().hex
+    SESSIONS.add(tok)
+    return tok
 
 
 def esc(s):
@@ -140,6 +159,25 @@ def weltario(card):
     return "<Card><ValString>%s</ValString></Card><Error/>" % card["de"]
 
 
+def paycaso(op, p):
+    v = list(p.values())
+    if op == "login":
+        tok = session(p.get("username"), p.get("password"))
+        res = {"status": 0, "token": tok} if tok else {"status": 1, "message": "login failed"}
+    elif v[0] not in SESSIONS:
+        res = {"status": 2, "message": "not logged in"}
+    elif op == "getCards":
+        card = CARDS.get(v[1])
+        res = {"status": 0, "cards": [] if card is None else [{"uid": card["id"], "personUniqueId": card["pid"]}]}
+    else:
+        card = next((c for c in CARDS.values() if c["pid"] == v[1]), None)
+        res = {"status": 0, "persons": [] if card is None else [{
+            "uniqueId": card["pid"], "firstName": card["first"], "lastName": card["last"], "validTo": card["iso"],
+            "category": "STUDENT", "additionalInfo6": card["de"], "department": "Stand-in",
+            "additionalDetails": [{"type": "PERSONALIDENTIFIER", "value": card["matnr"]}]}]}
+    return rpc("http://cards.example/cards_dt/if/portal/cards/cards01ws.dtx", op, json.dumps(res))
+
+
 NS_T, NS_H = "http://tallerio.example/campuscard", "http://obrimex.example/studierendenausweis"
 OPS = {
     ("urn:quatalin.de:soap:chipkarte", "GetValidationData"): quatalin,
@@ -171,6 +209,8 @@ OPS = {
     ("urn:IVelsatoIntf-IVelsato", "GetValidationData"): lambda op, p: rpc(
         "urn:IVelsatoIntf-IVelsato", op, weltario(CARDS.get(next(iter(p.values()), "") or ""))),
 }
+for _op in ("login", "getCards", "getPersons"):
+    OPS[("http://cards.example/cards_dt/if/portal/cards/cards01ws.dtx", _op)] = paycaso
 for _op in ("getCardByIDRequest", "doPersonQueryRequest", "extendValidityRequest"):
     OPS[("http://unicard.velsato/v2", _op)] = unicard
 
@@ -190,12 +230,42 @@ class Handler(BaseHTTPRequestHandler):
         self.wfile.write(data)
 
     def do_GET(self):
-        if self.path == "/confirmed":
+        url = urlparse(self.path)
+        q = {k: v[0] for k, v in parse_qs(url.query).items()}
+        if url.path == "/confirmed":
             return self.send(200, "\n".join(CONFIRMED), "text/plain")
+        if url.path == "/ixnetia/GetValidationData.php":
+            card = CARDS.get(q.get("CardIdentifier", ""))
+            res = {"Error": -3} if card is None else {"Card": {"Gueltigkeit": card["de"], "Zusatz": "",
+                                                               "Bibnum": card["matnr"], "CardType": "STA"}}
+            return self.send(200, json.dumps(res), "application/json")
+        if url.path.startswith("/ucard/terminal/"):
+            auth = self.headers.get("Authorization", "").split(" ")
+            if len(auth) != 2 or auth[0] != "Bearer" or auth[1] not in SESSIONS:
+                return self.send(401, json.dumps({"statusCode": 401, "messages": "unauthorized"}), "application/json")
+            card = CARDS.get(url.path.rsplit("/", 1)[1])
+            if card is None:
+                return self.send(400, json.dumps({"statusCode": 400, "messages": "unknown card"}), "application/json")
+            y, m = card["iso"].split("-")[:2]
+            return self.send(200, json.dumps({"recordID": 1, "cardID": card["id"], "matriculationNumber": card["matnr"],
+                                              "studyValidityDate": "%s/%s" % (m, y[2:]), "employee": "0",
+                                              "libraryAccess": "1", "cardLayout": "STA"}), "application/json")
         self.send(404, "not found", "text/plain")
 
     def do_POST(self):
         body = self.rfile.read(int(self.headers.get("Content-Length", 0)))
+        url = urlparse(self.path)
+        q = {k: v[0] for k, v in parse_qs(url.query).items()}
+        if url.path == "/oauth/token":
+            tok = session(q.get("client_id"), q.get("client_secret")) if q.get("grant_type") == "client_credentials" else None
+            if tok is None:
+                return self.send(401, json.dumps({"error": "invalid_client"}), "application/json")
+            return self.send(200, json.dumps({"access_token": tok, "token_type": "Bearer", "expires_in": 3600,
+                                              "scope": q.get("scope", "")}), "application/json")
+        if url.path.startswith("/ucard/terminal/validate/"):
+            auth = self.headers.get("Authorization", "").split(" ")
+            ok = len(auth) == 2 and auth[1] in SESSIONS and url.path.rsplit("/", 1)[1] in CARDS
+            return self.send(200 if ok else 400, json.dumps({"success": 1 if ok else 0}), "application/json")
         try:
             op = ET.fromstring(body).find("{%s}Body" % SOAP)[0]
         except Exception:
@@ -217,6 +287,7 @@ class Handler(BaseHTTPRequestHandler):
 
 if __name__ == "__main__":
     load(sys.argv[2] if len(sys.argv) > 2 else os.path.join(HERE, "cards.csv"))
+    load_logins(os.path.join(HERE, "logins.csv"))
     srv = ThreadingHTTPServer(("127.0.0.1", int(sys.argv[1]) if len(sys.argv) > 1 else 0), Handler)
     print(srv.server_address[1], flush=True)
     srv.serve_forever()

@@ -44,9 +44,9 @@ namespace VELSATO.Tests
         }
 
         /// <summary>The client as BaseCardValidation.InitializeWebService creates it for the type.</summary>
-        private BasicWebService Create(WebServiceTypes type)
+        private BasicWebService Create(WebServiceTypes type, string pwd = "secret")
         {
-            string url = _StandIn.Url, user = "terminal", pwd = "secret";
+            string url = _StandIn.Url, user = "terminal";
             BasicWebService ws;
             switch (type)
             {
@@ -57,7 +57,7 @@ namespace VELSATO.Tests
                     ws.CardType = "STA";
                     ws.RequestType = CardByIDRequestType.rfIDField;
                     break;
-                case WebServiceTypes.Ixnetia: ws = new VELSATO.WebService.Ixnetia.WebServiceIxnetia(url, user, pwd); break;
+                case WebServiceTypes.Ixnetia: ws = new VELSATO.WebService.Ixnetia.WebServiceIxnetia(url + "ixnetia/", user, pwd); break;
                 case WebServiceTypes.CampusCard: ws = new WebServiceCampusCard(url, user, pwd); break;
                 case WebServiceTypes.UniGarmeza: ws = new WebServiceUniGarmeza(url, user, pwd); break;
                 case WebServiceTypes.AlroTia: ws = new WebServiceAlroTia(url, user, pwd); break;
@@ -71,7 +71,7 @@ namespace VELSATO.Tests
                 case WebServiceTypes.WELTARIO: ws = new WebServiceWELTARIO(url, user, pwd); break;
                 default: ws = new VELSATO.WebService.CyraVo.WebServiceUCard(url, user, pwd); break;
             }
-            ws.PathToGlobalConfig = Path.Combine(_StandIn.Dir, "GlobalConfig.xml");
+            ws.PathToGlobalConfig = _StandIn.Dir;
             return ws;
         }
 
@@ -91,11 +91,33 @@ namespace VELSATO.Tests
         [InlineData(WebServiceTypes.FENTAZA, "30.09.2027", "")]
         [InlineData(WebServiceTypes.Tallerio, "30.09.2027", "")]
         [InlineData(WebServiceTypes.WELTARIO, "30.09.2027", "CARDERROR")]
+        [InlineData(WebServiceTypes.Ixnetia, "30.09.2027", "")]
+        [InlineData(WebServiceTypes.Paycaso, "30.09.2027", "")]
         public void ValidDateFromTheService(WebServiceTypes type, string date, string notFound)
         {
             BasicWebService ws = Create(type);
             Assert.Equal(date ?? new DateTime(2027, 9, 30).ToShortDateString(), ws.GetValidDateString(Known));
             Assert.Equal(notFound, ws.GetValidDateString(Unknown));
+        }
+
+        // CyraVo logs in with the OAuth client of ws_settings.ini (beside the GlobalConfig), answers "OK" and
+        // hands the validity (MM/YY) on in the query data.
+        [Fact]
+        public void CyraVoLogsInAndReadsTheCard()
+        {
+            File.WriteAllText(Path.Combine(_StandIn.Dir, "ws_settings.ini"), "[ucardService]\noauth_server_url=" + _StandIn.Url
+                + "oauth/token\nclientid=terminal\nsecret=secret\nscope=terminal\nucardservice_server_url=" + _StandIn.Url
+                + "ucard/\nversion=V1\n");
+            BasicWebService ws = Create(WebServiceTypes.CyraVo);
+            Assert.Equal("OK", ws.GetValidDateString(Known));
+            Assert.Equal("09/27", ws.QueryData.Find(i => i.Name == "studyValidityDate").Value);
+            Assert.Equal("ANCARDEXIT", ws.GetValidDateString(Unknown));
+        }
+
+        [Fact]
+        public void PaycasoLoginRefused()
+        {
+            Assert.Equal("CARDERROR", Create(WebServiceTypes.Paycaso, "wrong").GetValidDateString(Known));
         }
 
         [Theory]
