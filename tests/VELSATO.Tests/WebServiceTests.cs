@@ -100,6 +100,24 @@ namespace VELSATO.Tests
             Assert.Equal(notFound, ws.GetValidDateString(Unknown));
         }
 
+        // The editor (001 Main) stores the type and search field by name; the service (017) switches on its own
+        // names. A name the editor writes must come back as the member the service's switch takes.
+        [Theory]
+        [InlineData("UniCardServiceV2", WebServiceTypes.UniCardV2)]
+        [InlineData("CyraVo", WebServiceTypes.CyraVo)]
+        public void ConfigCarriesTheServiceType(string editorName, WebServiceTypes serviceReads)
+        {
+            string file = Path.Combine(_StandIn.Dir, editorName + ".xml");
+            var conf = new VELSATO.Files.VELSATO_GlobalConfig();
+            conf.WebServiceConfig.WebServiceType = (WebServiceTypes)Enum.Parse(typeof(WebServiceTypes), editorName, true);
+            conf.ValidationAppConfig.ValidationDataLink.DatabaseField = (CardByIDRequestType)Enum.Parse(typeof(CardByIDRequestType), "chipIDField", true);
+            Assert.Equal(0, conf.WriteToFile(file));
+            var read = new VELSATO.Files.VELSATO_GlobalConfig();
+            read.ReadFromFile(file);
+            Assert.Equal(serviceReads, read.WebServiceConfig.WebServiceType);
+            Assert.Equal(CardByIDRequestType.ChipID, read.ValidationAppConfig.ValidationDataLink.DatabaseField);
+        }
+
         // CyraVo logs in with the OAuth client of ws_settings.ini (beside the GlobalConfig), answers "OK" and
         // hands the validity (MM/YY) on in the query data.
         [Fact]
