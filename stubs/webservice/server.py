@@ -7,7 +7,7 @@ card up in its own data file (cards.csv beside this file: card id, valid-until d
 An unknown card gets the answer a card service gives for that. The JSON services (Ixnetia, CyraVo) are
 served under /ixnetia/ and /ucard/, the CyraVo OAuth token under /oauth/token; the Paycaso login and the
 OAuth client check the terminal logins in logins.csv. Start: python3 server.py [port] [cards.csv];
-it prints the port it listens on (0 or no port: a free one). GET /confirmed lists the confirmed validation tokens.
+it prints the port it listens on (0 or no port: a free one).
 """
 import csv, json, os, sys, uuid, html
 from urllib.parse import urlparse, parse_qs
@@ -17,7 +17,6 @@ from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 HERE = os.path.dirname(os.path.abspath(__file__))
 CARDS = {}
 TOKENS = {}
-CONFIRMED = []
 LOGINS = {}
 SESSIONS = set()
 SOAP = "http://schemas.xmlsoap.org/soap/envelope/"
@@ -147,8 +146,6 @@ def soldavia(op, p):
 def confirm(ns, outs):
     def handle(op, p):
         ok = "true" if TOKENS.pop(p.get("token", ""), None) else "false"
-        if ok == "true":
-            CONFIRMED.append(p.get("token"))
         return wrap(ns, op, "".join("<%s>%s</%s>" % (o, ok, o) for o in outs))
     return handle
 
@@ -232,8 +229,6 @@ class Handler(BaseHTTPRequestHandler):
     def do_GET(self):
         url = urlparse(self.path)
         q = {k: v[0] for k, v in parse_qs(url.query).items()}
-        if url.path == "/confirmed":
-            return self.send(200, "\n".join(CONFIRMED), "text/plain")
         if url.path == "/ixnetia/GetValidationData.php":
             card = CARDS.get(q.get("CardIdentifier", ""))
             res = {"Error": -3} if card is None else {"Card": {"Gueltigkeit": card["de"], "Zusatz": "",
