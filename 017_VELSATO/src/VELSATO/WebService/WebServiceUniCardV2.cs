@@ -839,7 +839,7 @@ namespace VELSATO.WebService
 
         /// <summary>
         /// Takes the date and time parts of the given value as they stand, reads them as UTC, and
-        /// returns that instant in the first-found system time zone whose display name contains
+        /// returns that instant in the first-found system time zone whose display name or id contains
         /// "Berlin"; if several match, the last one wins. Example: parts 12:00:00.000 become
         /// "...T12:00:00.000Z", 12:00 UTC, which is 13:00 in that zone in winter and 14:00 in
         /// summer.
