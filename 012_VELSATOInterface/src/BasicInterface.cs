@@ -208,6 +208,11 @@ namespace VELSATO.Interface
             }
         }
 
+        protected void DoDataReceived(Int32 BytesToReceive, Int32 BytesReceived, byte[] bData)
+        {
+            DoDataReceived(BytesToReceive, BytesReceived, bData, false);
+        }
+
         #endregion
 
         #region PUBLIC METHODES

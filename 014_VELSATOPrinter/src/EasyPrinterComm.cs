@@ -39,7 +39,7 @@ namespace VELSATO.Printer
                                              out IntPtr bits, IntPtr hSection, uint dwOffset);
 
 		// #################### DEFINE CONSTANTS AND TYPES #################
-        public enum EasyAreaEraseType { NONE, NON_PERMANENT, PERMANENT, CARD_EDGE }
+        public enum EasyAreaEraseType { NONE, NON_PERMANENT, PERMANENT, CARD_EDGE, OvershootEdges }
         static int SRCCOPY = 0x00CC0020; /* dest = source                   */
 
         public enum InternalOptions {TWN4_TAGnology = 2, SL032_StrongLink = 1, TWN3_TAGnology = 0, FL20_GIGATEK = 255}

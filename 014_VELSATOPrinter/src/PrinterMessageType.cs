@@ -10,7 +10,13 @@ namespace VELSATO.Printer
             msgInfo,
             msgCXone,
             msgSMART,
-            msgData
+            msgData,
+            // the names the state handlers filter on, equal to what the printers send
+            StateMessage = msgCXone,
+            PrintEvent = msgCXone,
+            _Answer = msgCXone,
+            RESPONSE_ONLY = msgSMART,
+            Information = msgInfo
         }
         private PrinterMessageType _MessageType;
         private string _Message;
@@ -85,6 +91,11 @@ namespace VELSATO.Printer
             _DataCount = tDataCount;
             _ErrorNumber = tErrorNumber;
         }
+
+        public PrinterMessageEventArgs(PrinterMessageType tMessageType, string tMessag, byte[] tData)
+            : this(tMessageType, tMessag, tData, tData == null ? 0 : tData.Length, 0)
+        {
+        }
     }
 
     public enum CollecterMode { DROP_CARD = 0, STACK_CARD }  //CARD DISPENSING MODE
@@ -106,7 +117,10 @@ namespace VELSATO.Printer
         EPS3_DISPLAY,
         T1_DISPLAY,
         T2_DISPLAY,
-        DISPLAY_DATE
+        DISPLAY_DATE,
+        Modern,
+        T2Display,
+        TFT640x480x16
     } //CARD DISPLAY MODE
 
     [Serializable]
@@ -133,7 +147,11 @@ namespace VELSATO.Printer
         pfDirectiondetection,
         pfRFID,
         pfLoader,
-        pfADValue
+        pfADValue,
+        None,
+        Info,
+        PrintCard,
+        PrintValidity
     };
 
 }

@@ -33,7 +33,9 @@ namespace VELSATO.Printer
         {
             All = 0,
             Main = 0x36,
-            Icon = 0x41
+            Icon = 0x41,
+            Layer1 = Main,
+            Layer7 = Icon
         }
 
         private EasyPrinterComm _Interface;
