@@ -1,0 +1,394 @@
+#!/usr/bin/env python3
+"""Stand-in for the rewritable-card printers (not the product): an EasyPrinter / CXone (ESC command
+family, with the TFT display and the AVR bootloader behind the EasyPrinter) and a SMART printer
+(STX/ETX frames), on TCP or on a pty that a serial port can open.
+
+It answers the commands the printer classes send with the lengths they read, keeps the card state
+(none, inserted, in the printer, printed, ejected) and writes one line per thing it was sent to
+stdout ("TEXT x=.. y=.. font=.. 'text'", "ERASE ...", "EJECT", "TFT IMAGE ...", "FIRMWARE ...").
+stdin takes "insert" (a card into the front slot), "take" (the ejected card) and "quit".
+
+  printer_emu.py --model easy|cxone|smart (--tcp 127.0.0.1:50020 | --pty /tmp/link) [--mute]
+"""
+import argparse, os, select, socket, sys, termios, threading, tty
+
+STX, ETX, ESC = 0x02, 0x03, 0x1B
+
+# status bits as the printer classes read them (BasicPrinter.CXM_*)
+S_PRINT_POS, S_FRONT, S_IN_PRINTER, S_PRINTED = 0x01, 0x02, 0x08, 0x20
+
+
+class Incomplete(Exception):
+    pass
+
+
+def out(line):
+    sys.stdout.write(line + "\n")
+    sys.stdout.flush()
+
+
+class Printer:
+    def __init__(self, model, mute):
+        self.model, self.mute = model, mute
+        self.card = "none"          # none, inserted, printer, printed, ejected
+        self.text = None            # text being collected inside a print job
+        self.font, self.x, self.y, self.landscape, self.rot = "C", 0, 0, False, False
+        self.job_lines = 0
+        self.boot = False
+        self.flash = {}
+        self.addr = 0
+        self.tft_bytes = 0
+        self.lock = threading.Lock()
+
+    # ---- card state ----
+    def status(self):
+        return {"none": 0, "inserted": S_FRONT, "printer": S_IN_PRINTER | S_PRINT_POS,
+                "printed": S_IN_PRINTER | S_PRINT_POS | S_PRINTED, "ejected": S_FRONT}[self.card]
+
+    def set_card(self, state):
+        if state != self.card:
+            self.card = state
+            out("CARD %s" % state)
+
+    def control(self, cmd):
+        with self.lock:
+            if cmd == "insert" and self.card == "none":
+                self.set_card("inserted")
+            elif cmd == "take" and self.card == "ejected":
+                self.set_card("none")
+
+    # ---- parsing ----
+    def feed(self, buf):
+        """Handles every whole command in buf; returns (bytes used, answer)."""
+        answer, pos = bytearray(), 0
+        with self.lock:
+            while pos < len(buf):
+                try:
+                    used, reply = (self.smart if self.model == "smart" else self.esc)(buf, pos)
+                except Incomplete:
+                    break
+                pos += used
+                if reply and not self.mute:
+                    answer += reply
+        return pos, bytes(answer)
+
+    @staticmethod
+    def take(buf, pos, n):
+        if pos + n > len(buf):
+            raise Incomplete()
+        return bytes(buf[pos:pos + n])
+
+    def flush_text(self):
+        if self.text:
+            out("TEXT x=%d y=%d font=%s landscape=%d rotate=%d '%s'" % (
+                self.x, self.y, self.font, self.landscape, self.rot, self.text.decode("latin-1")))
+        self.text = None
+
+    def esc(self, buf, p):
+        if self.boot:
+            return self.bootloader(buf, p)
+        b = buf[p]
+        if b == 0x1A:
+            return 1, bytes([self.status()])
+        if b == 0x0C:
+            self.flush_text()
+            out("PRINT raster_lines=%d" % self.job_lines)
+            self.job_lines = 0
+            if self.card == "printer":
+                self.set_card("printed")
+            return 1, b""
+        if b != ESC:
+            self.text = (self.text or b"") + bytes([b])
+            return 1, b""
+        c = chr(self.take(buf, p + 1, 1)[0])
+        arg = lambda n: self.take(buf, p + 2, n).decode("latin-1")
+        cx = self.model == "cxone"
+        self.flush_text()
+        if c == "a":
+            return 2, (b"CX" if cx else b"EP") + b"00041108"
+        if c == "*":
+            return 2, b"EASYPRINTER EMULATOR BUILD 01".ljust(30)
+        if c == "#":
+            return 2, b"000000000"[:8 if cx else 9]
+        if c in "1c":
+            if c == "1" and self.card == "inserted" or c == "c" and self.card == "none":
+                self.set_card("printer")
+            out("FEED %s" % ("front" if c == "1" else "hopper"))
+            return 2, b""
+        if c == "3":
+            if self.card in ("printer", "printed"):
+                self.set_card("ejected")
+            out("EJECT")
+            return 2, b""
+        if c in "2BPTUNOCDE":
+            if c in "CDE":
+                self.font = c
+            elif c in "NO":
+                self.landscape = c == "N"
+            elif c in "TU":
+                self.rot = c == "T"
+            return 2, b""
+        if c in "bwr":
+            if c == "r":
+                out("RESET %s" % arg(1))
+            return 3, b""
+        if c in "jk":
+            n = 2 if not cx else 3
+            v = int.from_bytes(self.take(buf, p + 2, n), "big")
+            out("MOVE %s %d" % ("forward" if c == "j" else "backward", v))
+            return 2 + n, b""
+        if c == "J":
+            self.take(buf, p + 2, 1)
+            return 3, b""
+        if c in "QG":
+            n = self.take(buf, p + 2, 1)[0]
+            self.take(buf, p + 3, n)
+            self.job_lines += 1
+            return 3 + n, b""
+        if c == "d":
+            n = 6 if cx else 8
+            out("PRINTAREA %s" % arg(n))
+            return 2 + n, b""
+        if c == "e":
+            out("ERASE e %s" % arg(6))
+            return 8, b""
+        if c == "x" and cx:
+            self.x = int(arg(2))
+            return 4, b""
+        if c == "y" and cx:
+            self.y = int(arg(3))
+            return 5, b""
+        if c == "L":
+            a = arg(13)
+            if a[0] == "3":
+                return 15, b"1" + b"00" + b"0100" + b"96" + b"1000"
+            out("ERASE type=%s x=%s y=%s x2=%s y2=%s" % (a[0], a[1:3], a[3:7], a[7:9], a[9:13]))
+            return 15, b""
+        if c == "A":
+            arg(1)
+            return 3, b"0000000000"
+        if c == "\xa7":
+            return 2, b"0000000000"
+        if c == ">":
+            arg(2)
+            self.boot = True
+            out("BOOTLOADER start")
+            return 4, b"DRALEFEN-UBOOT\r"
+        if c == "$":
+            s = arg(1)
+            if s == "E":
+                return 3, b"0000\r"
+            if s == "R":
+                out("REBOOT")
+                return 3, b""
+            if s == "D":
+                if arg(2)[1] == "1":
+                    out("DISPLAY '%s'" % arg(82)[2:].rstrip())
+                    return 84, b""
+                return 4, b""
+            if s == "a":
+                out("ERASE a %s" % arg(12)[1:])
+                return 14, b""
+            out("UNKNOWN ESC $%s" % s)
+            return 3, b""
+        if c == "%":
+            return self.esc_percent(buf, p, arg)
+        out("UNKNOWN ESC %r" % c)
+        return 2, b""
+
+    def esc_percent(self, buf, p, arg):
+        s = arg(1)
+        if s in "xy":
+            n = 2 if s == "x" else 4
+            v = int(arg(1 + n)[1:])
+            if s == "x":
+                self.x = v
+            else:
+                self.y = v
+            return 3 + n, b""
+        if s == "d":
+            out("PRINTAREA %s" % arg(9)[1:])
+            return 11, b""
+        if s in "MK":
+            arg(2)
+            return 5, b""
+        if s == "m":
+            return 3, b"1"
+        if s == "r":
+            out("RESET power")
+            return 3, b""
+        if s == "C":
+            t = arg(2)[1]
+            return 4, (b"00000000042" if t in "Gph" else b"")
+        if s == "S":
+            t = arg(2)[1]
+            return 4, {"A": b"0100\r", "C": b"0" * 11, "D": b"0" * 41, "B": b"\x00" * 2000}.get(t, b"")
+        if s == "t":
+            a = self.take(buf, p + 3, 2)
+            out("AUDIO %s" % a.hex())
+            return 5, b""
+        if s in "Oo":
+            t = arg(2)[1]
+            if s == "o":
+                return 4, b"+000\r"
+            arg(6)
+            return 8, b""
+        if s == "D":
+            return self.tft(buf, p)
+        out("UNKNOWN ESC %%%s" % s)
+        return 3, b""
+
+    def tft(self, buf, p):
+        t = chr(self.take(buf, p + 3, 1)[0])
+        sizes = {"P": 8, "C": 6, "R": 1, "D": 1, "I": 1}
+        if t in sizes:
+            a = self.take(buf, p + 4, sizes[t])
+            if t == "D":
+                out("TFT CLEAR layer=%02x" % a[0])
+            if t == "I":
+                out("TFT SHOW %d" % a[0])
+            return 4 + sizes[t], b""
+        if t == "T":
+            n = int.from_bytes(self.take(buf, p + 4, 2), "big")
+            out("TFT TEXT '%s'" % self.take(buf, p + 6, n).decode("latin-1"))
+            return 6 + n, b""
+        if t == "X":
+            n = int.from_bytes(self.take(buf, p + 4, 2), "big")
+            frame = self.take(buf, p + 6, n)
+            crc = 0
+            for x in frame[:-2]:
+                crc ^= x
+            if crc != frame[-2]:
+                return 6 + n, b"\x01"
+            self.tft_bytes += n - 8
+            return 6 + n, b"\x00"
+        if t in "xBSE":
+            if t == "x":
+                out("TFT ERASE")
+            elif t == "S":
+                self.tft_bytes = 0
+            elif t == "E":
+                out("TFT IMAGE bytes=%d" % self.tft_bytes)
+            return 4, b"\x00"
+        out("UNKNOWN TFT %s" % t)
+        return 4, b""
+
+    def bootloader(self, buf, p):
+        c = chr(buf[p])
+        if c == "Q":
+            return 1, b"Q"
+        if c == "S":
+            return 1, b"DRALEFEN-UBOOT"
+        if c == "V":
+            return 1, b"02"
+        if c == "e":
+            self.flash = {}
+            return 1, b"\r"
+        if c in "AB":
+            a = self.take(buf, p + 1, 2)
+            v = int.from_bytes(a, "big")
+            self.addr = (self.addr & 0xFFFF) | (v << 16) if c == "B" else (self.addr & 0xFFFF0000) | v
+            return 3, b"\r"
+        if c == "C":
+            n = self.take(buf, p + 1, 1)[0]
+            data = self.take(buf, p + 2, n + 1)
+            chk = 0
+            for x in data[:n]:
+                chk ^= x
+            if chk != data[n]:
+                return n + 3, b"?"
+            for i, x in enumerate(data[:n]):
+                self.flash[self.addr + i] = x
+            self.addr += n
+            return n + 3, b"\r"
+        if c == "r":
+            return 1, b"r"
+        if c in "EX":
+            self.boot = False
+            out("FIRMWARE bytes=%d sum=%d" % (len(self.flash), sum(self.flash.values()) & 0xFFFF))
+            return 1, b""
+        return 1, b"?"
+
+    # ---- SMART printer: STX, 18 header bytes, data, ETX ----
+    def smart(self, buf, p):
+        if buf[p] != STX:
+            return 1, b""
+        head = self.take(buf, p + 1, 18)
+        n = int(head[13:18])
+        data = self.take(buf, p + 19, n)
+        self.take(buf, p + 19 + n, 1)
+        reply = self.smart_cmd(data)
+        frame = head[:13] + b"%05d" % len(reply)
+        return 20 + n, bytes([STX]) + frame + reply + bytes([ETX])
+
+    def smart_cmd(self, data):
+        return data[:1]
+
+
+def serve(conn_read, conn_write, prn):
+    buf = bytearray()
+    while True:
+        data = conn_read()
+        if not data:
+            return
+        buf += data
+        used, answer = prn.feed(buf)
+        del buf[:used]
+        if answer:
+            conn_write(answer)
+
+
+def main():
+    ap = argparse.ArgumentParser()
+    ap.add_argument("--model", default="easy")
+    ap.add_argument("--tcp")
+    ap.add_argument("--pty")
+    ap.add_argument("--mute", action="store_true")
+    a = ap.parse_args()
+    prn = Printer(a.model, a.mute)
+
+    def stdin_loop():
+        for line in sys.stdin:
+            if line.strip() == "quit":
+                os._exit(0)
+            prn.control(line.strip())
+        os._exit(0)
+
+    if a.tcp:
+        host, port = a.tcp.rsplit(":", 1)
+        srv = socket.socket()
+        srv.setsockopt(socket.SOL_SOCKET, socket.SO_REUSEADDR, 1)
+        srv.bind((host, int(port)))
+        srv.listen(4)
+        out("READY tcp %s" % a.tcp)
+
+        def accept_loop():
+            while True:
+                c, _ = srv.accept()
+                c.setsockopt(socket.IPPROTO_TCP, socket.TCP_NODELAY, 1)
+                threading.Thread(target=serve, args=(lambda: c.recv(65536), c.sendall, prn), daemon=True).start()
+        threading.Thread(target=accept_loop, daemon=True).start()
+    else:
+        master, slave = os.openpty()
+        tty.setraw(slave)
+        if os.path.lexists(a.pty):
+            os.remove(a.pty)
+        os.symlink(os.ttyname(slave), a.pty)
+        out("READY pty %s" % a.pty)
+
+        def pty_read():
+            while True:
+                try:
+                    return os.read(master, 65536)
+                except OSError:   # no reader on the other side yet
+                    select.select([], [], [], 0.05)
+
+        def pty_write(b):
+            while b:
+                b = b[os.write(master, b):]
+        threading.Thread(target=serve, args=(pty_read, pty_write, prn), daemon=True).start()
+    stdin_loop()
+
+
+if __name__ == "__main__":
+    main()

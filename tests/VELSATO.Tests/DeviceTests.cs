@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using VELSATO.Interface;
+using VELSATO.Printer;
+using Xunit;
+
+namespace VELSATO.Tests
+{
+    /// <summary>Starts a stand-in from stubs/ and collects what it reports on stdout.</summary>
+    public sealed class StubProcess : IDisposable
+    {
+        private readonly Process _p;
+        private readonly List<string> _lines = new List<string>();
+
+        public static string Root
+        {
+            get
+            {
+                string d = AppDomain.CurrentDomain.BaseDirectory;
+                while (!Directory.Exists(Path.Combine(d, "stubs")))
+                    d = Path.GetDirectoryName(d.TrimEnd('/'));
+                return d;
+            }
+        }
+
+        public StubProcess(string script, string args)
+        {
+            var psi = new ProcessStartInfo("python3", "-u " + Path.Combine(Root, "stubs", script) + " " + args)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            _p = Process.Start(psi);
+            _p.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_lines) _lines.Add(e.Data); };
+            _p.BeginOutputReadLine();
+            Assert.NotNull(WaitFor("READY"));
+        }
+
+        public List<string> Lines { get { lock (_lines) return _lines.ToList(); } }
+
+        public void Send(string line)
+        {
+            _p.StandardInput.WriteLine(line);
+            _p.StandardInput.Flush();
+        }
+
+        public string WaitFor(string start, int ms = 5000)
+        {
+            var until = DateTime.Now.AddMilliseconds(ms);
+            while (DateTime.Now < until)
+            {
+                string l = Lines.FirstOrDefault(x => x.StartsWith(start));
+                if (l != null) return l;
+                Thread.Sleep(20);
+            }
+            return null;
+        }
+
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        public void Dispose()
+        {
+            try { _p.Kill(); } catch { }
+            _p.Dispose();
+        }
+    }
+
+    public class DeviceTests
+    {
+        private static TcpInterface Tcp(int port)
+        {
+            var t = new TcpInterface { Port = "127.0.0.1", TcpPort = port, Timeout = 2000, Asyncron = false };
+            Assert.Equal(0, t.OpenPort());
+            return t;
+        }
+
+        /// <summary>Open, firmware, status, feed, print texts, erase an area, eject: as the terminal does it.</summary>
+        private static void EasyPrinterJob(PrinterDispatcher.PrinterType type, BasicInterface port, StubProcess emu)
+        {
+            var pd = new PrinterDispatcher();
+            pd.Type = type;
+            pd.ComPort = port;
+            pd.Printer.WaitForAnswer = true;
+            Assert.Equal(PrinterDispatcher.Errors.None, pd.Open());
+
+            string version = "";
+            Assert.Equal(0, pd.Printer.GetFirmware(ref version));
+            Assert.Equal(type == PrinterDispatcher.PrinterType.CXone ? "CX00041108" : "EP00041108", version);
+
+            byte state = 0xFF;
+            Assert.Equal(0, pd.PrinterState(ref state));
+            Assert.Equal(0, state);
+            emu.Send("insert");
+            Assert.NotNull(emu.WaitFor("CARD inserted"));
+            Assert.Equal(0, pd.PrinterState(ref state));
+            Assert.Equal(BasicPrinter.CXM_PHOTO_SENSOR_FORNT_POS, state);
+
+            Assert.Equal(0, pd.FeedCardFromFrontSlot());
+            Assert.Equal(0, pd.PrinterState(ref state));
+            Assert.NotEqual(0, state & BasicPrinter.CXM_CARD_IN_PRINT_POS);
+
+            pd.Printer.InitPrintData();
+            pd.Printer.AddText("Valid until 12/2026", 10, 200, false, false);
+            pd.Printer.AddText("Terminal 7", 20, 260, false, true, PrinterFonts.Large, false);
+            Assert.Equal(0, pd.PrintCard());
+            Assert.NotNull(emu.WaitFor("TEXT x=20 y=260 font=E landscape=0 rotate=1 'Terminal 7'"));
+            Assert.NotNull(emu.WaitFor("TEXT x=10 y=200 font=C landscape=0 rotate=0 'Valid until 12/2026'"));
+            Assert.NotNull(emu.WaitFor("CARD printed"));
+
+            if (pd.Printer is EasyPrinterComm)
+            {
+                Assert.Equal(0, ((EasyPrinterComm)pd.Printer).SendEraseArea(300, 400, 2, 90, EasyPrinterComm.EasyAreaEraseType.PERMANENT));
+                Assert.NotNull(emu.WaitFor("ERASE type=2 x=02 y=0300 x2=90 y2=0400"));
+            }
+
+            Assert.Equal(0, pd.ExitCard());
+            Assert.NotNull(emu.WaitFor("CARD ejected"));
+            pd.Close();
+            port.ClosePort();
+        }
+
+        [Fact]
+        public void EasyPrinterOverTcpPrintsACard()
+        {
+            int p = StubProcess.FreePort();
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--tcp 127.0.0.1:" + p))
+                EasyPrinterJob(PrinterDispatcher.PrinterType.EasyPrinter, Tcp(p), emu);
+        }
+
+        [Fact]
+        public void EasyPrinterOverSerialPrintsACard()
+        {
+            string link = Path.Combine(Path.GetTempPath(), "velsato-easy-" + Guid.NewGuid().ToString("N"));
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--pty " + link))
+            {
+                var com = new SerialInterface { Port = link, ComBaudRate = 57600, Timeout = 2000, Asyncron = false };
+                Assert.Equal(0, com.OpenPort());
+                EasyPrinterJob(PrinterDispatcher.PrinterType.EasyPrinter, com, emu);
+            }
+        }
+
+        [Fact]
+        public void PrinterThatDoesNotAnswerEndsInTimeout()
+        {
+            int p = StubProcess.FreePort();
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--mute --tcp 127.0.0.1:" + p))
+            {
+                var tcp = Tcp(p);
+                tcp.Timeout = 500;
+                var com = new EasyPrinterComm { ComPort = tcp, WaitForAnswer = true };
+                var messages = new List<PrinterMessageEventArgs>();
+                com.MessageEvent += (s, e) => messages.Add(e);
+                string version = "";
+                var sw = Stopwatch.StartNew();
+                Assert.Equal(0, com.GetFirmware(ref version));
+                Assert.True(sw.ElapsedMilliseconds >= 400);
+                Assert.Equal(0, com.PrinterFirmwareVersion);
+                var m = Assert.Single(messages);
+                Assert.Equal(1, m.ErrorNumber);
+                Assert.Equal(PrinterMessageEventArgs.PrinterMessageType.StateMessage, m.MessageType);
+                tcp.ClosePort();
+            }
+        }
+    }
+}
