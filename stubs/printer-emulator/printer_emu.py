@@ -102,10 +102,10 @@ class Printer:
             return 1, b""
         c = chr(self.take(buf, p + 1, 1)[0])
         arg = lambda n: self.take(buf, p + 2, n).decode("latin-1")
-        cx = self.model == "cxone"
+        cx = self.model != "easy"
         self.flush_text()
         if c == "a":
-            return 2, (b"CX" if cx else b"EP") + b"00041108"
+            return 2, {"easy": b"EP", "cxone": b"CX", "smart": b"SM"}[self.model] + b"00041108"
         if c == "*":
             return 2, b"EASYPRINTER EMULATOR BUILD 01".ljust(30)
         if c == "#":
@@ -124,7 +124,7 @@ class Printer:
             if c in "CDE":
                 self.font = c
             elif c in "NO":
-                self.landscape = c == "N"
+                self.landscape = c == ("O" if self.model == "smart" else "N")   # SMART: O is landscape
             elif c in "TU":
                 self.rot = c == "T"
             return 2, b""
@@ -159,11 +159,12 @@ class Printer:
             self.y = int(arg(3))
             return 5, b""
         if c == "L":
-            a = arg(13)
+            n, w = (11, 3) if cx else (13, 4)
+            a = arg(n)
             if a[0] == "3":
-                return 15, b"1" + b"00" + b"0100" + b"96" + b"1000"
-            out("ERASE type=%s x=%s y=%s x2=%s y2=%s" % (a[0], a[1:3], a[3:7], a[7:9], a[9:13]))
-            return 15, b""
+                return 2 + n, b"1" + b"00" + b"0100" + b"96" + b"1000"
+            out("ERASE type=%s x=%s y=%s x2=%s y2=%s" % (a[0], a[1:3], a[3:3 + w], a[3 + w:5 + w], a[5 + w:]))
+            return 2 + n, b""
         if c == "A":
             arg(1)
             return 3, b"0000000000"
@@ -209,6 +210,9 @@ class Printer:
         if s == "d":
             out("PRINTAREA %s" % arg(9)[1:])
             return 11, b""
+        if s == "f":
+            t = arg(2)[1]
+            return 4, (b"000000000" if t == "3" else b"")
         if s in "MK":
             arg(2)
             return 5, b""
@@ -309,20 +313,41 @@ class Printer:
             return 1, b""
         return 1, b"?"
 
-    # ---- SMART printer: STX, 18 header bytes, data, ETX ----
+    # ---- SMART printer: STX, pack id, standard, 10-byte serial, '!', 5 digits, data, LRC, ETX ----
     def smart(self, buf, p):
         if buf[p] != STX:
             return 1, b""
         head = self.take(buf, p + 1, 18)
         n = int(head[13:18])
-        data = self.take(buf, p + 19, n)
-        self.take(buf, p + 19 + n, 1)
-        reply = self.smart_cmd(data)
-        frame = head[:13] + b"%05d" % len(reply)
-        return 20 + n, bytes([STX]) + frame + reply + bytes([ETX])
+        data = self.take(buf, p + 19, n + 2)
+        lrc = 0
+        for x in data[:n]:
+            lrc ^= x
+        reply = self.smart_cmd(head[0], data[:n]) if lrc == data[n] else b"\x15\x00\x00\x02"
+        lrc = 0
+        for x in reply:
+            lrc ^= x
+        frame = bytes([STX, 0x30, 0x81]) + b"SM00000042!" + b"%05d" % len(reply) + reply + bytes([lrc, ETX])
+        return 21 + n, frame
 
-    def smart_cmd(self, data):
-        return data[:1]
+    def smart_cmd(self, pack_id, data):
+        if pack_id == 0xF0 and data == b"\x06":
+            out("PRINT start acknowledged")
+            return self.smart_status(0x06)
+        replies, pos = bytearray(), 0
+        while pos < len(data):
+            used, r = self.esc(data, pos)
+            pos += used
+            replies += r
+        if data.startswith(b"\x1br3"):
+            return b"+"
+        if data[:1] == b"\x1a" or not replies:
+            return self.smart_status(0x07 if data.endswith(b"\x0c") else 0x06)
+        return bytes(replies)
+
+    def smart_status(self, ack):
+        flags = {"none": 0, "inserted": 0, "printer": 0x11, "printed": 0x12, "ejected": 0x08}[self.card]
+        return bytes([ack, flags, 0, 0])
 
 
 def serve(conn_read, conn_write, prn):

@@ -144,12 +144,67 @@ namespace VELSATO.Tests
         [Fact]
         public void EasyPrinterOverSerialPrintsACard()
         {
-            string link = Path.Combine(Path.GetTempPath(), "velsato-easy-" + Guid.NewGuid().ToString("N"));
+            string link = PtyLink("easy");
             using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--pty " + link))
+                EasyPrinterJob(PrinterDispatcher.PrinterType.EasyPrinter, Pty(link, false), emu);
+        }
+
+        private static SerialInterface Pty(string link, bool asyncron)
+        {
+            var com = new SerialInterface { Port = link, ComBaudRate = 57600, Timeout = 2000, MinDataToRead = 1, Asyncron = asyncron };
+            Assert.Equal(0, com.OpenPort());
+            return com;
+        }
+
+        private static string PtyLink(string name)
+        {
+            return Path.Combine(Path.GetTempPath(), "velsato-" + name + "-" + Guid.NewGuid().ToString("N"));
+        }
+
+        [Fact]
+        public void CXonePrintsACard()
+        {
+            string link = PtyLink("cxone");
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model cxone --pty " + link))
+                EasyPrinterJob(PrinterDispatcher.PrinterType.CXone, Pty(link, false), emu);
+        }
+
+        [Fact]
+        public void SmartPrinterPrintsACard()
+        {
+            string link = PtyLink("smart");
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model smart --pty " + link))
             {
-                var com = new SerialInterface { Port = link, ComBaudRate = 57600, Timeout = 2000, Asyncron = false };
-                Assert.Equal(0, com.OpenPort());
-                EasyPrinterJob(PrinterDispatcher.PrinterType.EasyPrinter, com, emu);
+                var pd = new PrinterDispatcher();
+                pd.Type = PrinterDispatcher.PrinterType.SMART;
+                var com = Pty(link, true);
+                pd.ComPort = com;
+                var messages = new List<string>();
+                pd.MsgEvent += (s, e) => { lock (messages) messages.Add(e.Message); };
+                Func<string, bool> seen = text =>
+                {
+                    for (int i = 0; i < 100; i++, Thread.Sleep(50))
+                        lock (messages) if (messages.Any(m => m.Contains(text))) return true;
+                    return false;
+                };
+
+                Assert.Equal(0, pd.GetFirmware());
+                Assert.True(seen("Firmware (SM00041108) received!"));
+                emu.Send("insert");
+                Assert.NotNull(emu.WaitFor("CARD inserted"));
+                Assert.Equal(0, pd.FeedCardFromFrontSlot());
+                Assert.NotNull(emu.WaitFor("CARD printer"));
+                Assert.True(seen("Feed completed"));
+
+                pd.Printer.InitPrintData();
+                pd.Printer.AddText("Valid until 12/2026", 10, 200, false, false, PrinterFonts.Medium, false);
+                Assert.Equal(0, pd.PrintCard());
+                Assert.NotNull(emu.WaitFor("PRINT start acknowledged"));
+                Assert.NotNull(emu.WaitFor("TEXT x=10 y=200 font=D landscape=0 rotate=0 'Valid until 12/2026'"));
+                Assert.True(seen("Printing completed"));
+                Assert.Equal(0, pd.ExitCard());
+                Assert.NotNull(emu.WaitFor("CARD ejected"));
+                com.ClosePort();
             }
         }
 
