@@ -9,8 +9,9 @@ stdout ("TEXT x=.. y=.. font=.. 'text'", "ERASE ...", "EJECT", "TFT IMAGE ...", 
 stdin takes "insert" (a card into the front slot), "take" (the ejected card) and "quit".
 
   printer_emu.py --model easy|cxone|smart (--tcp 127.0.0.1:50020 | --pty /tmp/link) [--mute]
+                 [--reset 127.0.0.1:50021]   (the reset port EPPowerReset talks to)
 """
-import argparse, os, select, socket, sys, termios, threading, tty
+import argparse, functools, os, select, socket, sys, termios, threading, tty
 
 STX, ETX, ESC = 0x02, 0x03, 0x1B
 
@@ -369,6 +370,7 @@ def main():
     ap.add_argument("--tcp")
     ap.add_argument("--pty")
     ap.add_argument("--mute", action="store_true")
+    ap.add_argument("--reset", help="printer-reset listener, e.g. 127.0.0.6:50021")
     a = ap.parse_args()
     prn = Printer(a.model, a.mute)
 
@@ -379,21 +381,26 @@ def main():
             prn.control(line.strip())
         os._exit(0)
 
-    if a.tcp:
-        host, port = a.tcp.rsplit(":", 1)
+    def listen(addr):
+        host, port = addr.rsplit(":", 1)
         srv = socket.socket()
         srv.setsockopt(socket.SOL_SOCKET, socket.SO_REUSEADDR, 1)
         srv.bind((host, int(port)))
         srv.listen(4)
-        out("READY tcp %s" % a.tcp)
 
         def accept_loop():
             while True:
                 c, _ = srv.accept()
                 c.setsockopt(socket.IPPROTO_TCP, socket.TCP_NODELAY, 1)
-                threading.Thread(target=serve, args=(lambda: c.recv(65536), c.sendall, prn), daemon=True).start()
+                threading.Thread(target=serve, args=(functools.partial(c.recv, 65536), c.sendall, prn), daemon=True).start()
         threading.Thread(target=accept_loop, daemon=True).start()
-    else:
+
+    if a.reset:
+        listen(a.reset)
+    if a.tcp:
+        listen(a.tcp)
+        out("READY tcp %s" % a.tcp)
+    elif a.pty:
         master, slave = os.openpty()
         tty.setraw(slave)
         if os.path.lexists(a.pty):
@@ -412,6 +419,8 @@ def main():
             while b:
                 b = b[os.write(master, b):]
         threading.Thread(target=serve, args=(pty_read, pty_write, prn), daemon=True).start()
+    else:
+        out("READY reset %s" % a.reset)
     stdin_loop()
 
 

@@ -6,7 +6,9 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using VELSATO.Application.Powersupply;
 using VELSATO.Interface;
+using VELSATO.Interface.XPort;
 using VELSATO.Printer;
 using Xunit;
 
@@ -205,6 +207,36 @@ namespace VELSATO.Tests
                 Assert.Equal(0, pd.ExitCard());
                 Assert.NotNull(emu.WaitFor("CARD ejected"));
                 com.ClosePort();
+            }
+        }
+
+        [Fact]
+        public void XPortIsFoundAndSwitchesItsOutputs()
+        {
+            using (var xport = new StubProcess("xport/xport_responder.py", "127.0.0.5"))
+            {
+                var handler = new XPortHandler();
+                Assert.Equal(0, handler.Search(IPAddress.Parse("127.0.0.4"), IPAddress.Parse("127.0.0.6"), IPAddress.Parse("255.255.255.248")));
+                XPortUdp found = Assert.Single(handler.Devices);
+                Assert.Equal("XPORT EMULATOR :: 127.0.0.5 [MAC: 00-20-4A-12-34-56]", found.ToString());
+
+                Assert.Same(found, handler.SelectDevice(IPAddress.Parse("127.0.0.5")));
+                Assert.True(handler.SwitchOn(3));
+                Assert.NotNull(xport.WaitFor("PINS state=0x08"));
+                Assert.True(handler.SwitchOff(3));
+                Assert.NotNull(xport.WaitFor("PINS state=0x0a"));
+                Assert.NotNull(xport.WaitFor("PINS state=0x0b"));
+            }
+        }
+
+        [Fact]
+        public void EPPowerResetSendsItsReset()
+        {
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--reset 127.0.0.6:50021"))
+            {
+                Assert.True(new EPPowerReset("127.0.0.6").SwitchOff(1));
+                Assert.NotNull(emu.WaitFor("RESET power"));
+                Assert.False(new EPPowerReset("127.0.0.7").SwitchOff(1));
             }
         }
 
