@@ -591,7 +591,6 @@ namespace VELSATO.Printer
                 // The pixel buffer is large, so its reference is dropped and a full collection is
                 // forced before returning.
                 System.GC.Collect();
-                System.GC.WaitForFullGCComplete();
             }
             return RetVal;
 

@@ -211,6 +211,50 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void TftDisplayFlashIsErasedAndLoadedWithAnImage()
+        {
+            int p = StubProcess.FreePort();
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--tcp 127.0.0.1:" + p))
+            {
+                var pd = new PrinterDispatcher { Type = PrinterDispatcher.PrinterType.EasyPrinter };
+                pd.ComPort = Tcp(p);
+                var tft = new WinstarTftComm(pd.Printer);
+                Assert.Equal(0, tft.EraseFlash());
+                Assert.NotNull(emu.WaitFor("TFT ERASE"));
+
+                var progress = new List<int>();
+                tft.LoadImageProgress += (s, e) => progress.Add(e.Progess);
+                using (var image = new System.Drawing.Bitmap(480, 272))
+                    Assert.Equal(0, tft.LoadImageToFlash(image));
+                Assert.NotNull(emu.WaitFor("TFT IMAGE"));
+                Assert.Equal(100, progress.Last());
+                Assert.Equal(-99, tft.LoadImageToFlash(new System.Drawing.Bitmap(10, 10)));
+                pd.ComPort.ClosePort();
+            }
+        }
+
+        [Fact]
+        public void FirmwareLoaderProgramsTheBootloader()
+        {
+            int p = StubProcess.FreePort();
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--tcp 127.0.0.1:" + p))
+            {
+                var pd = new PrinterDispatcher { Type = PrinterDispatcher.PrinterType.EasyPrinter };
+                pd.ComPort = Tcp(p);
+                var loader = new AVRBootLoader { PrinterDisp = pd };
+                var progress = new List<int>();
+                loader.ProgressChanged += v => { lock (progress) progress.Add(v); };
+                Assert.Equal(-1, loader.AvrBootloaderProgram("/nonexistent.hex"));
+                Assert.Equal(0, loader.AvrBootloaderProgram(Path.Combine(StubProcess.Root, "tests/VELSATO.Tests/Data/Device/firmware.hex")));
+                Assert.NotNull(emu.WaitFor("FIRMWARE bytes=72 sum=3376", 10000));
+                for (int i = 0; i < 50 && !progress.Contains(100); i++) Thread.Sleep(100);
+                lock (progress) Assert.Equal(100, progress.Last());
+                loader.StopPrintJob();
+                pd.ComPort.ClosePort();
+            }
+        }
+
+        [Fact]
         public void XPortIsFoundAndSwitchesItsOutputs()
         {
             using (var xport = new StubProcess("xport/xport_responder.py", "127.0.0.5"))
