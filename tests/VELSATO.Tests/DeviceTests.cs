@@ -211,6 +211,52 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void MarsPrinterPrintsThroughItsDriver()
+        {
+            string log = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("RIC250R_LOG", log);
+            var pd = new PrinterDispatcher { Type = PrinterDispatcher.PrinterType.MARS };
+            Assert.Equal(PrinterDispatcher.Errors.None, pd.Open());
+            byte state = 0xFF;
+            Assert.Equal(0, pd.PrinterState(ref state));
+            Assert.Equal(0, state);
+            Assert.Equal(0, pd.FeedCardFromFrontSlot());
+            Assert.Equal(0, pd.PrinterState(ref state));
+            Assert.Equal(0x04, state);
+
+            var mars = (MarsComm)pd.Printer;
+            mars.InitPrintData();
+            mars.AddText("Valid until 12/2026", 40, 300, true, false, 1, 1, 2);
+            Assert.Equal(0, pd.PrintCard());
+            Assert.Equal(0, pd.PrinterState(ref state));
+            Assert.Equal(0x02, state);
+            Assert.Equal(0, pd.ExitCard());
+            Assert.Equal(0, pd.Close());
+            string[] lines = File.ReadAllLines(log);
+            Assert.Contains("FORMAT 0 dir=2 x=40 y=300 zoom=1x1 pitch=2", lines);
+            Assert.Contains("TEXT 0 'Valid until 12/2026'", lines);
+            Assert.Contains(lines, l => l.StartsWith("PRINT texts=1 image=") && !l.EndsWith("image=0"));
+            Assert.NotEqual(0, pd.FeedCardFromFrontSlot());
+            File.Delete(log);
+        }
+
+        [Fact]
+        public void UsbPrintersAreListedAndDriven()
+        {
+            int p = StubProcess.FreePort();
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--tcp 127.0.0.1:" + p))
+            {
+                Environment.SetEnvironmentVariable("VELSATO_USB_PRINTERS", "EP0815=127.0.0.1:" + p + ";EP0816=127.0.0.1:1");
+                Assert.Equal(new[] { "USB:EP0815", "USB:EP0816" }, UsbInterface.GetUsbPrinters());
+                var usb = new UsbInterface { Port = "USB:EP0816", Asyncron = false, Timeout = 2000 };
+                Assert.NotEqual(0, usb.OpenPort());
+                usb = new UsbInterface { Port = "USB:EP0815", Asyncron = false, Timeout = 2000 };
+                Assert.Equal(0, usb.OpenPort());
+                EasyPrinterJob(PrinterDispatcher.PrinterType.EasyPrinterUsb, usb, emu);
+            }
+        }
+
+        [Fact]
         public void TftDisplayFlashIsErasedAndLoadedWithAnImage()
         {
             int p = StubProcess.FreePort();
