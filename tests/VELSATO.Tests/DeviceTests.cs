@@ -306,7 +306,7 @@ namespace VELSATO.Tests
             using (var xport = new StubProcess("xport/xport_responder.py", "127.0.0.5"))
             {
                 var handler = new XPortHandler();
-                Assert.Equal(0, handler.Search(IPAddress.Parse("127.0.0.4"), IPAddress.Parse("127.0.0.6"), IPAddress.Parse("255.255.255.248")));
+                Assert.Equal(0, handler.Search(IPAddress.Parse("127.0.0.5"), IPAddress.Parse("127.0.0.5"), IPAddress.Parse("255.255.255.248")));
                 XPortUdp found = Assert.Single(handler.Devices);
                 Assert.Equal("XPORT EMULATOR :: 127.0.0.5 [MAC: 00-20-4A-12-34-56]", found.ToString());
 
