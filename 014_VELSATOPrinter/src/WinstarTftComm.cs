@@ -33,7 +33,9 @@ namespace VELSATO.Printer
         {
             All = 0,
             Main = 0x36,
-            Icon = 0x41
+            Icon = 0x41,
+            Layer1 = Main,
+            Layer7 = Icon
         }
 
         private EasyPrinterComm _Interface;
@@ -589,7 +591,6 @@ namespace VELSATO.Printer
                 // The pixel buffer is large, so its reference is dropped and a full collection is
                 // forced before returning.
                 System.GC.Collect();
-                System.GC.WaitForFullGCComplete();
             }
             return RetVal;
 
