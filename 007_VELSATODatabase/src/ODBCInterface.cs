@@ -98,7 +98,8 @@ namespace VELSATO.Database
         {
             XML,
             XMLwithType,
-            Text
+            Text,
+            TypeScalar
         }
 
         public Int32 WriteFnc(String SQLString, Int32 MinResCount = 1)
@@ -391,6 +392,10 @@ namespace VELSATO.Database
             else if (Type == QryOutputType.XMLwithType)
             {
                 retVal = _Result.GetXmlData(RecordOutputType.WithType);
+            }
+            else if (Type == QryOutputType.TypeScalar)
+            {
+                retVal = (_Result.Records.Count > 0 && _Result.Records[0].RecordItems.Count > 0) ? _Result.Records[0].RecordItems[0].Value : "";
             }
             else
             {

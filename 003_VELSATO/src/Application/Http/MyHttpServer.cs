@@ -73,8 +73,8 @@ namespace VELSATO.Application.Http
                 catch
                 {
                 }
-                string strPath = Path.GetDirectoryName(Environment.GetCommandLineArgs()[0].Replace("\"", ""));
-                uri = strPath + (uri.Replace("/", "\\"));
+                string strPath = Path.GetDirectoryName(typeof(MyHttpServer).Assembly.Location);
+                uri = strPath + (uri.Replace('/', Path.DirectorySeparatorChar));
                 if (File.Exists(uri) && IsInsideFolder(strPath, uri))
                 {
                     ServeFile(p, uri);
@@ -518,7 +518,7 @@ namespace VELSATO.Application.Http
                 {
                 }
 
-                string strPath = Path.GetDirectoryName(Environment.GetCommandLineArgs()[0].Replace("\"", ""));
+                string strPath = Path.GetDirectoryName(typeof(MyHttpServer).Assembly.Location);
                 uri = strPath + (uri.Replace("/", "\\"));
                 if (data.ToUpper().Contains("RESET"))
                 {

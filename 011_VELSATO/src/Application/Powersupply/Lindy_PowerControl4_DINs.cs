@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using Dart.Snmp;
+using SimpleType = Dart.Snmp.SimpleType;
 
 namespace VELSATO.Application.Powersupply
 {
