@@ -20,7 +20,7 @@ namespace VELSATO.Tests
     public class SySanDbFixture : IDisposable
     {
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "sysan-test-" + Process.GetCurrentProcess().Id);
-        public readonly string Bin = Path.GetDirectoryName(typeof(sySanService).Assembly.Location);
+        public readonly string Bin = Path.GetDirectoryName(new Uri(typeof(sySanService).Assembly.CodeBase).LocalPath);
 
         public SySanDbFixture()
         {
@@ -44,6 +44,15 @@ namespace VELSATO.Tests
         }
 
         private readonly SySanDbFixture _Db;
+        private string Repo
+        {
+            get
+            {
+                string repo = _Db.Bin;
+                while (!File.Exists(Path.Combine(repo, "VELSATO.slnx"))) repo = Path.GetDirectoryName(repo);
+                return repo;
+            }
+        }
         public SySanTests(SySanDbFixture db) { _Db = db; }
 
         internal static string Run(string file, string args)
@@ -117,7 +126,7 @@ namespace VELSATO.Tests
             Directory.CreateDirectory(dir);
             string cfg = Path.Combine(dir, "sySanCfg.xml");
             var psi = new ProcessStartInfo("mono-service", "--no-daemon -l:" + Path.Combine(dir, "lock") + " \""
-                + typeof(sySanService).Assembly.Location + "\" " + cfg) { UseShellExecute = false };
+                + new Uri(typeof(sySanService).Assembly.CodeBase).LocalPath + "\" " + cfg) { UseShellExecute = false };
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             var p = Process.Start(psi);
             try
@@ -199,9 +208,12 @@ namespace VELSATO.Tests
             var printer = new TcpListener(IPAddress.Parse("127.0.0.5"), 50021);
             printer.Start();
             strip.Client.ReceiveTimeout = din.Client.ReceiveTimeout = 5000;
+            var xport = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Repo, "stubs", "XPort", "xport.py") + "\" 127.0.0.4") { UseShellExecute = false, RedirectStandardOutput = true });
+            Assert.Equal("ready", xport.StandardOutput.ReadLine());
             var s = Start(18103, false, false,
                 Dev("Strip", 58121, IP_Powersupply.ResetModes.LINDY_IPowerStrip4v2, "127.0.0.2"),
                 Dev("Din", 58122, IP_Powersupply.ResetModes.LINDY_IPowerControl4_DINs, "127.0.0.3"),
+                Dev("XPort", 58123, IP_Powersupply.ResetModes.VELSATO_IP_PowerSupply, "127.0.0.4"),
                 Dev("Printer", 58124, IP_Powersupply.ResetModes.VELSATO_IP_PowerSupply_Printer, "127.0.0.5"));
             try
             {
@@ -217,6 +229,11 @@ namespace VELSATO.Tests
                 var dinSets = Enumerable.Range(0, 4).Select(i => din.Receive(ref from)).ToList();
                 Assert.Contains(dinSets, b => Hex(b).Contains("2B0601040181DE5B2401030102010302" + "020100"));
 
+                Get(18103, "/", "action=reset&device=XPort");
+                // outputs 0 and 1 on, 2 off, then output 0 pulsed off
+                Assert.Equal("pin 0 on|pin 1 on|pin 2 off|pin 0 off|pin 0 on",
+                    string.Join("|", Enumerable.Range(0, 5).Select(i => xport.StandardOutput.ReadLine())));
+
                 Get(18103, "/", "action=reset&device=Printer");
                 using (var c = printer.AcceptTcpClient())
                 {
@@ -225,7 +242,7 @@ namespace VELSATO.Tests
                     Assert.Equal("\u001b%r", Encoding.ASCII.GetString(buf));
                 }
             }
-            finally { s.Stop(); strip.Close(); din.Close(); printer.Stop(); }
+            finally { s.Stop(); strip.Close(); din.Close(); printer.Stop(); xport.Kill(); }
         }
 
         private static string Hex(byte[] b) { return BitConverter.ToString(b).Replace("-", ""); }
@@ -288,9 +305,7 @@ namespace VELSATO.Tests
         [Fact]
         public void LicenseServerRefuses()
         {
-            string repo = _Db.Bin;
-            while (!File.Exists(Path.Combine(repo, "VELSATO.slnx"))) repo = Path.GetDirectoryName(repo);
-            var p = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(repo, "stubs", "LicenseServer", "licsvr.py") + "\" 52012") { UseShellExecute = false });
+            var p = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Repo, "stubs", "LicenseServer", "licsvr.py") + "\" 52012") { UseShellExecute = false });
             try
             {
                 var svr = new VELSATO.WebService.LicSvr.LicenseServer { Url = "http://127.0.0.1:52012/LicenseServer/service" };
@@ -299,7 +314,8 @@ namespace VELSATO.Tests
                 {
                     try { svr.GetLicense("user", "pw", 2, true, "hw", "VELSATO sySan"); } catch (Exception e) { x = e; Thread.Sleep(250); }
                 }
-                Assert.IsType<System.Web.Services.Protocols.SoapException>(x);
+                Assert.IsAssignableFrom<System.Web.Services.Protocols.SoapException>(x);
+                Assert.Contains("License refused", x.Message);
             }
             finally { p.Kill(); }
         }

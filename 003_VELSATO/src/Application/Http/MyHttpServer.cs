@@ -73,7 +73,7 @@ namespace VELSATO.Application.Http
                 catch
                 {
                 }
-                string strPath = Path.GetDirectoryName(typeof(MyHttpServer).Assembly.Location);
+                string strPath = Path.GetDirectoryName(new Uri(typeof(MyHttpServer).Assembly.CodeBase).LocalPath);
                 uri = strPath + (uri.Replace('/', Path.DirectorySeparatorChar));
                 if (File.Exists(uri) && IsInsideFolder(strPath, uri))
                 {
@@ -518,7 +518,7 @@ namespace VELSATO.Application.Http
                 {
                 }
 
-                string strPath = Path.GetDirectoryName(typeof(MyHttpServer).Assembly.Location);
+                string strPath = Path.GetDirectoryName(new Uri(typeof(MyHttpServer).Assembly.CodeBase).LocalPath);
                 uri = strPath + (uri.Replace("/", "\\"));
                 if (data.ToUpper().Contains("RESET"))
                 {
