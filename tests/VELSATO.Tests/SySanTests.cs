@@ -30,7 +30,10 @@ namespace VELSATO.Tests
 
         public void Dispose()
         {
-            try { SySanTests.Run("kill", File.ReadAllText(Path.Combine(Dir, "mariadb.pid")).Trim()); } catch { }
+            string pid = Path.Combine(Dir, "mariadb.pid");
+            try { SySanTests.Run("kill", File.ReadAllText(pid).Trim()); } catch { }
+            for (int i = 0; i < 100 && File.Exists(pid); i++) Thread.Sleep(100);
+            try { Directory.Delete(Dir, true); } catch { }
         }
     }
 
@@ -131,7 +134,7 @@ namespace VELSATO.Tests
             var p = Process.Start(psi);
             try
             {
-                WaitFor(() => File.Exists(cfg));
+                WaitFor(() => File.Exists(cfg) && File.ReadAllText(cfg).Contains("</sySanCfg>"));
                 Assert.Contains("<WebServerPort>8181</WebServerPort>", File.ReadAllText(cfg));
                 Assert.Contains("No License found!", Get(8181, "/"));
             }
@@ -203,8 +206,7 @@ namespace VELSATO.Tests
         [Fact]
         public void ResetPostReachesEachResetter()
         {
-            var strip = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.2"), 161));
-            var din = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.3"), 161));
+            UdpClient strip = Listen("127.0.0.2"), din = Listen("127.0.0.3");
             var printer = new TcpListener(IPAddress.Parse("127.0.0.5"), 50021);
             printer.Start();
             strip.Client.ReceiveTimeout = din.Client.ReceiveTimeout = 5000;
@@ -243,6 +245,15 @@ namespace VELSATO.Tests
                 }
             }
             finally { s.Stop(); strip.Close(); din.Close(); printer.Stop(); xport.Kill(); }
+        }
+
+        // the power strips' SNMP port, shared with the service's agent on all addresses
+        private static UdpClient Listen(string ip)
+        {
+            var u = new UdpClient();
+            u.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            u.Client.Bind(new IPEndPoint(IPAddress.Parse(ip), 161));
+            return u;
         }
 
         private static string Hex(byte[] b) { return BitConverter.ToString(b).Replace("-", ""); }
