@@ -37,6 +37,7 @@ namespace VELSATO.Tests
         }
     }
 
+    [Collection("sySan licence")]
     public class SySanTests : IClassFixture<SySanDbFixture>
     {
         private class Service : sySanService
