@@ -211,8 +211,8 @@ namespace VELSATO.Tests
             var printer = new TcpListener(IPAddress.Parse("127.0.0.5"), 50021);
             printer.Start();
             strip.Client.ReceiveTimeout = din.Client.ReceiveTimeout = 5000;
-            var xport = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Repo, "stubs", "XPort", "xport.py") + "\" 127.0.0.4") { UseShellExecute = false, RedirectStandardOutput = true });
-            Assert.Equal("ready", xport.StandardOutput.ReadLine());
+            var xport = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Repo, "stubs", "xport", "xport_responder.py") + "\" 127.0.0.4") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true });
+            Assert.Equal("READY xport 127.0.0.4", xport.StandardOutput.ReadLine());
             var s = Start(18103, false, false,
                 Dev("Strip", 58121, IP_Powersupply.ResetModes.LINDY_IPowerStrip4v2, "127.0.0.2"),
                 Dev("Din", 58122, IP_Powersupply.ResetModes.LINDY_IPowerControl4_DINs, "127.0.0.3"),
@@ -234,7 +234,7 @@ namespace VELSATO.Tests
 
                 Get(18103, "/", "action=reset&device=XPort");
                 // outputs 0 and 1 on, 2 off, then output 0 pulsed off
-                Assert.Equal("pin 0 on|pin 1 on|pin 2 off|pin 0 off|pin 0 on",
+                Assert.Equal("PINS state=0x01|PINS state=0x03|PINS state=0x03|PINS state=0x02|PINS state=0x03",
                     string.Join("|", Enumerable.Range(0, 5).Select(i => xport.StandardOutput.ReadLine())));
 
                 Get(18103, "/", "action=reset&device=Printer");
