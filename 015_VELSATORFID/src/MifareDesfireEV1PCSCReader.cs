@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using VELSATO.Core.Smartcard;
+using Core.Smartcard;
 using System.IO;
 using VELSATO.Crypto;
 using System.Security.Cryptography;

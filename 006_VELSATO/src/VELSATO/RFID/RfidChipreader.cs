@@ -35,6 +35,7 @@ namespace VELSATO.RFID
   public enum DesfireFileType
   {
     StandardFile,
+    StdDataFile = StandardFile,
     BackupFile,
     ValueFile,
     CyclicRecordFile

@@ -4,6 +4,7 @@ using System.IO.Ports;
 using VELSATO.Printer;
 using VELSATO.Utils;
 using _Types = VELSATO.Types;
+using VELSATO.Types;
 using VELSATO.Crypto;
 
 namespace VELSATO.RFID
