@@ -1,0 +1,175 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Xunit;
+using VELSATO.RFID;
+using VELSATO.Crypto;
+
+namespace VELSATO.Tests
+{
+    /// <summary>
+    /// Starts pcscd (with Debian's vsmartcard-vpcd reader) unless it runs, and the virtual cards of
+    /// stubs/VirtualCard/vcard.py on it.
+    /// </summary>
+    public class PcscFixture : IDisposable
+    {
+        private Process _Pcscd;
+        public readonly string Root;
+
+        public PcscFixture()
+        {
+            string d = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(d, "stubs", "VirtualCard", "vcard.py")))
+                d = Path.GetDirectoryName(d.TrimEnd('/'));
+            Root = d;
+            if (!File.Exists("/run/pcscd/pcscd.comm"))
+            {
+                _Pcscd = Process.Start(new ProcessStartInfo("pcscd", "--foreground") { UseShellExecute = false });
+                for (int i = 0; i < 50 && !File.Exists("/run/pcscd/pcscd.comm"); i++) Thread.Sleep(100);
+            }
+        }
+
+        public Process InsertCard(string kind, string arg)
+        {
+            Process p = Process.Start(new ProcessStartInfo("python3", Path.Combine(Root, "stubs", "VirtualCard", "vcard.py") + " " + kind + " " + arg) { UseShellExecute = false });
+            Thread.Sleep(1500);
+            return p;
+        }
+
+        public static void Remove(Process card)
+        {
+            card.Kill();
+            card.WaitForExit();
+            Thread.Sleep(800);
+        }
+
+        public void Dispose()
+        {
+            if (_Pcscd != null && !_Pcscd.HasExited) { _Pcscd.Kill(); _Pcscd.WaitForExit(); }
+        }
+    }
+
+    [CollectionDefinition("pcsc", DisableParallelization = true)]
+    public class PcscCollection : ICollectionFixture<PcscFixture> { }
+
+    [Collection("pcsc")]
+    public class RfidTests
+    {
+        private readonly PcscFixture _Pcsc;
+        public RfidTests(PcscFixture pcsc) { _Pcsc = pcsc; }
+
+        private static bool WaitFor(Func<bool> ok)
+        {
+            for (int i = 0; i < 60 && !ok(); i++) Thread.Sleep(100);
+            return ok();
+        }
+
+        [Fact]
+        public void MifarePcscReadsUidAndBlockWithKey()
+        {
+            Process card = _Pcsc.InsertCard("mifare", "04A1B2C3");
+            MifarePCSCReader reader = new MifarePCSCReader();
+            try
+            {
+                MifareChipReaderData data = new MifareChipReaderData();
+                data.Keys.Add(new MifareKey { Key = "FFFFFFFFFFFF", KeyType = 'A', SectorNumber = 1 });
+                reader.SetAuthentificationData(data);
+                reader.Open("Virtual PCD 00 00");
+                Assert.True(WaitFor(() => reader.CardInReader && reader.CardNrId != ""));
+                Assert.Equal("04A1B2C3", reader.CardNrId);
+                Assert.Equal(RfidCardType.Mifare1K, reader.CardType);
+
+                byte[] block = new byte[16];
+                block[0] = 0x20; block[1] = 0x27;
+                Assert.Equal(0, reader.AuthenticateToWrite(6, 'A'));
+                Assert.Equal(0, reader.Write(6, 16, block));
+                byte[] back = new byte[16];
+                Assert.Equal(0, reader.AuthenticateToRead(6, 'A'));
+                Assert.Equal(0, reader.Read(6, 16, ref back));
+                Assert.Equal(block, back);
+                // no key for sector 2: the code's own "key not found"
+                Assert.Equal(-1010, reader.AuthenticateToRead(8, 'A'));
+            }
+            finally
+            {
+                reader.Close();
+                PcscFixture.Remove(card);
+            }
+        }
+
+        [Fact]
+        public void PcscReaderWithoutCardReportsNoCard()
+        {
+            ACS_ACR38U_PCSCReader reader = new ACS_ACR38U_PCSCReader();
+            try
+            {
+                reader.Open("Virtual PCD 00 00");
+                Thread.Sleep(500);
+                Assert.Equal((int)ChipcardErrors.NO_CARD, reader.ReadChipCardNumber());
+                Assert.Equal("", reader.CardNrId);
+            }
+            finally
+            {
+                reader.Close();
+            }
+        }
+
+        [Fact]
+        public void AcsReaderReadsEduCardData()
+        {
+            Process card = _Pcsc.InsertCard("educard", "9010123456789012");
+            ACS_ACR38U_PCSCReader reader = new ACS_ACR38U_PCSCReader();
+            try
+            {
+                reader.CardIdNrLen = 16;
+                reader.Open("Virtual PCD 00 00");
+                Assert.True(WaitFor(() => reader.CardNrId != ""));
+                Assert.Equal(0, reader.ReadChipCardNumber());
+                Assert.Equal("9010123456789012", reader.CardNrId);
+                Assert.Equal("V2", reader.ReadEduCardVersion());
+                Assert.Equal("1234567890123456", reader.ReadEduCardNummer());
+                Assert.Equal("0123456789", reader.ReadMatriculationNumber());
+                Assert.Equal("0000123456789", "0" + reader.ReadIepNumber());
+            }
+            finally
+            {
+                reader.Close();
+                PcscFixture.Remove(card);
+            }
+        }
+
+        [Fact]
+        public void EduCardLibraryReadsInfoPointsAndWritesValidity()
+        {
+            Process card = _Pcsc.InsertCard("educard", "9010123456789012");
+            EduCardLibrary.CardWatcher watcher = null;
+            try
+            {
+                int inserted = 0;
+                EduCardLibrary.CardWatcher.CardInsertedHandler h = (r, type, msg) => { if (type == 'E') inserted++; };
+                EduCardLibrary.CardWatcher.CardInserted += h;
+                watcher = new EduCardLibrary.CardWatcher();
+                Assert.True(WaitFor(() => inserted > 0));
+                EduCardLibrary.CardWatcher.CardInserted -= h;
+
+                EduCardLibrary.Info info = new EduCardLibrary.Info(0);
+                Assert.Equal("9010", info.PanID);
+                Assert.Equal(0x20, info.Auflage);
+                Assert.Equal("4010123", info.Schulkennzahl);
+                Assert.Equal("500", new EduCardLibrary.EF_Punkte(0, 1).Punkte);
+
+                new EduCardLibrary.EF_GUELT(0, 1).Writer("\0\0 5A", "20260901", "20270731");
+                EduCardLibrary.EF_GUELT back = new EduCardLibrary.EF_GUELT(0);
+                back.Reader();
+                Assert.Equal("20260901", back.GueltigAb);
+                Assert.Equal(new DateTime(2027, 7, 31), back.GueltigBisDatum);
+            }
+            finally
+            {
+                if (watcher != null) watcher.StopWatching();
+                PcscFixture.Remove(card);
+            }
+        }
+    }
+}
