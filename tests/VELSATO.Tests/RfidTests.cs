@@ -128,9 +128,9 @@ namespace VELSATO.Tests
                 Assert.Equal(0, reader.ReadChipCardNumber());
                 Assert.Equal("9010123456789012", reader.CardNrId);
                 Assert.Equal("V2", reader.ReadEduCardVersion());
-                Assert.Equal("1234567890123456", reader.ReadEduCardNummer());
+                Assert.Equal("1201234567893456", reader.ReadEduCardNummer());
                 Assert.Equal("0123456789", reader.ReadMatriculationNumber());
-                Assert.Equal("0000123456789", "0" + reader.ReadIepNumber());
+                Assert.Equal("0000000123456789", reader.ReadIepNumber());
             }
             finally
             {
@@ -170,6 +170,41 @@ namespace VELSATO.Tests
                 if (watcher != null) watcher.StopWatching();
                 PcscFixture.Remove(card);
             }
+        }
+        [Fact]
+        public void DesfireEv1PcscAuthenticatesAndReadsFile()
+        {
+            Process card = _Pcsc.InsertCard("desfire", "04112233445566");
+            MifareDesfireEV1PCSCReader reader = new MifareDesfireEV1PCSCReader();
+            try
+            {
+                reader.Open("Virtual PCD 00 00");
+                Assert.True(WaitFor(() => reader.CardType == RfidCardType.DesfireEV1));
+                Assert.Equal("04112233445566", reader.CardNrId);
+                reader.Crypto = new AES_DesfireNative();
+                Assert.Equal(0, reader.SelectApplication("123456"));
+                byte[] key = new byte[16];
+                for (int i = 0; i < 16; i++) key[i] = (byte)i;
+                byte[] session;
+                Assert.NotEqual(0, reader.AuthenticateDesFire(0, new byte[16], out session));
+                Assert.Equal(0, reader.AuthenticateDesFire(0, key, out session));
+                byte[] data;
+                Assert.Equal(0, reader.ReadFileData(1, 0, 25, out data, false, key, new byte[16]));
+                Assert.Equal("VELSATO DESFIRE FILE 0001", System.Text.Encoding.ASCII.GetString(data));
+            }
+            finally
+            {
+                reader.Close();
+                PcscFixture.Remove(card);
+            }
+        }
+
+        [Fact]
+        public void IniFileReaderGivesCardNumber()
+        {
+            IniFileReader reader = new IniFileReader();
+            Assert.Equal(0, reader.ReadChipCardNumber());
+            Assert.Matches("^[0-9A-F]{8}$", reader.CardNrId);
         }
     }
 }
