@@ -206,5 +206,29 @@ namespace VELSATO.Tests
             Assert.Equal(0, reader.ReadChipCardNumber());
             Assert.Matches("^[0-9A-F]{8}$", reader.CardNrId);
         }
+        [Fact]
+        public void Twn4SerialReaderReadsCardNumber()
+        {
+            string link = Path.Combine(Path.GetTempPath(), "twn4-" + Guid.NewGuid().ToString("N"));
+            using (new StubProcess("reader-emulator/reader_emu.py", "--family twn4 --card 04A1B2C3 --pty " + link))
+            {
+                TWN4SimpleProtocolSerialReader reader = new TWN4SimpleProtocolSerialReader();
+                Assert.Equal(0, reader.Open(link + ":9600"));
+                try
+                {
+                    Assert.True(reader.CardInReader);
+                    Assert.Equal(0, reader.ReadChipCardNumber());
+                    Assert.Equal("04A1B2C3", reader.CardNrId);
+                }
+                finally { reader.Close(); }
+            }
+            using (new StubProcess("reader-emulator/reader_emu.py", "--family twn4 --pty " + link))
+            {
+                TWN4SimpleProtocolSerialReader reader = new TWN4SimpleProtocolSerialReader();
+                reader.Open(link + ":9600");
+                try { Assert.Equal(-1, reader.ReadChipCardNumber()); }
+                finally { reader.Close(); }
+            }
+        }
     }
 }

@@ -63,7 +63,7 @@ namespace VELSATO.RFID
           _SerialPort.ReadBufferSize = 1024;
           _SerialPort.WriteBufferSize = 1024;
           _SerialPort.DtrEnable = true;
-          _SerialPort.ReceivedBytesThreshold = 1;
+          try { _SerialPort.ReceivedBytesThreshold = 1; } catch (NotImplementedException) { } // 1 is the default; Mono does not implement it
           _SerialPort.RtsEnable = false;
 
           _SerialPort.Open();
