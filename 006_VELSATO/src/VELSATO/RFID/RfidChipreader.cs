@@ -31,6 +31,25 @@ namespace VELSATO.RFID
     ,SMARTCARD_DLL=26       // 26   // SMARTCARD Javacard Interface for Electronic signatures
     ,UID_TWN4=27            // 27   returns the uid only for Mifare cards, for EPS compatibility
     ,TWN4SimpleProtocol=28  // 28
+    // GlobalConfig.xml stores the reader type by name; VelleRix (001), MainApplication and
+    // CardValidation (017) name the same readers differently. These names share the value of the
+    // reader that the code around each use sets up.
+    ,MarsMifare = MIFARE_MARS, MARS = MIFARE_MARS                                  // MarsMifareReader
+    ,EasyPrinterLegic = LEGIC_TAGNOLOGY, LEGIC = LEGIC_TAGNOLOGY, LogITLegicPrime = LEGIC_TAGNOLOGY // LegicReader on COM
+    ,ProJet = MIFARE_ACS, PCSC = MIFARE_ACS, SMART = MIFARE_ACS, MIFARE = MIFARE_ACS, ChipreaderPCSC = MIFARE_ACS // MifarePCSCReader
+    ,CG_Mifare = MIFARE_CLASSIC, MIFAREASK = UNI_MIFARE, Chipcard = TWN4_MIFARE_EPS3
+    ,MifareSmartHybrid = MIFARE_MIXED, Hybrid = MIFARE_MIXED, Keyboard = MIFARE_MIXED, Mifare_Contact_Cherry = MIFARE_MIXED
+    ,GIGATEK125kHzEasyPrinter = GIGATEK_EPS3, GIGATEK_125khz = GIGATEK_EPS3     // reader in the printer
+    ,TWN3LegicEasyPrinter = TWN3_EPS3, Twn4_EpsPrinter = TWN3_EPS3, TWN3ASK = TWN3_EPS3 // Legic data, reader in the printer
+    ,StrongLink = STRONGLINK_SL032_EPS3
+    ,ACS_ACR38_U = ACR38U_ACS, siemensChip = ACR38U_ACS, ContactChip = ACR38U_ACS // contact (EduCard) reader, PC/SC
+    ,HybridMifareDecode = INI_FILE, LogITPassive = INI_FILE                      // IniFileReader
+    ,TWN3LegicEasyPrinter_v1_4 = TWN3_SERIAL, Legic = TWN3_SERIAL, LogITLegicASK = TWN3_SERIAL
+    ,HybridUsbExtension = UNI_DESFIRE                                            // DESFire, COM or PC/SC
+    ,TWN4LegicEasyPrinterSerial = TWN4_SERIAL, Twn4_Legic = TWN4_SERIAL
+    ,TWN4EasyPrinter = TWN4_EPS3, TWN4 = TWN4_EPS3, TWN4_3578 = TWN4_EPS3, TWN4_15693 = TWN4_EPS3, TWN4MasterLegicPrime = TWN4_EPS3
+    ,ACS_ACR122U_PCSC = ACR38_ACS122
+    ,ExtEncodingUsbHCL = TWN4SimpleProtocol, TwnImitat = UID_TWN4
   }
   public enum DesfireFileType
   {
