@@ -1,10 +1,12 @@
 #!/usr/bin/env python3
 """Stand-in: serial RFID reader emulator (not the product) on a pty that a serial port can open.
 
-  reader_emu.py --family twn4 --pty /tmp/link [--card 04A1B2C3]
+  reader_emu.py --family twn4|sl032 --pty /tmp/link [--card 04A1B2C3]
 
 twn4: TWN4 "simple protocol" (hex text lines ending in CR): 0500xx SearchTag answers
 "00" + found + tag type + ID bit count + ID, or "0000" with no card; 0502... SetTagTypes "00".
+sl032: StrongLink SL032 frames (BA len cmd data xor): 01 SelectCard answers BD len 01 00 UID type xor,
+or status 01 (no tag) with no card.
 Without --card the reader has no card. Prints READY when the pty is there.
 """
 import argparse, os, sys, tty
@@ -18,6 +20,20 @@ def twn4(line, card):
     if line.startswith('0502'):
         return '00'
     return '01'
+
+
+def sl032(frame, card):
+    if frame[2] != 0x01:
+        body = bytes([0xBD, 3, frame[2], 0x02])
+    elif not card:
+        body = bytes([0xBD, 3, 0x01, 0x01])
+    else:
+        uid = bytes.fromhex(card)
+        body = bytes([0xBD, len(uid) + 4, 0x01, 0x00]) + uid + bytes([0x01])
+    x = 0
+    for b in body:
+        x ^= b
+    return body + bytes([x])
 
 
 def main():
@@ -39,11 +55,15 @@ def main():
         except OSError:
             break
         buf += data
+        if a.family == 'sl032':
+            while len(buf) >= 2 and len(buf) >= 2 + buf[1]:
+                frame, buf = buf[:2 + buf[1]], buf[2 + buf[1]:]
+                os.write(master, sl032(frame, a.card))
+            continue
         while b'\r' in buf:
             line, buf = buf.split(b'\r', 1)
-            answer = {'twn4': twn4}[a.family](line.decode('ascii', 'replace').strip(), a.card)
+            answer = twn4(line.decode('ascii', 'replace').strip(), a.card)
             os.write(master, answer.encode('ascii') + b'\r')
-
 
 if __name__ == '__main__':
     main()

@@ -230,5 +230,28 @@ namespace VELSATO.Tests
                 finally { reader.Close(); }
             }
         }
+        [Fact]
+        public void StrongLinkSerialReaderReadsCardNumber()
+        {
+            string link = Path.Combine(Path.GetTempPath(), "sl032-" + Guid.NewGuid().ToString("N"));
+            using (new StubProcess("reader-emulator/reader_emu.py", "--family sl032 --card 04112233445566 --pty " + link))
+            {
+                StrongLinkSL032SerialReader reader = new StrongLinkSL032SerialReader();
+                Assert.Equal(0, reader.Open(link + ":115200"));
+                try
+                {
+                    Assert.Equal(0, reader.ReadChipCardNumber());
+                    Assert.Equal("04112233445566", reader.CardNrId);
+                }
+                finally { reader.Close(); }
+            }
+            using (new StubProcess("reader-emulator/reader_emu.py", "--family sl032 --pty " + link))
+            {
+                StrongLinkSL032SerialReader reader = new StrongLinkSL032SerialReader();
+                reader.Open(link + ":115200");
+                try { Assert.Equal(-20, reader.ReadChipCardNumber()); }
+                finally { reader.Close(); }
+            }
+        }
     }
 }

@@ -60,7 +60,7 @@ namespace VELSATO.RFID
       _comPort.DataBits  = 8;
       _comPort.Parity    = Parity.None;
       _comPort.StopBits  = StopBits.One;
-      _comPort.ReceivedBytesThreshold=1;
+      try { _comPort.ReceivedBytesThreshold=1; } catch (NotImplementedException) { } // 1 is the default; Mono does not implement it
       _comPort.ReadTimeout=2000;
 
       _comPort.RtsEnable = true;
@@ -97,7 +97,7 @@ namespace VELSATO.RFID
         if (_comPort != null && _comPort.IsOpen == true)
         {
           // Stale bytes are dropped so that the length byte read below belongs to this request.
-          _comPort.ReadExisting();
+          if (_comPort.BytesToRead > 0) _comPort.ReadExisting(); // Mono's ReadExisting waits for data when there is none
 
 
           byte[] bCmd = new byte[4];
