@@ -1,15 +1,16 @@
 #!/usr/bin/env python3
 """Stand-in: serial RFID reader emulator (not the product) on a pty that a serial port can open.
 
-  reader_emu.py --family twn4|sl032 --pty /tmp/link [--card 04A1B2C3]
+  reader_emu.py --family twn4|sl032|twn3 --pty /tmp/link [--card 04A1B2C3]
 
 twn4: TWN4 "simple protocol" (hex text lines ending in CR): 0500xx SearchTag answers
 "00" + found + tag type + ID bit count + ID, or "0000" with no card; 0502... SetTagTypes "00".
 sl032: StrongLink SL032 frames (BA len cmd data xor): 01 SelectCard answers BD len 01 00 UID type xor,
 or status 01 (no tag) with no card.
+twn3: TWN3 Legic reader that sends the card number as text + CR every 300 ms while a card lies on it.
 Without --card the reader has no card. Prints READY when the pty is there.
 """
-import argparse, os, sys, tty
+import argparse, os, sys, threading, time, tty
 
 
 def twn4(line, card):
@@ -48,6 +49,12 @@ def main():
         os.remove(a.pty)
     os.symlink(os.ttyname(slave), a.pty)
     print('READY pty %s' % a.pty, flush=True)
+    if a.family == 'twn3':
+        def stream():
+            while a.card:
+                os.write(master, a.card.encode('ascii') + b'\r')
+                time.sleep(0.3)
+        threading.Thread(target=stream, daemon=True).start()
     buf = b''
     while True:
         try:

@@ -253,5 +253,21 @@ namespace VELSATO.Tests
                 finally { reader.Close(); }
             }
         }
+        [Fact]
+        public void Twn3LegicSerialReaderReadsCardNumber()
+        {
+            string link = Path.Combine(Path.GetTempPath(), "twn3-" + Guid.NewGuid().ToString("N"));
+            using (new StubProcess("reader-emulator/reader_emu.py", "--family twn3 --card 0012345678 --pty " + link))
+            {
+                TWN3LegicSerialChipReader reader = new TWN3LegicSerialChipReader { CardIdNrLen = 10, ReceiveTimeout = 3000 };
+                Assert.Equal(0, reader.Open(link + ":9600"));
+                try
+                {
+                    Assert.Equal(0, reader.ReadChipCardNumber());
+                    Assert.Equal("0012345678", reader.CardNrId);
+                }
+                finally { reader.Close(); }
+            }
+        }
     }
 }
