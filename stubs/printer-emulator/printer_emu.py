@@ -169,8 +169,8 @@ class Printer:
         if c == "A":
             arg(1)
             return 3, b"0000000000"
-        if c == "\xa7":
-            return 2, b"0000000000"
+        if c == "\xa7":   # built-in RFID reader: card number, 10 characters
+            return 2, (self.rfid.rjust(10, "0") if self.card in ("printer", "printed") and self.rfid else "0" * 10).encode("ascii")
         if c == ">":
             arg(2)
             self.boot = True
@@ -370,9 +370,11 @@ def main():
     ap.add_argument("--tcp")
     ap.add_argument("--pty")
     ap.add_argument("--mute", action="store_true")
+    ap.add_argument("--rfid", default="", help="card number the built-in RFID reader reads from a card in the printer")
     ap.add_argument("--reset", help="printer-reset listener, e.g. 127.0.0.6:50021")
     a = ap.parse_args()
     prn = Printer(a.model, a.mute)
+    prn.rfid = a.rfid
 
     def stdin_loop():
         for line in sys.stdin:

@@ -269,5 +269,25 @@ namespace VELSATO.Tests
                 finally { reader.Close(); }
             }
         }
+        [Fact]
+        public void PrinterBuiltInReaderReadsCardNumber()
+        {
+            int port = StubProcess.FreePort();
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--rfid 4711 --tcp 127.0.0.1:" + port))
+            {
+                var tcp = new VELSATO.Interface.TcpInterface { Port = "127.0.0.1", TcpPort = port, Timeout = 2000, Asyncron = false };
+                Assert.Equal(0, tcp.OpenPort());
+                var printer = new VELSATO.Printer.EasyPrinterComm { ComPort = tcp, WaitForAnswer = true };
+                StrongLinkSL032PrinterChipReader reader = new StrongLinkSL032PrinterChipReader();
+                Assert.Equal(0, reader.Open(printer));
+                emu.Send("insert");
+                Assert.NotNull(emu.WaitFor("CARD inserted"));
+                Assert.Equal(0, printer.FeedCardFromFrontSlot());
+                Assert.Equal(0, reader.ReadChipCardNumber());
+                Assert.Equal("0000004711", reader.CardNrId);
+                reader.Close();
+                tcp.ClosePort();
+            }
+        }
     }
 }
