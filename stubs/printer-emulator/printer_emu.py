@@ -10,6 +10,7 @@ stdin takes "insert" (a card into the front slot), "take" (the ejected card) and
 
   printer_emu.py --model easy|cxone|smart (--tcp 127.0.0.1:50020 | --pty /tmp/link) [--mute]
                  [--reset 127.0.0.1:50021]   (the reset port EPPowerReset talks to)
+                 [--rfid 4711]   (card number the built-in RFID reader answers to ESC § for a card inside)
 """
 import argparse, functools, os, select, socket, sys, termios, threading, tty
 
