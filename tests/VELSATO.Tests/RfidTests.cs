@@ -23,8 +23,9 @@ namespace VELSATO.Tests
             while (!File.Exists(Path.Combine(d, "stubs", "VirtualCard", "vcard.py")))
                 d = Path.GetDirectoryName(d.TrimEnd('/'));
             Root = d;
-            if (!File.Exists("/run/pcscd/pcscd.comm"))
+            if (Process.GetProcessesByName("pcscd").Length == 0)
             {
+                File.Delete("/run/pcscd/pcscd.comm"); // left behind by a killed pcscd
                 _Pcscd = Process.Start(new ProcessStartInfo("pcscd", "--foreground") { UseShellExecute = false });
                 for (int i = 0; i < 50 && !File.Exists("/run/pcscd/pcscd.comm"); i++) Thread.Sleep(100);
             }
