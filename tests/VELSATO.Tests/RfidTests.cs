@@ -25,7 +25,7 @@ namespace VELSATO.Tests
             Root = d;
             if (Process.GetProcessesByName("pcscd").Length == 0)
             {
-                File.Delete("/run/pcscd/pcscd.comm"); // left behind by a killed pcscd
+                if (File.Exists("/run/pcscd/pcscd.comm")) File.Delete("/run/pcscd/pcscd.comm"); // left by a killed pcscd
                 _Pcscd = Process.Start(new ProcessStartInfo("pcscd", "--foreground") { UseShellExecute = false });
                 for (int i = 0; i < 50 && !File.Exists("/run/pcscd/pcscd.comm"); i++) Thread.Sleep(100);
             }
