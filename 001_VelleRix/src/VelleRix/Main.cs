@@ -142,17 +142,17 @@ namespace VelleRix
             string Path = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
             // Cuts the last folder off the executable's directory. For example, "C:\Tool\bin"
             // becomes "C:\Tool", and GlobalConfig.Xml is looked for there.
-            Path = Path.Substring(0, Path.LastIndexOf("\\"));
-            if (File.Exists(Path + @"\GlobalConfig.Xml"))
+            Path = System.IO.Path.GetDirectoryName(Path);
+            if (File.Exists(System.IO.Path.Combine(Path, "GlobalConfig.Xml")))
             {
-                OpenDialog.FileName = Path + @"\GlobalConfig.Xml";
+                OpenDialog.FileName = System.IO.Path.Combine(Path, "GlobalConfig.Xml");
                 RetrieveFileData();
             }
             else
             {
                 // The path is kept even when the file is missing. A plain Save then writes
                 // GlobalConfig.Xml there without asking for a name.
-                OpenDialog.FileName = Path + @"\GlobalConfig.Xml";
+                OpenDialog.FileName = System.IO.Path.Combine(Path, "GlobalConfig.Xml");
                 SetData();
             }
 
@@ -524,6 +524,7 @@ namespace VelleRix
                 _AusweisConfig = null;
             }
             _AusweisConfig = new VELSATO.Files.VELSATO_GlobalConfig();
+            _AusweisConfigTmp.CopyData(_AusweisConfig);
             SetData();
         }
 
@@ -1282,8 +1283,7 @@ namespace VelleRix
             // "C:\ProgramData\Company\Product\AppConfig.xml", so every version shares one app
             // config and one recent-files list.
             string Path = System.Windows.Forms.Application.CommonAppDataPath;
-            int Pos = Path.LastIndexOf(@"\");
-            Path = Path.Remove(Pos) + @"\AppConfig.xml";
+            Path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Path), "AppConfig.xml");
             return Path;
         }
 
@@ -1294,7 +1294,10 @@ namespace VelleRix
                 // The path is added to the recent-files list only after ReadFromFile returns. A
                 // read that throws shows FileOpenError and leaves the working copy and history
                 // unchanged.
-                _AusweisConfig.ReadFromFile(OpenDialog.FileName);
+                if (_AusweisConfig.ReadFromFile(OpenDialog.FileName) != 0)
+                {
+                    throw new IOException(OpenDialog.FileName);
+                }
                 (_AppConfig as XMLAppConfig).FileManager.AddFile(OpenDialog.FileName);
                 // CopyData fills the existing working copy instead of assigning a new one. This
                 // keeps the reference held by the printer, display and TFT controls valid.
@@ -1340,6 +1343,7 @@ namespace VelleRix
             ExeConfigConverter cnvt = new ExeConfigConverter();
             cnvt.ConvertToGlobalConfig(OpenDialog.FileName, ref _AusweisConfig);
             cnvt = null;
+            _AusweisConfigTmp.CopyData(_AusweisConfig);
             // The converted settings get no file name. The next save then asks for a new XML path,
             // and the old .exe.config file is not overwritten.
             OpenDialog.FileName = "-";

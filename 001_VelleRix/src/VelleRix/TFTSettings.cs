@@ -24,7 +24,7 @@ namespace VelleRix
         private CheckBox chkTftActivate;
         private Label label1;
         private ListBox lstTftImages;
-        private ProgressBar progressBar1;
+        private System.Windows.Forms.ProgressBar progressBar1;
         private Label lblProgress;
 
         private bool _InSetData;
