@@ -554,6 +554,7 @@ namespace VELSATO.Files
             if (this._ValidationAppConfig.LogfileName == null) { this._ValidationAppConfig.LogfileName = Std_LogfileName; }
             if (this._ValidationAppConfig.BackgroundImage == null) { this._ValidationAppConfig.BackgroundImage = Std_BackgroundImage; }
             if (this._ValidationAppConfig.ErrorScreen == null) { this._ValidationAppConfig.ErrorScreen = ""; }
+            if (this._ValidationAppConfig.FontColor == null) { this._ValidationAppConfig.FontColor = Std_FontColor; }
 
             // A FontColor that differs from the default is moved into ScreenDesign.FontColor and
             // the old field is reset to the default. After this step the old field always holds
