@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -295,6 +296,29 @@ namespace VELSATO.Tests
             Assert.Equal("T9", s.ValidationAppConfig.ValidationAdminConfig.TerminalName);
             Assert.Equal("127.0.0.1", s.ValidationAppConfig.ValidationAdminConfig.SmtpClient.Host);
             Assert.Equal(new[] { "a@example.org", "b@example.org" }, s.ValidationAppConfig.ValidationAdminConfig.ErrorMailReceiver);
+        }
+
+        [Fact]
+        public void TftImagesAreUploadedToTheEasyPrinter()
+        {
+            string bg = Path.Combine(dir, "bg.png"), err = Path.Combine(dir, "err.png");
+            using (var b = new Bitmap(480, 272)) { b.Save(bg, ImageFormat.Png); b.Save(err, ImageFormat.Png); }
+            Open(NewConfigFile("a.xml"));
+            Tmp.ValidationAppConfig.BackgroundImage = bg;
+            Tmp.ValidationAppConfig.ErrorScreen = err;
+            Tmp.EasyConfig.PortConfig = "127.0.0.1";
+            object tft = F(main, "tftSettings");
+            C<CheckBox>(tft, "chkTftActivate").Checked = true;
+            var texts = new List<string>();
+            // TFTSettings connects to the EasyPrinter's own TCP port (TcpInterface's 50020)
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--tcp 127.0.0.1:50020"))
+            {
+                OnModal(MessageBoxStep(texts));
+                Click(tft, "btnTftConfigure_Click");
+                Assert.Equal(new[] { "Configuration successful!" }, texts);
+                Assert.NotNull(emu.WaitFor("REBOOT"));
+                Assert.Equal(2, emu.Lines.Count(l => l.StartsWith("TFT IMAGE")));
+            }
         }
     }
 }
