@@ -5,6 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Xunit;
 using VELSATO.Files;
@@ -93,24 +94,6 @@ namespace VELSATO.Tests
             var c = new VELSATO_GlobalConfig();
             Assert.Equal(0, c.ReadFromFile(file));
             return c;
-        }
-
-        [Fact]
-        public void StartReadsAppConfigAndLooksForGlobalConfigAboveTheExe()
-        {
-            string appConfig = (string)Call(main, "GetAppConfigPath");
-            var app = new XMLAppConfig();
-            app.FileManager.AddFile("/x/recent.xml");
-            app.WriteToFile(appConfig);
-
-            using (var m = new Main())
-            {
-                m.Show();
-                ToolStripItem hist = ((ToolStripMenuItem)F(m, "Datei")).DropDownItems.Find("HistItem1", true)[0];
-                Assert.Equal("/x/recent.xml", hist.Text);
-                string above = Path.GetDirectoryName(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath));
-                Assert.Equal(Path.Combine(above, "GlobalConfig.Xml"), ((OpenFileDialog)F(m, "OpenDialog")).FileName);
-            }
         }
 
         [Fact]
@@ -318,6 +301,83 @@ namespace VELSATO.Tests
                 Assert.Equal(new[] { "Configuration successful!" }, texts);
                 Assert.NotNull(emu.WaitFor("REBOOT"));
                 Assert.Equal(2, emu.Lines.Count(l => l.StartsWith("TFT IMAGE")));
+            }
+        }
+
+        [Fact]
+        public void ProgramStartsAndOpensGlobalConfigAboveTheExe()
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VelleRix.exe");
+            string global = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(exe)), "GlobalConfig.Xml");
+            string appConfig = "/usr/share/VelleRix/VelleRix/AppConfig.xml";
+            string keep = File.Exists(appConfig) ? File.ReadAllText(appConfig) : null;
+            main.Dispose();
+            new VELSATO_GlobalConfig().WriteToFile(global);
+            var seed = new XMLAppConfig();
+            seed.FileManager.AddFile("/x/recent.xml");
+            seed.WriteToFile(appConfig);
+            try
+            {
+                using (var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false }))
+                {
+                    Assert.True(X11.CloseWindow("VelleRix", 30000));
+                    Assert.True(p.WaitForExit(20000));
+                }
+                // closing writes the recent-files list it read at start, the opened file on top
+                var app = new XMLAppConfig();
+                Assert.Equal(0, app.ReadFromFile(appConfig));
+                Assert.Equal(new[] { global, "/x/recent.xml", "", "", "" }, app.FileManager.LastFiles);
+            }
+            finally
+            {
+                File.Delete(global);
+                if (keep != null) File.WriteAllText(appConfig, keep);
+            }
+        }
+
+        /// <summary>Asks a top-level window to close, as a window manager's close button does.</summary>
+        static class X11
+        {
+            [StructLayout(LayoutKind.Sequential)]
+            struct ClientMessage
+            {
+                public int type; public IntPtr serial; public int send_event; public IntPtr display, window, message_type;
+                public int format; public IntPtr d0, d1, d2, d3, d4;
+                [MarshalAs(UnmanagedType.ByValArray, SizeConst = 12)] public IntPtr[] pad;
+            }
+            const string X = "libX11.so.6";
+            [DllImport(X)] static extern IntPtr XOpenDisplay(IntPtr name);
+            [DllImport(X)] static extern IntPtr XDefaultRootWindow(IntPtr d);
+            [DllImport(X)] static extern int XQueryTree(IntPtr d, IntPtr w, out IntPtr root, out IntPtr parent, out IntPtr children, out uint n);
+            [DllImport(X)] static extern int XFetchName(IntPtr d, IntPtr w, out IntPtr name);
+            [DllImport(X)] static extern IntPtr XInternAtom(IntPtr d, string name, bool onlyIfExists);
+            [DllImport(X)] static extern int XSendEvent(IntPtr d, IntPtr w, bool propagate, IntPtr mask, ref ClientMessage e);
+            [DllImport(X)] static extern int XFlush(IntPtr d);
+            [DllImport(X)] static extern int XCloseDisplay(IntPtr d);
+
+            public static bool CloseWindow(string titleStart, int ms)
+            {
+                IntPtr d = XOpenDisplay(IntPtr.Zero);
+                try
+                {
+                    for (DateTime until = DateTime.Now.AddMilliseconds(ms); DateTime.Now < until; System.Threading.Thread.Sleep(500))
+                    {
+                        IntPtr root, parent, children; uint n;
+                        XQueryTree(d, XDefaultRootWindow(d), out root, out parent, out children, out n);
+                        for (int i = 0; i < n; i++)
+                        {
+                            IntPtr w = Marshal.ReadIntPtr(children, i * IntPtr.Size), name;
+                            if (XFetchName(d, w, out name) == 0 || name == IntPtr.Zero || !Marshal.PtrToStringAnsi(name).StartsWith(titleStart)) continue;
+                            System.Threading.Thread.Sleep(2000);
+                            var e = new ClientMessage { type = 33, display = d, window = w, message_type = XInternAtom(d, "WM_PROTOCOLS", false), format = 32, d0 = XInternAtom(d, "WM_DELETE_WINDOW", false), pad = new IntPtr[12] };
+                            XSendEvent(d, w, false, IntPtr.Zero, ref e);
+                            XFlush(d);
+                            return true;
+                        }
+                    }
+                    return false;
+                }
+                finally { XCloseDisplay(d); }
             }
         }
     }
