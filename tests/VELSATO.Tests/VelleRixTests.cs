@@ -272,7 +272,7 @@ namespace VELSATO.Tests
             Assert.True(s.OdbcConfig.UseOdbc);
             Assert.Equal("dsn1", s.OdbcConfig.ODBC_ConnectionName);
             Assert.Equal("A0A1A2A3A4A5", s.MifareConfig.MifareKeyA1);
-            Assert.Equal(Enum.GetNames(typeof(VELSATO.WebService.WebServiceTypes))[1], s.WebServiceConfig.WebServiceType.ToString());
+            Assert.Equal(Enum.Parse(typeof(VELSATO.WebService.WebServiceTypes), Enum.GetNames(typeof(VELSATO.WebService.WebServiceTypes))[1]), s.WebServiceConfig.WebServiceType);
             Assert.Equal("DejaVu Sans", s.ValidationAppConfig.ScreenDesign.FontName);
             Assert.Equal(14, s.ValidationAppConfig.ScreenDesign.FontSize);
             Assert.Equal(new Rectangle(10, 20, 300, 40), s.ValidationAppConfig.ScreenDesign.Position);
