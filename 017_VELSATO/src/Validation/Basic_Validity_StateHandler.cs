@@ -578,7 +578,7 @@ namespace Validation
         /// <param name="msg">message or message key</param>
         /// <param name="prnfnc">printer function of the message</param>
         /// <param name="NewWindowState">new window state, -1 keeps the current one</param>
-        protected virtual void DoInfoTranslation(string msg, PrinterFunc prnfnc, int NewWindowState = -1)
+        protected virtual void DoInfoTranslation(string msg, PrinterFunc prnfnc = PrinterFunc.Info, int NewWindowState = -1)
         {
             if (_DisplaySetting != null)
             {
@@ -607,6 +607,14 @@ namespace Validation
                 b = msg;
             }
             base.DoInfo(b, prnfnc, NewWindowState);
+        }
+
+        /// <summary>
+        /// an info message without a printer function
+        /// </summary>
+        protected void DoInfo(string msg)
+        {
+            base.DoInfo(msg, PrinterFunc.Info);
         }
 
         /// <summary>

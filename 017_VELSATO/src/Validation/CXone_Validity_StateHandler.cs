@@ -7,6 +7,7 @@ using VELSATO.Resources.Printer;
 using VELSATO.Printer;
 using VELSATO.Files;
 using VELSATO.Interface;
+using VELSATO.Network;
 
 namespace Validation
 {

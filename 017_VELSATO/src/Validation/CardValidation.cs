@@ -50,7 +50,7 @@ namespace Validation
         private const byte OFF_CARD_TYPE = 13;
         private const byte LEN_CARD_TYPE = 3;
 
-        private const int ERR_NUMBER_AUTHENTIFICATE_FAILED = -1013;
+        private const ChipcardErrors ERR_NUMBER_AUTHENTIFICATE_FAILED = (ChipcardErrors)(-1013);
 
         protected ChipReaderTypes _ChipReaderType;
         protected BasicChipReaderData _ChipReaderData;

@@ -31,6 +31,22 @@ namespace VELSATO.RFID
     ,SMARTCARD_DLL=26       // 26   // SMARTCARD Javacard Interface for Electronic signatures
     ,UID_TWN4=27            // 27   returns the uid only for Mifare cards, for EPS compatibility
     ,TWN4SimpleProtocol=28  // 28
+    // 017 MainApplication stores its name in GlobalConfig.xml and hands the type to CardValidation, which
+    // builds the reader under its own name: equal values make the two names meet.
+    ,MarsMifare=29, MARS=MarsMifare
+    ,EasyPrinterLegic=30, LEGIC=EasyPrinterLegic
+    ,ProJet=31, SMART=ProJet, Mifare_Contact_Cherry=ProJet
+    ,GIGATEK125kHzEasyPrinter=32, GIGATEK_125khz=GIGATEK125kHzEasyPrinter
+    ,TWN3LegicEasyPrinter=33, Twn4_EpsPrinter=TWN3LegicEasyPrinter
+    ,TWN3LegicEasyPrinter_v1_4=34, Legic=TWN3LegicEasyPrinter_v1_4
+    ,TWN4LegicEasyPrinterSerial=35, Twn4_Legic=TWN4LegicEasyPrinterSerial
+    ,TWN4EasyPrinter=36, TWN4=TWN4EasyPrinter
+    ,ACS_ACR122U_PCSC=37, Chipcard=ACS_ACR122U_PCSC
+    ,HybridUsbExtension=38, MifareSmartHybrid=HybridUsbExtension, Hybrid=HybridUsbExtension
+    ,ACS_ACR38_U=39, ContactChip=ACS_ACR38_U
+    ,PCSC=40, ChipreaderPCSC=PCSC
+    ,StrongLink=41, HybridMifareDecode=42, ExtEncodingUsbHCL=43, Keyboard=44
+    ,TWN4_3578=45, TWN4_15693=46, siemensChip=47, CG_Mifare=48
   }
   public enum DesfireFileType
   {

@@ -22,6 +22,10 @@ namespace VELSATO.RFID
         LEGIC_SN_HEX,           // Legic-Kartennform-Hexawert
         CHIPID,                 // Chip-ID
         CardNr,                 // Kartennummer
+        // names 017 CardValidation and MainApplication use
+        EduCardIdentificationNumber = CC_EDU_CARD_NR, EduCardVersion = CC_EDU_CARD_VERSION, EduCardIepNumber = CC_IEP,
+        EduCardMatNr = CC_MAT_NR, ChipCardNumberLegic = LEGIC_CARD_NR,
+        ExpireDate = CardNr + 1, TerminalId, TerminalIdHex, GidAscii, GidBinary, GuardianECommerce,
     }
 
     /// <summary>
@@ -36,5 +40,6 @@ namespace VELSATO.RFID
         DesfireEV1,
         PlusS,
         UltralightC,
+        TYPE_NFC_T2,            // NFC Forum type 2 tag (017 CardValidationBrinetor)
     }
 }
