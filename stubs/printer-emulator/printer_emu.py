@@ -55,6 +55,9 @@ class Printer:
         with self.lock:
             if cmd == "insert" and self.card == "none":
                 self.set_card("inserted")
+                if getattr(self, "armed", False):   # a front feed sent before the card draws it in
+                    self.armed = False
+                    self.set_card("printer")
             elif cmd == "take" and self.card == "ejected":
                 self.set_card("none")
 
@@ -97,6 +100,8 @@ class Printer:
             self.job_lines = 0
             if self.card == "printer":
                 self.set_card("printed")
+                if self.model != "smart":   # the printed card comes out at the front slot
+                    self.set_card("ejected")
             return 1, b""
         if b != ESC:
             self.text = (self.text or b"") + bytes([b])
@@ -114,6 +119,7 @@ class Printer:
         if c in "1c":
             if c == "1" and self.card == "inserted" or c == "c" and self.card == "none":
                 self.set_card("printer")
+            self.armed = c == "1" and self.card == "none"
             out("FEED %s" % ("front" if c == "1" else "hopper"))
             return 2, b""
         if c == "3":

@@ -95,7 +95,8 @@ namespace VELSATO.Tests
             try
             {
                 emu.Send("insert");
-                Assert.NotNull(emu.WaitFor("EJECT", 30000));
+                Assert.NotNull(emu.WaitFor("CARD ejected", 30000));
+                emu.Send("take");
             }
             finally
             {

@@ -8,3 +8,7 @@ CREATE TABLE IF NOT EXISTS cards (
   validated_at DATETIME NULL
 );
 INSERT IGNORE INTO cards (card_id, Gueltigkeit) VALUES ('04A1B2C3', '31.12.2027'), ('04D5E6F7', '30.09.2026');
+CREATE USER IF NOT EXISTS 'validation'@'localhost' IDENTIFIED BY 'validation';
+CREATE USER IF NOT EXISTS 'validation'@'127.0.0.1' IDENTIFIED BY 'validation';
+GRANT SELECT, INSERT, UPDATE ON validation.* TO 'validation'@'localhost';
+GRANT SELECT, INSERT, UPDATE ON validation.* TO 'validation'@'127.0.0.1';
