@@ -94,33 +94,103 @@ namespace VELSATO.Tests
             Process card = _Pcsc.InsertCard("mifare", uid);
             try
             {
+                // the terminal is ready when it has armed the front slot once more than cards came in
+                Assert.True(WaitFor(() => emu.Lines.FindAll(l => l == "FEED front").Count > emu.Lines.FindAll(l => l == "CARD inserted").Count));
+                int ejected = emu.Lines.FindAll(l => l == "CARD ejected").Count;
                 emu.Send("insert");
-                Assert.NotNull(emu.WaitFor("CARD ejected", 30000));
+                Assert.True(WaitFor(() => emu.Lines.FindAll(l => l == "CARD ejected").Count > ejected, 30000));
                 emu.Send("take");
             }
             finally
             {
-                File.WriteAllLines("/tmp/v7emu.txt", emu.Lines); File.WriteAllText("/tmp/v7log.txt", Log("easy"));
                 PcscFixture.Remove(card);
             }
+        }
+
+        /// <summary>Collects the terminal's UDP status messages on 127.0.0.1:58020 (the status server of the example config).</summary>
+        private sealed class UdpListener : IDisposable
+        {
+            private readonly UdpClient _Udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 58020));
+            public readonly System.Collections.Generic.List<string> Messages = new System.Collections.Generic.List<string>();
+
+            public UdpListener()
+            {
+                new Thread(() =>
+                {
+                    try
+                    {
+                        while (true)
+                        {
+                            IPEndPoint from = null;
+                            string m = Encoding.UTF8.GetString(_Udp.Receive(ref from));
+                            lock (Messages) Messages.Add(m);
+                        }
+                    }
+                    catch { }
+                }) { IsBackground = true }.Start();
+            }
+
+            public bool Has(string text) { lock (Messages) return Messages.Exists(m => m.Contains(text)); }
+
+            public void Dispose() { _Udp.Close(); }
         }
 
         [Fact]
         public void EasyPrinterTcpCardCyclePrintsDateFromDatabase()
         {
-            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.1:50020"))
+            using (var udp = new UdpListener())
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.7:50020"))
             {
                 var app = new MainApplication(Config("easy"));
                 app.Start();
                 try
                 {
                     CardCycle(emu, "04A1B2C3");
-                    Assert.Contains(emu.Lines, l => l.StartsWith("TEXT") && l.Contains("'31.12.2027'"));
+                    Assert.Contains(emu.Lines, l => l == "TEXT x=30 y=650 font=C landscape=1 rotate=0 '31.12.2027'");
+                    // a card the database does not know: the configured "invalid" text at the invalid-text position
+                    CardCycle(emu, "04FFFFFF");
+                    Assert.Contains(emu.Lines, l => l == "TEXT x=4 y=452 font=C landscape=1 rotate=1 'ung\u00fcltig'");
+                    // the status server heard the cycle
+                    foreach (string ev in new[] { "waitForCard", "cardEntered", "cardProcessing", "cardFinished", "<EPS3_STATE>" })
+                        Assert.True(udp.Has(ev), ev);
                 }
                 finally
                 {
                     app.Stop();
                 }
+            }
+        }
+
+        [Fact]
+        public void ServiceRunsOneApplicationPerConfigAndAppliesDeviceOverride()
+        {
+            // an instance folder: the service and, beside it, the device override file that names its base config
+            string inst = Path.Combine(_Dir, "instance");
+            Directory.CreateDirectory(inst);
+            foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
+            {
+                string n = Path.GetFileName(f);
+                if (n.StartsWith("ValidationService.exe") || n.StartsWith("VELSATO.dll") || n.StartsWith("zxing") || n == "QRCoder.dll" || n == "DataMatrix.net.dll")
+                    File.Copy(f, Path.Combine(inst, n));
+            }
+            Config("one");
+            string dev = Path.Combine(inst, "GlobalConfigEx_dev.xml");
+            File.WriteAllText(dev, "<VELSATO_GlobalConfigDev><BaseFile>../one.xml</BaseFile><ValidationAppConfig><LogfileName>" +
+                Path.Combine(_Dir, "dev.log") + "</LogfileName></ValidationAppConfig></VELSATO_GlobalConfigDev>");
+            string two = Config("two");
+            var psi = new ProcessStartInfo("mono-service", "--no-daemon -l:" + Path.Combine(_Dir, "svc.lock") + " \"" +
+                Path.Combine(inst, "ValidationService.exe") + "\" \"" + dev + "\" \"" + two + "\"") { UseShellExecute = false, WorkingDirectory = inst };
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            var svc = Process.Start(psi);
+            try
+            {
+                Assert.True(WaitFor(() => Log("dev").Contains("PathToGlobalConfig: " + dev) && Log("two").Contains("PathToGlobalConfig: " + two)));
+                Assert.False(File.Exists(Path.Combine(_Dir, "one.log")));
+            }
+            finally
+            {
+                Run("kill", "-TERM " + svc.Id);
+                Assert.True(svc.WaitForExit(20000));
             }
         }
     }
