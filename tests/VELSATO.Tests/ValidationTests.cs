@@ -162,6 +162,26 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void EasyPrinterWindowsFontLayoutPrintsCardCreatorBitmap()
+        {
+            File.Copy(Path.Combine(StubProcess.Root, "src", "ValidationService", "valid.xsd"), Path.Combine(_Dir, "valid.xsd"));
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.7:50020"))
+            {
+                var app = new MainApplication(Config("layout", "<WindowsFont>false</WindowsFont>", "<WindowsFont>true</WindowsFont>"));
+                app.Start();
+                try
+                {
+                    CardCycle(emu, "04A1B2C3");
+                }
+                finally
+                {
+                    File.WriteAllLines("/tmp/v7emu.txt", emu.Lines); File.WriteAllText("/tmp/v7log.txt", Log("layout"));
+                    app.Stop();
+                }
+            }
+        }
+
+        [Fact]
         public void ServiceRunsOneApplicationPerConfigAndAppliesDeviceOverride()
         {
             // an instance folder: the service and, beside it, the device override file that names its base config

@@ -1584,7 +1584,6 @@ namespace Validation
             cardCreator = null;
             // The large preview bitmaps are released right away, before the next card.
             System.GC.Collect();
-            System.GC.WaitForFullGCComplete();
             System.GC.Collect();
         }
 

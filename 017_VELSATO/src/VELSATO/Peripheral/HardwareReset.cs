@@ -36,7 +36,6 @@ namespace VELSATO.Peripheral
                     DCCPort.Close();
                     DCCPort.Dispose();
                     DCCPort = null;
-                    GC.WaitForFullGCComplete();
                     if (InBuffer[0] == 'c')
                     {
                         bRet = true;
