@@ -161,23 +161,70 @@ namespace VELSATO.Tests
             }
         }
 
+        /// <summary>
+        /// The bitmap EasyPrinter_Validity_StateHandler.PrintCardDataWinFont builds for a valid card from valid.xsd beside
+        /// GlobalConfig.xml (its hand-over, EasyPrinterComm.AddBitmap, needs Win32 GDI's CreateDIBSection, which Mono lacks).
+        /// </summary>
         [Fact]
-        public void EasyPrinterWindowsFontLayoutPrintsCardCreatorBitmap()
+        public void CardCreatorLayoutDrawsTextQrCodeAndDataMatrix()
         {
-            File.Copy(Path.Combine(StubProcess.Root, "src", "ValidationService", "valid.xsd"), Path.Combine(_Dir, "valid.xsd"));
-            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.7:50020"))
+            var cc = new VELSATO.Printer.CardCreator(1016, 638, 300);
+            cc.SetData(Path.Combine(StubProcess.Root, "src", "ValidationService", "valid.xsd"),
+                "<card_fine><cardData value=\"04A1B2C3\" /><cardResult value=\"31.12.2027\" /><Gueltigkeit value=\"31.12.2027\" /></card_fine>");
+            cc.PreView(1, false);
+            System.Drawing.Bitmap card = cc.PreViewImage;
+            // layout units are 1/10 mm: the text box 20..500 x 20..80, the QR code at 20..220 x 200..400, the DataMatrix at 400..600 x 200..400
+            Func<int, int, int, int, System.Drawing.Bitmap> part = (l, t, r, b) =>
+                card.Clone(new System.Drawing.Rectangle(l * 300 / 254 - 20, t * 300 / 254 - 20, (r - l) * 300 / 254 + 40, (b - t) * 300 / 254 + 40), card.PixelFormat);
+            var reader = new ZXing.BarcodeReader { Options = { TryHarder = true } };
+            Assert.Equal("04A1B2C3", reader.Decode(part(20, 200, 220, 400)).Text);
+            ZXing.Result dm = reader.Decode(part(400, 200, 600, 400));
+            Assert.Equal(ZXing.BarcodeFormat.DATA_MATRIX, dm.BarcodeFormat);
+            Assert.Equal("31.12.2027", dm.Text);
+            System.Drawing.Bitmap text = part(20, 20, 500, 80);
+            int dark = 0;
+            for (int y = 0; y < text.Height; y++)
+                for (int x = 0; x < text.Width; x++)
+                    if (text.GetPixel(x, y).GetBrightness() < 0.5) dark++;
+            Assert.InRange(dark, 200, text.Width * text.Height / 4);
+        }
+
+        [Fact]
+        public void WebServiceLookupWithPostQueryMacroAndValidationDone()
+        {
+            var ws = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(StubProcess.Root, "stubs", "webservice", "server.py") + "\" 0")
+                { UseShellExecute = false, RedirectStandardOutput = true });
+            string cwd = Environment.CurrentDirectory;
+            try
             {
-                var app = new MainApplication(Config("layout", "<WindowsFont>false</WindowsFont>", "<WindowsFont>true</WindowsFont>"));
-                app.Start();
-                try
+                string url = "http://127.0.0.1:" + ws.StandardOutput.ReadLine().Trim() + "/";
+                // the post-query macro file lies beside the working directory (..\PostDbQuery.mac)
+                Directory.CreateDirectory(Path.Combine(_Dir, "work"));
+                Environment.CurrentDirectory = Path.Combine(_Dir, "work");
+                File.WriteAllText(Path.Combine(_Dir, "PostDbQuery.mac"), "MC(RPL;[MACRO_RESULT];\"2027\";\"2028\")\r\n");
+                using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.7:50020"))
                 {
-                    CardCycle(emu, "04A1B2C3");
+                    var app = new MainApplication(Config("ws", "<UseOdbc>true</UseOdbc>", "<UseOdbc>false</UseOdbc>",
+                        "<WebUrl>https://</WebUrl>", "<WebUrl>" + url + "</WebUrl>", "<WebUser />", "<WebUser>terminal</WebUser>",
+                        "<WebPwd />", "<WebPwd>secret</WebPwd>", "UniCardServiceV2", "StudierendenAusweis", "<TestId />", "<TestId>1234567</TestId>"));
+                    app.Start();
+                    try
+                    {
+                        CardCycle(emu, "04A1B2C3");
+                        Assert.Contains(emu.Lines, l => l == "TEXT x=30 y=650 font=C landscape=1 rotate=0 '30.09.2028'");
+                        Assert.True(WaitFor(() => Log("ws").Contains("SetValidationDone: OK")));
+                    }
+                    finally
+                    {
+                        File.WriteAllLines("/tmp/v7emu.txt", emu.Lines); File.WriteAllText("/tmp/v7log.txt", Log("ws"));
+                        app.Stop();
+                    }
                 }
-                finally
-                {
-                    File.WriteAllLines("/tmp/v7emu.txt", emu.Lines); File.WriteAllText("/tmp/v7log.txt", Log("layout"));
-                    app.Stop();
-                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+                ws.Kill();
             }
         }
 
