@@ -216,7 +216,6 @@ namespace VELSATO.Tests
                     }
                     finally
                     {
-                        File.WriteAllLines("/tmp/v7emu.txt", emu.Lines); File.WriteAllText("/tmp/v7log.txt", Log("ws"));
                         app.Stop();
                     }
                 }
@@ -225,6 +224,67 @@ namespace VELSATO.Tests
             {
                 Environment.CurrentDirectory = cwd;
                 ws.Kill();
+            }
+        }
+
+        [Fact]
+        public void UnreachableServiceStallsTheTerminalAndMailsTheLog()
+        {
+            using (var smtp = new StubProcess("smtp/smtp_receiver.py", "0"))
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.7:50020"))
+            {
+                // DbSvc on a closed port answers SYSTEMERROR; with an error screen the terminal stalls and mails the admin
+                var app = new MainApplication(Config("mail", "<UseOdbc>true</UseOdbc>", "<UseOdbc>false</UseOdbc>",
+                    "<WebUrl>https://</WebUrl>", "<WebUrl>http://127.0.0.1:1/</WebUrl>", "UniCardServiceV2", "DbSvc",
+                    "<ErrorScreen />", "<ErrorScreen>stall.png</ErrorScreen>", "<Port>2525</Port>", "<Port>" + smtp.WaitFor("READY").Split(' ')[1] + "</Port>"));
+                app.Start();
+                try
+                {
+                    CardCycle(emu, "04A1B2C3");
+                    Assert.NotNull(smtp.WaitFor("END"));
+                    Assert.Contains("RCPT <admin@terminal.example>", smtp.Lines);
+                    Assert.Contains("DATA Subject: DRALEFEN-U Terminal T1: DATABASE", smtp.Lines);
+                    // the base64 body: the error source and the last lines of the terminal's log
+                    var lines = smtp.Lines;
+                    string body = Encoding.UTF8.GetString(Convert.FromBase64String(string.Concat(
+                        lines.GetRange(lines.IndexOf("DATA ") + 1, lines.IndexOf("END") - lines.IndexOf("DATA ") - 1).ConvertAll(l => l.Substring(5)))));
+                    Assert.Contains("FEHLERQUELLE: DATABASE", body);
+                    Assert.Contains(">>>>> ", body);
+                    Assert.Contains("GB: SYSTEMERROR", body);
+                }
+                finally
+                {
+                    app.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void PrinterFaultPulsesTheSerialResetterAndTheTerminalRecovers()
+        {
+            string link = Path.Combine(_Dir, "resetter");
+            using (var udp = new UdpListener())
+            using (var resetter = new StubProcess("resetter/resetter.py", link))
+            {
+                var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.7:50020");
+                var app = new MainApplication(Config("fault", "<UseResetterInStateHandler>false</UseResetterInStateHandler>",
+                    "<UseResetterInStateHandler>true</UseResetterInStateHandler>", "<ResetterConfig>COM2:57600</ResetterConfig>",
+                    "<ResetterConfig>" + link + ":9600</ResetterConfig>"));
+                app.Start();
+                try
+                {
+                    Assert.NotNull(emu.WaitFor("FEED front", 20000));
+                    emu.Dispose();      // the printer fails
+                    Assert.NotNull(resetter.WaitFor("RESET", 30000));
+                    emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.7:50020");
+                    Assert.NotNull(emu.WaitFor("FEED front", 40000));
+                    Assert.True(udp.Has("<event>systemError</event>"));
+                }
+                finally
+                {
+                    app.Stop();
+                    emu.Dispose();
+                }
             }
         }
 
