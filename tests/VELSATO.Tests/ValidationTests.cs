@@ -136,12 +136,15 @@ namespace VELSATO.Tests
         }
 
         [Fact]
-        public void EasyPrinterTcpCardCyclePrintsDateFromDatabase()
+        public void EasyPrinterTcpCardCyclePrintsDateFromDatabaseAndShowsTexts()
         {
             using (var udp = new UdpListener())
             using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.7:50020"))
             {
-                var app = new MainApplication(Config("easy"));
+                // the printer's TFT display: a configured waiting text (lines split at '|') and the standard texts otherwise
+                var app = new MainApplication(Config("easy", "<UserDisplay>false</UserDisplay>", "<UserDisplay>true</UserDisplay>",
+                    "<UserDisplayType>DISPLAY_DATE</UserDisplayType>", "<UserDisplayType>T2Display</UserDisplayType>",
+                    "<TextWaitForCard />", "<TextWaitForCard>Bitte Ausweis|einstecken</TextWaitForCard>"));
                 app.Start();
                 try
                 {
@@ -150,6 +153,8 @@ namespace VELSATO.Tests
                     // a card the database does not know: the configured "invalid" text at the invalid-text position
                     CardCycle(emu, "04FFFFFF");
                     Assert.Contains(emu.Lines, l => l == "TEXT x=4 y=452 font=C landscape=1 rotate=1 'ung\u00fcltig'");
+                    foreach (string text in new[] { "Bitte Ausweis", "einstecken", "Karte wird", "gelesen...", "gedruckt..." })
+                        Assert.Contains("TFT TEXT '" + text + "'", emu.Lines);
                     // the status server heard the cycle
                     foreach (string ev in new[] { "waitForCard", "cardEntered", "cardProcessing", "cardFinished", "<EPS3_STATE>" })
                         Assert.True(udp.Has(ev), ev);
