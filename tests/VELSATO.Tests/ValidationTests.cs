@@ -294,6 +294,27 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void CXoneOnSerialPortPrintsDateFromDatabase()
+        {
+            string link = Path.Combine(_Dir, "cxone");
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model cxone --pty " + link))
+            {
+                var app = new MainApplication(Config("cxone", "<PrinterType>EasyPrinter</PrinterType>", "<PrinterType>CXone</PrinterType>",
+                    "<PortName>COM1</PortName>\n    <PortConfig>9600</PortConfig>", "<PortName>" + link + "</PortName>\n    <PortConfig>9600</PortConfig>"));
+                app.Start();
+                try
+                {
+                    CardCycle(emu, "04A1B2C3");
+                    Assert.Contains(emu.Lines, l => l.StartsWith("TEXT") && l.EndsWith("'31.12.2027'"));
+                }
+                finally
+                {
+                    app.Stop();
+                }
+            }
+        }
+
+        [Fact]
         public void ServiceRunsOneApplicationPerConfigAndAppliesDeviceOverride()
         {
             // an instance folder: the service and, beside it, the device override file that names its base config

@@ -44,6 +44,17 @@ namespace Validation
 
 
         /// <summary>
+        /// starts the cycle: the first status poll delivers the first answer to StateHandler
+        /// </summary>
+        protected override void StartCommand()
+        {
+            base.StartCommand();
+            _AutoState = 0;
+            StartTimeout(15000);
+            _printerDispatcher.PrinterState();
+        }
+
+        /// <summary>
         /// Base functionanonty to stop printer and background threads
         /// </summary>
         protected override void StopCommand()
@@ -247,6 +258,33 @@ namespace Validation
             _AutoState = (int)Validierungsablauf.WaitForCardEjected;
 
             LogToFile("Wait for card exit!");
+        }
+
+        /// <summary>
+        /// prints the validity date (or the invalid text for an empty date) and the additional texts
+        /// of the CXone settings into the erase area, as the EasyPrinter handler does for its printer
+        /// </summary>
+        protected override void PrintCardData(PrinterMessageEventArgs e)
+        {
+            _printerDispatcher.Printer.InitPrintData();
+            if (_vrf.ExpireDate == string.Empty)
+            {
+                _printerDispatcher.Printer.AddText(_PrinterSettings.InvalidText.FixText + _vrf.TextInvalid, _PrinterSettings.InvalidText.XPos, _PrinterSettings.InvalidText.YPos,
+                    _PrinterSettings.InvalidText.Landscape, _PrinterSettings.InvalidText.Rotate180Degrees, _PrinterSettings.InvalidText.FontSize, false);
+            }
+            else
+            {
+                _printerDispatcher.Printer.AddText(_PrinterSettings.ValidityText.FixText + (_vrf.UseShortExpireDate ? _vrf.ShortExpireDate : _vrf.ExpireDate), _PrinterSettings.ValidityText.XPos,
+                    _PrinterSettings.ValidityText.YPos, _PrinterSettings.ValidityText.Landscape, _PrinterSettings.ValidityText.Rotate180Degrees, _PrinterSettings.ValidityText.FontSize, false);
+                foreach (CXoneTextFragment text in _PrinterSettings.AdditionalText)
+                {
+                    _printerDispatcher.Printer.AddText(text.FixText + (text.SourceDB ? QueryDataValueByName(text.Name) : ""), text.XPos, text.YPos, text.Landscape, text.Rotate180Degrees, text.FontSize, false);
+                }
+                UdpMessageCardUpdated();
+            }
+            _printerDispatcher.Printer.AddPrintArea(_PrinterSettings.EraseXStart, _PrinterSettings.EraseXEnd, _PrinterSettings.EraseYStart, _PrinterSettings.EraseYEnd, _PrinterSettings.UsePartialErase);
+            LogToFile("Print: " + _vrf.ExpireDate);
+            _printerDispatcher.PrintCard();
         }
 
         /// <summary>
