@@ -315,6 +315,42 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void EduCardOnContactReaderIsLookedUpAndCoded()
+        {
+            // the customer card in the contact reader, the terminal card in the second slot
+            Process card = _Pcsc.InsertCard("educard", "9010123456789012");
+            try
+            {
+                using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.7:50020"))
+                {
+                    var app = new MainApplication(Config("edu", "<ChipReaderType>CG_Mifare</ChipReaderType>", "<ChipReaderType>ACS_ACR38_U</ChipReaderType>",
+                        "<CardMemory>CHIPID</CardMemory>", "<CardMemory>CC_EDU_CARD_NR</CardMemory>",
+                        "<ReaderName>ACS CCID USB Reader 0</ReaderName>", "<ReaderName>Virtual PCD 00 00</ReaderName>",
+                        "<TkReaderName>ACS CCID USB Reader 0</TkReaderName>", "<TkReaderName>Virtual PCD 00 01</TkReaderName>",
+                        "<CodeEduCardChip>false</CodeEduCardChip>", "<CodeEduCardChip>true</CodeEduCardChip>",
+                        "<EduCardValidFrom />", "<EduCardValidFrom>20260901</EduCardValidFrom>", "<EduCardValidTo />", "<EduCardValidTo>20270731</EduCardValidTo>"));
+                    app.Start();
+                    try
+                    {
+                        Assert.True(WaitFor(() => emu.Lines.Contains("FEED front")));
+                        emu.Send("insert");
+                        Assert.NotNull(emu.WaitFor("CARD ejected", 40000));
+                        Assert.Contains(emu.Lines, l => l.StartsWith("TEXT") && l.EndsWith("'31.07.2027'"));
+                        Assert.Contains("QuickChipCoding returns: 0", Log("edu"));
+                    }
+                    finally
+                    {
+                        app.Stop();
+                    }
+                }
+            }
+            finally
+            {
+                PcscFixture.Remove(card);
+            }
+        }
+
+        [Fact]
         public void ServiceRunsOneApplicationPerConfigAndAppliesDeviceOverride()
         {
             // an instance folder: the service and, beside it, the device override file that names its base config

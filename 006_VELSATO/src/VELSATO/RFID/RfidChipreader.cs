@@ -43,10 +43,10 @@ namespace VELSATO.RFID
     ,TWN4EasyPrinter=36, TWN4=TWN4EasyPrinter
     ,ACS_ACR122U_PCSC=37, Chipcard=ACS_ACR122U_PCSC
     ,HybridUsbExtension=38, MifareSmartHybrid=HybridUsbExtension, Hybrid=HybridUsbExtension
-    ,ACS_ACR38_U=39, ContactChip=ACS_ACR38_U
+    ,ACS_ACR38_U=39, siemensChip=ACS_ACR38_U
     ,PCSC=40, ChipreaderPCSC=PCSC
     ,StrongLink=41, HybridMifareDecode=42, ExtEncodingUsbHCL=43, Keyboard=44
-    ,TWN4_3578=45, TWN4_15693=46, siemensChip=47, CG_Mifare=48
+    ,TWN4_3578=45, TWN4_15693=46, ContactChip=47, CG_Mifare=48
   }
   public enum DesfireFileType
   {
