@@ -206,5 +206,88 @@ namespace VELSATO.Tests
             Assert.Equal(0, reader.ReadChipCardNumber());
             Assert.Matches("^[0-9A-F]{8}$", reader.CardNrId);
         }
+        [Fact]
+        public void Twn4SerialReaderReadsCardNumber()
+        {
+            string link = Path.Combine(Path.GetTempPath(), "twn4-" + Guid.NewGuid().ToString("N"));
+            using (new StubProcess("reader-emulator/reader_emu.py", "--family twn4 --card 04A1B2C3 --pty " + link))
+            {
+                TWN4SimpleProtocolSerialReader reader = new TWN4SimpleProtocolSerialReader();
+                Assert.Equal(0, reader.Open(link + ":9600"));
+                try
+                {
+                    Assert.True(reader.CardInReader);
+                    Assert.Equal(0, reader.ReadChipCardNumber());
+                    Assert.Equal("04A1B2C3", reader.CardNrId);
+                }
+                finally { reader.Close(); }
+            }
+            using (new StubProcess("reader-emulator/reader_emu.py", "--family twn4 --pty " + link))
+            {
+                TWN4SimpleProtocolSerialReader reader = new TWN4SimpleProtocolSerialReader();
+                reader.Open(link + ":9600");
+                try { Assert.Equal(-1, reader.ReadChipCardNumber()); }
+                finally { reader.Close(); }
+            }
+        }
+        [Fact]
+        public void StrongLinkSerialReaderReadsCardNumber()
+        {
+            string link = Path.Combine(Path.GetTempPath(), "sl032-" + Guid.NewGuid().ToString("N"));
+            using (new StubProcess("reader-emulator/reader_emu.py", "--family sl032 --card 04112233445566 --pty " + link))
+            {
+                StrongLinkSL032SerialReader reader = new StrongLinkSL032SerialReader();
+                Assert.Equal(0, reader.Open(link + ":115200"));
+                try
+                {
+                    Assert.Equal(0, reader.ReadChipCardNumber());
+                    Assert.Equal("04112233445566", reader.CardNrId);
+                }
+                finally { reader.Close(); }
+            }
+            using (new StubProcess("reader-emulator/reader_emu.py", "--family sl032 --pty " + link))
+            {
+                StrongLinkSL032SerialReader reader = new StrongLinkSL032SerialReader();
+                reader.Open(link + ":115200");
+                try { Assert.Equal(-20, reader.ReadChipCardNumber()); }
+                finally { reader.Close(); }
+            }
+        }
+        [Fact]
+        public void Twn3LegicSerialReaderReadsCardNumber()
+        {
+            string link = Path.Combine(Path.GetTempPath(), "twn3-" + Guid.NewGuid().ToString("N"));
+            using (new StubProcess("reader-emulator/reader_emu.py", "--family twn3 --card 0012345678 --pty " + link))
+            {
+                TWN3LegicSerialChipReader reader = new TWN3LegicSerialChipReader { CardIdNrLen = 10, ReceiveTimeout = 3000 };
+                Assert.Equal(0, reader.Open(link + ":9600"));
+                try
+                {
+                    Assert.Equal(0, reader.ReadChipCardNumber());
+                    Assert.Equal("0012345678", reader.CardNrId);
+                }
+                finally { reader.Close(); }
+            }
+        }
+        [Fact]
+        public void PrinterBuiltInReaderReadsCardNumber()
+        {
+            int port = StubProcess.FreePort();
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--rfid 4711 --tcp 127.0.0.1:" + port))
+            {
+                var tcp = new VELSATO.Interface.TcpInterface { Port = "127.0.0.1", TcpPort = port, Timeout = 2000, Asyncron = false };
+                Assert.Equal(0, tcp.OpenPort());
+                var printer = new VELSATO.Printer.EasyPrinterComm { ComPort = tcp, WaitForAnswer = true };
+                StrongLinkSL032PrinterChipReader reader = new StrongLinkSL032PrinterChipReader();
+                Assert.Equal(0, reader.Open(printer));
+                emu.Send("insert");
+                Assert.NotNull(emu.WaitFor("CARD inserted"));
+                Assert.Equal(0, printer.FeedCardFromFrontSlot());
+                Assert.Equal(0, reader.ReadChipCardNumber());
+                Assert.Equal("0000004711", reader.CardNrId);
+                reader.Close();
+                tcp.ClosePort();
+            }
+        }
     }
 }
