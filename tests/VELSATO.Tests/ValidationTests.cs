@@ -323,7 +323,7 @@ namespace VELSATO.Tests
             {
                 using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.7:50020"))
                 {
-                    var app = new MainApplication(Config("edu", "<ChipReaderType>CG_Mifare</ChipReaderType>", "<ChipReaderType>ACS_ACR38_U</ChipReaderType>",
+                    var app = new MainApplication(Config("edu", "<ChipReaderType>MIFARE_CLASSIC</ChipReaderType>", "<ChipReaderType>" + Enum.GetName(typeof(VELSATO.RFID.ChipReaderTypes), VELSATO.RFID.ChipReaderTypes.siemensChip) + "</ChipReaderType>",
                         "<CardMemory>CHIPID</CardMemory>", "<CardMemory>CC_EDU_CARD_NR</CardMemory>",
                         "<ReaderName>ACS CCID USB Reader 0</ReaderName>", "<ReaderName>Virtual PCD 00 00</ReaderName>",
                         "<TkReaderName>ACS CCID USB Reader 0</TkReaderName>", "<TkReaderName>Virtual PCD 00 01</TkReaderName>",
