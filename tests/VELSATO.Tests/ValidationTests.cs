@@ -39,7 +39,7 @@ namespace VELSATO.Tests
 
     /// <summary>The terminal's jobs through Validation.MainApplication and ValidationService.exe.</summary>
     [Collection("pcsc")]
-    public class ValidationTests : IClassFixture<ValidationDbFixture>
+    public class ValidationTests : IClassFixture<ValidationDbFixture>, IDisposable
     {
         private readonly PcscFixture _Pcsc;
         private readonly ValidationDbFixture _Db;
@@ -51,6 +51,11 @@ namespace VELSATO.Tests
             _Db = db;
             _Dir = Path.Combine(Path.GetTempPath(), "validation-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_Dir);
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(_Dir, true); } catch { }
         }
 
         public static string Run(string file, string args)
@@ -150,6 +155,7 @@ namespace VELSATO.Tests
                 {
                     CardCycle(emu, "04A1B2C3");
                     Assert.Contains(emu.Lines, l => l == "TEXT x=30 y=650 font=C landscape=1 rotate=0 '31.12.2027'");
+                    Assert.Equal("1", _Db.Sql("SELECT validated_at IS NOT NULL FROM cards WHERE card_id = '04A1B2C3'"));
                     // a card the database does not know: the configured "invalid" text at the invalid-text position
                     CardCycle(emu, "04FFFFFF");
                     Assert.Contains(emu.Lines, l => l == "TEXT x=4 y=452 font=C landscape=1 rotate=1 'ung\u00fcltig'");
