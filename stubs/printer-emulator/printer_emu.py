@@ -59,6 +59,9 @@ class Printer:
                 if getattr(self, "armed", False):   # a front feed sent before the card draws it in
                     self.armed = False
                     self.set_card("printer")
+                    if getattr(self, "feed_pending", False):
+                        self.feed_pending = False
+                        self.writer(self.smart_frame(self.smart_status(0x06)))
             elif cmd == "take" and self.card == "ejected":
                 self.set_card("none")
 
@@ -332,11 +335,17 @@ class Printer:
         for x in data[:n]:
             lrc ^= x
         reply = self.smart_cmd(head[0], data[:n]) if lrc == data[n] else b"\x15\x00\x00\x02"
+        if reply is None:           # a front feed without a card: the SMART answers when the card is drawn in
+            self.feed_pending = True
+            return 21 + n, b""
+        return 21 + n, self.smart_frame(reply)
+
+    @staticmethod
+    def smart_frame(reply):
         lrc = 0
         for x in reply:
             lrc ^= x
-        frame = bytes([STX, 0x30, 0x81]) + b"SM00000042!" + b"%05d" % len(reply) + reply + bytes([lrc, ETX])
-        return 21 + n, frame
+        return bytes([STX, 0x30, 0x81]) + b"SM00000042!" + b"%05d" % len(reply) + reply + bytes([lrc, ETX])
 
     def smart_cmd(self, pack_id, data):
         if pack_id == 0xF0 and data == b"\x06":
@@ -349,6 +358,8 @@ class Printer:
             replies += r
         if data.startswith(b"\x1br3"):
             return b"+"
+        if data.startswith(b"\x1b1") and getattr(self, "armed", False):
+            return None
         if data[:1] == b"\x1a" or not replies:
             return self.smart_status(0x07 if data.endswith(b"\x0c") else 0x06)
         return bytes(replies)
@@ -359,6 +370,7 @@ class Printer:
 
 
 def serve(conn_read, conn_write, prn):
+    prn.writer = conn_write
     buf = bytearray()
     while True:
         data = conn_read()

@@ -357,6 +357,35 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void SmartOnSerialPortPrintsDateFromDatabase()
+        {
+            // the SMART port is named "COM" + PortNr; Mono opens that name in the working directory, where the pty link lies
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = _Dir;
+            try
+            {
+                using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model smart --pty " + Path.Combine(_Dir, "COM1")))
+                {
+                    var app = new MainApplication(Config("smart", "<PrinterType>EasyPrinter</PrinterType>", "<PrinterType>SMART</PrinterType>"));
+                    app.Start();
+                    try
+                    {
+                        CardCycle(emu, "04A1B2C3");
+                        Assert.Contains(emu.Lines, l => l.StartsWith("TEXT") && l.EndsWith("'31.12.2027'"));
+                    }
+                    finally
+                    {
+                        app.Stop();
+                    }
+                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+        }
+
+        [Fact]
         public void ServiceRunsOneApplicationPerConfigAndAppliesDeviceOverride()
         {
             // an instance folder: the service and, beside it, the device override file that names its base config

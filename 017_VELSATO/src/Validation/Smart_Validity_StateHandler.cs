@@ -360,6 +360,36 @@ namespace Validation
         }
 
         /// <summary>
+        /// prints the validity date (or the invalid text for an empty date) and the additional texts
+        /// of the SMART settings into the erase area and sends the card out, whose leaving the
+        /// ejection wait then sees
+        /// </summary>
+        protected override void PrintCardData(PrinterMessageEventArgs e)
+        {
+            _printerDispatcher.Printer.InitPrintData();
+            if (_vrf.ExpireDate == string.Empty)
+            {
+                _printerDispatcher.Printer.AddText(_PrinterSmart.InvalidText.FixText + _vrf.TextInvalid, _PrinterSmart.InvalidText.XPos, _PrinterSmart.InvalidText.YPos,
+                    _PrinterSmart.InvalidText.Landscape, _PrinterSmart.InvalidText.Rotate180Degrees, _PrinterSmart.InvalidText.FontSize, false);
+            }
+            else
+            {
+                _printerDispatcher.Printer.AddText(_PrinterSmart.ValidityText.FixText + (_vrf.UseShortExpireDate ? _vrf.ShortExpireDate : _vrf.ExpireDate), _PrinterSmart.ValidityText.XPos,
+                    _PrinterSmart.ValidityText.YPos, _PrinterSmart.ValidityText.Landscape, _PrinterSmart.ValidityText.Rotate180Degrees, _PrinterSmart.ValidityText.FontSize, false);
+                foreach (SmartTextFragment text in _PrinterSmart.AdditionalText)
+                {
+                    _printerDispatcher.Printer.AddText(text.FixText + (text.SourceDB ? QueryDataValueByName(text.Name) : ""), text.XPos, text.YPos, text.Landscape, text.Rotate180Degrees, text.FontSize, false);
+                }
+                UdpMessageCardUpdated();
+            }
+            _printerDispatcher.Printer.AddPrintArea(_PrinterSmart.EraseXStart, _PrinterSmart.EraseXEnd, _PrinterSmart.EraseYStart, _PrinterSmart.EraseYEnd);
+            LogToFile("Print: " + _vrf.ExpireDate);
+            _printerDispatcher.PrintCard();
+            Thread.Sleep(500);
+            _printerDispatcher.ExitCard();
+        }
+
+        /// <summary>
         /// Returns 0 when all five two-digit fields fall within their configured ranges, -1 when
         /// any is out, and -2 on a short or non-numeric code.
         /// </summary>
