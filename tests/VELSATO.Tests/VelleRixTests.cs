@@ -315,6 +315,7 @@ namespace VELSATO.Tests
             new VELSATO_GlobalConfig().WriteToFile(global);
             var seed = new XMLAppConfig();
             seed.FileManager.AddFile("/x/recent.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(appConfig)); // VelleRix.exe makes it on its first start
             seed.WriteToFile(appConfig);
             try
             {
