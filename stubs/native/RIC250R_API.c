@@ -1,8 +1,14 @@
 /* Stand-in for the MARS card printer driver RIC250R_API (not the product): a plain C library that
- * keeps the card state of one printer (no card, inside at the second sensor, at the front sensor)
- * and writes each print job it is given (texts, image size, print areas) as lines to the file named
- * by RIC250R_LOG (stderr without it). A card is always waiting at the slot; a card left at the
- * front is taken after the host has seen it three times. Results: 1 = success, < 0 = error. */
+ * keeps the card state of one printer (no card, drawn in past the second sensor, inside at the
+ * print and RF position, at the front sensor) and writes each print job it is given (texts, image
+ * size, print areas) as lines to the file named by RIC250R_LOG (stderr without it). A card is
+ * always waiting at the slot; a fed card covers the second sensor at the first status after the
+ * feed and lies inside past the sensors from then on; a card left at the front is taken after the
+ * host has seen it three times. The card is a Mifare 1K chip whose serial number (4 bytes) is the
+ * hex string in RIC250R_CARD (no chip without it), with transport keys FFFFFFFFFFFF in every
+ * sector; the rf_* calls read and write its data blocks (records: blocks without the sector
+ * trailers) after an authentication with the key loaded for the sector. Results: 1 = success,
+ * < 0 = error. */
 #include <stdarg.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -12,7 +18,7 @@
 #define DEV_ERROR (-1)
 #define HANDLE ((void *)0x4D415253)
 
-enum { NO_CARD, INSIDE, FRONT };
+enum { NO_CARD, PASSING, INSIDE, FRONT };
 static int card = NO_CARD, seen_front = 0, opened = 0;
 static long image_size = 0, image_got = 0;
 static int ntexts = 0;
@@ -39,6 +45,7 @@ static void logline(const char *fmt, ...)
 void *OpenDevice(unsigned type, const char *name, unsigned bps, unsigned parity)
 {
     opened = 1;
+    card = NO_CARD;     /* a device opened afresh holds no card */
     logline("OPEN type=%u", type);
     return HANDLE;
 }
@@ -50,7 +57,7 @@ int prn_initialization(void *h) { CHECK(h); card = NO_CARD; logline("RESET"); re
 int prn_exhaust(void *h)
 {
     CHECK(h);
-    if (card == INSIDE) {
+    if (card == INSIDE || card == PASSING) {
         card = FRONT;
         seen_front = 0;
         logline("EJECT");
@@ -63,7 +70,7 @@ int prn_insert_rf(void *h, unsigned mode)
     CHECK(h);
     if (card != NO_CARD)
         return -4;
-    card = INSIDE;
+    card = PASSING;
     logline("CARD inside");
     return OK;
 }
@@ -79,8 +86,10 @@ int unit_sensor(void *h, unsigned char *data)
             card = NO_CARD;
             logline("CARD taken");
         }
-    } else if (card == INSIDE)
+    } else if (card == PASSING) {
         data[0] &= ~0x02;
+        card = INSIDE;
+    }
     data[1] = data[2] = 0;
     return OK;
 }
@@ -88,7 +97,7 @@ int unit_sensor(void *h, unsigned char *data)
 int prn_transport(void *h, unsigned dir, unsigned steps)
 {
     CHECK(h);
-    if (card != INSIDE)
+    if (card != INSIDE && card != PASSING)
         return -4;
     logline("MOVE %s %u", dir ? "backward" : "forward", steps);
     return OK;
@@ -152,10 +161,120 @@ int prn_density(void *h, unsigned density)
 int prn_print1(void *h, unsigned mode)
 {
     CHECK(h);
-    if (card != INSIDE)
+    if (card != INSIDE && card != PASSING)
         return -4;
     logline("PRINT texts=%d image=%ld", ntexts, image_got);
     card = FRONT;
     seen_front = 0;
+    return OK;
+}
+
+/* Mifare reader at the RF position */
+#define RECORDS 48
+static unsigned char chip[RECORDS][16];
+static unsigned char chip_keys[16][2][6];
+static unsigned char loaded_keys[16][2][6];
+static int use_key = 0, rf_on = 0, chip_ready = 0;
+
+static int chip_present(void)
+{
+    const char *nr = getenv("RIC250R_CARD");
+    unsigned v;
+    if ((card != INSIDE && card != PASSING) || !nr || sscanf(nr, "%8x", &v) != 1)
+        return 0;
+    unsigned char uid[4] = { v >> 24, v >> 16, v >> 8, v };
+    if (!chip_ready || memcmp(chip[0], uid, 4) != 0) {     /* another card: a blank chip */
+        memset(chip, 0, sizeof chip);
+        memset(chip_keys, 0xFF, sizeof chip_keys);
+        memcpy(chip[0], uid, 4);
+        chip[0][4] = uid[0] ^ uid[1] ^ uid[2] ^ uid[3];
+        chip_ready = 1;
+    }
+    return 1;
+}
+
+int rf_start(void *h)
+{
+    CHECK(h);
+    rf_on = chip_present();
+    return rf_on ? OK : -4;
+}
+
+int rf_reset(void *h) { CHECK(h); rf_on = 0; return OK; }
+int rf_stop(void *h) { CHECK(h); rf_on = 0; return OK; }
+
+int rf_card_no_get(void *h, unsigned char *serial)
+{
+    CHECK(h);
+    if (!rf_on || !chip_present())
+        return -4;
+    memcpy(serial, chip[0], 4);
+    logline("RF CARDNO %02X%02X%02X%02X", serial[0], serial[1], serial[2], serial[3]);
+    return OK;
+}
+
+int rf_asic_key_load(void *h, unsigned sector, const unsigned char *key_a, const unsigned char *key_b)
+{
+    CHECK(h);
+    if (sector > 15)
+        return -101;
+    memcpy(loaded_keys[sector][0], key_a, 6);
+    memcpy(loaded_keys[sector][1], key_b, 6);
+    return OK;
+}
+
+int rf_use_key_ab_set(void *h, unsigned which)
+{
+    CHECK(h);
+    if (which != 0x00 && which != 0x62)
+        return -101;
+    use_key = which == 0x62;
+    return OK;
+}
+
+/* authenticates the sector of a record with the loaded key of the chosen set */
+static int rf_auth(unsigned record)
+{
+    if (record >= RECORDS)
+        return -101;
+    if (!chip_present())
+        return -4;
+    if (memcmp(loaded_keys[record / 3][use_key], chip_keys[record / 3][use_key], 6) != 0)
+        return -2;
+    return OK;
+}
+
+int rf_read(void *h, unsigned record, unsigned char *data)
+{
+    int r;
+    CHECK(h);
+    if ((r = rf_auth(record)) != OK)
+        return r;
+    memcpy(data, chip[record], 16);
+    return OK;
+}
+
+int rf_sec_read(void *h, unsigned sector, unsigned char *data)
+{
+    int r;
+    CHECK(h);
+    for (unsigned i = 0; i < 3; i++) {
+        if ((r = rf_auth(sector * 3 + i)) != OK)
+            return r;
+        memcpy(data + 16 * i, chip[sector * 3 + i], 16);
+    }
+    return OK;
+}
+
+int rf_write(void *h, unsigned record, const unsigned char *data)
+{
+    int r;
+    CHECK(h);
+    if (record == 0)
+        return -2;
+    if ((r = rf_auth(record)) != OK)
+        return r;
+    memcpy(chip[record], data, 16);
+    logline("RF WRITE %u '%.16s'", record, (const char *)data);
     return OK;
 }

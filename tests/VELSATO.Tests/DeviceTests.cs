@@ -215,8 +215,9 @@ namespace VELSATO.Tests
         {
             string log = Path.GetTempFileName();
             Environment.SetEnvironmentVariable("RIC250R_LOG", log);
+            // the dispatcher opens a MARS printer with its type (its driver has no port to hand over)
             var pd = new PrinterDispatcher { Type = PrinterDispatcher.PrinterType.MARS };
-            Assert.Equal(PrinterDispatcher.Errors.None, pd.Open());
+            Assert.NotEqual("", pd.Printer.ComString);
             byte state = 0xFF;
             Assert.Equal(0, pd.PrinterState(ref state));
             Assert.Equal(0, state);

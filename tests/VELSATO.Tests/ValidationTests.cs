@@ -321,6 +321,53 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void EasyPrinterReadsTheCardNumberThroughItsBuiltInReader()
+        {
+            // GIGATEK125kHzEasyPrinter: the reader inside the EasyPrinter, asked (ESC §) over the printer's TCP link; no PC/SC card
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.7:50020 --rfid 04D5E6F7"))
+            {
+                var app = new MainApplication(Config("eps", "<ChipReaderType>MIFARE_CLASSIC</ChipReaderType>", "<ChipReaderType>" + Enum.GetName(typeof(VELSATO.RFID.ChipReaderTypes), VELSATO.RFID.ChipReaderTypes.GIGATEK_125khz) + "</ChipReaderType>",
+                    "<ChipReaderCardNrDigits>-1</ChipReaderCardNrDigits>", "<ChipReaderCardNrDigits>8</ChipReaderCardNrDigits>"));
+                app.Start();
+                try
+                {
+                    Assert.True(WaitFor(() => emu.Lines.Contains("FEED front")));
+                    emu.Send("insert");
+                    Assert.NotNull(emu.WaitFor("CARD ejected", 40000));
+                    Assert.Contains(emu.Lines, l => l.StartsWith("TEXT") && l.EndsWith("'30.09.2026'"));
+                }
+                finally
+                {
+                    app.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void MarsPrinterReadsTheChipThroughItsDriverAndPrintsDateFromDatabase()
+        {
+            // the MARS driver stand-in (stubs/native) logs the print job; the chip of its card has the serial number RIC250R_CARD
+            string log = Path.Combine(_Dir, "driver.log");
+            Environment.SetEnvironmentVariable("RIC250R_LOG", log);
+            Environment.SetEnvironmentVariable("RIC250R_CARD", "04D5E6F7");
+            var app = new MainApplication(Config("mars", "<PrinterType>EasyPrinter</PrinterType>", "<PrinterType>MARS</PrinterType>",
+                "<ChipReaderType>MIFARE_CLASSIC</ChipReaderType>", "<ChipReaderType>" + Enum.GetName(typeof(VELSATO.RFID.ChipReaderTypes), VELSATO.RFID.ChipReaderTypes.MARS) + "</ChipReaderType>"));
+            app.Start();
+            try
+            {
+                Assert.True(WaitFor(() => File.Exists(log) && File.ReadAllText(log).Contains("PRINT texts="), 40000));
+                string[] lines = File.ReadAllLines(log);
+                Assert.Contains("RF CARDNO 04D5E6F7", lines);
+                Assert.Contains("TEXT 0 '30.09.2026'", lines);
+            }
+            finally
+            {
+                app.Stop();
+                Environment.SetEnvironmentVariable("RIC250R_CARD", null);
+            }
+        }
+
+        [Fact]
         public void EduCardOnContactReaderIsLookedUpAndCoded()
         {
             // the customer card in the contact reader, the terminal card in the second slot

@@ -4,8 +4,8 @@ using VELSATO.Interface;
 namespace VELSATO.Printer
 {
     /// <summary>
-    /// Holds the printer of a terminal: Type creates the matching comm class, ComPort hands it its
-    /// interface, MsgEvent passes on the printer's messages, and the printer calls of the state
+    /// Holds the printer of a terminal: Type creates the matching comm class (and opens a MARS
+    /// printer, which has no port), ComPort hands it its interface, MsgEvent passes on the printer's messages, and the printer calls of the state
     /// handlers go through here.
     /// </summary>
     public class PrinterDispatcher
@@ -55,6 +55,11 @@ namespace VELSATO.Printer
                         p.ComPort = _Printer.ComPort;
                     _Printer = p;
                     _Printer.MessageEvent += Printer_MessageEvent;
+                    // The MARS driver opens its device by type, with no port to hand over: the
+                    // printer is opened with its type, so its handle (ComString) is there for the
+                    // chip reader before the card cycle starts.
+                    if (value == PrinterType.MARS)
+                        _Printer.Open();
                 }
             }
         }
