@@ -11,6 +11,9 @@ using VELSATO.License;
 using VELSATO.Macro;
 using VELSATO.XML;
 
+// the tests share loopback ports (printer 50020, SNMP 161), pcscd and the Mono registry: one at a time
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VELSATO.Tests
 {
     public class BaseLayerTests

@@ -267,7 +267,7 @@ namespace VELSATO.Tests
             {
                 string oid = SNMP_Agent.STR_MIB_BASE + ".2.2.1.2.0";
                 // the first request makes the service register its devices
-                Run("snmpget", "-v1 -c public -r0 127.0.0.1 1.3.6.1.2.1.1.5.0");
+                Run("snmpget", "-v1 -c public -r5 127.0.0.1 1.3.6.1.2.1.1.5.0"); // retried while the agent starts
                 Assert.Contains("STRING: \"Snmp1\"", Run("snmpget", "-v1 -c public -r0 127.0.0.1 " + oid));
                 string walk = Run("snmpwalk", "-v1 -c public -r0 127.0.0.1 " + SNMP_Agent.STR_MIB_BASE);
                 Assert.Contains(".2.1.0 = INTEGER: 1", walk);
