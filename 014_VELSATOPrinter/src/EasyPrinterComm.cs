@@ -1483,12 +1483,12 @@ namespace VELSATO.Printer
                 for (int width = 0; width < iWidthNoExt / 8; width++)
                 {
                     // A byte below 0xFF contains at least one black dot. This scan finds the first
-                    // printed line (PW_End), the last printed line (i_Start) and the widest byte
-                    // column (PW_Start).
+                    // printed line (PW_End), the last printed line (i_Start) and the byte count
+                    // up to the widest printed byte column (PW_Start).
                     if (bmpPixels[line * (iWidthMax / 8) + width] < 0xFF)
                     {
-                        if (PW_Start < width)
-                            PW_Start = width;
+                        if (PW_Start < width + 1)
+                            PW_Start = width + 1;
                         if (PW_End == -1)
                             PW_End = line;
                         if (i_Start < line)
@@ -1514,9 +1514,9 @@ namespace VELSATO.Printer
             }
             int ByteIn = PW_End * (iWidthMax / 8);
             string strTemp = "";
-            // Each line becomes ESC Q, a count byte and that many inverted bytes. The last marked
-            // line itself is not sent, because the loop stops before i_Start.
-            for (int line = PW_End; line < i_Start; line++)
+            // Each line becomes ESC Q, a count byte and that many inverted bytes, up to and
+            // including the last marked line i_Start.
+            for (int line = PW_End; line <= i_Start; line++)
             {
                 strTemp = (char)0x1b + "Q";
                 strTemp += (char)PW_Start;

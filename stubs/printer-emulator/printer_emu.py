@@ -5,7 +5,8 @@ family, with the TFT display and the AVR bootloader behind the EasyPrinter) and 
 
 It answers the commands the printer classes send with the lengths they read, keeps the card state
 (none, inserted, in the printer, printed, ejected) and writes one line per thing it was sent to
-stdout ("TEXT x=.. y=.. font=.. 'text'", "ERASE ...", "EJECT", "TFT IMAGE ...", "FIRMWARE ...").
+stdout ("TEXT x=.. y=.. font=.. 'text'", "PRINT raster_lines=.. width=.. black=.." (the image's lines,
+width in dots and count of black dots), "ERASE ...", "EJECT", "TFT IMAGE ...", "FIRMWARE ...").
 stdin takes "insert" (a card into the front slot), "take" (the ejected card) and "quit".
 
   printer_emu.py --model easy|cxone|smart (--tcp 127.0.0.1:50020 | --pty /tmp/link) [--mute]
@@ -35,7 +36,7 @@ class Printer:
         self.card = "none"          # none, inserted, printer, printed, ejected
         self.text = None            # text being collected inside a print job
         self.font, self.x, self.y, self.landscape, self.rot = "C", 0, 0, False, False
-        self.job_lines = 0
+        self.job_lines = self.img_width = self.img_black = 0
         self.boot = False
         self.flash = {}
         self.addr = 0
@@ -100,8 +101,8 @@ class Printer:
             return 1, bytes([self.status()])
         if b == 0x0C:
             self.flush_text()
-            out("PRINT raster_lines=%d" % self.job_lines)
-            self.job_lines = 0
+            out("PRINT raster_lines=%d width=%d black=%d" % (self.job_lines, self.img_width, self.img_black))
+            self.job_lines = self.img_width = self.img_black = 0
             if self.card == "printer":
                 self.set_card("printed")
                 if self.model != "smart":   # the printed card comes out at the front slot
@@ -153,8 +154,10 @@ class Printer:
             return 3, b""
         if c in "QG":
             n = self.take(buf, p + 2, 1)[0]
-            self.take(buf, p + 3, n)
+            row = self.take(buf, p + 3, n)   # one raster line, a set bit is a black dot
             self.job_lines += 1
+            self.img_width = max(self.img_width, 8 * n)
+            self.img_black += sum(bin(x).count("1") for x in row)
             return 3 + n, b""
         if c == "d":
             n = 6 if cx else 8

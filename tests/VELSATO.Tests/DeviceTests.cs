@@ -90,7 +90,7 @@ namespace VELSATO.Tests
             return t;
         }
 
-        /// <summary>Open, firmware, status, feed, print texts, erase an area, eject: as the terminal does it.</summary>
+        /// <summary>Open, firmware, status, feed, print texts and an image, erase an area, eject: as the terminal does it.</summary>
         private static void EasyPrinterJob(PrinterDispatcher.PrinterType type, BasicInterface port, StubProcess emu)
         {
             var pd = new PrinterDispatcher();
@@ -118,7 +118,10 @@ namespace VELSATO.Tests
             pd.Printer.InitPrintData();
             pd.Printer.AddText("Valid until 12/2026", 10, 200, false, false);
             pd.Printer.AddText("Terminal 7", 20, 260, false, true, PrinterFonts.Large, false);
+            pd.Printer.AddBitmap(2, 100, Logo(), 10, 40, Imaging.Ditheringalgorithm.NODITHERING);
             Assert.Equal(0, pd.PrintCard());
+            // the image's lines, width and black dots: a 40 x 20 block on white (CXone converts it without GDI)
+            Assert.NotNull(emu.WaitFor(pd.Printer is CXoneComm ? "PRINT raster_lines=40 width=96" : "PRINT raster_lines=20 width=72 black=800"));
             Assert.NotNull(emu.WaitFor("TEXT x=20 y=260 font=E landscape=0 rotate=1 'Terminal 7'"));
             Assert.NotNull(emu.WaitFor("TEXT x=10 y=200 font=C landscape=0 rotate=0 'Valid until 12/2026'"));
             Assert.NotNull(emu.WaitFor("CARD printed"));
@@ -133,6 +136,18 @@ namespace VELSATO.Tests
             Assert.NotNull(emu.WaitFor("CARD ejected"));
             pd.Close();
             port.ClosePort();
+        }
+
+        /// <summary>An image field: 80 x 40 dots, white, with a black block of 40 x 20 dots.</summary>
+        private static System.Drawing.Bitmap Logo()
+        {
+            var bmp = new System.Drawing.Bitmap(80, 40);
+            using (var g = System.Drawing.Graphics.FromImage(bmp))
+            {
+                g.Clear(System.Drawing.Color.White);
+                g.FillRectangle(System.Drawing.Brushes.Black, 16, 10, 40, 20);
+            }
+            return bmp;
         }
 
         [Fact]
@@ -200,7 +215,9 @@ namespace VELSATO.Tests
 
                 pd.Printer.InitPrintData();
                 pd.Printer.AddText("Valid until 12/2026", 10, 200, false, false, PrinterFonts.Medium, false);
+                pd.Printer.AddBitmap(2, 100, Logo(), 10, 40, Imaging.Ditheringalgorithm.NODITHERING);
                 Assert.Equal(0, pd.PrintCard());
+                Assert.NotNull(emu.WaitFor("PRINT raster_lines=40 width=96 black=800"));
                 Assert.NotNull(emu.WaitFor("PRINT start acknowledged"));
                 Assert.NotNull(emu.WaitFor("TEXT x=10 y=200 font=D landscape=0 rotate=0 'Valid until 12/2026'"));
                 Assert.True(seen("Printing completed"));
