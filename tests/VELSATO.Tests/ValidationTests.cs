@@ -172,10 +172,34 @@ namespace VELSATO.Tests
             }
         }
 
-        /// <summary>
-        /// The bitmap EasyPrinter_Validity_StateHandler.PrintCardDataWinFont builds for a valid card from valid.xsd beside
-        /// GlobalConfig.xml (its hand-over, EasyPrinterComm.AddBitmap, needs Win32 GDI's CreateDIBSection, which Mono lacks).
-        /// </summary>
+        /// <summary>With WindowsFont the card is printed as the bitmap CardCreator draws from valid.xsd (notvalid.xsd for an unknown card) beside GlobalConfig.xml.</summary>
+        [Fact]
+        public void EasyPrinterWindowsFontPrintsTheCardCreatorLayout()
+        {
+            foreach (string xsd in new[] { "valid.xsd", "notvalid.xsd" })
+                File.Copy(Path.Combine(StubProcess.Root, "src", "ValidationService", xsd), Path.Combine(_Dir, xsd));
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.7:50020"))
+            {
+                var app = new MainApplication(Config("winfont", "<WindowsFont>false</WindowsFont>", "<WindowsFont>true</WindowsFont>"));
+                app.Start();
+                try
+                {
+                    Func<int> black = () => int.Parse(emu.Lines.FindLast(l => l.StartsWith("PRINT raster_lines=")).Split('=')[3]);
+                    CardCycle(emu, "04A1B2C3");
+                    int valid = black();
+                    CardCycle(emu, "04FFFFFF");
+                    // the text, QR code and DataMatrix of valid.xsd; the text and QR code of notvalid.xsd
+                    Assert.InRange(black(), 1000, valid - 1000);
+                    Assert.DoesNotContain(emu.Lines, l => l.StartsWith("TEXT "));
+                }
+                finally
+                {
+                    app.Stop();
+                }
+            }
+        }
+
+        /// <summary>The bitmap EasyPrinter_Validity_StateHandler.PrintCardDataWinFont builds for a valid card from valid.xsd.</summary>
         [Fact]
         public void CardCreatorLayoutDrawsTextQrCodeAndDataMatrix()
         {
