@@ -110,7 +110,7 @@ def plain(ns, ret, qualified, make):
 def alrotia(op, p):
     card = CARDS.get(p.get("cardnr", ""))
     if card is None:
-        data = "<error><number>2</number><message>card not found</message></error>"
+        data = '<error xmlns=""><number>2</number><message>card not found</message></error>'   # read unqualified
     else:
         data = "<data><dates>%s</dates><name>%s</name></data>" % (card["de"], card["last"])
     return wrap("http://alrotia.example/ccws2", op, "<return>%s</return>" % data)

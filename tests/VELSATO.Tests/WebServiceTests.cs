@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using VELSATO.WebService;
 using Xunit;
 
@@ -98,6 +101,7 @@ namespace VELSATO.Tests
             BasicWebService ws = Create(type);
             Assert.Equal(date ?? new DateTime(2027, 9, 30).ToShortDateString(), ws.GetValidDateString(Known));
             Assert.Equal(notFound, ws.GetValidDateString(Unknown));
+            Assert.NotEqual(-1, ws.ErrorCode);   // -1: the client's "Unkown Error" (an answer it could not read)
         }
 
         // The editor (001 Main) stores the type and search field by name; the service (017) switches on its own
@@ -130,6 +134,31 @@ namespace VELSATO.Tests
             Assert.Equal("OK", ws.GetValidDateString(Known));
             Assert.Equal("09/27", ws.QueryData.Find(i => i.Name == "studyValidityDate").Value);
             Assert.Equal("ANCARDEXIT", ws.GetValidDateString(Unknown));
+        }
+
+        // A first start (no ws_settings.ini beside the config) writes the template and calls its placeholder
+        // URLs; a proxy on loopback takes the token request.
+        [Fact]
+        public void CyraVoFirstStartUsesTheSettingsTemplate()
+        {
+            BasicWebService ws = Create(WebServiceTypes.CyraVo);
+            ws.PathToGlobalConfig = Directory.CreateDirectory(Path.Combine(_StandIn.Dir, "first")).FullName;
+            var proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            IWebProxy old = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)proxy.LocalEndpoint).Port);
+            try
+            {
+                var asked = Task.Run(() => { using (var c = proxy.AcceptTcpClient()) return new StreamReader(c.GetStream()).ReadLine(); });
+                Assert.Equal("SYSTEMERROR", ws.GetValidDateString(Known));
+                Assert.True(asked.Wait(5000));
+                Assert.StartsWith("CONNECT oauthserver-base-url:443 ", asked.Result);
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = old;
+                proxy.Stop();
+            }
         }
 
         [Fact]

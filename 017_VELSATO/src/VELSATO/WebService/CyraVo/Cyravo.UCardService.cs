@@ -86,7 +86,6 @@ namespace VELSATO.WebService.CyraVo
                         // The forced collection lets the IniFile writer release the file before it
                         // is reopened for reading just below.
                         GC.Collect();
-                        GC.WaitForFullGCComplete();
                         GC.WaitForPendingFinalizers();
                     }
                     if (System.IO.File.Exists(settingsfilename) == true)

@@ -153,7 +153,6 @@ namespace VELSATO.WebService.Ixnetia
                         myIni.WriteValue("CardService", "oauth_server_url", "https://oauthserver-base-url/");
                         myIni = null;
                         GC.Collect();
-                        GC.WaitForFullGCComplete();
                         GC.WaitForPendingFinalizers();
                     }
 
