@@ -803,7 +803,7 @@ namespace VELSATO.Printer
                 // Sends the pixel data in chunks of at most 200 bytes. Each chunk waits for a
                 // one-byte reply of 0 before the next one goes out, and the loop stops at the
                 // first failure.
-                while ((RetVal == (int)0x00) && (SendCounter < (ImageDataRGB565.Length - 1)))
+                while ((RetVal == (int)0x00) && (SendCounter < ImageDataRGB565.Length))
                 {
                     ExpBytes = 1;
                     RecBytes = 0;
@@ -848,7 +848,7 @@ namespace VELSATO.Printer
                     {
                         // Sizes the last chunk from what remains, so its frame is shorter and its
                         // length fields shrink to match.
-                        int Size = ImageDataRGB565.Length - SendCounter - 1;
+                        int Size = ImageDataRGB565.Length - SendCounter;
                         SendBuf = new Byte[Size + 8 + SendHeaderSize];
                         Counter = 0x00;
                         SendBuf[Counter++] = 0x1b;

@@ -135,8 +135,13 @@ int prn_character_format(void *h, unsigned idx, unsigned dir, unsigned x, unsign
 
 int prn_character_data(void *h, unsigned idx, const char *text, unsigned len)
 {
+    int n = 0;
     CHECK(h);
-    logline("TEXT %u '%.*s'", idx, (int)len, text);
+    /* len counts characters (the caller's string length); Mono hands the string over as UTF-8 */
+    for (; len && text[n]; len--)
+        for (n++; (text[n] & 0xC0) == 0x80; n++)
+            ;
+    logline("TEXT %u '%.*s'", idx, n, text);
     ntexts++;
     return OK;
 }

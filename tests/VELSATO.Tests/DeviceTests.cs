@@ -227,7 +227,7 @@ namespace VELSATO.Tests
 
             var mars = (MarsComm)pd.Printer;
             mars.InitPrintData();
-            mars.AddText("Valid until 12/2026", 40, 300, true, false, 1, 1, 2);
+            mars.AddText("ungültig", 40, 300, true, false, 1, 1, 2);
             Assert.Equal(0, pd.PrintCard());
             Assert.Equal(0, pd.PrinterState(ref state));
             Assert.Equal(0x02, state);
@@ -235,7 +235,7 @@ namespace VELSATO.Tests
             Assert.Equal(0, pd.Close());
             string[] lines = File.ReadAllLines(log);
             Assert.Contains("FORMAT 0 dir=2 x=40 y=300 zoom=1x1 pitch=2", lines);
-            Assert.Contains("TEXT 0 'Valid until 12/2026'", lines);
+            Assert.Contains("TEXT 0 'ungültig'", lines);
             Assert.Contains(lines, l => l.StartsWith("PRINT texts=1 image=") && !l.EndsWith("image=0"));
             Assert.NotEqual(0, pd.FeedCardFromFrontSlot());
             File.Delete(log);
@@ -273,7 +273,7 @@ namespace VELSATO.Tests
                 tft.LoadImageProgress += (s, e) => progress.Add(e.Progess);
                 using (var image = new System.Drawing.Bitmap(480, 272))
                     Assert.Equal(0, tft.LoadImageToFlash(image));
-                Assert.NotNull(emu.WaitFor("TFT IMAGE"));
+                Assert.Equal("TFT IMAGE bytes=261120", emu.WaitFor("TFT IMAGE"));
                 Assert.Equal(100, progress.Last());
                 Assert.Equal(-99, tft.LoadImageToFlash(new System.Drawing.Bitmap(10, 10)));
                 pd.ComPort.ClosePort();
