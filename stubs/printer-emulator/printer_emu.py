@@ -246,8 +246,11 @@ class Printer:
             t = arg(2)[1]
             if s == "o":
                 return 4, b"+000\r"
-            arg(6)
-            return 8, b""
+            n = {"C": 1, "L": 1, "l": 1, "S": 10, "M": 12}.get(t, 4)   # a byte, serial, MAC or 4 characters
+            v = self.take(buf, p + 4, n)
+            if t == "l":
+                out("TFT %s" % ("on" if v[0] & 0x20 else "off"))
+            return 4 + n, b""
         if s == "D":
             return self.tft(buf, p)
         out("UNKNOWN ESC %%%s" % s)
@@ -283,7 +286,7 @@ class Printer:
             elif t == "S":
                 self.tft_bytes = 0
             elif t == "E":
-                out("TFT IMAGE bytes=%d" % self.tft_bytes)
+                out("TFT IMAGE bytes=%d%s" % (self.tft_bytes, "" if self.tft_bytes == 480 * 272 * 2 else " (not 480x272x2)"))
             return 4, b"\x00"
         out("UNKNOWN TFT %s" % t)
         return 4, b""
@@ -400,7 +403,7 @@ def main():
             if line.strip() == "quit":
                 os._exit(0)
             prn.control(line.strip())
-        os._exit(0)
+        threading.Event().wait()   # stdin closed (started in the background): run until stopped
 
     def listen(addr):
         host, port = addr.rsplit(":", 1)

@@ -299,8 +299,10 @@ namespace VELSATO.Tests
                 OnModal(MessageBoxStep(texts));
                 Click(tft, "btnTftConfigure_Click");
                 Assert.Equal(new[] { "Configuration successful!" }, texts);
-                Assert.NotNull(emu.WaitFor("REBOOT"));
-                Assert.Equal(2, emu.Lines.Count(l => l.StartsWith("TFT IMAGE")));
+                // activated (bit 5 of the extended definition bits), rebooted, two whole images loaded, rebooted
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => emu.Lines.Count(l => l == "REBOOT") == 2, 5000));
+                Assert.Equal(new[] { "TFT on", "REBOOT", "TFT ERASE", "TFT IMAGE bytes=261120", "TFT IMAGE bytes=261120", "REBOOT" },
+                    emu.Lines.Where(l => l.StartsWith("TFT") || l == "REBOOT"));
             }
         }
 
