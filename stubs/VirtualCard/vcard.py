@@ -5,8 +5,9 @@ Connects to vpcd on 127.0.0.1 (slot 0: port 35963, slot 1: 35964) and answers th
 VELSATO readers send. Card kinds (first argument):
   mifare  UID   Mifare Classic 1K through a PC/SC reader: FF CA (UID/ATS), FF 82 load key,
                 FF 86 authenticate, FF B0 read, FF D6 update; sector keys FFFFFFFFFFFF (A and B).
-  educard CARDNR16  EduCard customer card (ISO 7816 files: 00 A4 select, 00 B0/B2 read, 00 D0/D6
-                write after mutual authentication 80 8A, 80 F6 card data, 00 84 challenge), plus
+  educard CARDNR16  EduCard customer card with the card number CARDNR16 (16 hex digits: EF 0001
+                and the ATR; ISO 7816 files: 00 A4 select, 00 B0/B2 read, 00 D0/D6 write after
+                mutual authentication 80 8A, 80 F6 card data, 00 84 challenge), plus
                 the terminal card in slot 1 (B0 72 computes the authentication cryptograms).
   desfire UID   DESFire EV1: 90 5A select application, 90 AA AES authenticate, 90 BD read data.
 The authentication cryptograms are this stand-in's own (SHA-256 over a shared key), not ACOS's.
@@ -133,8 +134,7 @@ class Customer(FileCard):
         self.number = bytes.fromhex(number)
         self.carddata = bytes.fromhex('0102030405060708')
         atr = quick_atr(self.number + b'\x00\x00\x00\x00')
-        df80 = {0x0001: bytearray(b'\x00' * 11 + b'1234567890123456'.ljust(16) + bytes(0xE5 - 27))}
-        df80[0x0001][0x0D:0x17] = b'0123456789'
+        df80 = {0x0001: bytearray(b'\x00' * 11 + number.encode('ascii').ljust(16) + bytes(0xE5 - 27))}
         df81 = {0x0002: bytearray(b'\x00\x00\x20' + b'4010123' + bytes(30))}
         df82 = {i: [bytearray(b'\x00\x01\xF4') if i == 1 else bytearray(3)] for i in range(1, 7)}
         df01 = {0x0101: bytearray(bytes(3) + bytes.fromhex('00075BCD15') + bytes(25))}

@@ -129,8 +129,8 @@ namespace VELSATO.Tests
                 Assert.Equal(0, reader.ReadChipCardNumber());
                 Assert.Equal("9010123456789012", reader.CardNrId);
                 Assert.Equal("V2", reader.ReadEduCardVersion());
-                Assert.Equal("1201234567893456", reader.ReadEduCardNummer());
-                Assert.Equal("0123456789", reader.ReadMatriculationNumber());
+                Assert.Equal("9010123456789012", reader.ReadEduCardNummer());
+                Assert.Equal("1012345678", reader.ReadMatriculationNumber());
                 Assert.Equal("0000000123456789", reader.ReadIepNumber());
             }
             finally
