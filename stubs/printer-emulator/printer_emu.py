@@ -159,6 +159,20 @@ class Printer:
             self.img_width = max(self.img_width, 8 * n)
             self.img_black += sum(bin(x).count("1") for x in row)
             return 3 + n, b""
+        if c == "|":   # ESC |U, 4-byte length: raster rows of 96 bytes, a run of zeros packed as 00 and its length - 1
+            n = int.from_bytes(self.take(buf, p + 3, 4), "big")
+            data, i, rows = self.take(buf, p + 7, n), 0, bytearray()
+            while i < n:
+                if data[i] == 0 and i + 2 < n:
+                    rows += bytes(1 + int.from_bytes(data[i + 1:i + 3], "big"))
+                    i += 3
+                else:
+                    rows.append(data[i])
+                    i += 1
+            self.job_lines += len(rows) // 96
+            self.img_width = 768
+            self.img_black += sum(bin(x).count("1") for x in rows)
+            return 7 + n, b""
         if c == "d":
             n = 6 if cx else 8
             out("PRINTAREA %s" % arg(n))
