@@ -14,7 +14,7 @@ namespace VELSATO.RFID
 	/// return the status word negated, and on local checks a small negative code. Crypto must be
 	/// set to the cipher of the key in use before authenticating or using any encrypted path.
 	/// </summary>
-	public class MifareDesfireEV1PCSCReader : BasicPCSCReader
+	public class MifareDesfireEV1PCSCReader : BasicPCSCReader, I_MifareDesfire
 	{
 		/// <summary>
 		/// Application ID of the card-level (PICC) application, as six hex digits.
@@ -1546,6 +1546,31 @@ namespace VELSATO.RFID
             }
 
             return iReturn;
+        }
+
+        /// <summary>
+        /// I_MifareDesfire's forms of the calls above (MifareDesfireEncoding wraps this reader): the key
+        /// settings the TWN4 reader needs are not sent here, fully enciphered comm settings (0x03) read
+        /// with UseDecipher, and a cyclic record file is not supported, as by the TWN4 DESFire reader.
+        /// </summary>
+        int I_MifareDesfire.ChangeKeySettings(byte KeySetting, byte KeySettingExt, byte[] SessionKey)
+        {
+            return ChangeKeySettings(KeySetting, SessionKey);
+        }
+
+        int I_MifareDesfire.ChangeKey(byte KeyNr, byte[] OldKey, byte[] NewKey, byte KeySetting, byte KeySettingExt, MifareDesfireChangeKeyMethod Method, byte[] SessionKey, byte KeyVersion)
+        {
+            return ChangeKey(KeyNr, OldKey, NewKey, Method, SessionKey, KeyVersion);
+        }
+
+        int I_MifareDesfire.ReadFileData(byte FileNumber, UInt32 Offset, UInt32 Length, out byte[] bFileData, byte CommSettings, byte[] Key, byte[] IV)
+        {
+            return ReadFileData(FileNumber, Offset, Length, out bFileData, (CommSettings & 0x03) == 0x03, Key, IV);
+        }
+
+        int I_MifareDesfire.CreateCyclicRecordFile(byte FileNumber, byte ComSettings, UInt16 AccessRights, UInt32 RecordSize, UInt32 MaxRecordsNbr, byte[] IsoFileID)
+        {
+            return -1;
         }
 
         /// <summary>

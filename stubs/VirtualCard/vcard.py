@@ -8,12 +8,15 @@ VELSATO readers send. Card kinds (first argument):
   educard CARDNR16  EduCard customer card (ISO 7816 files: 00 A4 select, 00 B0/B2 read, 00 D0/D6
                 write after mutual authentication 80 8A, 80 F6 card data, 00 84 challenge), plus
                 the terminal card in slot 1 (B0 72 computes the authentication cryptograms).
-  desfire UID   DESFire EV1: 90 5A select application, 90 AA AES authenticate, 90 BD read data.
+  desfire UID   DESFire EV1: 90 5A select application, 90 AA AES authenticate, 90 0A legacy DES
+                authenticate (card level and application 654321: the all-zero key of a new card),
+                90 BD read data.
 The authentication cryptograms are this stand-in's own (SHA-256 over a shared key), not ACOS's.
 Runs until killed; a killed card reads as removed.
 """
 import hashlib, os, socket, struct, sys, threading, time
 from cryptography.hazmat.primitives.ciphers import Cipher, algorithms, modes
+from cryptography.hazmat.decrepit.ciphers.algorithms import TripleDES
 
 OK, SHARED = b'\x90\x00', b'EduCard stand-in terminal key'
 
@@ -171,12 +174,17 @@ class Desfire:
     def __init__(self, uid):
         self.uid = bytes.fromhex(uid)
         self.atr = bytes.fromhex('3B8180018080')
-        self.apps = {0x123456: {1: bytearray(b'VELSATO DESFIRE FILE 0001'.ljust(32, b'\x00'))}}
-        self.app, self.authed, self.state = None, False, None
+        self.apps = {0x123456: {1: bytearray(b'VELSATO DESFIRE FILE 0001'.ljust(32, b'\x00'))},
+                     0x654321: {1: bytearray(b'VELSATO DES FILE 0001'.ljust(32, b'\x00'))}}
+        self.app, self.authed, self.state = 0, False, None
 
     def aes(self, iv, enc):
         c = Cipher(algorithms.AES(self.KEY), modes.CBC(iv))
         return c.encryptor() if enc else c.decryptor()
+
+    def des(self):
+        # legacy mode: the card enciphers (the reader deciphers both ways); key 0 is all-zero
+        return Cipher(TripleDES(bytes(24)), modes.ECB()).encryptor()
 
     def apdu(self, a):
         cla, ins = a[0], a[1]
@@ -202,6 +210,17 @@ class Desfire:
                 return b'\x91\xAE'
             self.authed = True
             return self.aes(data[16:32], True).update(rnda[1:] + rnda[:1]) + b'\x91\x00'
+        if ins == 0x0A and self.app in (0, 0x654321):
+            self.rndb, self.state = os.urandom(8), 'des'
+            return self.des().update(self.rndb) + b'\x91\xAF'
+        if ins == 0xAF and self.state == 'des':
+            self.state, c = None, self.des()
+            rnda = c.update(data[:8])
+            rndb2 = bytes(x ^ y for x, y in zip(c.update(data[8:16]), data[:8]))
+            if rndb2 != self.rndb[1:] + self.rndb[:1]:
+                return b'\x91\xAE'
+            self.authed = True
+            return self.des().update(rnda[1:] + rnda[:1]) + b'\x91\x00'
         if ins == 0xBD:
             f = self.apps.get(self.app, {}).get(data[0])
             if f is None:

@@ -10,7 +10,8 @@ stdin takes "insert" (a card into the front slot), "take" (the ejected card) and
 
   printer_emu.py --model easy|cxone|smart (--tcp 127.0.0.1:50020 | --pty /tmp/link) [--mute]
                  [--reset 127.0.0.1:50021]   (the reset port EPPowerReset talks to)
-                 [--rfid 4711]   (card number the built-in RFID reader answers to ESC § for a card inside)
+                 [--rfid 4711]   (card number the built-in RFID readers read from a card inside: ESC §,
+                                  ESC + (StrongLink), ESC $§ (TWN3/TWN4 Legic), ESC $$U (TWN4 Mifare UID))
 """
 import argparse, functools, os, select, socket, sys, termios, threading, tty
 
@@ -181,6 +182,8 @@ class Printer:
             return 3, b"0000000000"
         if c == "\xa7":   # built-in RFID reader: card number, 10 characters
             return 2, (self.rfid.rjust(10, "0") if self.card in ("printer", "printed") and self.rfid else "0" * 10).encode("ascii")
+        if c == "+":   # StrongLink SL032 reader inside, firmware 305 on: the card number, CR (no card: CR alone)
+            return 2, (self.chip() + "\r").encode("ascii")
         if c == ">":
             arg(2)
             self.boot = True
@@ -201,6 +204,21 @@ class Printer:
             if s == "a":
                 out("ERASE a %s" % arg(12)[1:])
                 return 14, b""
+            if s == "\xa7":   # TWN3/TWN4 reader inside: O selects it, the others answer one field ending in CR
+                t = arg(2)[1]
+                if t == "O":
+                    self.aux_reader = arg(4)[2:]
+                    return 6, b"0\r"
+                nr = self.chip()
+                field = {"T": getattr(self, "aux_reader", "00"), "N": nr.rjust(12, "0")[-12:], "C": nr.rjust(14, "0")[-14:],
+                         "B": "0" * 12, "X": "0" * 6, "H": "00", "K": "0" * 10}.get(t)
+                if field is None:
+                    out("UNKNOWN ESC $\xa7%s" % t)
+                    return 4, b""
+                return 4, (field + "\r").encode("ascii")
+            if s == "$" and arg(2)[1] == "U":   # TWN4 Mifare UID: 'S', its length, the UID right-aligned in 14 characters
+                uid = self.chip()
+                return 4, (("S" + chr(len(uid))) if uid else "N\0").encode("ascii") + uid.rjust(14, "0").encode("ascii") + b"\r"
             out("UNKNOWN ESC $%s" % s)
             return 3, b""
         if c == "%":
@@ -323,6 +341,10 @@ class Printer:
             out("FIRMWARE bytes=%d sum=%d" % (len(self.flash), sum(self.flash.values()) & 0xFFFF))
             return 1, b""
         return 1, b"?"
+
+    def chip(self):
+        """The card number the readers inside read: --rfid while a card is in the printer, else none."""
+        return self.rfid if self.card in ("printer", "printed") else ""
 
     # ---- SMART printer: STX, pack id, standard, 10-byte serial, '!', 5 digits, data, LRC, ETX ----
     def smart(self, buf, p):

@@ -1,13 +1,17 @@
 #!/usr/bin/env python3
 """Stand-in: serial RFID reader emulator (not the product) on a pty that a serial port can open.
 
-  reader_emu.py --family twn4|sl032|twn3 --pty /tmp/link [--card 04A1B2C3]
+  reader_emu.py --family twn4|sl032|twn3|twn3v14|legic --pty /tmp/link [--card 04A1B2C3]
 
 twn4: TWN4 "simple protocol" (hex text lines ending in CR): 0500xx SearchTag answers
 "00" + found + tag type + ID bit count + ID, or "0000" with no card; 0502... SetTagTypes "00".
 sl032: StrongLink SL032 frames (BA len cmd data xor): 01 SelectCard answers BD len 01 00 UID type xor,
 or status 01 (no tag) with no card.
 twn3: TWN3 Legic reader that sends the card number as text + CR every 300 ms while a card lies on it.
+twn3v14: TWN3 Legic reader v1.4 (and TWN4 Legic NFC) text commands ending in CR: T answers "OK", then N and
+B the card number in 12 characters, C the card's last 14 characters; with no card N, B and C stay unanswered.
+legic: Legic reader frames (length byte first): 32 read answers 08 32 00 + the card (hex) in 6 bytes;
+with no card no answer.
 Without --card the reader has no card. Prints READY when the pty is there.
 """
 import argparse, os, sys, threading, time, tty
@@ -21,6 +25,16 @@ def twn4(line, card):
     if line.startswith('0502'):
         return '00'
     return '01'
+
+
+def twn3v14(cmd, card):
+    if cmd == 'T':
+        return 'OK'
+    if card and cmd in ('N', 'B'):
+        return card.rjust(12, '0')[-12:]
+    if card and cmd == 'C':
+        return card[-14:]
+    return None
 
 
 def sl032(frame, card):
@@ -67,10 +81,17 @@ def main():
                 frame, buf = buf[:2 + buf[1]], buf[2 + buf[1]:]
                 os.write(master, sl032(frame, a.card))
             continue
+        if a.family == 'legic':
+            while buf and len(buf) >= 1 + buf[0]:
+                frame, buf = buf[:1 + buf[0]], buf[1 + buf[0]:]
+                if frame[1:2] == b'\x32' and a.card:
+                    os.write(master, bytes([8, 0x32, 0]) + bytes.fromhex(a.card.rjust(12, '0')[-12:]))
+            continue
         while b'\r' in buf:
             line, buf = buf.split(b'\r', 1)
-            answer = twn4(line.decode('ascii', 'replace').strip(), a.card)
-            os.write(master, answer.encode('ascii') + b'\r')
+            answer = (twn3v14 if a.family == 'twn3v14' else twn4)(line.decode('ascii', 'replace').strip(), a.card)
+            if answer is not None:
+                os.write(master, answer.encode('ascii') + b'\r')
 
 if __name__ == '__main__':
     main()

@@ -201,6 +201,33 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void DesfireEncodingAuthenticatesWithItsDefaultDesKeysAndReadsFile()
+        {
+            // a new card's all-zero DES key, which the framework's DES refuses as weak
+            Process card = _Pcsc.InsertCard("desfire", "04112233445566");
+            var enc = new MifareDesfireEncoding(new MifareDesfireEV1PCSCReader()) { Settings = new MifareDesfireEV1ChipReaderData() };
+            try
+            {
+                enc.Open("Virtual PCD 00 00");
+                Assert.True(WaitFor(() => enc.CardNrId == "04112233445566"));
+                byte[] session, data;
+                enc.Crypto = MifareDesfireEV1ChipReaderData.GetAuthMethod(enc.Settings.MasterKeyDef);
+                Assert.Equal(0, enc.SelectApplication(MifareDesfireEncoding.C_MASTERAPPLICATIONID));
+                Assert.Equal(0, enc.AuthenticateDesFire(0, enc.Settings.CardAdministrationMasterKey, out session));
+                enc.Crypto = MifareDesfireEV1ChipReaderData.GetAuthMethod(new DesFireAppData().KeySettings2);
+                Assert.Equal(0, enc.SelectApplication("654321"));
+                Assert.Equal(0, enc.AuthenticateDesFire(0, enc.Settings.StandardKey, out session));
+                Assert.Equal(0, enc.ReadFileData(1, 0, 21, out data, false, enc.Settings.StandardKey, new byte[8]));
+                Assert.Equal("VELSATO DES FILE 0001", System.Text.Encoding.ASCII.GetString(data));
+            }
+            finally
+            {
+                enc.Close();
+                PcscFixture.Remove(card);
+            }
+        }
+
+        [Fact]
         public void IniFileReaderGivesCardNumber()
         {
             IniFileReader reader = new IniFileReader();

@@ -343,6 +343,58 @@ namespace VELSATO.Tests
             }
         }
 
+        /// <summary>One card through the terminal with the given chip reader (card numbers read with 8 digits); the emulator's lines.</summary>
+        private System.Collections.Generic.List<string> ReaderCycle(VELSATO.RFID.ChipReaderTypes type, string emuArgs, string readerMode = "0")
+        {
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.7:50020 " + emuArgs))
+            {
+                var app = new MainApplication(Config("reader" + (int)type, "<ChipReaderType>MIFARE_CLASSIC</ChipReaderType>", "<ChipReaderType>" + Enum.GetName(typeof(VELSATO.RFID.ChipReaderTypes), type) + "</ChipReaderType>",
+                    "<ChipReaderCardNrDigits>-1</ChipReaderCardNrDigits>", "<ChipReaderCardNrDigits>8</ChipReaderCardNrDigits>", "<ReaderMode>0</ReaderMode>", "<ReaderMode>" + readerMode + "</ReaderMode>"));
+                app.Start();
+                try
+                {
+                    Assert.True(WaitFor(() => emu.Lines.Contains("FEED front")));
+                    emu.Send("insert");
+                    Assert.NotNull(emu.WaitFor("CARD ejected", 60000));
+                    return emu.Lines;
+                }
+                finally
+                {
+                    app.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void LegicSerialReadersReadTheCardOnAPty()
+        {
+            // LEGIC (LegicReader: binary frames, 3 bytes of the card), Legic (TWN3 v1.4) and Twn4_Legic (TWN4 Legic NFC, the
+            // v1.4 commands) on LegicConfig's port COM2, which Mono opens in the working directory
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = _Dir;
+            try
+            {
+                foreach (var type in new[] { VELSATO.RFID.ChipReaderTypes.LEGIC, VELSATO.RFID.ChipReaderTypes.Legic, VELSATO.RFID.ChipReaderTypes.Twn4_Legic })
+                    using (new StubProcess("reader-emulator/reader_emu.py", "--family " + (type == VELSATO.RFID.ChipReaderTypes.LEGIC ? "legic" : "twn3v14") + " --card 12345678 --pty " + Path.Combine(_Dir, "COM2")))
+                        Assert.Contains(ReaderCycle(type, ""), l => l.StartsWith("TEXT") && l.EndsWith("'31.03.2028'"));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+        }
+
+        [Fact]
+        public void EasyPrinterTwn3AndTwn4ReadersInsideReadTheCard()
+        {
+            // Twn4_EpsPrinter: the TWN3 inside (reader mode 0x100) reads the Legic number through ESC $§; TWN4: the Mifare UID (ESC $$U)
+            Assert.Contains(ReaderCycle(VELSATO.RFID.ChipReaderTypes.Twn4_EpsPrinter, "--rfid 12345678", "256"), l => l.StartsWith("TEXT") && l.EndsWith("'31.03.2028'"));
+            Assert.Contains(ReaderCycle(VELSATO.RFID.ChipReaderTypes.TWN4, "--rfid 04D5E6F7"), l => l.StartsWith("TEXT") && l.EndsWith("'30.09.2026'"));
+            // no card in the reader: the read fails
+            Assert.DoesNotContain(ReaderCycle(VELSATO.RFID.ChipReaderTypes.TWN4, ""), l => l.StartsWith("TEXT") && l.EndsWith("'30.09.2026'"));
+            Assert.Contains("Fehler beim lesen", Log("reader" + (int)VELSATO.RFID.ChipReaderTypes.TWN4));
+        }
+
         [Fact]
         public void MarsPrinterReadsTheChipThroughItsDriverAndPrintsDateFromDatabase()
         {

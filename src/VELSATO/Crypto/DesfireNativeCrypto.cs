@@ -1,5 +1,8 @@
 using System;
 using System.Security.Cryptography;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Parameters;
 
 namespace VELSATO.Crypto
 {
@@ -84,31 +87,27 @@ namespace VELSATO.Crypto
             Buffer.BlockCopy(IV, 0, prev, 0, 8);
             Output = new byte[Data.Length];
             bool single = Key.Length == 8 || (Key.Length == 16 && SameHalves(Key));
-            SymmetricAlgorithm alg = single ? (SymmetricAlgorithm)DES.Create() : TripleDES.Create();
             byte[] k = Key;
             if (single)
             {
                 k = new byte[8];
                 Buffer.BlockCopy(Key, 0, k, 0, 8);
             }
-            alg.Mode = CipherMode.ECB;
-            alg.Padding = PaddingMode.None;
-            // Weak DES keys (the all-zero default key among them) are refused here by the framework.
-            using (alg)
-            using (ICryptoTransform d = alg.CreateDecryptor(k, new byte[8]))
+            // BouncyCastle's engines take every key, the weak ones (the all-zero default key among them)
+            // too, as a card does; the framework's DES refuses those.
+            IBlockCipher d = single ? (IBlockCipher)new DesEngine() : new DesEdeEngine();
+            d.Init(false, new KeyParameter(k));
+            byte[] block = new byte[8], x = new byte[8];
+            for (int i = 0; i < Data.Length; i += 8)
             {
-                byte[] block = new byte[8], x = new byte[8];
-                for (int i = 0; i < Data.Length; i += 8)
-                {
-                    Buffer.BlockCopy(Data, i, block, 0, 8);
-                    if (Send)
-                        for (int j = 0; j < 8; j++) block[j] ^= prev[j];
-                    d.TransformBlock(block, 0, 8, x, 0);
-                    if (!Send)
-                        for (int j = 0; j < 8; j++) x[j] ^= prev[j];
-                    Buffer.BlockCopy(x, 0, Output, i, 8);
-                    Buffer.BlockCopy(Send ? x : Data, Send ? 0 : i, prev, 0, 8);
-                }
+                Buffer.BlockCopy(Data, i, block, 0, 8);
+                if (Send)
+                    for (int j = 0; j < 8; j++) block[j] ^= prev[j];
+                d.ProcessBlock(block, 0, x, 0);
+                if (!Send)
+                    for (int j = 0; j < 8; j++) x[j] ^= prev[j];
+                Buffer.BlockCopy(x, 0, Output, i, 8);
+                Buffer.BlockCopy(Send ? x : Data, Send ? 0 : i, prev, 0, 8);
             }
             return 0;
         }

@@ -7,7 +7,8 @@ CREATE TABLE IF NOT EXISTS cards (
   Gueltigkeit  VARCHAR(10) NOT NULL,
   validated_at DATETIME NULL
 );
-INSERT IGNORE INTO cards (card_id, Gueltigkeit) VALUES ('04A1B2C3', '31.12.2027'), ('04D5E6F7', '30.09.2026'), ('1201234567893456', '31.07.2027');
+INSERT IGNORE INTO cards (card_id, Gueltigkeit) VALUES ('04A1B2C3', '31.12.2027'), ('04D5E6F7', '30.09.2026'), ('1201234567893456', '31.07.2027'),
+  ('12345678', '31.03.2028'), ('345678', '31.03.2028');
 CREATE USER IF NOT EXISTS 'validation'@'localhost' IDENTIFIED BY 'validation';
 CREATE USER IF NOT EXISTS 'validation'@'127.0.0.1' IDENTIFIED BY 'validation';
 GRANT SELECT, INSERT, UPDATE ON validation.* TO 'validation'@'localhost';

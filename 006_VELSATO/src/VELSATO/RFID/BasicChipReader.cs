@@ -9,6 +9,8 @@ namespace VELSATO.RFID
     /// </summary>
     public abstract class BasicChipReader
     {
+        /// <summary>Mono never raises SerialPort.DataReceived: there the serial readers' wait loops hand a waiting answer to their handler.</summary>
+        protected static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
         protected string _CardNrId;
         protected int _CardIdNrLen;
 

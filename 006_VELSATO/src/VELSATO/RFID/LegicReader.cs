@@ -195,6 +195,7 @@ namespace VELSATO.RFID
                     while (m_bfCommandSend == true)
                     {
                         System.Threading.Thread.Sleep(10);
+                        if (IsMono && m_cSerialPort.BytesToRead > 0) sp_DataReceived(m_cSerialPort, null);
                         z = z + 1;
                         if (z > 1000) // timeout
                         {

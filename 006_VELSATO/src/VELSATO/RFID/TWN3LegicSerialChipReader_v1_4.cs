@@ -217,6 +217,7 @@ namespace VELSATO.RFID
                     while (_CommandState == 1)
                     {
                         System.Threading.Thread.Sleep(TWN3LegicSerialChipReader_v1_4.ReceiveIntervall);
+                        if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                         i++;
 
                         if (_ReceiveTimeout >= 0)
@@ -246,6 +247,7 @@ namespace VELSATO.RFID
                         while (_CommandState == 2)
                         {
                             System.Threading.Thread.Sleep(TWN3LegicSerialChipReader_v1_4.ReceiveIntervall);
+                            if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                             i++;
                             if (_ReceiveTimeout >= 0)
                             {
@@ -318,6 +320,7 @@ namespace VELSATO.RFID
               while (_CommandState == 1)
               {
                 System.Threading.Thread.Sleep(TWN3LegicSerialChipReader_v1_4.ReceiveIntervall);
+                if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                 i++;
 
                 if (_ReceiveTimeout >= 0)
@@ -344,6 +347,7 @@ namespace VELSATO.RFID
                 while (_CommandState == 2)
                 {
                   System.Threading.Thread.Sleep(TWN3LegicSerialChipReader_v1_4.ReceiveIntervall);
+                  if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                   i++;
                   if (_ReceiveTimeout >= 0)
                   {
@@ -415,6 +419,7 @@ namespace VELSATO.RFID
                     while (_CommandState == 1)
                     {
                         System.Threading.Thread.Sleep(TWN3LegicSerialChipReader_v1_4.ReceiveIntervall);
+                        if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                         i++;
 
                         if (_ReceiveTimeout >= 0)
@@ -444,6 +449,7 @@ namespace VELSATO.RFID
                       while (_CommandState == 3)
                       {
                         System.Threading.Thread.Sleep(TWN3LegicSerialChipReader_v1_4.ReceiveIntervall);
+                        if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                         i++;
                         if (_ReceiveTimeout >= 0)
                         {
