@@ -205,11 +205,12 @@ namespace VELSATO.Tests
         {
             // a new card's all-zero DES key, which the framework's DES refuses as weak
             Process card = _Pcsc.InsertCard("desfire", "04112233445566");
-            var enc = new MifareDesfireEncoding(new MifareDesfireEV1PCSCReader()) { Settings = new MifareDesfireEV1ChipReaderData() };
+            MifareDesfireEV1PCSCReader reader = new MifareDesfireEV1PCSCReader();
+            var enc = new MifareDesfireEncoding(reader) { Settings = new MifareDesfireEV1ChipReaderData() };
             try
             {
-                enc.Open("Virtual PCD 00 00");
-                Assert.True(WaitFor(() => enc.CardNrId == "04112233445566"));
+                reader.Open("Virtual PCD 00 00");
+                Assert.True(WaitFor(() => reader.CardType == RfidCardType.DesfireEV1));
                 byte[] session, data;
                 enc.Crypto = MifareDesfireEV1ChipReaderData.GetAuthMethod(enc.Settings.MasterKeyDef);
                 Assert.Equal(0, enc.SelectApplication(MifareDesfireEncoding.C_MASTERAPPLICATIONID));
@@ -222,7 +223,7 @@ namespace VELSATO.Tests
             }
             finally
             {
-                enc.Close();
+                reader.Close();
                 PcscFixture.Remove(card);
             }
         }
