@@ -155,10 +155,7 @@ class Printer:
             return 3, b""
         if c in "QG":
             n = self.take(buf, p + 2, 1)[0]
-            row = self.take(buf, p + 3, n)   # one raster line, a set bit is a black dot
-            self.job_lines += 1
-            self.img_width = max(self.img_width, 8 * n)
-            self.img_black += sum(bin(x).count("1") for x in row)
+            self.raster(self.take(buf, p + 3, n), 1, 8 * n)
             return 3 + n, b""
         if c == "|":   # ESC |U, 4-byte length: raster rows of 96 bytes, a run of zeros packed as 00 and its length - 1
             n = int.from_bytes(self.take(buf, p + 3, 4), "big")
@@ -170,9 +167,7 @@ class Printer:
                 else:
                     rows.append(data[i])
                     i += 1
-            self.job_lines += len(rows) // 96
-            self.img_width = 768
-            self.img_black += sum(bin(x).count("1") for x in rows)
+            self.raster(rows, len(rows) // 96, 768)
             return 7 + n, b""
         if c == "d":
             n = 6 if cx else 8
@@ -198,7 +193,7 @@ class Printer:
             arg(1)
             return 3, b"0000000000"
         if c == "\xa7":   # built-in RFID reader: card number, 10 characters
-            return 2, (self.rfid.rjust(10, "0") if self.card in ("printer", "printed") and self.rfid else "0" * 10).encode("ascii")
+            return 2, self.chip().rjust(10, "0").encode("ascii")
         if c == "+":   # StrongLink SL032 reader inside, firmware 305 on: the card number, CR (no card: CR alone)
             return 2, (self.chip() + "\r").encode("ascii")
         if c == ">":
@@ -361,6 +356,12 @@ class Printer:
             out("FIRMWARE bytes=%d sum=%d" % (len(self.flash), sum(self.flash.values()) & 0xFFFF))
             return 1, b""
         return 1, b"?"
+
+    def raster(self, rows, lines, width):
+        """Counts raster rows into the print job's image: a set bit is a black dot."""
+        self.job_lines += lines
+        self.img_width = max(self.img_width, width)
+        self.img_black += sum(bin(x).count("1") for x in rows)
 
     def chip(self):
         """The card number the readers inside read: --rfid while a card is in the printer, else none."""
