@@ -7,7 +7,11 @@
  * hands back in bits (rows top-down, as libgdiplus keeps them); a DC remembers the bitmap selected into
  * it; BitBlt (SRCCOPY) copies the source DC's pixels into the destination's section, each to its
  * nearest palette colour. A transparent source pixel counts as the light grey (211,211,211) that
- * GetHbitmap lays under transparency on Windows. */
+ * GetHbitmap lays under transparency on Windows.
+ *
+ * For WindriverInterface (002): CreateDC makes a printer DC that keeps the printer's name (the
+ * dralefen-uapi.c stand-in reads it), and ExtEscape(QUERYESCSUPPORT) names escape 9001, the printer
+ * driver's API, as supported. */
 #include <dlfcn.h>
 #include <pthread.h>
 #include <stdint.h>
@@ -34,7 +38,7 @@ typedef struct Section {
     struct Section *next;
 } Section;
 
-typedef struct { void *bitmap; } DC;
+typedef struct { void *bitmap; char device[256]; } DC;   /* dralefen-uapi.c reads device */
 
 static Section *sections;
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
@@ -100,6 +104,19 @@ void *GetDC(void *hwnd) { return &screen; }
 int ReleaseDC(void *hwnd, void *hdc) { return 1; }
 
 void *CreateCompatibleDC(void *hdc) { return calloc(1, sizeof(DC)); }
+
+void *CreateDC(const char *driver, const char *device, const char *output, const void *initData)
+{
+    DC *dc = calloc(1, sizeof(DC));
+    if (device)
+        strncpy(dc->device, device, sizeof dc->device - 1);
+    return dc;
+}
+
+int ExtEscape(void *hdc, int escape, int inSize, const int *in, int outSize, void *out)
+{
+    return hdc && escape == 8 && inSize >= 4 && *in == 9001;   /* QUERYESCSUPPORT, ESC_IS_API_CAPABLE */
+}
 
 int DeleteDC(void *hdc)
 {
