@@ -13,8 +13,13 @@ stdin takes "insert" (a card into the front slot), "take" (the ejected card) and
                  [--reset 127.0.0.1:50021]   (the reset port EPPowerReset talks to)
                  [--rfid 4711]   (card number the built-in RFID readers read from a card inside: ESC §,
                                   ESC + (StrongLink), ESC $§ (TWN3/TWN4 Legic), ESC $$U (TWN4 Mifare UID))
+That card's Mifare memory (reader_emu.py's Card: 64 blocks, transport keys) answers ESC $$A (block, key type 0/1,
+6 key bytes), ESC $$R (block: 'S' and the 16 bytes in hex) and ESC $$W (block, 16 bytes); 'N' first when refused.
 """
 import argparse, functools, os, select, socket, sys, termios, threading, tty
+sys.dont_write_bytecode = True   # no __pycache__ beside the reader emulator
+sys.path.insert(0, os.path.join(os.path.dirname(os.path.abspath(__file__)), "..", "reader-emulator"))
+from reader_emu import Card
 
 STX, ETX, ESC = 0x02, 0x03, 0x1B
 
@@ -42,6 +47,7 @@ class Printer:
         self.flash = {}
         self.addr = 0
         self.tft_bytes = 0
+        self.mifare = Card()
         self.lock = threading.Lock()
 
     # ---- card state ----
@@ -228,6 +234,13 @@ class Printer:
                     out("UNKNOWN ESC $\xa7%s" % t)
                     return 4, b""
                 return 4, (field + "\r").encode("ascii")
+            if s == "$" and arg(2)[1] in "ARW":   # TWN4 Mifare: authenticate, read, write the card inside
+                t, m = arg(2)[1], self.mifare
+                f = self.take(buf, p + 4, {"A": 8, "R": 1, "W": 17}[t])
+                ok = self.chip() and (m.read(f[0]) if t == "R" else m.auth(f[0], f[1], f[2:]) if t == "A" else m.write(f[0], f[1:]))
+                if t == "R":
+                    return 5, b"S" + ok.hex().upper().encode("ascii") if ok else b"N" + b"0" * 32
+                return 4 + len(f), b"S\r" if ok else b"N\r"
             if s == "$" and arg(2)[1] == "U":   # TWN4 Mifare UID: 'S', its length, the UID right-aligned in 14 characters
                 uid = self.chip()
                 return 4, (("S" + chr(len(uid))) if uid else "N\0").encode("ascii") + uid.rjust(14, "0").encode("ascii") + b"\r"

@@ -299,6 +299,30 @@ namespace VELSATO.Tests
             }
         }
         [Fact]
+        public void Twn4LegicNfcSerialReaderSelectsWritesAndReadsASegment()
+        {
+            string link = Path.Combine(Path.GetTempPath(), "twn4legic-" + Guid.NewGuid().ToString("N"));
+            using (new StubProcess("reader-emulator/reader_emu.py", "--family twn3v14 --card 12345678 --pty " + link))
+            {
+                TWN4LegicNfcSerialChipReader reader = new TWN4LegicNfcSerialChipReader();
+                Assert.Equal(0, reader.Open(link + ":9600"));
+                try
+                {
+                    byte[] data = new byte[100], read = null;
+                    new Random(18).NextBytes(data);
+                    // the card's segment 1 with stamp 56 45 4C; another stamp is refused, and an unselected segment is neither read nor written
+                    Assert.Equal(-6, reader.SelectSegment(1, new byte[] { 0x11 }));
+                    Assert.Equal(-6, reader.WriteSegment(0, 100, data));
+                    Assert.Equal(0, reader.SelectSegment(1, new byte[] { 0x56, 0x45 }));
+                    // 100 bytes go in two pieces of at most 60
+                    Assert.Equal(0, reader.WriteSegment(20, 100, data));
+                    Assert.Equal(0, reader.ReadSegment(20, 100, ref read));
+                    Assert.Equal(data, read);
+                }
+                finally { reader.Close(); }
+            }
+        }
+        [Fact]
         public void PrinterBuiltInReaderReadsCardNumber()
         {
             int port = StubProcess.FreePort();

@@ -420,6 +420,32 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void PostQueryMacroAuthenticatesWritesAndReadsTheMifareBlockThroughBothTwn4Readers()
+        {
+            // the macro tries key B A0..A5 (refused: its own "ERROR"), reads the UID, authenticates block 4 with the transport
+            // key A, writes the date from the database into it and prints what it reads back, then the UID
+            const string macro = "MC(SET;\"BAD\";MC(MFA;\"04\";\"B\";\"A0A1A2A3A4A5\"))\r\nMC(SET;\"UID\";MC(MFU))\r\n" +
+                "MC(SET;\"OK\";MC(CAT;MC(MFA;\"04\";\"A\";\"FFFFFFFFFFFF\");MC(MFW;\"04\";MC(THX;MC(FIR;[MACRO_RESULT];\"*\";\"16\")))))\r\n" +
+                "MC(CAT;MC(CAT;[BAD];\" \");MC(CAT;MC(CAT;[OK];MC(SUB;MC(HXT;{0});\"0\";\"10\"));MC(CAT;\" \";[UID])))\r\n";
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(_Dir, "work")).FullName;
+            try
+            {
+                // TWN4 inside the EasyPrinter: ESC $$R answers 'S' and the block in hex
+                File.WriteAllText(Path.Combine(_Dir, "PostDbQuery.mac"), string.Format(macro, "MC(SUB;MC(HXT;MC(MFR;\"04\"));\"1\";\"32\")"));
+                Assert.Contains("TEXT x=30 y=650 font=C landscape=1 rotate=0 'ERROR 30.09.2026 04D5E6F7'", ReaderCycle(VELSATO.RFID.ChipReaderTypes.TWN4, "--rfid 04D5E6F7"));
+                // Twn4_Legic on the serial port COM2
+                File.WriteAllText(Path.Combine(_Dir, "PostDbQuery.mac"), string.Format(macro, "MC(MFR;\"04\")"));
+                using (new StubProcess("reader-emulator/reader_emu.py", "--family twn3v14 --card 12345678 --pty " + Path.Combine(_Dir, "work", "COM2")))
+                    Assert.Contains(ReaderCycle(VELSATO.RFID.ChipReaderTypes.Twn4_Legic, ""), l => l.StartsWith("TEXT") && l.EndsWith("'ERROR 31.03.2028 12345678'"));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+        }
+
+        [Fact]
         public void MarsPrinterReadsTheChipThroughItsDriverAndPrintsDateFromDatabase()
         {
             // the MARS driver stand-in (stubs/native) logs the print job; the chip of its card has the serial number RIC250R_CARD

@@ -86,6 +86,7 @@ namespace VELSATO.RFID
                         while (_CommandState == 1)
                         {
                             Thread.Sleep(10);
+                            if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                             iMilliSecondIntervall++;
                             if (_ReceiveTimeout >= 0L) 
                             {
@@ -128,6 +129,7 @@ namespace VELSATO.RFID
                         while (_CommandState == iLastCommandState)
                         {
                             Thread.Sleep(10);
+                            if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                             iMilliSecondIntervall++;
                             if (_ReceiveTimeout >= 0L)
                             {
@@ -243,6 +245,7 @@ namespace VELSATO.RFID
                     while (_CommandState == 1)
                     {
                         Thread.Sleep(10);
+                        if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                         iMilliSecondIntervall++;
                         if (_ReceiveTimeout >= 0L)
                         {
@@ -269,6 +272,7 @@ namespace VELSATO.RFID
                         while (_CommandState == 2)
                         {
                             Thread.Sleep(10);
+                            if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                             iMilliSecondIntervall++;
                             if (_ReceiveTimeout >= 0L)
                             {
@@ -402,6 +406,7 @@ namespace VELSATO.RFID
                         while (_CommandState == 2)
                         {
                             Thread.Sleep(10);
+                            if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                             iMilliSecondIntervall++;
                             if (_ReceiveTimeout >= 0L)
                             {
@@ -532,6 +537,7 @@ namespace VELSATO.RFID
                         while (_CommandState == 2)
                         {
                             Thread.Sleep(10);
+                            if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                             iMilliSecondIntervall++;
                             if (_ReceiveTimeout >= 0L)
                             {
@@ -634,6 +640,7 @@ namespace VELSATO.RFID
                             while (_CommandState == 2)
                             {
                                 Thread.Sleep(10);
+                                if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                                 iMilliSecondIntervall++;
                                 if (_ReceiveTimeout >= 0L)
                                 {
@@ -740,6 +747,7 @@ namespace VELSATO.RFID
                             while (_CommandState == 2)
                             {
                                 Thread.Sleep(10);
+                                if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                                 iMilliSecondIntervall++;
                                 if (_ReceiveTimeout >= 0L)
                                 {
@@ -839,6 +847,7 @@ namespace VELSATO.RFID
                     while (_CommandState == 1)
                     {
                         Thread.Sleep(10);
+                        if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                         iMilliSecondIntervall++;
                         if (_ReceiveTimeout >= 0L)
                         {
@@ -868,6 +877,7 @@ namespace VELSATO.RFID
                         while (_CommandState == 2)
                         {
                             Thread.Sleep(10);
+                            if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                             iMilliSecondIntervall++;
                             if (_ReceiveTimeout >= 0L)
                             {
@@ -964,6 +974,7 @@ namespace VELSATO.RFID
                     while (_CommandState == 1)
                     {
                         Thread.Sleep(10);
+                        if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                         iMilliSecondIntervall++;
                         if (_ReceiveTimeout >= 0L)
                         {
@@ -991,6 +1002,7 @@ namespace VELSATO.RFID
                         while (_CommandState == 2)
                         {
                             Thread.Sleep(10);
+                            if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                             iMilliSecondIntervall++;
                             if (_ReceiveTimeout >= 0L)
                             { 
@@ -1068,6 +1080,7 @@ namespace VELSATO.RFID
                     while (_CommandState == 1)
                     {
                         Thread.Sleep(10);
+                        if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                         iMilliSecondIntervall++;
                         if (_ReceiveTimeout >= 0L)
                         {
@@ -1108,6 +1121,7 @@ namespace VELSATO.RFID
                             while (_CommandState == 2)
                             {
                                 Thread.Sleep(10);
+                                if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                                 iMilliSecondIntervall++;
                                 if (_ReceiveTimeout >= 0L)
                                 {
@@ -1193,6 +1207,7 @@ namespace VELSATO.RFID
                         while (_CommandState == 2)
                         {
                             Thread.Sleep(10);
+                            if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                             iMilliSecondIntervall++;
                             if (_ReceiveTimeout >= 0L)
                             {
@@ -1274,6 +1289,7 @@ namespace VELSATO.RFID
                         while (_CommandState == 2)
                         {
                             Thread.Sleep(10);
+                            if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                             iMilliSecondIntervall++;
                             if (_ReceiveTimeout >= 0L)
                             {
@@ -1361,6 +1377,7 @@ namespace VELSATO.RFID
                         while (_CommandState == 2)
                         {
                             Thread.Sleep(10);
+                            if (IsMono && _SerialPort.BytesToRead > 0) sp_DataReceived(_SerialPort, null);
                             iMilliSecondIntervall++;
                             if (_ReceiveTimeout >= 0L)
                             {
