@@ -140,6 +140,37 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void FileCryptContainerChangesTheDataOfAFile()
+        {
+            var box = new ANFileCryptContainer();
+            box.AddFile("a.txt", FileType.Unknown, new byte[] { 1 }, "");
+            Assert.True(box.ChangeFileData("a.txt", new byte[] { 2, 3 }));
+            Assert.Equal(new byte[] { 2, 3 }, box.GetFileData("a.txt").Data);
+        }
+
+        [Fact]
+        public void NumberBoxTakesAValueUpToItsMaxValue()
+        {
+            var box = new VELSATO.Controls.EingabeNumberGroupBox { MaxValue = 150 };
+            box.Value = 120;
+            Assert.Equal(120, box.Value);
+        }
+
+        [Fact]
+        public void DesfireFileOfVersionOneIsPackedIn34Bytes()
+        {
+            var file = new VELSATO.RFID.UniDesfire_FileDefinition();
+            file.SetCardVersion(1);
+            byte[] data = file.EncodeFileData();
+            Assert.Equal(34, data.Length);
+            var read = new VELSATO.RFID.UniDesfire_FileDefinition();
+            Assert.Equal(0, read.DecodeFileData(data));
+            Assert.Equal(1, read.GetCardVersion());
+            file.SetCardVersion(2);
+            Assert.Equal(64, file.EncodeFileData().Length);
+        }
+
+        [Fact]
         public void DitherTurnsGreyIntoBlackAndWhite()
         {
             var grey = new Bitmap(16, 16);

@@ -47,14 +47,12 @@ namespace VELSATO.Controls
         {
             set
             {
-                // The value is clamped to MinValue..MaxValue. numValue keeps its own designer
-                // range of -100 to the default maximum 100, and a clamped value outside that range
-                // still makes NumericUpDown throw ArgumentOutOfRangeException.
+                // The value is clamped to MinValue..MaxValue, which numValue takes as its range.
                 numValue.Value = CheckValue(value);
             }
             get
             {
-                // Within numValue's -100..100 range, the decimal always fits Int16.
+                // numValue's range (designer -100..100, then MinValue..MaxValue) lies within Int16.
                 return (Int16)numValue.Value;
             }
         }
@@ -67,12 +65,12 @@ namespace VELSATO.Controls
             {
                 return _MinValue;
             }
-            // Changing a limit does not re-clamp the current value; only later Value sets are
-            // checked.
+            // numValue clamps the current value to a changed limit without the dialog.
             set
             {
                 // save min value
                 _MinValue = value;
+                numValue.Minimum = value;
             }
         }
         
@@ -88,6 +86,7 @@ namespace VELSATO.Controls
             {
                 // save max value
                 _MaxValue = value;
+                numValue.Maximum = value;
             }
         }
 

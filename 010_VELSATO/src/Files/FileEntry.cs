@@ -89,7 +89,6 @@ namespace VELSATO.Files
 		{
 			this._Data = null;
 			GC.Collect();
-			GC.WaitForFullGCComplete();
 			this._Data = new byte[data.Length];
 			Buffer.BlockCopy(data, 0, this._Data, 0, data.Length);
 		}

@@ -726,7 +726,7 @@ namespace VELSATO.RFID
 			int ReturnedCardVersionNumber = -1;
 			try
 			{
-				ReturnedCardVersionNumber = Convert.ToInt32(StringUtils.ByteArrayToHexString(_CardVersion));
+				ReturnedCardVersionNumber = Convert.ToInt32(System.Text.ASCIIEncoding.ASCII.GetString(_CardVersion));
 			}
 			catch
 			{
