@@ -120,8 +120,8 @@ namespace VELSATO.Tests
             pd.Printer.AddText("Terminal 7", 20, 260, false, true, PrinterFonts.Large, false);
             pd.Printer.AddBitmap(2, 100, Logo(), 10, 40, Imaging.Ditheringalgorithm.NODITHERING);
             Assert.Equal(0, pd.PrintCard());
-            // the image's black dots: a 40 x 20 block on white (the CXone converts it without GDI)
-            Assert.EndsWith(pd.Printer is CXoneComm ? "" : " black=800", emu.WaitFor("PRINT raster_lines="));
+            // the image's black dots: a 40 x 20 block on white
+            Assert.EndsWith(" black=800", emu.WaitFor("PRINT raster_lines="));
             Assert.NotNull(emu.WaitFor("TEXT x=20 y=260 font=E landscape=0 rotate=1 'Terminal 7'"));
             Assert.NotNull(emu.WaitFor("TEXT x=10 y=200 font=C landscape=0 rotate=0 'Valid until 12/2026'"));
             Assert.NotNull(emu.WaitFor("CARD printed"));

@@ -7,12 +7,14 @@ namespace VELSATO.Imaging
 {
     /// <summary>
     /// Reads the pixel array of a bitmap as a BMP file holds it: rows bottom-up, each padded to
-    /// 4 bytes.
+    /// 4 bytes. A bitmap that is not 1 bpp is reduced to it first (libgdiplus clones to 1 bpp as 32 bpp).
     /// </summary>
     public static class BitmapReader
     {
         public static void ReadBmp2ByteArray(Bitmap Bmp, ref byte[] Pixels, ref int Width, ref int Height, ref int RowLength)
         {
+            if (Bmp.PixelFormat != PixelFormat.Format1bppIndexed)
+                Bmp = ImageConversion.CopyToBpp(Bmp, 1);
             byte[] file;
             using (MemoryStream ms = new MemoryStream())
             {

@@ -22,14 +22,19 @@ namespace VELSATO.Imaging
         }
 
         /// <summary>
-        /// Copies the bitmap into one of 1 bit per pixel (black below half brightness); other depths keep the 32 bit copy.
+        /// Copies the bitmap into one of 1 bit per pixel (black below half brightness, transparent is white); other depths keep the 32 bit copy.
         /// </summary>
         public static Bitmap CopyToBpp(Bitmap bitmap, int bpp)
         {
-            Bitmap source = bitmap.Clone(new Rectangle(0, 0, bitmap.Width, bitmap.Height), PixelFormat.Format32bppArgb);
+            Rectangle all = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
             if (bpp != 1)
-                return source;
+                return bitmap.Clone(all, PixelFormat.Format32bppArgb);
 
+            // LockBits shows the alpha that libgdiplus keeps in a 24 bit bitmap (Clone and GetPixel hide it)
+            BitmapData source = bitmap.LockBits(all, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            byte[] argb = new byte[source.Stride * source.Height];
+            Marshal.Copy(source.Scan0, argb, 0, argb.Length);
+            bitmap.UnlockBits(source);
             Bitmap result = new Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format1bppIndexed);
             BitmapData data = result.LockBits(new Rectangle(0, 0, result.Width, result.Height), ImageLockMode.WriteOnly, PixelFormat.Format1bppIndexed);
             byte[] bits = new byte[data.Stride * data.Height];
@@ -37,14 +42,14 @@ namespace VELSATO.Imaging
             {
                 for (int x = 0; x < result.Width; x++)
                 {
-                    Color c = source.GetPixel(x, y);
-                    if (Dither.GrauBerechnen(c.R, c.G, c.B) >= 128)
+                    int p = y * source.Stride + 4 * x;    // blue, green, red, alpha
+                    // a transparent pixel is white, as the light grey that GetHbitmap lays under it on Windows
+                    if (argb[p + 3] < 128 || Dither.GrauBerechnen(argb[p + 2], argb[p + 1], argb[p]) >= 128)
                         bits[y * data.Stride + x / 8] |= (byte)(0x80 >> (x % 8));
                 }
             }
             Marshal.Copy(bits, 0, data.Scan0, bits.Length);
             result.UnlockBits(data);
-            source.Dispose();
             return result;
         }
     }
