@@ -12,7 +12,7 @@ namespace EduCardLibrary{
 
             CustomerCard Kk = new CustomerCard();
             try {
-                Kk.Activate(0);
+                Kk.Activate(ReaderNumber);
                 Kk.VerfyPin(Pin, PinNummer);
             }
             finally {
@@ -37,7 +37,7 @@ namespace EduCardLibrary{
             
             CustomerCard Kk = new CustomerCard();
             try {
-                Kk.Activate(0);
+                Kk.Activate(ReaderNumber);
                 Kk.VerfyChangePin(OldPin, NewPin, PinNummer);
             }
             finally {

@@ -68,10 +68,11 @@ namespace EduCardLibrary
 
                     string[] cards = t.Split(delimiterChars);
 
+                    if (Array.IndexOf(cards, License) >= 0) return 1;
                 }
             }
 
-            return -1;
+            return 0;
         }
    }
 }

@@ -7,8 +7,12 @@ VELSATO readers send. Card kinds (first argument):
                 FF 86 authenticate, FF B0 read, FF D6 update; sector keys FFFFFFFFFFFF (A and B).
   educard CARDNR16  EduCard customer card with the card number CARDNR16 (16 hex digits: EF 0001
                 and the ATR; ISO 7816 files: 00 A4 select, 00 B0/B2 read, 00 D0/D6 write after
-                mutual authentication 80 8A, 80 F6 card data, 00 84 challenge), plus
-                the terminal card in slot 1 (B0 72 computes the authentication cryptograms).
+                mutual authentication 80 8A, 80 F6 card data, 00 84 challenge; 00 20 verify and
+                80 24 change PIN: PINs 1234 in DF81 and DFA2 (key ids 0D, 1D), 63 Cx for a wrong
+                one; DFA2's EF 0001 is read after PIN 0D, written after PIN 1D; 80 76 locks (P2 FF)
+                or unlocks (P2 00) an EF after 80 8A, a locked EF answers SELECT with 62 84), plus
+                the terminal card in slot 1 (B0 72 computes the authentication cryptograms, 80 F6
+                its card data).
   desfire UID   DESFire EV1: 90 5A select application, 90 AA AES authenticate, 90 0A legacy DES
                 authenticate (card level and application 654321: the all-zero key of a new card),
                 90 BD read data.
@@ -79,19 +83,20 @@ class FileCard:
         self.atr, self.mf = atr, mf
         self.df, self.ef = mf, None
         self.authed, self.challenge = False, bytes(8)
+        self.pin, self.locked = None, set()  # PIN key id verified since the DF was selected; id()s of locked EFs
 
     def select(self, fid):
         if fid == 0x3F00:
-            self.df, self.ef = self.mf, None
+            self.df, self.ef, self.pin = self.mf, None, None
             return OK
         for df in (self.df, self.mf):
             node = df.get(fid)
             if isinstance(node, dict):
-                self.df, self.ef = node, None
+                self.df, self.ef, self.pin = node, None, None
                 return OK
             if node is not None:
                 self.df, self.ef = df, node
-                return OK
+                return b'\x62\x84' if id(node) in self.locked else OK
         return b'\x6A\x82'
 
     def apdu(self, a):
@@ -104,6 +109,8 @@ class FileCard:
         if ins == 0xB0:
             if not isinstance(self.ef, bytearray):
                 return b'\x69\x86'
+            if self.df.get('read', self.pin) != self.pin:
+                return b'\x69\x82'
             if off + lc > len(self.ef):
                 return bytes(self.ef[off:]) + b'\x62\x82'
             return bytes(self.ef[off:off + lc]) + OK
@@ -112,7 +119,7 @@ class FileCard:
                 return b'\x6A\x83'
             return bytes(self.ef[p1 - 1][:lc]) + OK
         if ins in (0xD0, 0xD6):
-            if not self.authed:
+            if not self.authed and self.df.get('write', -1) != self.pin:
                 return b'\x69\x82'
             if not isinstance(self.ef, bytearray) or off + lc > len(self.ef):
                 return b'\x67\x00'
@@ -137,11 +144,15 @@ class Customer(FileCard):
         self.number = bytes.fromhex(number)
         self.carddata = bytes.fromhex('0102030405060708')
         atr = quick_atr(self.number + b'\x00\x00\x00\x00')
-        df80 = {0x0001: bytearray(b'\x00' * 11 + number.encode('ascii').ljust(16) + bytes(0xE5 - 27))}
-        df81 = {0x0002: bytearray(b'\x00\x00\x20' + b'4010123' + bytes(30))}
+        df80 = {0x0001: bytearray(b'\x00' * 11 + number.encode('ascii').ljust(16) + bytes(0xE5 - 27)),
+                0x0002: bytearray(34)}
+        pins = lambda: {0x0D: [bytes.fromhex('1234000000000000'), 3], 0x1D: [bytes.fromhex('1234000000000000'), 3]}
+        df81 = {0x0002: bytearray(b'\x00\x00\x20' + b'4010123' + bytes(30)), 'pins': pins()}
+        dfa2 = {0x0001: bytearray(b'SCHUELERDATEN'.ljust(32, b'\x00')), 'pins': pins(), 'read': 0x0D, 'write': 0x1D}
         df82 = {i: [bytearray(b'\x00\x01\xF4') if i == 1 else bytearray(3)] for i in range(1, 7)}
         df01 = {0x0101: bytearray(bytes(3) + bytes.fromhex('00075BCD15') + bytes(25))}
-        FileCard.__init__(self, atr, {0xDF80: df80, 0xDF81: df81, 0xDF82: df82, 0xDF01: df01})
+        FileCard.__init__(self, atr, {0xDF80: df80, 0xDF81: df81, 0xDF82: df82, 0xDF01: df01,
+                                       0xDFA2: dfa2})
 
     def own(self, ins, p2, data):
         if ins == 0xF6:
@@ -150,6 +161,23 @@ class Customer(FileCard):
             resp, crypt = cryptograms(self.number, self.carddata, self.challenge)
             self.authed = data[:24] == crypt
             return resp + OK if self.authed else b'\x69\x88'
+        if ins in (0x20, 0x24):  # verify (PIN), change PIN (old, new); P2 the PIN's key id
+            pin = self.df.get('pins', {}).get(p2)
+            if pin is None:
+                return b'\x6A\x88'
+            if pin[1] == 0 or data[:8] != pin[0]:
+                pin[1] = max(pin[1] - 1, 0)
+                return bytes([0x63, 0xC0 | pin[1]])
+            pin[1], self.pin = 3, p2
+            if ins == 0x24:
+                pin[0] = data[8:16]
+            return OK
+        if ins == 0x76:  # lock (P2 FF) / unlock (P2 00) the EF named in the data
+            node = self.df.get((data[0] << 8) | data[1])
+            if not self.authed or not isinstance(node, bytearray):
+                return b'\x69\x82'
+            (self.locked.add if p2 == 0xFF else self.locked.discard)(id(node))
+            return OK
         return b'\x6D\x00'
 
 
@@ -165,6 +193,8 @@ class Terminal(FileCard):
         if ins == 0x72:
             r, c = cryptograms(data[0:8], data[8:16], data[16:24])
             return r + c + OK
+        if ins == 0xF6:
+            return bytes.fromhex('1112131415161718') + OK
         return b'\x6D\x00'
 
 

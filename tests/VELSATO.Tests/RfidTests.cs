@@ -140,20 +140,35 @@ namespace VELSATO.Tests
             }
         }
 
+        /// <summary>
+        /// Runs body while the virtual EduCard (slot 0) and its terminal card (slot 1) are in and the
+        /// CardWatcher has seen both. Its thread runs on for the later tests, as in the program (a new
+        /// CardWatcher starts it only when none runs).
+        /// </summary>
+        private void WithEduCard(Action body)
+        {
+            int inserted = 0;
+            EduCardLibrary.CardWatcher.CardInsertedHandler h = (r, type, msg) => { if (type == 'E' || type == 'T') inserted++; };
+            EduCardLibrary.CardWatcher.CardInserted += h;
+            Process card = _Pcsc.InsertCard("educard", "9010123456789012");
+            try
+            {
+                new EduCardLibrary.CardWatcher();
+                Assert.True(WaitFor(() => inserted > 1));
+                body();
+            }
+            finally
+            {
+                EduCardLibrary.CardWatcher.CardInserted -= h;
+                PcscFixture.Remove(card);
+            }
+        }
+
         [Fact]
         public void EduCardLibraryReadsInfoPointsAndWritesValidity()
         {
-            Process card = _Pcsc.InsertCard("educard", "9010123456789012");
-            EduCardLibrary.CardWatcher watcher = null;
-            try
+            WithEduCard(() =>
             {
-                int inserted = 0;
-                EduCardLibrary.CardWatcher.CardInsertedHandler h = (r, type, msg) => { if (type == 'E') inserted++; };
-                EduCardLibrary.CardWatcher.CardInserted += h;
-                watcher = new EduCardLibrary.CardWatcher();
-                Assert.True(WaitFor(() => inserted > 0));
-                EduCardLibrary.CardWatcher.CardInserted -= h;
-
                 EduCardLibrary.Info info = new EduCardLibrary.Info(0);
                 Assert.Equal("9010", info.PanID);
                 Assert.Equal(0x20, info.Auflage);
@@ -165,13 +180,74 @@ namespace VELSATO.Tests
                 back.Reader();
                 Assert.Equal("20260901", back.GueltigAb);
                 Assert.Equal(new DateTime(2027, 7, 31), back.GueltigBisDatum);
-            }
-            finally
-            {
-                if (watcher != null) watcher.StopWatching();
-                PcscFixture.Remove(card);
-            }
+            });
         }
+
+        [Fact]
+        public void EduCardPinIsVerifiedAndChanged()
+        {
+            WithEduCard(() =>
+            {
+                new EduCardLibrary.VerifyPin(0, "1234", 1);
+                Assert.Equal(0x63C2, Assert.Throws<EduCardLibrary.AcosErrorException>(() => new EduCardLibrary.VerifyPin(0, "9999", 1)).SW1SW2);
+                new EduCardLibrary.VerifyChangePin(0, "1234", "4321", 3);
+                new EduCardLibrary.VerifyPin(0, "4321", 3);
+                Assert.Throws<EduCardLibrary.AcosErrorException>(() => new EduCardLibrary.VerifyPin(0, "1234", 3));
+                // the reader number handed in is used: reader 1 holds the terminal card, which has no PIN DF
+                Assert.Throws<EduCardLibrary.AcosErrorException>(() => new EduCardLibrary.VerifyPin(1, "1234", 1));
+            });
+        }
+
+        [Fact]
+        public void EduCardLockFileRefusesLockedValidityUntilUnlocked()
+        {
+            WithEduCard(() =>
+            {
+                byte[] data = new byte[34];
+                int len;
+                EduCardLibrary.EF_ANY_FILE files = new EduCardLibrary.EF_ANY_FILE(0);
+                EduCardLibrary.LockFile lockFile = new EduCardLibrary.LockFile();
+                lockFile.LockEfGuelt();
+                Assert.Equal(0x6284, Assert.Throws<EduCardLibrary.AcosErrorException>(() => files.ReadAnyFile(0x3F00, 0xDF80, 0x0002, data, out len, 34, 0)).SW1SW2);
+                lockFile.UnLockEfGuelt();
+                files.ReadAnyFile(0x3F00, 0xDF80, 0x0002, data, out len, 34, 0);
+            });
+        }
+
+        [Fact]
+        public void EduCardAnyFileIsReadWithPin()
+        {
+            WithEduCard(() =>
+            {
+                byte[] data = new byte[13];
+                int len;
+                new EduCardLibrary.EF_ANY_FILE(0).ReadAnyFileWithPin(0x3F00, 0xDFA2, 0x0001, 0x0D, "1234", data, out len, 13, 0);
+                Assert.Equal("SCHUELERDATEN", System.Text.Encoding.ASCII.GetString(data));
+            });
+        }
+
+        [Fact]
+        public void EduCardTerminalCardNotInLicenseIsRefused()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "velsato-license"), cwd = Environment.CurrentDirectory;
+            Directory.CreateDirectory(dir);
+            File.Delete(Path.Combine(dir, "License.xml"));
+            WithEduCard(() =>
+            {
+                try
+                {
+                    Environment.CurrentDirectory = dir;
+                    Assert.False(new EduCardLibrary.VerifyTkValid().VerifyTk());
+                    File.WriteAllText("License.xml", "<Settings><Setting Name=\"Schulkennzahlen\"><Value>4010123, AAAAAAAAAAAAAAAAAAAAAA==</Value></Setting></Settings>");
+                    Assert.False(new EduCardLibrary.VerifyTkValid().VerifyTk());
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = cwd;
+                }
+            });
+        }
+
         [Fact]
         public void DesfireEv1PcscAuthenticatesAndReadsFile()
         {
