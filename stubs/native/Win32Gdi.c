@@ -38,7 +38,7 @@ typedef struct Section {
     struct Section *next;
 } Section;
 
-typedef struct { void *bitmap; char device[256]; } DC;   /* dralefen-uapi.c reads device */
+#include "gdi_dc.h"   /* dralefen-uapi.c reads device */
 
 static Section *sections;
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;

@@ -12,7 +12,7 @@
 #include <sys/socket.h>
 #include <unistd.h>
 
-typedef struct { void *bitmap; char device[256]; } DC;   /* as Win32Gdi.c keeps it */
+#include "gdi_dc.h"
 
 int EnableCommunications(DC *hdc, intptr_t *session)
 {
