@@ -839,6 +839,7 @@ namespace VelleRix
         {
             try
             {
+                if (cmbComNr.SelectedIndex < 0) return;
                 string szOldPortName = (_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.PortName;
                 (_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.PortName = cmbComNr.Items[cmbComNr.SelectedIndex].ToString();
 
@@ -1061,7 +1062,7 @@ namespace VelleRix
         private void cmbComNr_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Switches the input between the IP address box and the baud rate list.
-            if (this.cmbComNr.SelectedItem.ToString() == "TCP/IP")
+            if ((this.cmbComNr.SelectedItem as string) == "TCP/IP")
             {
                 this.lblPortConfig.Text = "IP-Adresse:";
                 this.ipPrinter.Visible = true;
