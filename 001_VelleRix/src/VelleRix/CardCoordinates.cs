@@ -102,6 +102,7 @@ namespace VelleRix
 		{	
 			pEraseArea.Visible = true;
 			yStart -= 100;	//y coordinates start at 100 therfore we have to correct manually
+			yEnd -= 100;
 
 			if (Landscape) 
 			{
@@ -112,7 +113,7 @@ namespace VelleRix
 					// dividing first would give 0.
 					pEraseArea.Left = yStart * pan.Width / 990;
 					pEraseArea.Width = (yEnd - yStart) * pan.Width / 990;
-					pEraseArea.Top = (48 - xEnd) * cardBox.Height / 48; 
+					pEraseArea.Top = (48 - xEnd) * pan.Height / 48; 
 					pEraseArea.Height = (xEnd - xStart) * pan.Height / 48;
 				} 
 				else
@@ -131,7 +132,7 @@ namespace VelleRix
 				{
 					pEraseArea.Left = yStart * pan.Width / 990; 
 					pEraseArea.Width = (yEnd - yStart) * pan.Width / 990; 
-					pEraseArea.Top = (48 - xEnd) * cardBox.Height / 48; 
+					pEraseArea.Top = (48 - xEnd) * pan.Height / 48; 
 					pEraseArea.Height = (xEnd - xStart) * pan.Height / 48;
 				} 
 				else
@@ -325,8 +326,9 @@ namespace VelleRix
 		public void ShowEraseAreaEasyPrinter(int xStart, int xEnd, int yStart, int yEnd, bool Rotate, bool Landscape)
 		{	
 			pEraseArea.Visible = true;
-			// Every position below uses the shifted yStart.
+			// Every position below uses the shifted yStart and yEnd.
 			yStart -= 120;	//y coordinates start at 120 therfore we have to correct manually (120 instead of 100!)
+			yEnd -= 120;
 
 			if (Landscape) 
 			{
@@ -334,7 +336,7 @@ namespace VelleRix
 				{
 					pEraseArea.Left = yStart * pan.Width / 1150;
 					pEraseArea.Width = (yEnd - yStart) * pan.Width / 1150;	
-					pEraseArea.Top = (86 - xEnd) * cardBox.Height / 86; 
+					pEraseArea.Top = (86 - xEnd) * pan.Height / 86; 
 					pEraseArea.Height = (xEnd - xStart) * pan.Height / 86;	
 				} 
 				else
@@ -351,7 +353,7 @@ namespace VelleRix
 				{
 					pEraseArea.Left = yStart * pan.Width / 1150; 
 					pEraseArea.Width = (yEnd - yStart) * pan.Width / 1150; 
-					pEraseArea.Top = (86 - xEnd) * cardBox.Height / 86; 
+					pEraseArea.Top = (86 - xEnd) * pan.Height / 86; 
 					pEraseArea.Height = (xEnd - xStart) * pan.Height / 86;	
 				} 
 				else
@@ -471,6 +473,7 @@ namespace VelleRix
 		{	
 			pEraseArea.Visible = true;
 			yStart -= 100;	//y coordinates start at 100 therfore we have to correct manually
+			yEnd -= 100;
 
 			if (Landscape) 
 			{
@@ -478,7 +481,7 @@ namespace VelleRix
 				{
 					pEraseArea.Left = yStart * pan.Width / 999;
 					pEraseArea.Width = (yEnd - yStart) * pan.Width / 999;
-					pEraseArea.Top = (48 - xEnd) * cardBox.Height / 48; 
+					pEraseArea.Top = (48 - xEnd) * pan.Height / 48; 
 					pEraseArea.Height = (xEnd - xStart) * pan.Height / 48;
 				} 
 				else
@@ -495,7 +498,7 @@ namespace VelleRix
 				{
 					pEraseArea.Left = yStart * pan.Width / 999; 
 					pEraseArea.Width = (yEnd - yStart) * pan.Width / 999; 
-					pEraseArea.Top = (48 - xEnd) * cardBox.Height / 48; 
+					pEraseArea.Top = (48 - xEnd) * pan.Height / 48; 
 					pEraseArea.Height = (xEnd - xStart) * pan.Height / 48;
 				} 
 				else
