@@ -388,8 +388,8 @@ namespace VelleRix
                 panTextFragment.Visible = true;
                 panImageFragment.Visible = false;
                 btnDelete.Enabled = false;
-                numXPos.Value = (decimal)((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.ValidityText.XPos;
-                numYPos.Value = (decimal)((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.ValidityText.YPos;
+                ProtectMinMaxNumBoxValue(((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.ValidityText.XPos, numXPos);
+                ProtectMinMaxNumBoxValue(((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.ValidityText.YPos, numYPos);
                 chkLandscape.Checked = ((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.ValidityText.Landscape;
                 chkRotate180Degrees.Checked = ((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.ValidityText.Rotate180Degrees;
                 chkTextFromDatabase.Checked = ((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.ValidityText.SourceDB;
@@ -402,8 +402,8 @@ namespace VelleRix
                 panTextFragment.Visible = true;
                 panImageFragment.Visible = false;
                 btnDelete.Enabled = false;
-                numXPos.Value = (decimal)((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.InvalidText.XPos;
-                numYPos.Value = (decimal)((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.InvalidText.YPos;
+                ProtectMinMaxNumBoxValue(((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.InvalidText.XPos, numXPos);
+                ProtectMinMaxNumBoxValue(((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.InvalidText.YPos, numYPos);
                 chkLandscape.Checked = ((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.InvalidText.Landscape;
                 chkRotate180Degrees.Checked = ((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.InvalidText.Rotate180Degrees;
                 chkTextFromDatabase.Checked = ((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.InvalidText.SourceDB;
@@ -502,22 +502,21 @@ namespace VelleRix
 
         private void SaveBaudrateAndComNr()
         {
-            // An empty port selection (Items[-1] throws) or a null stored PortName ends in the
-            // catch below. That resets the port to COM1 at 57600.
+            // An empty port selection (Items[-1] throws) ends in the catch below. That resets the
+            // port to COM1 at 57600.
             try
             {
-                // The kind of PortConfig written follows the port name held before this call, not
-                // the one just selected. A COM name stores the baud rate and a TCP/IP name stores
-                // the address. Any other name, such as USB or PATH, leaves PortConfig unchanged.
-                string strOldPortName = ((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.PortName;
+                // The kind of PortConfig written follows the port name just selected. A COM name
+                // stores the baud rate and a TCP/IP name stores the address. Any other name, such
+                // as USB or PATH, leaves PortConfig unchanged.
                 // Name (also COM-Port etc.)
                 ((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.PortName = cmbComNr.Items[cmbComNr.SelectedIndex].ToString();
                 // Konfiguration (also Baudrate etc.)
-                if (strOldPortName.Contains("COM"))
+                if (cmbComNr.Items[cmbComNr.SelectedIndex].ToString().Contains("COM"))
                 {
                     ((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.PortConfig = cmbBaudrate.Items[cmbBaudrate.SelectedIndex].ToString();
                 }
-                else if (strOldPortName.Contains(strTCP_IP))
+                else if (cmbComNr.Items[cmbComNr.SelectedIndex].ToString().Contains(strTCP_IP))
                 {
                     ((VELSATO.Files.VELSATO_GlobalConfig)_AusweisConfigTmp).EasyConfig.PortConfig = ipPrinter.Text;
                 }
