@@ -356,6 +356,7 @@ namespace VelleRix
                             break;
                     }
                 }
+                reader.Close();
                 // Runs only after the whole file is read, so every group is complete before it is
                 // written.
                 ListsToGlobalConfigXml(ref NewConfig);
