@@ -112,7 +112,7 @@ namespace VelleRix
             ProtectMinMaxNumBoxValue((uint)(_AusweisConfigTmp as VELSATO_GlobalConfig).SmartConfig.DD_Settings.DD_Val4_Max, numSmartDD4Max);
             ProtectMinMaxNumBoxValue((uint)(_AusweisConfigTmp as VELSATO_GlobalConfig).SmartConfig.DD_Settings.DD_Val5_Min, numSmartDD5Min);
             ProtectMinMaxNumBoxValue((uint)(_AusweisConfigTmp as VELSATO_GlobalConfig).SmartConfig.DD_Settings.DD_Val5_Max, numSmartDD5Max);
-            numSmartChipreaderPosition.Value = (_AusweisConfigTmp as VELSATO_GlobalConfig).SmartConfig.ChipReaderPos;
+            numSmartChipreaderPosition.Value = Math.Min(numSmartChipreaderPosition.Maximum, Math.Max(numSmartChipreaderPosition.Minimum, (decimal)(_AusweisConfigTmp as VELSATO_GlobalConfig).SmartConfig.ChipReaderPos));
 
             SetBaudrateToComboBox(cmbSmartBaudrate, (_AusweisConfigTmp as VELSATO_GlobalConfig).SmartConfig.Baudrate);
             SetComPortNrToComboBox(cmbSmartComNr, (_AusweisConfigTmp as VELSATO_GlobalConfig).SmartConfig.PortNr);
