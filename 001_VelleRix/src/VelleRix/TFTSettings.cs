@@ -517,6 +517,8 @@ namespace VelleRix
             catch (Exception ex)
             {
                 Trace.WriteLine("ANCONF EXCEPTION - IP-Logg: " + ex.Message);
+                com = null;
+                MessageBox.Show("ANCONF Error Firmware (Wrong version or printer not detected!): " + error.ToString());
             }
 
             return com;
