@@ -436,6 +436,11 @@ namespace VELSATO
         /// <returns>Value of the byte</returns>
         public override string GetValueString()
         {
+            if (!(_Value is byte))
+            {
+                return ("");
+            }
+
             return (((byte)_Value).ToString());
         }
 
