@@ -442,7 +442,7 @@ namespace VELSATO.Database
 
             foreach(BasicTypeEntry cEntry in _Result)
             {
-                xElement = new XElement(cEntry.Name);
+                xElement = new XElement(System.Xml.XmlConvert.EncodeLocalName(cEntry.Name));
                 xElement.SetAttributeValue("Type", cEntry.GetXMLTypeString());
                 xElements.Add(xElement);
             }
@@ -469,7 +469,7 @@ namespace VELSATO.Database
 
             foreach (BasicTypeEntry cEntry in _Result)
             {
-                xElement = new XElement(cEntry.Name);
+                xElement = new XElement(System.Xml.XmlConvert.EncodeLocalName(cEntry.Name));
                 xElement.SetAttributeValue("Type", cEntry.GetXMLTypeString());
                 xElement.SetValue(cEntry.GetValueString());
                 xElements.Add(xElement);
