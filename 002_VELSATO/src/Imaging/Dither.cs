@@ -258,7 +258,7 @@ namespace VELSATO.Imaging
                 DitheringArray[Zeile + 1, Spalte - 2] += Faktor * 3;
                 DitheringArray[Zeile + 2, Spalte - 2] += Faktor * 1;
                 DitheringArray[Zeile + 1, Spalte - 1] += Faktor * 5;
-                DitheringArray[Zeile + 2, Spalte - 1] += Faktor * 8;
+                DitheringArray[Zeile + 2, Spalte - 1] += Faktor * 3;
                 DitheringArray[Zeile + 1, Spalte] += Faktor * 7;
                 DitheringArray[Zeile + 2, Spalte] += Faktor * 5;
                 DitheringArray[Zeile, Spalte + 1] += Faktor * 7;
