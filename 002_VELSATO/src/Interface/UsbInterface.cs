@@ -102,7 +102,7 @@ namespace VELSATO.Interface
                 {
                     _hPrinter = Open(_portName.Replace("USB:","")); // usb:xxxxxx -> xxxxxx
                     // Port is OPEN
-                    if ((int)_hPrinter != INVALID_HANDLE)
+                    if (_hPrinter != new IntPtr(INVALID_HANDLE))
                     {
                         _IsOpen = true;
 
@@ -427,8 +427,8 @@ namespace VELSATO.Interface
                 ReceivedData = null;
                 // garbage collection
                 System.GC.Collect();
+                _WaitBusy = false;
             }
-            _WaitBusy = false;
             return iRetVal;
         }
         #endregion ReceivePart
