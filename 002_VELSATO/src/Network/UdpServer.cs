@@ -52,8 +52,8 @@ namespace VELSATO.Network
 
     public void ClosePort()
     {
-      _uc.Close();
       _IsOpen = false;
+      _uc.Close();
     }
 
     private void ReceiveCallback(IAsyncResult result)
@@ -62,7 +62,21 @@ namespace VELSATO.Network
         return;
 
       byte[] actbuff = (byte[])result.AsyncState;
-      int iReceived = _uc.EndReceive(result);
+      int iReceived;
+      try
+      {
+        iReceived = _uc.EndReceive(result);
+      }
+      catch (ObjectDisposedException)
+      {
+        return;
+      }
+      catch (SocketException)
+      {
+        if (_IsOpen)
+          _uc.BeginReceive(actbuff, 0, actbuff.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), actbuff);
+        return;
+      }
       byte[] nxtbuff = new byte[1024]; 
 
       _uc.BeginReceive(nxtbuff, 0, nxtbuff.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), nxtbuff);
