@@ -228,6 +228,7 @@ namespace VELSATO.Printer
 
             // no address
             _ActualAddress = 0xFFFFFFFF;
+            _InternalStep = 0;
 
             // start at the line in HEX DAta
             _ActualHexFileLine = 0;
@@ -869,7 +870,8 @@ namespace VELSATO.Printer
         /// <summary>
         /// Sends at most one frame per call and returns, so each frame waits for its CR through
         /// StateHandler. Non-data records are skipped inside the loop without sending. Returns 1
-        /// for more to come, 0 at end of file and -50 for an unknown record type.
+        /// for more to come, 0 at end of file, -50 for an unknown record type and the send error of
+        /// a line that could not be sent.
         /// </summary>
         int SendDataBytesUC3()
 		{
@@ -914,7 +916,12 @@ namespace VELSATO.Printer
 							iResult = 1;
 							return (iResult);
 						}
-						SendDataUC3Line(_HexFile.HexFileLines[_ActualHexFileLine].Data, _HexFile.HexFileLines[_ActualHexFileLine].NumBytes);
+						iResult = SendDataUC3Line(_HexFile.HexFileLines[_ActualHexFileLine].Data, _HexFile.HexFileLines[_ActualHexFileLine].NumBytes);
+						if (iResult < 0)
+						{
+							_ErrorMessage = "FEHLER: Daten konnten nicht gesendet werden!";
+							return (iResult);
+						}
 						// The expected address moves past the line, so a contiguous next record
 						// needs no address command. For example, 0x2000 + 16 gives 0x2010.
 						_ActualAddress += (uint)_HexFile.HexFileLines[_ActualHexFileLine].NumBytes;
@@ -1030,13 +1037,6 @@ namespace VELSATO.Printer
                 else
                 {
                     iResult = _Printer.SendPrinterData(ref arrSend, iIndex, 1, false);
-                }
-
-                /* Answer of the boot loader is not CR? */
-                if ((iResult == 0) && (arrSend[0] != '\r'))
-                {
-                    /* checksum error */
-                    iResult = -5000;
                 }
                 #endregion Bootloader V2 with Checksum
             }
