@@ -294,12 +294,17 @@ namespace VELSATO.Printer
 
             _InWorkTimer = true;
 
-            TimerHandleRecvData();
+            try
+            {
+                TimerHandleRecvData();
+            }
+            finally
+            {
+                _InWorkTimer = false;
 
-            _InWorkTimer = false;
 
-
-            StartWorkTimer();
+                StartWorkTimer();
+            }
         }
 
         /// <summary>
@@ -313,10 +318,17 @@ namespace VELSATO.Printer
             #region Check for messages and handle ...
             // FIFO order: the oldest answer is removed before it is handled, so a handler that
             // throws does not leave it queued.
-            if (_AnswerBuffers.Count > 0)
+            PrinterMessageEventArgs pm = null;
+            lock (_AnswerBuffers)
             {
-                PrinterMessageEventArgs pm = _AnswerBuffers[0];
-                _AnswerBuffers.RemoveAt(0);
+                if (_AnswerBuffers.Count > 0)
+                {
+                    pm = _AnswerBuffers[0];
+                    _AnswerBuffers.RemoveAt(0);
+                }
+            }
+            if (pm != null)
+            {
                 HandlePrinterMessage(this, pm);
             }
             #endregion Check for messages and handle ...
@@ -371,7 +383,10 @@ namespace VELSATO.Printer
             #endregion Create a copy of the message
 
             #region Add the copy to the list for handling
-            _AnswerBuffers.Add(pm);
+            lock (_AnswerBuffers)
+            {
+                _AnswerBuffers.Add(pm);
+            }
             #endregion Add the copy to the list for handling
         }
 
@@ -382,7 +397,7 @@ namespace VELSATO.Printer
         /// <param name="e"><see cref="HandlePrinterMessage(object, PrinterMessageEventArgs)"/></param>
         private void HandlePrinterMessage(object sender, PrinterMessageEventArgs e)
         {
-            // Throwing here stops the current tick before StartWorkTimer runs again.
+            // Throwing here ends the current tick; the work timer is started again all the same.
             if (MessageFilter == PrinterMessageEventArgs.PrinterMessageType.msgNONE)
                 throw new InvalidOperationException("No MessageFilter for StateHandler defined!");
 
