@@ -43,7 +43,7 @@ namespace VELSATO.Printer {
             FileStream fs;
             StreamReader sr;
             try {
-                fs = new FileStream(vsFilename, FileMode.Open);
+                fs = new FileStream(vsFilename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 sr = new StreamReader(fs);
             } catch {
                 throw new Exception(String.Format("Fehler beim Öffnen der Datei '{0}'", vsFilename));
