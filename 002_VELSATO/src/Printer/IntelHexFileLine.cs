@@ -20,9 +20,9 @@ namespace VELSATO.Printer {
 
         /// <summary>
         /// Static, so the upper 16 address bits from the last extended linear record carry over to
-        /// every later line. They also carry across files and instances, because nothing resets
-        /// them.
+        /// every later line. They are kept per thread and reset by the end-of-file record.
         /// </summary>
+        [ThreadStatic]
         static uint _HAddress = 0;
         uint _Address;
         public uint Address {
@@ -72,11 +72,12 @@ namespace VELSATO.Printer {
                     _Checksum = Convert.ToByte(vsLine.Substring(DataOffset + _NumBytes * 2, 2), 16);
                     break;
                 case IntelHexFile.eRecordType.EndOfFileRecord:
+                    _HAddress = 0;
                     break;
                 case IntelHexFile.eRecordType.ExtendedSegmentAddressRecord:
-                    // The segment base is the 16-bit value times 16. The cast to UInt16 drops bits
-                    // above 0xFFFF; for example, 0x1000 gives 0x10000, which becomes 0.
-                    _Address = (UInt16)(Convert.ToUInt16(vsLine.Substring(DataOffset, 4), 16) * 16);
+                    // The segment base is the 16-bit value times 16, kept as a 20-bit value;
+                    // for example, 0x1000 gives 0x10000.
+                    _Address = (uint)Convert.ToUInt16(vsLine.Substring(DataOffset, 4), 16) * 16;
                     break;
                 case IntelHexFile.eRecordType.StartSegmentAddressRecord:
                     break;
