@@ -172,7 +172,7 @@ namespace VELSATO.Printer
                 DoMessageEvent( this, 
                                new PrinterMessageEventArgs(PrinterMessageEventArgs.PrinterMessageType.msgCXone,
                                                                          "(" + StringUtils.ConvertDataToString((byte)0) + ") :: " + StringUtils.ConvertDataToHexString((byte)0),
-                                                                         _RecData, 0, 10000 + _Error));
+                                                                         _RecData, 0, _Error));
             }
         }
 
@@ -237,6 +237,7 @@ namespace VELSATO.Printer
 
                 if ((int)_hPrinter == (int)-1)
                 {
+                    _hPrinter = System.IntPtr.Zero;
                     return -1;
                 }
                 
@@ -398,7 +399,7 @@ namespace VELSATO.Printer
                 {
                     if (RotateImage)
                     {
-                        if (prn_imgbuf_180deg(_hPrinter) >= 0)
+                        if (prn_imgbuf_180deg(_hPrinter) < 0)
                         {
                             Error = -6;
                         }
@@ -406,7 +407,7 @@ namespace VELSATO.Printer
                 }
 
                 //Printing
-                if (prn_print1(_hPrinter, 0) >= 0)
+                if (Error == 0 && prn_print1(_hPrinter, 0) < 0)
                 {
                     Error = -9;
                 }
@@ -589,8 +590,8 @@ namespace VELSATO.Printer
             PrText.PosY = iPosY;
             PrText.Landscape = bLandscape;
             PrText.Rotate180Degrees = bRotate180Degrees;
-            PrText.TextXZoom = (uint)(XZoom < 1 ? 1 : XZoom > 1 ? 4 : XZoom);
-            PrText.TextYZoom = (uint)(YZoom < 1 ? 1 : YZoom > 1 ? 4 : YZoom);
+            PrText.TextXZoom = (uint)(XZoom < 1 ? 1 : XZoom > 4 ? 4 : XZoom);
+            PrText.TextYZoom = (uint)(YZoom < 1 ? 1 : YZoom > 4 ? 4 : YZoom);
             PrText.TextPitch = (uint)(Pitch < 0 ? 0 : Pitch > 16 ? 16 : Pitch);
 
             _ListPrinterText.Add(PrText);
