@@ -63,7 +63,7 @@ namespace VELSATO.Printer
 
         public SmartComm() : base()
         {
-            timerWork = new System.Threading.Timer(new TimerCallback(TimerWorkCallbackFunc), null, 100, 100);
+            timerWork = new System.Threading.Timer(new TimerCallback(TimerWorkGuardedFunc), null, 100, 100);
             _ListPrinterText = new List<SmartPrinterText>();
         }
         
@@ -81,6 +81,21 @@ namespace VELSATO.Printer
         protected override void DoLog(string strLog)
         {
             DoMessageEvent(this, new PrinterMessageEventArgs(PrinterMessageEventArgs.PrinterMessageType.msgSMART, strLog, null, 0, 0));
+        }
+
+        private void TimerWorkGuardedFunc(Object state)
+        {
+            // A tick that arrives while an earlier one is still parsing is skipped.
+            if (Interlocked.CompareExchange(ref _iTimerBusy, 1, 0) != 0)
+                return;
+            try
+            {
+                TimerWorkCallbackFunc(state);
+            }
+            finally
+            {
+                Interlocked.Exchange(ref _iTimerBusy, 0);
+            }
         }
 
         private void TimerWorkCallbackFunc(Object state)
@@ -856,6 +871,7 @@ namespace VELSATO.Printer
         }
 
         private Timer timerWork;
+        private int _iTimerBusy = 0;
 
         protected List<SmartPrinterText> _ListPrinterText;
 
