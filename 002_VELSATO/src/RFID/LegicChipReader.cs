@@ -170,7 +170,7 @@ namespace VELSATO.RFID
                     {
                         _CardNrId = String.Empty;
                     }
-                    // -3 when a reply came but was not an answer to the read command. -2 when
+                    // -3 when a reply came but could not be read or was not an answer to the read command. -2 when
                     // writing to the port failed.
                     if (_ReadCardNrError)
                     {
@@ -242,6 +242,8 @@ namespace VELSATO.RFID
             }
             catch (Exception)
             {
+                _ReadCardNrError = true;
+                m_strCardNumber = "";
             }
             // Cleared even after an exception so the waiting ReadChipCardNumber loop ends.
             m_bfCommandSend = false;
