@@ -155,6 +155,7 @@ namespace VELSATO.RFID
                 else
                 {
                     _CardNrId = string.Empty;
+                    ret = 10000 + cmd_res;
                 } // if (cmd_res == 1) //EPS_COM_OK
             }
             else
