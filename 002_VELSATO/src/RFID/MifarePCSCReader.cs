@@ -206,6 +206,8 @@ namespace VELSATO.RFID
             // terminal started.
             if (!_ReaderStarted)
             {
+                CardTerminalManager.Singleton.CardInsertedEvent -= new CardTerminalEventHandler(Singleton_CardInsertedEvent);
+                CardTerminalManager.Singleton.CardRemovedEvent -= new CardTerminalEventHandler(Singleton_CardRemovedEvent);
                 CardTerminalManager.Singleton.CardInsertedEvent += new CardTerminalEventHandler(Singleton_CardInsertedEvent);
                 CardTerminalManager.Singleton.CardRemovedEvent += new CardTerminalEventHandler(Singleton_CardRemovedEvent);
 
@@ -228,6 +230,8 @@ namespace VELSATO.RFID
         {
             try
             {
+                CardTerminalManager.Singleton.CardInsertedEvent -= new CardTerminalEventHandler(Singleton_CardInsertedEvent);
+                CardTerminalManager.Singleton.CardRemovedEvent -= new CardTerminalEventHandler(Singleton_CardRemovedEvent);
                 if (CardTerminalManager.Singleton.StartedUp)
                 {
                     CardTerminalManager.Singleton.Shutdown();
@@ -274,6 +278,7 @@ namespace VELSATO.RFID
                             _CardNrId = BitConverter.ToString(baData).Replace("-", "");
 
                             _ErrorState = MifareErrors.NO_ERROR;
+                            iRetValue = 0;
                             break;
                         }
                     }
