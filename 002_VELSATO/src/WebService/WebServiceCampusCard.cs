@@ -42,7 +42,7 @@ namespace VELSATO.WebService
         NetworkCredential WebServiceUserAndPwd = new NetworkCredential(_WebUser, _WebPassword);
         _WebService.Credentials = WebServiceUserAndPwd;
 
-        System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
+        System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12 | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls;
         System.Net.ServicePointManager.ServerCertificateValidationCallback += OnCheckSSLCert;
 
       }
@@ -64,6 +64,7 @@ namespace VELSATO.WebService
       {
         LogIt("Exception at WebService CampusCard: " + ex.Message);
         XmlResult = "";
+        return "SYSTEMERROR";
       }
       // XML-Erstellung...
       XmlDocument ConvertXML = new XmlDocument();
@@ -119,6 +120,7 @@ namespace VELSATO.WebService
           LogIt("Exception at WebService CampusCard - Matrikelnummer: " + ex.Message);
           MatrikelNumber = 0;
           bRetVal = false;
+          return bRetVal;
         }
         LogIt("Call WebService CampusCard mit Matrikelnummer: " + MatrikelNr);
         XmlResult = _WebService.getPerson(MatrikelNumber, true);
