@@ -42,7 +42,7 @@ namespace VELSATO.WebService
             System.Net.NetworkCredential wsCred = new System.Net.NetworkCredential(_WebUser, _WebPassword);
             _WebService.Credentials = wsCred;
 
-            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Ssl3;
+            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls;
             System.Net.ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(OnCheckSSLCert);
          }
       }
