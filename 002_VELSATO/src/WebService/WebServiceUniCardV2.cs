@@ -158,7 +158,7 @@ namespace VELSATO.WebService
               bError = true;
             }
 
-            if (bError == true || response.errorCode != 0 || response.card == null)
+            if (bError == true || response.errorCode != 0 || response.card == null || response.card.Length == 0)
             { 
               sErrorMessage = "Fehler bei der Abfrage der Person";
               LogIt("Webservice: doPersonQueryResponse " + sErrorMessage);
