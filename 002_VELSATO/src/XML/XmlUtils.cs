@@ -192,7 +192,7 @@ namespace VELSATO.XML
             }
             foreach (XmlNode node in ele.ChildNodes)
             {
-                if (ele.Name.ToString().Contains("xsd:element"))
+                if (ele.Name.ToString().Contains("xsd:element") && node.Attributes != null)
                 {
                     foreach (XmlAttribute attData in node.Attributes)
                     {
