@@ -121,8 +121,11 @@ namespace VELSATO.Application.Http
             {
                 try
                 {
-                    Bitmap b = (Bitmap) Image.FromFile(filename);
-                    var arrData = ImageConversion.ImageToByteArray(b, "PNG");
+                    byte[] arrData;
+                    using (Bitmap b = (Bitmap) Image.FromFile(filename))
+                    {
+                        arrData = ImageConversion.ImageToByteArray(b, "PNG");
+                    }
                     p.outputStream.Write(GetHeader("image/png", arrData.Length));
                     p.outputStream.Flush();
                     foreach (var dataByte in arrData)
@@ -272,7 +275,7 @@ namespace VELSATO.Application.Http
                 }
                 foreach (SystemInfo sys in lstSystems)
                 {
-                    tplInsert += "<div style=\"width: " + strWidth + "px;\" class=\"Terminal " + sys.Type
+                    tplInsert += "<div style=\"width: " + System.Net.WebUtility.HtmlEncode(strWidth) + "px;\" class=\"Terminal " + sys.Type
                                     + (sys.ErrorMessage != "" ? " divError" : "") + "\" >";
                     foreach (System.Reflection.PropertyInfo prop in sys.GetType().GetProperties())
                     {
