@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using SylaVex;
 using VELSATO.Application;
 using VELSATO.Application.Powersupply;
+using VELSATO.Files;
 using Xunit;
 
 namespace VELSATO.Tests
@@ -145,6 +146,21 @@ namespace VELSATO.Tests
             Assert.Equal(0, read.ReadDeviceConfigurations(_Dir));
             Assert.Equal(new[] { "T1", "T2", "Gate 3" }, read.GetDeviceConfiguration().Select(d => d.ToString()));
             Assert.Equal("58023", read.DevMap[2].UdpPort);
+        }
+
+        [Fact]
+        public void OlderDeviceFileWithoutAnElementIsReadWhole()
+        {
+            var dev = new GlobalConfigDev();
+            dev.ValidationAppConfig.ValidationAdminConfig.TerminalName = "T2";
+            dev.ValidationAppConfig.LogfileName = "t2.log";
+            string file = Path.Combine(_Dir, "clients", "GlobalConfigEx_T2.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            dev.WriteToFile(file);
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<BaseFile>GlobalConfig.xml</BaseFile>", ""));
+            var read = new sySanCfg();
+            Assert.Equal(0, read.ReadDeviceConfigurations(_Dir));
+            Assert.Equal("t2.log", read.GetDeviceConfiguration()[1].ValidationAppConfig.LogfileName);
         }
 
         [Fact]

@@ -93,7 +93,7 @@ namespace VELSATO.Files
             String result = String.Empty;
 
             MemoryStream mStream = new MemoryStream();
-            XmlTextWriter writer = new XmlTextWriter(mStream, Encoding.Default);
+            XmlTextWriter writer = new XmlTextWriter(mStream, Encoding.UTF8);
             XmlDocument document = new XmlDocument();
 
             try
@@ -177,9 +177,11 @@ namespace VELSATO.Files
                 else
                 {
                     Type type = p.PropertyType;
-                    // A missing element makes SelectSingleNode return null, which throws and ends
-                    // the whole load.
-                    String ConvertValue = doc.SelectSingleNode(XPath + "/" + p.Name).InnerText;
+                    // A missing element is skipped, and the property keeps its current value.
+                    XmlNode valueNode = doc.SelectSingleNode(XPath + "/" + p.Name);
+                    if (valueNode == null)
+                        continue;
+                    String ConvertValue = valueNode.InnerText;
                     
                     // Only Boolean, Int16, Int32, Int64 and String are restored. Properties of any
                     // other type are skipped without error.
