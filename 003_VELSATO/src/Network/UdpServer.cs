@@ -116,11 +116,20 @@ namespace VELSATO.Network
                 lock (_locker)
                 {
                     // Get the rest of the data.
-                    _Sender = new IPEndPoint(IPAddress.Any, 0);
+                    EndPoint sender = new IPEndPoint(IPAddress.Any, 0);
                     Logg("UdpServer::ReceiveCallback()-EndReceiveFrom1!");
                     // _Sender is replaced under _locker so that Send never reads it mid-update.
                     // Replies always go to the last datagram's source.
-                    bytesRead = _uc.EndReceiveFrom(result, ref _Sender);
+                    try
+                    {
+                        bytesRead = _uc.EndReceiveFrom(result, ref sender);
+                        _Sender = sender;
+                    }
+                    catch (SocketException e)
+                    {
+                        bytesRead = -1;
+                        Logg("UdpServer::ReceiveCallback()-EndReceiveFrom-Exeption: " + e.Message);
+                    }
                     Logg("UdpServer::ReceiveCallback()-EndReceiveFrom2!");
                 }
 
@@ -129,7 +138,7 @@ namespace VELSATO.Network
                 EndPoint RemoteEPoint = new IPEndPoint(IPAddress.Any, 0);
 
                 Logg("UdpServer::ReceiveCallback()-BeginReceiveFrom1!");
-                // The next receive is posted before this datagram is processed. Any exception
+                // The next receive is posted before this datagram is processed. Any other exception
                 // thrown before this point ends the receive loop for good.
                 _uc.BeginReceiveFrom(
                     buff,
@@ -140,6 +149,9 @@ namespace VELSATO.Network
                     new AsyncCallback(ReceiveCallback),
                     buff);
                 Logg("UdpServer::ReceiveCallback()-BeginReceiveFrom2!");
+
+                if (bytesRead < 0)
+                    return;
 
 
                 // Process the remaining data.
