@@ -147,25 +147,44 @@ namespace SylaVex
             // edit.
             if (dev != null)
             {
+                var devMapEntry = ((sySanCfg) WizardHandler.WizardData).DevMap.Find(x => x.Name == dev.ValidationAppConfig.ValidationAdminConfig.TerminalName);
                 dlgDevice dlg = new dlgDevice
                                 {
-                                    Device = dev,
-                                    Resetter = ((sySanCfg) WizardHandler.WizardData).DevMap.Find(x => x.Name == dev.ValidationAppConfig.ValidationAdminConfig.TerminalName).Resetter,
-                                    DeviceLocation = ((sySanCfg) WizardHandler.WizardData).DevMap.Find(x => x.Name == dev.ValidationAppConfig.ValidationAdminConfig.TerminalName).Location,
-                                    SysType = ((sySanCfg)WizardHandler.WizardData).DevMap.Find(x => x.Name == dev.ValidationAppConfig.ValidationAdminConfig.TerminalName).Type
+                                    Device = dev
                                 };
+                if (devMapEntry != null)
+                {
+                    dlg.Resetter = devMapEntry.Resetter;
+                    dlg.DeviceLocation = devMapEntry.Location;
+                    dlg.SysType = devMapEntry.Type;
+                }
 
                 // The dialog reopens with the user's entries until the add succeeds or the user
                 // cancels. The old entry is removed first so the edited device does not clash with
-                // its own name or UDP port.
+                // its own name or UDP port. Reading dlg.Device writes the entered name and port into
+                // dev, so the old ones are kept to remove the old entry and to add it back.
+                string name = dev.ValidationAppConfig.ValidationAdminConfig.TerminalName;
+                int licensePort = dev.NetworkConfig.LicenseServerPort, udpPort = dev.NetworkConfig.UdpServerPort;
+                bool removed = false;
+                bool added = false;
                 while (dlg.ShowDialog() == DialogResult.OK)
                 {
-                    ((sySanCfg) WizardHandler.WizardData).RemoveDeviceConfiguration(dev.ValidationAppConfig.ValidationAdminConfig.TerminalName);
+                    ((sySanCfg) WizardHandler.WizardData).RemoveDeviceConfiguration(name);
+                    removed = true;
                     int ret = ((sySanCfg)WizardHandler.WizardData).AddDeviceConfiguration(dlg.Device, dlg.DeviceLocation, dlg.Resetter, dlg.SysType);
                     if (DecodeAddDeviceConfigurationResult(ret))
                     {
+                        added = true;
                         break;
                     }
+                }
+                // If the edited device was not added, the original entry is added back.
+                if (removed && !added && devMapEntry != null)
+                {
+                    dev.ValidationAppConfig.ValidationAdminConfig.TerminalName = name;
+                    dev.NetworkConfig.LicenseServerPort = licensePort;
+                    dev.NetworkConfig.UdpServerPort = udpPort;
+                    ((sySanCfg)WizardHandler.WizardData).AddDeviceConfiguration(dev, devMapEntry.Location, devMapEntry.Resetter, devMapEntry.Type);
                 }
                 ShowDevices();
             }

@@ -136,6 +136,16 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void EditCancelledAfterAClashKeepsTheDevice()
+        {
+            Ctl<ListBox>(_Page, "libDevices").SelectedIndex = 1;
+            Assert.Equal(new[] { "Device with same name or UDP-Port already defined!" },
+                Click("btnEdit", f => { Ctl<TextBox>(f, "txtName").Text = "T1"; Ctl<Button>(f, "btnOK").PerformClick(); }));
+            Assert.Equal(new[] { "T1", "T2" }, Listed);
+            Assert.Equal("58021", Cfg.DevMap.Find(x => x.Name == "T2").UdpPort);
+        }
+
+        [Fact]
         public void FinishSavesConfigAndDeviceFilesThatSySanReads()
         {
             Click("btnAdd", Fill("Gate 3", 58023));
