@@ -18,6 +18,7 @@ namespace VELSATO
     /// Flag bsy
     /// </summary>
     private bool _Busy;
+    private readonly object _BusyLock = new object();
     /// <summary>
     /// Count of Input Bytes to count
     /// </summary>
@@ -85,6 +86,18 @@ namespace VELSATO
       Data = new byte[_BufferSize];
     }
 
+    private void EnterBusy()
+    {
+      while (true)
+      {
+        lock (_BusyLock)
+        {
+          if (!_Busy) { _Busy = true; return; }
+        }
+        Thread.Sleep(5);
+      }
+    }
+
     /// <summary>
     /// Delete all Data in Ring-Buffer
     /// </summary>
@@ -94,7 +107,7 @@ namespace VELSATO
       {
         Thread.Sleep(5);
       }
-      _Busy = true;
+      EnterBusy();
       _Count = 0;
       _InIdx = 0;
       _OutIdx = 0;
@@ -112,7 +125,7 @@ namespace VELSATO
       {
         Thread.Sleep(5);
       }
-      _Busy = true;
+      EnterBusy();
       // A full buffer rejects the byte instead of overwriting the oldest data.
       if (_Count < _BufferSize)
       {
@@ -141,7 +154,7 @@ namespace VELSATO
       {
         Thread.Sleep(5);
       }
-      _Busy = true;
+      EnterBusy();
       for (int i = 0; i < Count; i++)
       {
         // On overflow the bytes already copied stay in the buffer, so a -1 result can leave a
@@ -228,6 +241,7 @@ namespace VELSATO
       {
         for (k = 0; k < Seperator.Length; k++)
         {
+          if (Ptr + k >= _Count) break;
           j = N + k;
           // The index wraps by hand because a multi-byte delimiter can straddle the array end.
           if (j >= _BufferSize) j = N + k - _BufferSize;
@@ -271,7 +285,7 @@ namespace VELSATO
       {
         Thread.Sleep(5);
       }
-      _Busy = true;
+      EnterBusy();
       // Nothing is consumed when fewer than Count bytes are present, so the read is all or none.
       if (_Count < Count)
       {
@@ -308,7 +322,7 @@ namespace VELSATO
       {
         Thread.Sleep(5);
       }
-      _Busy = true;
+      EnterBusy();
       if (_Count < Count)
       {
         _Busy = false;
@@ -351,7 +365,7 @@ namespace VELSATO
       {
         Thread.Sleep(10);
       }
-      _Busy = true;
+      EnterBusy();
       for (int i = 0; i < Count; i++)
       {
         if (_Count > 0)
@@ -392,7 +406,7 @@ namespace VELSATO
         Thread.Sleep(10);
         Timeout -= 10;
       }
-      _Busy = true;
+      EnterBusy();
       for (int i = 0; i < Count; i++)
       {
         if (_Count > 0)
@@ -423,7 +437,7 @@ namespace VELSATO
       {
         Thread.Sleep(5);
       }
-      _Busy = true;
+      EnterBusy();
       if (_Count > 0)
       {
         OutData = Data[_OutIdx++];
@@ -460,7 +474,7 @@ namespace VELSATO
       {
         Thread.Sleep(10);
       }
-      _Busy = true;
+      EnterBusy();
       OutData = Data[_OutIdx++];
       _Count--;
       if (_OutIdx >= _BufferSize) _OutIdx = 0;
