@@ -118,9 +118,10 @@ namespace VELSATO.Macro
                     else
                     {
                         if (_ErrorMessage)
-                            result = "MACRO UNBEKANNT!";
+                            result += "MACRO UNBEKANNT!";
                         else
-                            result = MacroCommand;
+                            result += MacroCommand;
+                        break;
                     }
 
                     idx++;
