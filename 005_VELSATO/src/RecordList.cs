@@ -302,6 +302,9 @@ namespace VELSATO
       }
       catch (XmlException)
       {
+        memStr.Close();
+        xmlWriter.Close();
+        throw;
       }
 
       memStr.Close();
