@@ -618,7 +618,7 @@ namespace VELSATO.RFID
               {
                 _ErrorState = ChipcardErrors.NO_ERROR;
 
-                UInt32 ClientID = 0;
+                UInt64 ClientID = 0;
 
                 byte[] pData = apduResp.Data;
 
@@ -626,10 +626,9 @@ namespace VELSATO.RFID
                 {
                   for (int i = 0; i < 5; i++)
                   {
-                    UInt32 n = pData[i];
-                    // Combines five bytes big-endian into a UInt32. The shift for i = 0 is 32,
-                    // which C# masks to 0 for a 32-bit value, so the top byte is ORed into the
-                    // lowest byte instead of being dropped.
+                    UInt64 n = pData[i];
+                    // Combines five bytes big-endian into a UInt64, so the first byte lands in
+                    // bits 32 to 39.
                     ClientID |= n << ((4 - i) * 8);
                   }
 
