@@ -47,7 +47,8 @@ namespace VELSATO.RFID
 
         ~MifareChipReaderData()
         {
-            Clear();
+            if (_Keys != null) ClearKeys();
+            if (_DataDef != null) ClearDataDef();
             _Keys = null;
             _DataDef = null;
         }
