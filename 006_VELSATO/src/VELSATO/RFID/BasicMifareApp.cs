@@ -102,7 +102,7 @@ namespace VELSATO.RFID
         }
         /// <summary>
         /// Builds a 16-byte block from a 6-byte key, 4 access bytes and a 6-byte key at offsets 0,
-        /// 6 and 10. Both key fields come from _TransportKeyA.
+        /// 6 and 10. The key fields come from _TransportKeyA and _TransportKeyB.
         /// </summary>
         public virtual int ResetCardToTransportKeys()
         {
@@ -114,7 +114,7 @@ namespace VELSATO.RFID
             byte[] Td = new byte[6];
             StringUtils.ConvertAsciiHexString2ByteArray(ref Ta, this._TransportKeyA);
             StringUtils.ConvertAsciiHexString2ByteArray(ref Tc, this._TransportAccessBits);
-            StringUtils.ConvertAsciiHexString2ByteArray(ref Td, this._TransportKeyA);
+            StringUtils.ConvertAsciiHexString2ByteArray(ref Td, this._TransportKeyB);
             System.Buffer.BlockCopy(Ta, 0, acb, 0, Ta.Length);
             System.Buffer.BlockCopy(Tc, 0, acb, Ta.Length, Tc.Length);
             System.Buffer.BlockCopy(Td, 0, acb, Ta.Length + Tc.Length, Td.Length);
@@ -125,7 +125,7 @@ namespace VELSATO.RFID
             {
                 StringUtils.ConvertAsciiHexString2ByteArray(ref Ta, this._TransportKeyA);
                 StringUtils.ConvertAsciiHexString2ByteArray(ref Tc, this._TransportAccessBits);
-                StringUtils.ConvertAsciiHexString2ByteArray(ref Td, this._TransportKeyA);
+                StringUtils.ConvertAsciiHexString2ByteArray(ref Td, this._TransportKeyB);
                 System.Buffer.BlockCopy(Ta, 0, acb, 0, Ta.Length);
                 System.Buffer.BlockCopy(Tc, 0, acb, Ta.Length, Tc.Length);
                 System.Buffer.BlockCopy(Td, 0, acb, Ta.Length + Tc.Length, Td.Length);
