@@ -117,6 +117,22 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void MifarePcscReaderWithoutCardReportsNoCard()
+        {
+            MifarePCSCReader reader = new MifarePCSCReader();
+            try
+            {
+                reader.Open("Virtual PCD 00 00");
+                Thread.Sleep(500);
+                Assert.Equal((int)ChipcardErrors.NO_CARD, reader.ReadChipCardNumber());
+            }
+            finally
+            {
+                reader.Close();
+            }
+        }
+
+        [Fact]
         public void AcsReaderReadsEduCardData()
         {
             Process card = _Pcsc.InsertCard("educard", "9010123456789012");

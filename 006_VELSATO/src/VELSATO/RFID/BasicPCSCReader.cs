@@ -350,7 +350,7 @@ namespace VELSATO.RFID
         {
             int iRet = (int)ChipcardErrors.NO_ERROR;
 
-            if (iCard == null && !_CardInReader)
+            if (iCard == null || !_CardInReader)
             {
                 System.Diagnostics.Trace.WriteLine("Keine Karte im Leser!!!");
                 _ErrorState = ChipcardErrors.NO_CARD;
