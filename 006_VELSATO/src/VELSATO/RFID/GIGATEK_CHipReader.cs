@@ -107,7 +107,15 @@ namespace VELSATO.RFID
 				_SerialPort.ReadBufferSize=128; 
 				_SerialPort.WriteBufferSize=128;
 
-				_SerialPort.Open();  // open com port for read and write
+				try
+				{
+					_SerialPort.Open();  // open com port for read and write
+				}
+				catch
+				{
+					Trace.WriteLine("_SerialPort(): -1");
+					return -1;
+				}
 
   			_SerialPort.DiscardInBuffer();
         _SerialPort.DiscardOutBuffer();
