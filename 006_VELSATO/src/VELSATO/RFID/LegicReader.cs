@@ -113,8 +113,9 @@ namespace VELSATO.RFID
                 m_cSerialPort.StopBits = System.IO.Ports.StopBits.One;
                 m_cSerialPort.Handshake = System.IO.Ports.Handshake.None;
 
-                // The handler is attached on each Open and detached in Close, so Close must run
-                // before reopening or it fires twice.
+                // The handler is detached before it is attached, so it stays attached once even
+                // when an earlier Open failed.
+                m_cSerialPort.DataReceived -= new SerialDataReceivedEventHandler(sp_DataReceived);
                 m_cSerialPort.DataReceived += new SerialDataReceivedEventHandler(sp_DataReceived);
                 m_cSerialPort.ReadTimeout = (1500);
                 m_cSerialPort.WriteTimeout = (1500);
@@ -296,7 +297,8 @@ namespace VELSATO.RFID
             }
             catch (Exception )
             {
-
+                _ReadCardNrError = true;
+                m_strCardNumber = "";
             }
 
             // Cleared even after an exception, so the waiting read ends at once instead of timing
