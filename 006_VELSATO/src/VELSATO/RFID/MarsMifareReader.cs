@@ -121,8 +121,9 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    // A failed card number read clears the id but still returns 0.
+                    // A failed card number read clears the id and returns the error code.
                     _CardNrId = string.Empty;
+                    iRet = 10000 + iResult;
                 }
             }
             else
