@@ -261,6 +261,9 @@ namespace VELSATO.RFID
 							continue;
 					}
 
+					if (nRet != 0)
+						break;
+
 					//Karten AdminKey erstmal mit Master-Settings authentifizieren
 					_Reader.Crypto = MifareDesfireEV1ChipReaderData.GetAuthMethod(_Settings.MasterKeyDef);
 
@@ -420,7 +423,8 @@ namespace VELSATO.RFID
 							if (addedApplications.Contains(appId) == false)
 								continue;
 
-							nRet = _Reader.SelectApplication(appId);
+							if (nRet == 0)
+								nRet = _Reader.SelectApplication(appId);
 
 							//Karten AdminKey erstmal mit RESET-Settings authentifizieren 
 							//da die AdminSettings auf die Grundeinstellungen zurückgerollt wurden
