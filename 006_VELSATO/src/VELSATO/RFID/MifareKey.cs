@@ -54,8 +54,8 @@ namespace VELSATO.RFID
 
 		public MifareKey(MifareKey t)
 		{
-			// Copies the fields only, so KeyByte in the copy stays null until Key is set.
-			_Key = t.Key;
+			// Sets Key through the property, so KeyByte in the copy is filled from it.
+			Key = t.Key;
 			_KeyType = t.KeyType;
 			_SectorNumber = t.SectorNumber;
 		}
