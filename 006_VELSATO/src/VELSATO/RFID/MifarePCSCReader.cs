@@ -132,9 +132,9 @@ namespace VELSATO.RFID
         {
             int iRet = 0;
 
-            // The check goes ahead only when iCard is null while a card is flagged as present; in
-            // every other case the transmit is attempted.
-            if ((iCard == null) && (_CardInReader))
+            // The check returns NO_CARD whenever iCard is null; in every other case the transmit
+            // is attempted.
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iRet = (int)_ErrorState;
@@ -171,7 +171,7 @@ namespace VELSATO.RFID
         {
             int iRet = 0;
 
-            if ((iCard == null) && (_CardInReader))
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iRet = (int)_ErrorState;
@@ -200,7 +200,7 @@ namespace VELSATO.RFID
         {
             int iRet = 0;
 
-            if ((iCard == null) && (_CardInReader))
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iRet = (int)_ErrorState;
@@ -258,7 +258,7 @@ namespace VELSATO.RFID
         {
             int iRet = 0;
 
-            if ((iCard == null) && (_CardInReader))
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iRet = (int)_ErrorState;
