@@ -267,6 +267,7 @@ namespace VELSATO.RFID
                             _PayloadDataReady = false;
                             _PayloadDataCount = 0;
                             _acData[0] = 0;
+                            _StartReceived = true;
                             break;
                         }
 
