@@ -351,7 +351,7 @@ namespace VELSATO.RFID
         }
 
         /// <summary>
-        /// Sends "R" with the offset (low byte only), the byte count and the expected hex-character
+        /// Sends "R" with the offset, the byte count and the expected hex-character
         /// count, each as one byte in hex. For Length 60 the fields are 3C and 78. There is no 'T'
         /// handshake: the state is set straight to 2.
         /// </summary>
@@ -360,9 +360,9 @@ namespace VELSATO.RFID
             int iErrCode = 0;
             int iMilliSecondIntervall = 0;
 
-            // Requests above 128 bytes are rejected without touching the port. The else branch
+            // Requests above 128 bytes or past offset 255 are rejected without touching the port. The else branch
             // below then sets -5, and the final check sets -6, so the caller sees -6.
-            if (Length > 128)
+            if (Length > 128 || Offset > 0xFF)
             {
                 iErrCode = -99; // Hard-Limit, der vom TWN-Reader genutzt wird
             }
@@ -487,8 +487,8 @@ namespace VELSATO.RFID
         }
 
         /// <summary>
-        /// Sends "W" with the offset (low byte only), the length byte and the data as hex, with no
-        /// 'T' handshake. Success requires the reply "S". Above 128 bytes the -99 ends up as -6,
+        /// Sends "W" with the offset, the length byte and the data as hex, with no
+        /// 'T' handshake. Success requires the reply "S". Above 128 bytes or offset 255 the -99 ends up as -6,
         /// because the port branch is skipped and the reply check runs.
         /// </summary>
         private int WriteSegmentEx(ushort Offset, ushort Length, byte[] Data)
@@ -496,7 +496,7 @@ namespace VELSATO.RFID
             int iErrCode = 0;
             int iMilliSecondIntervall = 0;
 
-            if (Length > 128)
+            if (Length > 128 || Offset > 0xFF)
             {
                 iErrCode = -99; // Hard-Limit, der vom TWN-Reader genutzt wird
             }
