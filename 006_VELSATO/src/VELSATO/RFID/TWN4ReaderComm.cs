@@ -85,6 +85,7 @@ namespace VELSATO.RFID
                 _comPort.Port = port;
                 _comPort.ComStopBits = System.IO.Ports.StopBits.One;
                 _comPort.Timeout = 2000;
+                _comPort.DataReceived -= new DataReceivedEventHandler(_comPort_DataReceived);
                 _comPort.DataReceived += new DataReceivedEventHandler(_comPort_DataReceived);
                 _comPort.OpenPortHS(System.IO.Ports.Handshake.None);
                 if (!IsCommOpen())
