@@ -65,7 +65,6 @@ namespace VELSATO.RFID
         {
             if (_Commands != null)
             {
-                _Commands.Clear();
                 _Commands = null;
             }
         }
