@@ -94,10 +94,13 @@ namespace VELSATO.RFID
                                         }
                                         else
                                         {
-                                            // Any length other than 8 is handled as 7 bytes: only
-                                            // the first 14 hex chars are kept, reversed. An ID
-                                            // shorter than 14 chars throws, which ends in false.
-                                            _CardNrId = szHelp.Substring(12, 2) + szHelp.Substring(10, 2) + szHelp.Substring(8, 2) + szHelp.Substring(6, 2) + szHelp.Substring(4, 2) + szHelp.Substring(2, 2) + szHelp.Substring(0, 2);
+                                            // Any other length is reversed byte by byte over the
+                                            // whole ID.
+                                            _CardNrId = "";
+                                            for (int i = 0; i + 1 < szHelp.Length; i += 2)
+                                            {
+                                                _CardNrId = szHelp.Substring(i, 2) + _CardNrId;
+                                            }
                                         }
                                     }
                                     
