@@ -349,6 +349,7 @@ namespace VELSATO.Tests
                 reader.Open(link + ":9600");
                 try { Assert.Equal(-1, reader.ReadChipCardNumber()); }
                 finally { reader.Close(); }
+                Assert.False(reader.CardInReader); // a closed port reads nothing
             }
         }
         [Fact]

@@ -298,6 +298,11 @@ namespace VELSATO.RFID
         }
 
       }
+      else
+      {
+        eReturn = -1000;
+        _ErrorState = ChipcardErrors.WRITE_ERROR;
+      }
 
       // error? then reset all
       if (eReturn != (int)ChipcardErrors.NO_ERROR)
