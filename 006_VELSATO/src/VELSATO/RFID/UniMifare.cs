@@ -654,11 +654,11 @@ namespace VELSATO.RFID
 
             // Datafield-Definitions for unimifare sys file
             _MfSysData.AddDataDef("T_MAD", "A", 1, 0, 4);
-            _MfSysData.AddDataDef("T_ACB", "A", 3, 7, 4);
+            _MfSysData.AddDataDef("T_ACB", "A", 3, 0, 16);
             _MfSysData.AddDataDef("T_ACB_S1", "A", 7, 0, 16);
 
             _MfSysData.AddDataDef("C_MAD", "B", 1, 0, 4);
-            _MfSysData.AddDataDef("C_ACB", "B", 3, 7, 4);
+            _MfSysData.AddDataDef("C_ACB", "B", 3, 0, 16);
             _MfSysData.AddDataDef("C_ACB_S1", "B", 7, 0, 16);
 
             _MfSysData.AddDataDef("MAT_NR", "B", 4, 0, 10);
