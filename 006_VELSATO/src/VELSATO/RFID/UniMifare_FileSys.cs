@@ -16,7 +16,7 @@ namespace VELSATO.RFID
 
         public const byte SEC_ACB = 0x00;
         public const byte BLK_ACB = 0x03;				// ACB (Access Condition Byte)
-        public const byte OFF_ACB = 0x07;
+        public const byte OFF_ACB = 0x06;
         public const byte LEN_ACB = 0x04;
 
         public const byte SEC_MAT_NR = 0x01;
