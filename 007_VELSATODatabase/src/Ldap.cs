@@ -51,6 +51,7 @@ namespace VELSATO.Database
 
         public Boolean Login(String connectionString, String username, String password)
         {
+            Disconnect();
             try
             {
                 String uid = connectionString.Replace("{USER}", username);

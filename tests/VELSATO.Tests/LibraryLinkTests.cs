@@ -65,6 +65,7 @@ namespace VELSATO.Tests
                     Assert.False(ldap.Login("uid={USER},dc=velsato,dc=test", "anna", "wrong"));
                     Assert.True(ldap.Login("uid={USER},dc=velsato,dc=test", "anna", "secret"));
                     Assert.True(ldap.SearchDirectory(anna, "(objectClass=person)", SearchScope.Base));
+                    Assert.False(ldap.Login("uid={USER},dc=velsato,dc=test", "anna", "wrong"));
                     ldap.Disconnect();
                 }
                 finally
