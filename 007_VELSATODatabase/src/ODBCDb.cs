@@ -390,7 +390,16 @@ namespace VELSATO.Database
                 CloseAll();
             }
 
-            output = TableResultToXml();
+            try
+            {
+                output = TableResultToXml();
+            }
+            catch (Exception Exep)
+            {
+                DeleteResult();
+                _ErrorMsg = Exep.Message;
+                output = TableResultToXml();
+            }
 
             return output;
         }
