@@ -164,6 +164,10 @@ namespace VELSATO.Database
                         parameter = _Command.Parameters.Add("@" + i.Name, OdbcType.Int);
                         parameter.Value = i.Value;
                     }
+                    else
+                    {
+                        parameter = _Command.Parameters.AddWithValue("@" + i.Name, i.Value);
+                    }
                 }
 
                 result = _Command.ExecuteNonQuery();
@@ -272,10 +276,10 @@ namespace VELSATO.Database
                 {
                     ColumnProps tempCP = new ColumnProps();
                     tempCP.Name = tableRow.ItemArray[iColumName].ToString();
-                    tempCP.AutoIncrement = (Boolean)tableRow.ItemArray[iColumAuto];
-                    tempCP.Key = (Boolean)tableRow.ItemArray[iColumKey];
-                    tempCP.Unique = (Boolean)tableRow.ItemArray[iColumUnique];
-                    tempCP.ReadOnly = (Boolean)tableRow.ItemArray[iColumRdOnly];
+                    tempCP.AutoIncrement = (tableRow.ItemArray[iColumAuto] as Boolean?) ?? false;
+                    tempCP.Key = (tableRow.ItemArray[iColumKey] as Boolean?) ?? false;
+                    tempCP.Unique = (tableRow.ItemArray[iColumUnique] as Boolean?) ?? false;
+                    tempCP.ReadOnly = (tableRow.ItemArray[iColumRdOnly] as Boolean?) ?? false;
 
                     ColProps.Add(tempCP);
                 }
@@ -323,8 +327,20 @@ namespace VELSATO.Database
                         case "SYSTEM.STRING":
                             Result.Add(new StringEntry(name));
                             break;
+                        case "SYSTEM.INT16":
+                            Result.Add(new Int16Entry(name));
+                            break;
                         case "SYSTEM.INT32":
                             Result.Add(new Int32Entry(name));
+                            break;
+                        case "SYSTEM.INT64":
+                            Result.Add(new Int64Entry(name));
+                            break;
+                        case "SYSTEM.BOOLEAN":
+                            Result.Add(new BooleanEntry(name));
+                            break;
+                        case "SYSTEM.DOUBLE":
+                            Result.Add(new DoubleEntry(name));
                             break;
                         case "SYSTEM.BYTE":
                             Result.Add(new ByteEntry(name));
