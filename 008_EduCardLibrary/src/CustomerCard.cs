@@ -60,7 +60,11 @@ namespace EduCardLibrary{
         }
 
         ~CustomerCard(){
-            Deactivate();
+            try {
+                Deactivate();
+            }
+            catch (Win32Exception) {
+            }
         }
 
         internal bool Deactivate () {
