@@ -13,15 +13,20 @@ namespace EduCardLibrary
         }
 
         /// <summary>
-        /// The card is deactivated only when the write returns normally; an exception skips
-        /// Deactivate.
+        /// The card is deactivated whether the write returns normally or throws.
         /// </summary>
         public bool WriteAnyFileWithKeys(int MfId, uint DfId, uint EfId, byte KkKeyId, byte TkKeyId, byte[] Data, int DataLength, int Offset)
         {
             CustomerCard Karte = new CustomerCard();
             Karte.Activate(ReaderNumber);
-            Karte.WriteFileWithKeys(MfId, DfId, EfId, KkKeyId, TkKeyId, Data, DataLength, Offset);
-            Karte.Deactivate();
+            try
+            {
+                Karte.WriteFileWithKeys(MfId, DfId, EfId, KkKeyId, TkKeyId, Data, DataLength, Offset);
+            }
+            finally
+            {
+                Karte.Deactivate();
+            }
 
             // The result is always false whether or not the operation worked, so callers cannot
             // use it to detect success.
@@ -31,8 +36,14 @@ namespace EduCardLibrary
         {
             CustomerCard Karte = new CustomerCard();
             Karte.Activate(ReaderNumber);
-            Karte.ReadFile(MfId, DfId, EfId, Data, out ResponseLenght, DataLength, Offset);
-            Karte.Deactivate();
+            try
+            {
+                Karte.ReadFile(MfId, DfId, EfId, Data, out ResponseLenght, DataLength, Offset);
+            }
+            finally
+            {
+                Karte.Deactivate();
+            }
 
             return false;
         }
@@ -40,8 +51,14 @@ namespace EduCardLibrary
         {
             CustomerCard Karte = new CustomerCard();
             Karte.Activate(ReaderNumber);
-            Karte.ReadFileWithKeys(MfId, DfId, EfId, KkKeyId, TkKeyId, Data, out ResponseLenght, DataLength, Offset);
-            Karte.Deactivate();
+            try
+            {
+                Karte.ReadFileWithKeys(MfId, DfId, EfId, KkKeyId, TkKeyId, Data, out ResponseLenght, DataLength, Offset);
+            }
+            finally
+            {
+                Karte.Deactivate();
+            }
 
             return false;
         }
@@ -49,12 +66,18 @@ namespace EduCardLibrary
         {
             CustomerCard Karte = new CustomerCard();
             Karte.Activate(ReaderNumber);
-            // The PIN is checked against the DF, whose id is cut to 16 bits; MfId is not used.
-            Karte.VerfyPin(Pin3, (ushort)DfId, KkKeyId);
-            // MF and DF ids of zero leave the selection made by the PIN check unchanged, so only
-            // the EF is selected here.
-            Karte.ReadFile(0x0000, 0x0000, EfId, Data, out ResponseLenght, DataLength, Offset);
-            Karte.Deactivate();
+            try
+            {
+                // The PIN is checked against the DF, whose id is cut to 16 bits; MfId is not used.
+                Karte.VerfyPin(Pin3, (ushort)DfId, KkKeyId);
+                // MF and DF ids of zero leave the selection made by the PIN check unchanged, so only
+                // the EF is selected here.
+                Karte.ReadFile(0x0000, 0x0000, EfId, Data, out ResponseLenght, DataLength, Offset);
+            }
+            finally
+            {
+                Karte.Deactivate();
+            }
 
             return false;
         }
@@ -62,10 +85,16 @@ namespace EduCardLibrary
         {
             CustomerCard Karte = new CustomerCard();
             Karte.Activate(ReaderNumber);
-            Karte.VerfyPin(Pin3, (ushort)DfId, KkKeyId);
-            // Writes into the EF under the DF selected by the PIN check.
-            Karte.WritePreselectedFile(EfId, Data, DataLength, Offset);
-            Karte.Deactivate();
+            try
+            {
+                Karte.VerfyPin(Pin3, (ushort)DfId, KkKeyId);
+                // Writes into the EF under the DF selected by the PIN check.
+                Karte.WritePreselectedFile(EfId, Data, DataLength, Offset);
+            }
+            finally
+            {
+                Karte.Deactivate();
+            }
 
             return false;
         }
