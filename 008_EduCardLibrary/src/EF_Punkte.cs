@@ -274,7 +274,7 @@ namespace EduCardLibrary
                 else
                 {
                     ResponseLength = 32;
-                    card.UnsecureDecrease(KEYS.DF_SCHUELER_2, _EfId, _IncValueBuf, ref Response, out ResponseLength);
+                    card.UnsecureDecrease(mBoersenNummer < 7 ? KEYS.DF_SCHUELER_2 : KEYS.DF_MENSA, _EfId, _IncValueBuf, ref Response, out ResponseLength);
                 }
             }
             finally
