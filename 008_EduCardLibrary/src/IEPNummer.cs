@@ -24,9 +24,9 @@ namespace EduCardLibrary{
                 Kk.Deactivate();
             }
 
-            UInt32 IntIepNo = 0;
+            UInt64 IntIepNo = 0;
             for (int i = 0; i < 5; i++) {
-                UInt32 temp = System.Convert.ToUInt32(Response[i]);
+                UInt64 temp = System.Convert.ToUInt64(Response[i]);
                 IntIepNo = IntIepNo | (temp << (32-(i*8)));
             }
 
