@@ -22,7 +22,13 @@ namespace EduCardLibrary
         /// </summary>
         ~TerminalCard()
         {
-            Deactivate();
+            try
+            {
+                Deactivate();
+            }
+            catch (Win32Exception)
+            {
+            }
         }
 
 
@@ -182,6 +188,8 @@ namespace EduCardLibrary
             {
                 throw new Win32Exception(Ret);
             }
+            try
+            {
 
             SCARD_IO_REQUEST IO_Request = new SCARD_IO_REQUEST();
             IO_Request.dwProtocol = SCARD_PROTOCOL_T1;
@@ -210,6 +218,11 @@ namespace EduCardLibrary
             if (SW1SW2 != SW1SW2_NORMAL)
             {
                 throw new AcosErrorException("TkPCSCRequest meldet ACOS Fehler ", (ushort)SW1SW2);
+            }
+            }
+            finally
+            {
+                SCardEndTransaction(CardHandle, SCARD_LEAVE_CARD);
             }
 
             return false;
