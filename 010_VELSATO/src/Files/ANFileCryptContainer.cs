@@ -171,6 +171,7 @@ namespace VELSATO.Files
 				byte[] unEncryptedData = Encryption.DecryptByteArray(bEncodedData, password);
 				MemoryStream ms = new MemoryStream(unEncryptedData);
 				BinaryFormatter ser = new BinaryFormatter();
+				ser.Binder = new ContainerBinder(typeof(FileEntry).Assembly, GetType().Assembly);
 				DeserializeMe(ms, ser);
 			}
 			catch (Exception ex)
@@ -197,6 +198,7 @@ namespace VELSATO.Files
 				byte[] unEncryptedData = Encryption.DecryptByteArray(encodedData, password);
 				MemoryStream ms = new MemoryStream(unEncryptedData);
 				BinaryFormatter ser = new BinaryFormatter();
+				ser.Binder = new ContainerBinder(typeof(FileEntry).Assembly, GetType().Assembly);
 				DeserializeMe(ms, ser);
 			}
 			catch (Exception ex)
@@ -212,6 +214,34 @@ namespace VELSATO.Files
 			_Files = ser.Deserialize(ms) as List<FileEntry>;
 			_CreatedOn = ser.Deserialize(ms) as string;
 			_ChangedOn = ser.Deserialize(ms) as string;
+		}
+
+		private sealed class ContainerBinder : System.Runtime.Serialization.SerializationBinder
+		{
+			private readonly System.Reflection.Assembly[] _Allowed;
+
+			public ContainerBinder(params System.Reflection.Assembly[] allowed)
+			{
+				_Allowed = allowed;
+			}
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type t = Type.GetType(typeName + ", " + assemblyName, false);
+				if (t == null || !IsAllowed(t))
+					throw new System.Runtime.Serialization.SerializationException("Type not permitted: " + typeName);
+				return t;
+			}
+
+			private bool IsAllowed(Type t)
+			{
+				if (t.IsArray)
+					return IsAllowed(t.GetElementType());
+				if (t.IsGenericType)
+					return t.GetGenericTypeDefinition() == typeof(List<>) && t.GetGenericArguments().All(IsAllowed);
+				return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(DateTime) || t == typeof(decimal)
+					|| t == typeof(TimeSpan) || t == typeof(Guid) || _Allowed.Contains(t.Assembly);
+			}
 		}
 		#endregion
 
