@@ -13,7 +13,7 @@ namespace VELSATO
 			List<RegistryKey> retlist = new List<RegistryKey>();
 			foreach (String subKeyName in regK.GetSubKeyNames())
 			{
-				RegistryKey k = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default).OpenSubKey(regK.ToString().Replace("HKEY_LOCAL_MACHINE\\", "") + @"\" + subKeyName);
+				RegistryKey k = regK.OpenSubKey(subKeyName);
 				Trace.WriteLine("subKeyNames: " + k.ToString());
 				retlist.Add(k);
 			}
@@ -31,19 +31,21 @@ namespace VELSATO
 				string hiveString = GetRegistryHiveReplacement(hive);
 				try
 				{
-					k = RegistryKey.OpenBaseKey(hive, RegistryView.Default).OpenSubKey(regK.ToString().Replace(hiveString + @"\", "") + @"\" + subKeyName);
+					k = regK.OpenSubKey(subKeyName);
 				}
 				catch
 				{
 					continue;
 				}
+				if (k == null)
+					continue;
 				Trace.WriteLine("subKey: " + k.ToString());
 				for (Int32 i = 0; i < k.GetValueNames().Length; i++)
 				{
 					Trace.WriteLine("k.GetValueNames()[i]: " + k.GetValueNames()[i]);
 					if (k.GetValueNames()[i] == Name)
 					{
-						string val = (string)k.GetValue(Name);
+						string val = k.GetValue(Name) as string;
 						if (val == Value)
 						{
 							foundkey = k;
@@ -72,12 +74,14 @@ namespace VELSATO
 				string hiveString = GetRegistryHiveReplacement(hive);
 				try
 				{
-					k = RegistryKey.OpenBaseKey(hive, RegistryView.Default).OpenSubKey(regK.ToString().Replace(hiveString + @"\", "") + @"\" + subKeyName);
+					k = regK.OpenSubKey(subKeyName);
 				}
 				catch
 				{
 					continue;
 				}
+				if (k == null)
+					continue;
 				Trace.WriteLine("subKey: " + k.ToString());
 				if (k != null && k.ToString().Contains(NameFragment))
 				{
