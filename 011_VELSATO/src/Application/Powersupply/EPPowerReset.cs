@@ -18,6 +18,7 @@ namespace VELSATO.Application.Powersupply
             set
             {
                 _IP = value;
+                if (_Tcp != null) _Tcp.Port = _IP;
             }
         }
 
