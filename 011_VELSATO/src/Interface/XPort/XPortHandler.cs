@@ -104,7 +104,7 @@ namespace VELSATO.Interface.XPort
                                 // The thread name is the address string; SearchThreadMain finds
                                 // its own entry in _tha by this name.
                                 tha.Name = addr.ToString();
-                                _tha.Insert(0, tha);
+                                lock (_tha) _tha.Insert(0, tha);
                                 tha.Start();
                                 // Spaces thread starts 300 ms apart, so a /24 takes at least about
                                 // 76 seconds to launch.
@@ -160,7 +160,7 @@ namespace VELSATO.Interface.XPort
                         IPAddress addr = addresses[i];
                         Thread tha = new Thread(() => SearchThreadMain(addr));
                         tha.Name = addr.ToString();
-                        _tha.Insert(0, tha);
+                        lock (_tha) _tha.Insert(0, tha);
                         tha.Start();
                         Thread.Sleep(300);
                     }
@@ -203,8 +203,11 @@ namespace VELSATO.Interface.XPort
             }
             // Runs even after an exception, so the thread always leaves _tha and the waiting loops
             // in Search can end.
-            Trace.WriteLine("Remove Thread: " + _tha.Find(x => x.Name == addr.ToString()).Name);
-            _tha.Remove(_tha.Find(x => x.Name == addr.ToString()));
+            lock (_tha)
+            {
+                Trace.WriteLine("Remove Thread: " + _tha.Find(x => x.Name == addr.ToString()).Name);
+                _tha.Remove(_tha.Find(x => x.Name == addr.ToString()));
+            }
         }
 
         
