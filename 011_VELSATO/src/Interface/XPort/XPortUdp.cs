@@ -193,6 +193,7 @@ namespace VELSATO.Interface.XPort
             catch (Exception ex)
             {
                 LogDataToFile(ex.Message);
+                if (ret == 0) ret = -1;
             }
             finally
             {
@@ -248,6 +249,7 @@ namespace VELSATO.Interface.XPort
             catch (Exception ex)
             {
                 LogDataToFile(ex.Message);
+                if (ret == 0) ret = -1;
             }
             finally
             {
@@ -545,8 +547,10 @@ namespace VELSATO.Interface.XPort
             {
                 switch ((XPortConfigAnswers)rCmd)
                 {
-                    // A SetSetup4 reply only needs its header to match; there is no payload. Other
-                    // set answers fall through to default and give -1.
+                    // A set reply only needs its header to match; there is no payload.
+                    case XPortConfigAnswers.xansSetSetup0:
+                    case XPortConfigAnswers.xansSetSetup1:
+                    case XPortConfigAnswers.xansSetSetup3:
                     case XPortConfigAnswers.xansSetSetup4:
                         break;
                     case XPortConfigAnswers.xansGetSetup0:
