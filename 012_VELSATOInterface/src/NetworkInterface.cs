@@ -200,6 +200,11 @@ namespace VELSATO.Interface
                         DoLogging("---------------------------------------------------------");
                         bytesSend = (Int32)IntfErrors.PORT_NOT_FOUND;
                         _mBytesToReceive = 0;
+                        if (timerTimeout != null)
+                        {
+                            timerTimeout.Dispose();
+                            timerTimeout = null;
+                        }
                     }
 
                     if (bytesSend == iBytesToSend)
@@ -375,6 +380,7 @@ namespace VELSATO.Interface
 
                     // Retrieve the complete datagram 
                     _uc.BeginReceive(receiveBuffer, 0, receiveBuffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), receiveBuffer);
+                    _mBytesToReceive = 0;
                     DoDataReceived(nrOfBytesReceived, nrOfBytesReceived, bReceivedBuffer, false);
                 }
                 else if (_mBytesToReceive > 0)
