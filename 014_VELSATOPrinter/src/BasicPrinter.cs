@@ -284,7 +284,7 @@ namespace VELSATO.Printer
                         _iLen = ((int)(e.Data[0]) << 8);
                         _iLen += ((int)e.Data[1]);
                     }
-                    if (e.BytesReceived - 2 >= _iLen)
+                    if (_iLen >= 0 && e.BytesReceived - 2 >= _iLen)
                     {//jetzt haben wir ein vollstaendiges packet
 
                         byte[] tmpIV = new byte[IV.Length];
@@ -519,18 +519,21 @@ namespace VELSATO.Printer
                     _SemTimeout = _comPort.Timeout * 2; // we double the timeout, because there can be 2 receive events (first an AK or NAK, second the data string...)
                 }
 
-                if (WaitForSyncAnswer())
+                if (iRet == 0)
                 {
-                    iRet = (int)PrinterError.NO_ERROR;
-                }
-                else
-                {
-                    iRet = (int)PrinterError.NOT_CLOSED;
+                    if (WaitForSyncAnswer())
+                    {
+                        iRet = (int)PrinterError.NO_ERROR;
+                    }
+                    else
+                    {
+                        iRet = (int)PrinterError.NOT_CLOSED;
+                    }
                 }
             }
             else
             {
-                _comPort.Send(bCmdData, iInDataLen);
+                iRet = _comPort.Send(bCmdData, iInDataLen);
             }
 
             return iRet;
