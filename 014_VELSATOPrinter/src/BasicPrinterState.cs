@@ -178,12 +178,17 @@ namespace VELSATO.Printer
         protected virtual void TimerHandleRecvData()
         {
             // First in, first out: the oldest queued message is handled, one per tick.
-            if (_AnswerBuffers.Count > 0)
+            PrinterMessageEventArgs args = null;
+            lock (_AnswerBuffers)
             {
-                PrinterMessageEventArgs args = _AnswerBuffers[0];
-                _AnswerBuffers.RemoveAt(0);
-                HandlePrinterMessage(this, args);
+                if (_AnswerBuffers.Count > 0)
+                {
+                    args = _AnswerBuffers[0];
+                    _AnswerBuffers.RemoveAt(0);
+                }
             }
+            if (args != null)
+                HandlePrinterMessage(this, args);
         }
 
         #endregion Timer (Recv) procedures
@@ -242,7 +247,8 @@ namespace VELSATO.Printer
 
             // Counts up from 0 for each queued message and records the order of arrival.
             args.EventNumber = _EventNr++;
-            _AnswerBuffers.Add(args);
+            lock (_AnswerBuffers)
+                _AnswerBuffers.Add(args);
         }
 
 		/// <summary>
@@ -307,6 +313,9 @@ namespace VELSATO.Printer
             } else {
                 _Printer.FlushReceiveBuffer();
             }
+
+            _bfSignalTimerToStopp = 0;
+            StartWorkTimer();
 
 			StartCommand();
 		}

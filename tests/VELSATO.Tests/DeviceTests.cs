@@ -319,6 +319,27 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void FirmwareLoaderProgramsAgainAfterAStop()
+        {
+            int p = StubProcess.FreePort();
+            using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--tcp 127.0.0.1:" + p))
+            {
+                var pd = new PrinterDispatcher { Type = PrinterDispatcher.PrinterType.EasyPrinter };
+                pd.ComPort = Tcp(p);
+                var loader = new AVRBootLoader { PrinterDisp = pd };
+                Func<int> done = () => emu.Lines.Count(l => l.StartsWith("FIRMWARE bytes=72 sum=3376"));
+                for (int run = 1; run <= 2; run++)
+                {
+                    Assert.Equal(0, loader.AvrBootloaderProgram(Path.Combine(StubProcess.Root, "tests/VELSATO.Tests/Data/Device/firmware.hex")));
+                    for (int i = 0; i < 100 && done() < run; i++) Thread.Sleep(100);
+                    Assert.Equal(run, done());
+                    loader.StopPrintJob();
+                }
+                pd.ComPort.ClosePort();
+            }
+        }
+
+        [Fact]
         public void XPortIsFoundAndSwitchesItsOutputs()
         {
             using (var xport = new StubProcess("xport/xport_responder.py", "127.0.0.5"))
