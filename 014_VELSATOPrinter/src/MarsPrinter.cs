@@ -271,10 +271,10 @@ namespace VELSATO.Printer {
                 DoMessageEvent(this, new PrinterMessageEventArgs(PrinterMessageEventArgs.PrinterMessageType.msgCXone, "(" + StringUtils.ConvertDataToString(_RecData, _DataLen, false) + ") :: " + StringUtils.ConvertDataToHexString(_RecData, _DataLen), _RecData, _DataLen, 0));
 
             } else {
-                // On error the event carries length 0 and the code 10000 + _Error.
+                // On error the event carries length 0 and the stored code, already offset by 10000.
                 _RecData[0] = 0x00;
 
-                DoMessageEvent(this, new PrinterMessageEventArgs(PrinterMessageEventArgs.PrinterMessageType.msgCXone, "(" + StringUtils.ConvertDataToString((byte)0x00) + ") :: " + StringUtils.ConvertDataToHexString((byte)0x00), this._RecData, 0, 10000 + _Error));
+                DoMessageEvent(this, new PrinterMessageEventArgs(PrinterMessageEventArgs.PrinterMessageType.msgCXone, "(" + StringUtils.ConvertDataToString((byte)0x00) + ") :: " + StringUtils.ConvertDataToHexString((byte)0x00), this._RecData, 0, _Error));
             }
         }
 
@@ -430,7 +430,7 @@ namespace VELSATO.Printer {
             
             try {
 
-                // If clearing the buffer fails, nothing else is sent and 0 is returned.
+                // If clearing the buffer fails, nothing else is sent and BufError is returned.
                 if (prn_imgbuf_clr(this._hPrinter) >= 0) {
 
                     if (iRet == 0) {
@@ -556,6 +556,8 @@ namespace VELSATO.Printer {
                         if (iPrint < 0)
                             iRet = -9;
                     }
+                } else {
+                    iRet = (int)(MarsErrors.BufError);
                 }
             }
             catch { 
@@ -608,10 +610,8 @@ namespace VELSATO.Printer {
                 bpRet = ImageConversion.CopyToBpp(bpRet, 1);
 
             } catch {
-                // On any failure a blank 1-bit page of the same size is returned, so a print can
-                // go ahead with an empty image.
-                bpRet = new Bitmap(MarsComm.CARD_200_PRINTAREA_X, MarsComm.CARD_200_PRINTAREA_Y, PixelFormat.Format32bppArgb);
-                bpRet = ImageConversion.CopyToBpp(bpRet, 1);
+                // Any failure is passed on to the caller.
+                throw;
             }
 
             return bpRet;
@@ -677,13 +677,14 @@ namespace VELSATO.Printer {
             if (this._hPrinter != IntPtr.Zero) {
                 int iRet = 0;
                 try {
-                    // After a successful initialization the handle is set to zero without
-                    // CloseDevice, so IsOpen reports false and Open must be called again.
+                    // After a successful initialization the device is closed and the handle set
+                    // to zero, so IsOpen reports false and Open must be called again.
                     iRet = prn_initialization(this._hPrinter);
                 } catch {
                     iRet = (int)(MarsErrors.ParamError);
                 }
                 if (iRet >= (int)(MarsErrors.Success)) {
+                    CloseDevice(this._hPrinter);
                     this._hPrinter = IntPtr.Zero;
                     return 0;
                 } else {
