@@ -802,7 +802,7 @@ namespace VELSATO.Printer
                 if (Len == 4)
                 {
                     DecodeState(ref decode);
-                    DoInfo("Error: " + ErrorDesc[decode[3]]);
+                    DoInfo("Error: " + (decode[3] < ErrorDesc.Length ? ErrorDesc[decode[3]] : "0x" + decode[3].ToString("X2") + " unknown error"));
                 }
                 else
                 {
