@@ -278,7 +278,7 @@ namespace VELSATO.RFID
                             }
                             else
                             {
-                                iReturn = (-1) * APDU_RSP.SW;
+                                iReturn = StatusError(APDU_RSP);
                             }
                         }
 
@@ -335,7 +335,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                     AppIDs = null;
                 }
             }
@@ -384,7 +384,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                 }
 
             }
@@ -419,7 +419,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                     FIDs = null;
                 }
             }
@@ -467,7 +467,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                     KeySettings = 0xFF;
                     MaxNrOfKeys = 0xFF;
                 }
@@ -527,7 +527,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                     Read = 0xFF;
                     Write = 0xFF;
                     RW = 0xFF;
@@ -540,7 +540,8 @@ namespace VELSATO.RFID
 
         /// <summary>
         /// Sends the new key-settings byte followed by its ISO 14443-A CRC16, CBC-encrypted with
-        /// the session key and a zero 8-byte IV. A prior authentication is assumed, since
+        /// the session key and a zero 8-byte IV. With AES, a CRC32 over 0x54 and the settings byte
+        /// and a zero 16-byte IV are used instead. A prior authentication is assumed, since
         /// SessionKey is used directly.
         /// </summary>
         public int ChangeKeySettings(byte KeySetting,
@@ -559,16 +560,31 @@ namespace VELSATO.RFID
                 APDUCommand APDU_CMD;
                 APDUResponse APDU_RSP;
                 
-                // The CRC covers only the settings byte. Both bytes are appended little end first,
-                // as returned by iso14443a_crc.
-                byte[] CRC16 = CRC16_ISO14443.iso14443a_crc(new byte[]{KeySetting});
-                byte[] CmdTrans = new byte[3];
-                CmdTrans[0] = KeySetting;
-                CmdTrans[1] = CRC16[0];
-                CmdTrans[2] = CRC16[1];
-
                 byte[] EncData = null;
-                this.Crypto.EncipherCBC(SessionKey, new byte[8], CmdTrans, out EncData); 
+                if (this.Crypto is AES_DesfireNative)
+                {
+                    // AES: CRC32 over cmd 0x54 and the settings byte, zero-padded to one block.
+                    UInt32 crc32 = Crc32.Compute(new byte[] { 0x54, KeySetting });
+                    byte[] CmdTrans = new byte[16];
+                    CmdTrans[0] = KeySetting;
+                    CmdTrans[1] = (byte)(crc32 & 0x000000FF);
+                    CmdTrans[2] = (byte)((crc32 & 0x0000FF00) >> 8);
+                    CmdTrans[3] = (byte)((crc32 & 0x00FF0000) >> 16);
+                    CmdTrans[4] = (byte)((crc32 & 0xFF000000) >> 24);
+                    this.Crypto.EncipherCBC(SessionKey, new byte[16], CmdTrans, out EncData);
+                }
+                else
+                {
+                    // The CRC covers only the settings byte. Both bytes are appended little end first,
+                    // as returned by iso14443a_crc.
+                    byte[] CRC16 = CRC16_ISO14443.iso14443a_crc(new byte[]{KeySetting});
+                    byte[] CmdTrans = new byte[3];
+                    CmdTrans[0] = KeySetting;
+                    CmdTrans[1] = CRC16[0];
+                    CmdTrans[2] = CRC16[1];
+
+                    this.Crypto.EncipherCBC(SessionKey, new byte[8], CmdTrans, out EncData);
+                }
                                         
                 APDU_CMD = new APDUCommand(0x90, 0x54, 0, 0,
                                            EncData, 0);
@@ -580,7 +596,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                 }
             }
 
@@ -713,8 +729,7 @@ namespace VELSATO.RFID
                     else
                     {
                         // The DES form lays out key(16), CRC16 of the XOR key, CRC16 of the new
-                        // key and zero padding in 24 bytes. Note that bytes 0–15 take NewKey, not
-                        // Xork.
+                        // key and zero padding in 24 bytes. Bytes 0–15 take Xork.
                         CmdTrans = new byte[24];
                         byte[] Xork = new byte[16];
                         for (int i = 0; i < 16; i++)
@@ -725,7 +740,7 @@ namespace VELSATO.RFID
                         byte[] CRC16 = CRC16_ISO14443.iso14443a_crc(Xork);
                         byte[] CRC16NewK = CRC16_ISO14443.iso14443a_crc(NewKey);
 
-                        System.Buffer.BlockCopy(NewKey, 0, CmdTrans, 0, NewKey.Length);
+                        System.Buffer.BlockCopy(Xork, 0, CmdTrans, 0, 16);
                         CmdTrans[16] = CRC16[0];
                         CmdTrans[17] = CRC16[1];
 
@@ -755,7 +770,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                 }
             }
 
@@ -831,7 +846,7 @@ namespace VELSATO.RFID
 				}
 				else
 				{
-					iReturn = (-1) * APDU_RSP.SW;
+					iReturn = StatusError(APDU_RSP);
                     Logg("eRndB: Error at receive from card!", true);
 				}
 			}
@@ -912,7 +927,7 @@ namespace VELSATO.RFID
 				}
 				else
 				{
-					iReturn = (-1) * APDU_RSP.SW;
+					iReturn = StatusError(APDU_RSP);
                     Logg("eRndACheck: Error at receive from card!", true);
 				}
 			}
@@ -1078,6 +1093,14 @@ namespace VELSATO.RFID
         }
 
         /// <summary>
+        /// Negated status word of a response, or -1 when no response was received.
+        /// </summary>
+        private static int StatusError(APDUResponse Rsp)
+        {
+            return (Rsp != null) ? (-1) * Rsp.SW : -1;
+        }
+
+        /// <summary>
         /// Creates an application. The payload is AID (LSB first), key settings and extended key
         /// settings. ISO file ID and DF name are added only when both are given. The ISO file ID is
         /// written byte-swapped, taking [1] before [0].
@@ -1148,7 +1171,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                 }
             }
 
@@ -1193,7 +1216,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                 }
             }
 
@@ -1226,7 +1249,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                 }
             }
 
@@ -1289,7 +1312,7 @@ namespace VELSATO.RFID
                 else
                 {
                     FS = null;
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                 }
             }
 
@@ -1323,8 +1346,7 @@ namespace VELSATO.RFID
 
                 byte[] bData = new byte[3];
 
-                // The CRC is taken over all 8 bytes of bData, including the 5 trailing zeros, not
-                // only the 3 settings bytes.
+                // bData is sized 8 bytes, but the CRC is taken only over the 3 settings bytes.
                 bData = new byte[8]; // (6 + 2)
                 bData[0] = ComSettings;
                 bData[1] = (byte)(AccessRights & 0x00FF);
@@ -1334,24 +1356,31 @@ namespace VELSATO.RFID
                 if (UseDecipher)
                 {
                     FinalData = new byte[9];
-                    byte[] CRC = CRC16_ISO14443.iso14443a_crc(bData);
+                    byte[] CRC = CRC16_ISO14443.iso14443a_crc(new byte[] { bData[0], bData[1], bData[2] });
                     FinalData[0] = FileNumber;
                     FinalData[1] = bData[0];
                     FinalData[2] = bData[1];
                     FinalData[3] = bData[2];
-                    // The CRC bytes are stored swapped, high byte at [4] and low at [5]. Bytes 6–8
-                    // pad the frame to 9 bytes, and the file number at [0] is part of the
-                    // processed data.
-                    FinalData[5] = CRC[0];
-                    FinalData[4] = CRC[1];
+                    // The CRC bytes follow low byte first at [4] and [5]. Bytes 6–8 pad the frame
+                    // to 9 bytes, and the file number at [0] stays in the clear.
+                    FinalData[4] = CRC[0];
+                    FinalData[5] = CRC[1];
                     FinalData[6] = 0x00;
                     FinalData[7] = 0x00;
                     FinalData[8] = 0x00;
 
+                    byte[] Block = new byte[8];
+                    System.Buffer.BlockCopy(FinalData, 1, Block, 0, 8);
                     byte[] Decrypted = null;
-                    iReturn = this._Crypto.DecryptData(FinalData, out Decrypted,
+                    iReturn = this._Crypto.DecryptData(Block, out Decrypted,
                                                        Key, IV);
                     FinalData = Decrypted;
+                    if (Decrypted != null)
+                    {
+                        FinalData = new byte[1 + Decrypted.Length];
+                        FinalData[0] = FileNumber;
+                        System.Buffer.BlockCopy(Decrypted, 0, FinalData, 1, Decrypted.Length);
+                    }
                 }
                 else
                 {
@@ -1371,7 +1400,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                 }
             }
 
@@ -1439,7 +1468,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                 }
             }
 
@@ -1505,7 +1534,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                 }
             }
 
@@ -1541,7 +1570,7 @@ namespace VELSATO.RFID
                 }
                 else
                 {
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                 }
             }
 
@@ -1653,7 +1682,7 @@ namespace VELSATO.RFID
                             }
                             else
                             {
-                                iReturn = (-1) * APDU_RSP.SW;
+                                iReturn = StatusError(APDU_RSP);
                                 break;
                             }
                         }
@@ -1722,7 +1751,7 @@ namespace VELSATO.RFID
                 else
                 {
                     bFileData = null;
-                    iReturn = (-1) * APDU_RSP.SW;
+                    iReturn = StatusError(APDU_RSP);
                 }
             }
 
@@ -1825,8 +1854,8 @@ namespace VELSATO.RFID
         /// <summary>
         /// Writes bFileData at Offset. Frames longer than 40 bytes are split: 0x3D then 0xAF
         /// continuations. The AES encrypted form is header + CBC(data || CRC32 over 0x3D, header
-        /// and data, zero-padded to 16). The TDES decipher branch starts from a null Data array, so
-        /// it reaches CRC16 computation with no payload built.
+        /// and data, zero-padded to 16). The TDES form is header + CBC(data || CRC16 over data,
+        /// zero-padded to 8).
         /// </summary>
         public int WriteFileData(byte FileNumber,
                                 UInt32 Offset,
@@ -1923,7 +1952,19 @@ namespace VELSATO.RFID
                     }
                     else
                     {
-                        byte[] CRC = CRC16_ISO14443.iso14443a_crc(Data);
+                        // Data plus 2 CRC bytes, rounded up to whole DES blocks.
+                        byte[] Plain = new byte[Length];
+                        System.Buffer.BlockCopy(bFileData, 0, Plain, 0, (int)Length);
+                        int total = (int)Length + 2;
+                        int OutLength = (int)(total / 8);
+                        if ((total % 8) > 0)
+                        {
+                            OutLength++;
+                        }
+                        Data = new byte[OutLength * 8];
+                        System.Buffer.BlockCopy(Plain, 0, Data, 0, Plain.Length);
+                        z = (int)Length;
+                        byte[] CRC = CRC16_ISO14443.iso14443a_crc(Plain);
                         Data[z++] = CRC[0];
                         Data[z++] = CRC[1];
 
@@ -1932,7 +1973,21 @@ namespace VELSATO.RFID
                         {
                             des.EncipherCBC(Key, new byte[8], Data, out Output);
                         }
-                        Data = Output;
+
+                        // Header (7 plain bytes) followed by the ciphertext.
+                        Data = new byte[7 + Output.Length];
+                        z = 0;
+                        Data[z++] = FileNumber;
+
+                        Data[z++] = (byte)(Offset & 0x000000FF);
+                        Data[z++] = (byte)((Offset & 0x0000FF00) >> 8);
+                        Data[z++] = (byte)((Offset & 0x00FF0000) >> 16);
+
+                        Data[z++] = (byte)(Length & 0x000000FF);
+                        Data[z++] = (byte)((Length & 0x0000FF00) >> 8);
+                        Data[z++] = (byte)((Length & 0x00FF0000) >> 16);
+
+                        System.Buffer.BlockCopy(Output, 0, Data, z, Output.Length);
                     }
                 }
                 else // normal write
@@ -1998,14 +2053,14 @@ namespace VELSATO.RFID
                             }
                             else
                             {
-                                iReturn = (-1) * APDU_RSP.SW;
+                                iReturn = StatusError(APDU_RSP);
                                 break;
                             }
                         }
                     }
                     else
                     {
-                        iReturn = (-1) * APDU_RSP.SW;
+                        iReturn = StatusError(APDU_RSP);
                     }
                 }
                 else
@@ -2022,7 +2077,7 @@ namespace VELSATO.RFID
                     }
                     else
                     {
-                        iReturn = (-1) * APDU_RSP.SW;
+                        iReturn = StatusError(APDU_RSP);
                     }
                 }
             }
