@@ -34,11 +34,13 @@ namespace QRCoder
 
                     if (module)
                     {
-                        gfx.FillRectangle(new SolidBrush(darkColor), new Rectangle(x - offset, y - offset, pixelsPerModule, pixelsPerModule));
+                        using (var brush = new SolidBrush(darkColor))
+                            gfx.FillRectangle(brush, new Rectangle(x - offset, y - offset, pixelsPerModule, pixelsPerModule));
                     }
                     else
                     {
-                        gfx.FillRectangle(new SolidBrush(lightColor), new Rectangle(x - offset, y - offset, pixelsPerModule, pixelsPerModule));
+                        using (var brush = new SolidBrush(lightColor))
+                            gfx.FillRectangle(brush, new Rectangle(x - offset, y - offset, pixelsPerModule, pixelsPerModule));
                     }
                 }
             }
@@ -87,9 +89,11 @@ namespace QRCoder
                             var rect = new Rectangle(x - offset, y - offset, pixelsPerModule, pixelsPerModule);
                             if (drawIcon)
                             {
-                                var region = new Region(rect);
-                                region.Exclude(iconBackground);
-                                gfx.FillRegion(darkBrush, region);
+                                using (var region = new Region(rect))
+                                {
+                                    region.Exclude(iconBackground);
+                                    gfx.FillRegion(darkBrush, region);
+                                }
                             }
                             else
                             {
