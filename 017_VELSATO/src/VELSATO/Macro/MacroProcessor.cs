@@ -74,7 +74,7 @@ namespace VELSATO.Macro
 						// Index norholen
 						for (int i = 0; i < MacroCommands.Count; i++)
 						{
-							if (MacroCommands[i].Trim().ToUpper() == strResult.Trim().ToUpper())
+							if ((MacroCommands[i] != null) && (MacroCommands[i].Trim().ToUpper() == strResult.Trim().ToUpper()))
 							{
 								nIndexer = i;
 								break;
