@@ -89,6 +89,7 @@ namespace VELSATO.Network
         /// <param name="result"></param>
         private void ReceiveCallback(IAsyncResult result)
         {
+            bool rearmed = false;
             try
             {
                 Logg("UdpServer::ReceiveCallback() start!");
@@ -112,6 +113,7 @@ namespace VELSATO.Network
 
                 Logg("UdpServer::ReceiveCallback()-BeginReceiveFrom1!");
                 _uc.BeginReceiveFrom(nextBuffer, 0, nextBuffer.Length, SocketFlags.None, ref temp, new AsyncCallback(ReceiveCallback), nextBuffer);
+                rearmed = true;
                 Logg("UdpServer::ReceiveCallback()-BeginReceiveFrom2!");
                 lock (_Data)
                 {
@@ -141,6 +143,19 @@ namespace VELSATO.Network
             catch (Exception myExc)
             {
                 Logg("Exception at UdpServer::ReceiveCallback():" + myExc.Message);
+                if (_IsOpen && !rearmed)
+                {
+                    try
+                    {
+                        byte[] retryBuffer = new byte[1024];
+                        EndPoint retryTemp = new IPEndPoint(IPAddress.Any, 0);
+                        _uc.BeginReceiveFrom(retryBuffer, 0, retryBuffer.Length, SocketFlags.None, ref retryTemp, new AsyncCallback(ReceiveCallback), retryBuffer);
+                    }
+                    catch (Exception retryExc)
+                    {
+                        Logg("Exception at UdpServer::ReceiveCallback()-BeginReceiveFrom:" + retryExc.Message);
+                    }
+                }
             }
         }
 
