@@ -224,6 +224,25 @@ namespace VELSATO.Tests
             Assert.InRange(dark, 200, text.Width * text.Height / 4);
         }
 
+        /// <summary>h-alignment places a text across its box, v-alignment up and down (1 near, 3 far).</summary>
+        [Fact]
+        public void CardCreatorTextFollowsItsAlignment()
+        {
+            System.Drawing.Bitmap text;
+            VELSATO.Printer.CardCreator.CreateTextBlock(300, 300, false, "31.12.2027", 0, 800, 200, "DejaVu Sans", 10, System.Drawing.Color.Black, false, false, false, false, 1, 3, out text);
+            int left = 0, right = 0, bottom = 0;
+            for (int y = 0; y < text.Height; y++)
+                for (int x = 0; x < text.Width; x++)
+                    if (text.GetPixel(x, y).A > 128)
+                    {
+                        if (x < 400) left++; else right++;
+                        if (y >= 100) bottom++;
+                    }
+            Assert.NotEqual(0, right);
+            Assert.Equal(0, left);
+            Assert.Equal(0, bottom);
+        }
+
         [Fact]
         public void WebServiceLookupWithPostQueryMacroAndValidationDone()
         {

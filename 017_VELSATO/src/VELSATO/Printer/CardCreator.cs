@@ -379,8 +379,8 @@ namespace VELSATO.Printer
 						        var fAdjB = iAdjB / 10f;
 
                                 var src = (Bitmap)imgPhoto;
+                                ApplyExifData(ref src);
                                 var tgt = AdjustColor(AdjustBrightnessContrast(src, fBright, fContrast), fAdjR, fAdjG, fAdjB);
-                                ApplyExifData(ref tgt);
                                 imgPhoto = tgt;
 
 						        switch (iAngle2)
@@ -709,6 +709,7 @@ namespace VELSATO.Printer
 
                 var src = (Bitmap)imgFile;
                 var tgt = AdjustColor(AdjustBrightnessContrast(src, fBright, fContrast), fAdjR, fAdjG, fAdjB);
+                src.Dispose();
                 imgFile = tgt;
 
                 switch (iAngle)
@@ -781,8 +782,8 @@ namespace VELSATO.Printer
 				var cFont = new Font(strFont, iFontSize, fntStyle);
 				var cBrush = new SolidBrush(cColor);
 				var cFormat = new StringFormat();
-				cFormat.Alignment = ConvertAlignment(iVAlignment);
-				cFormat.LineAlignment = ConvertAlignment(iHAlignment);
+				cFormat.Alignment = ConvertAlignment(iHAlignment);
+				cFormat.LineAlignment = ConvertAlignment(iVAlignment);
                 cFormat.Trimming = StringTrimming.Character;
 				cImage = null;
 				switch (iAngle)
@@ -897,8 +898,14 @@ namespace VELSATO.Printer
             try
             {
                 var req = WebRequest.Create(Url);
-                var response = req.GetResponse();
-                objStream = response.GetResponseStream();
+                using (var response = req.GetResponse())
+                using (var responseStream = response.GetResponseStream())
+                {
+                    var ms = new MemoryStream();
+                    responseStream.CopyTo(ms);
+                    ms.Position = 0;
+                    objStream = ms;
+                }
             }
             catch (Exception)
             {
