@@ -50,8 +50,8 @@ namespace VELSATO.WebService.CyraVo
         }
 
         /// <summary>
-        /// The client secret goes into the query string in plain form and is not URL-encoded, so
-        /// special characters in any of these values change the request.
+        /// The client secret goes into the query string URL-encoded, so special characters in any
+        /// of these values do not change the request.
         /// </summary>
         private string GetUrl()
         {
@@ -59,9 +59,9 @@ namespace VELSATO.WebService.CyraVo
 
             return _token_url +
                     "?" +
-                    "client_id=" + _client_id + "&" +
-                    "client_secret=" + _secret + "&" +
-                    "scope=" + _scope + "&" +
+                    "client_id=" + Uri.EscapeDataString(_client_id) + "&" +
+                    "client_secret=" + Uri.EscapeDataString(_secret) + "&" +
+                    "scope=" + Uri.EscapeDataString(_scope) + "&" +
                     "grant_type=client_credentials"
                     ;
         }
