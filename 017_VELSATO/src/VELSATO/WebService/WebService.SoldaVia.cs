@@ -47,7 +47,7 @@ namespace VELSATO.WebService
                 NetworkCredential myNetworkCredential = new NetworkCredential(_WebUser, _WebPassword);
                 _WebService.Credentials               = myNetworkCredential;
 
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12 | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls;
                 ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(OnCheckSSLCert);
             }
         }
