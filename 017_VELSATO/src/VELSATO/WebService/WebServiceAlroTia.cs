@@ -39,7 +39,7 @@ namespace VELSATO.WebService
                 System.Net.NetworkCredential SoapCredentials = new System.Net.NetworkCredential(_WebUser, _WebPassword);
                 _WebService.Credentials = SoapCredentials;
 
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls;
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls;
                 System.Net.ServicePointManager.ServerCertificateValidationCallback += OnCheckSSLCert;
             }
         }
