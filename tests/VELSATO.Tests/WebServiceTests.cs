@@ -104,6 +104,15 @@ namespace VELSATO.Tests
             Assert.NotEqual(-1, ws.ErrorCode);   // -1: the client's "Unkown Error" (an answer it could not read)
         }
 
+        // A service that cannot be reached is a system error to retry, not an empty date that marks the card invalid.
+        [Theory]
+        [InlineData(typeof(WebServiceCampusCard))]
+        public void UnreachableServiceIsASystemError(Type type)
+        {
+            var ws = (BasicWebService)Activator.CreateInstance(type, "http://127.0.0.1:1/", "terminal", "secret");
+            Assert.Equal("SYSTEMERROR", ws.GetValidDateString(Known));
+        }
+
         // The editor (001 Main) stores the type and search field by name; the service (017) switches on its own
         // names. A name the editor writes must come back as the member the service's switch takes.
         [Theory]

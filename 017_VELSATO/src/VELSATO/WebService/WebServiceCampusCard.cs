@@ -77,9 +77,9 @@ namespace VELSATO.WebService
 			catch (Exception exp)
 			{
 				LogIt("Exception at WebService CampusCard: " + exp.Message);
-				// When the call fails, the empty string makes the InnerXml assignment below throw.
-				// That exception reaches the caller after _QueryResults has already been cleared.
+				// When the call fails, SYSTEMERROR is returned and _QueryResults stays empty.
 				strResponse = "";
+				return "SYSTEMERROR";
 			}
 
 			XmlDocument xmlDocument = new XmlDocument();
@@ -159,12 +159,13 @@ namespace VELSATO.WebService
 					LogIt("Exception at WebService CampusCard - Matrikelnummer: " + exp.Message);
 					MatrikelNr = 0;
 					bRetVal = false;
+					return bRetVal;
 				}
 				LogIt("Call WebService CampusCard mit Matrikelnummer: " + MatrikelNr);
 				LogIt("Call WebService CampusCard mit Matrikelnummer: " + _WebService.Url);
 				strResponse = _WebService.getPerson(MatrikelNr);
-				// This sets true even after the parse failure above, so a bad number still leads
-				// to a lookup for 0 and a record.
+				// A parse failure above has already returned, so this is reached only after a
+				// successful lookup.
 				bRetVal = true;
 				LogIt("Success! Returned: " + strResponse);
 			}
