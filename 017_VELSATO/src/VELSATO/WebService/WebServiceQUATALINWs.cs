@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Diagnostics;
+using System.Security;
 using System.Xml;
 using VELSATO.Webservice.quatalin_ws;
 
@@ -66,11 +67,11 @@ namespace VELSATO.WebService
 
             if (result != null)
             {
-                if (result.Error.Message == null)
+                if (result.Error.Message == null && result.Card != null)
                 {
                     ret =  "<Card>" +
-                            "<GUELTIGKEIT>" + result.Card.Gueltigkeit + "</GUELTIGKEIT>" +
-                            "<Design>" + result.Card.Design + "</Design>";
+                            "<GUELTIGKEIT>" + SecurityElement.Escape(result.Card.Gueltigkeit) + "</GUELTIGKEIT>" +
+                            "<Design>" + SecurityElement.Escape(result.Card.Design) + "</Design>";
                     // result.Card was already dereferenced above, so this check only guards
                     // ExtendedCardData.
                     if (result.Card != null && result.Card.ExtendedCardData != null)
@@ -84,7 +85,7 @@ namespace VELSATO.WebService
                         XmlNodeList Nodes = elem.SelectNodes("//*/*");
                         foreach (XmlNode Node in Nodes)
                         {
-                            ret += "<" + Node.Name + ">" + Node.InnerText + "</" + Node.Name + ">";
+                            ret += "<" + Node.Name + ">" + SecurityElement.Escape(Node.InnerText) + "</" + Node.Name + ">";
                         }
                     }
                     ret = ret + "</Card>" +
