@@ -107,6 +107,7 @@ namespace VELSATO.Tests
         // A service that cannot be reached is a system error to retry, not an empty date that marks the card invalid.
         [Theory]
         [InlineData(typeof(WebServiceCampusCard))]
+        [InlineData(typeof(WebServiceRewriteService))]
         public void UnreachableServiceIsASystemError(Type type)
         {
             var ws = (BasicWebService)Activator.CreateInstance(type, "http://127.0.0.1:1/", "terminal", "secret");

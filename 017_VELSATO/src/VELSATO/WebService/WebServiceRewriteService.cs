@@ -140,7 +140,7 @@ namespace VELSATO.WebService
             catch (Exception webEx)
             {
                 LogIt("Exception at WebService CampusCard: " + webEx.Message);
-                StringData = "";
+                StringData = "SYSTEMERROR";
             }
             // A record is added even after an exception, then empty, so _QueryResults always holds
             // exactly one record after this call.
