@@ -64,7 +64,7 @@ namespace VELSATO.WebService
                 _WebService.EnableDecompression = true;
                 _WebService.UnsafeAuthenticatedConnectionSharing = true;
                 _WebService.UseDefaultCredentials = true;
-                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls;
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls;
 
 
                 //wichtig bei älteren .NET?
