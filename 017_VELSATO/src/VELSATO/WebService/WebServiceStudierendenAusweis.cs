@@ -148,7 +148,7 @@ namespace VELSATO.WebService
                 strResponse = _WebService.getPersonData(iMatNr, true);
                 // Despite its name, blnError is true on success and false on failure, and the
                 // caller receives it with that meaning.
-                blnError = true;
+                blnError = !String.IsNullOrEmpty(strResponse);
                 LogIt("Success! Returned: " + strResponse);
                 
             }
