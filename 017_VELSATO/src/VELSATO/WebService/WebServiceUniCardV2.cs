@@ -202,10 +202,10 @@ namespace VELSATO.WebService
                                 retval = string.Empty;
                                 Fehler = true;
                             }
-                            // A failed query, a nonzero errorCode or a missing card array all end
-                            // here with an empty string, so extendValidity is never called without
-                            // a card to take its identifiers from.
-                            if ((personresponse == null) || (personresponse.errorCode != 0) || personresponse.card == null || Fehler)
+                            // A failed query, a nonzero errorCode or a missing or empty card array
+                            // all end here with an empty string, so extendValidity is never called
+                            // without a card to take its identifiers from.
+                            if ((personresponse == null) || (personresponse.errorCode != 0) || personresponse.card == null || personresponse.card.Length == 0 || Fehler)
                             {
                                 Errmsg = "Fehler bei der Abfrage der Person";
                                 LogIt("Webservice: doPersonQueryResponse " + Errmsg);
