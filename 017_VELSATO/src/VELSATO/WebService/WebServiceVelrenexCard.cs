@@ -155,7 +155,7 @@ namespace VELSATO.WebService
                 iRet = false;
             }
 
-            if (iRet)
+            if (iRet && !string.IsNullOrEmpty(webRet))
             {
                 var xDoc = new XmlDocument();
                 xDoc.XmlResolver = null;
