@@ -48,9 +48,8 @@ namespace VELSATO.WebService
             using (MemoryStream ms = new MemoryStream())
             {
                 serializer.WriteObject(ms, obj);
-                // Encoding.Default is the system ANSI code page, whereas the serializer writes
-                // UTF-8, so non-ASCII characters can be decoded wrongly.
-                return Encoding.Default.GetString(ms.ToArray());
+                // The serializer writes UTF-8, so the bytes are decoded as UTF-8.
+                return Encoding.UTF8.GetString(ms.ToArray());
             }
         }
     }
