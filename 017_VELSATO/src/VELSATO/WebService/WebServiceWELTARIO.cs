@@ -47,7 +47,7 @@ namespace VELSATO.WebService
                 NetworkCredential myNetworkCredential = new NetworkCredential(_WebUser, _WebPassword);
                 _WebService.Credentials = myNetworkCredential;
 
-                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
+                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12 | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls;
                 System.Net.ServicePointManager.ServerCertificateValidationCallback += OnCheckSSLCert;
             }
         }
