@@ -828,8 +828,8 @@ namespace Validation
             catch (Exception ex)
             {
                 LogToFile("PostDbQuery Exception: " + ex.Message);
-                // A macro error yields an empty date, which later skips the chip write.
-                result = "";
+                // A macro error yields SYSTEMERROR, which later skips the chip write.
+                result = "SYSTEMERROR";
             }
             return result;
         }
