@@ -84,6 +84,8 @@ namespace Validation
 
 
         private System.Threading.Timer timerTimeout = null;
+        private readonly object _timeoutLock = new object();
+        private object _timeoutToken = null;
 
         protected VELSATO_GlobalConfig.Network _NetworkSettings;
         public VELSATO_GlobalConfig.Network NetworkSettings
@@ -311,7 +313,12 @@ namespace Validation
         /// <param name="Timeout">timeout in ms</param>
         protected void StartTimeout(int Timeout)
         {
-            timerTimeout = new System.Threading.Timer(new TimerCallback(TimeoutCallbackFunc), null, Timeout, -1);
+            lock (_timeoutLock)
+            {
+                object token = new object();
+                _timeoutToken = token;
+                timerTimeout = new System.Threading.Timer(new TimerCallback(TimeoutCallbackFunc), token, Timeout, -1);
+            }
         }
 
         /// <summary>
@@ -319,10 +326,14 @@ namespace Validation
         /// </summary>
         protected void ResetTimeout()
         {
-            if (timerTimeout != null)
+            lock (_timeoutLock)
             {
-                timerTimeout.Dispose();
-                timerTimeout = null;
+                _timeoutToken = null;
+                if (timerTimeout != null)
+                {
+                    timerTimeout.Dispose();
+                    timerTimeout = null;
+                }
             }
         }
 
@@ -334,7 +345,14 @@ namespace Validation
         /// <param name="state">not used timer state</param>
         private void TimeoutCallbackFunc(object state)
         {
-            timerTimeout.Dispose();
+            lock (_timeoutLock)
+            {
+                if (timerTimeout == null || state == null || state != _timeoutToken)
+                    return;
+                timerTimeout.Dispose();
+                timerTimeout = null;
+                _timeoutToken = null;
+            }
             ErrorHandler(this, new PrinterMessageEventArgs(PrinterMessageEventArgs.PrinterMessageType.Information, "Timeout bei der Kartenverarbeitung", new byte[] { }));
         }
 
