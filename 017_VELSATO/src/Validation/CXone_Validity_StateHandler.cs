@@ -196,6 +196,7 @@ namespace Validation
                         Thread.Sleep(50);
                         LogToFile("Wait for card exit!");
                         _printerDispatcher.PrinterState(ref _State);
+                        return;
                     }
                     else
                     {
@@ -206,8 +207,8 @@ namespace Validation
                 {
                     ProcessCard(e);
                 }
-                // This poll is sent in every case, including right after the invalid-card branch
-                // above has already polled once.
+                // This poll is sent in every case except the invalid-card branch above, which has
+                // already polled once and returned.
                 _printerDispatcher.PrinterState(ref _State);
                 return;
             }
