@@ -525,6 +525,48 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void EduCardLookedUpByWebServiceIsCodedWithoutClassField()
+        {
+            // no EduCardKlasse configured: the card is coded with an empty class; the printer on an address of its own, as the
+            // stopped terminals of the other tests still reset the one on 127.0.0.7 when their timeout runs out
+            var ws = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(StubProcess.Root, "stubs", "webservice", "server.py") + "\" 0")
+                { UseShellExecute = false, RedirectStandardOutput = true });
+            Process card = _Pcsc.InsertCard("educard", "9010123456789012");
+            try
+            {
+                string url = "http://127.0.0.1:" + ws.StandardOutput.ReadLine().Trim() + "/";
+                using (var emu = new StubProcess("printer-emulator/printer_emu.py", "--model easy --tcp 127.0.0.8:50020"))
+                {
+                    var app = new MainApplication(Config("eduws", "<ChipReaderType>MIFARE_CLASSIC</ChipReaderType>", "<ChipReaderType>" + Enum.GetName(typeof(VELSATO.RFID.ChipReaderTypes), VELSATO.RFID.ChipReaderTypes.siemensChip) + "</ChipReaderType>",
+                        "<ReaderName>ACS CCID USB Reader 0</ReaderName>", "<ReaderName>Virtual PCD 00 00</ReaderName>",
+                        "<TkReaderName>ACS CCID USB Reader 0</TkReaderName>", "<TkReaderName>Virtual PCD 00 01</TkReaderName>",
+                        "<CodeEduCardChip>false</CodeEduCardChip>", "<CodeEduCardChip>true</CodeEduCardChip>",
+                        "<EduCardValidFrom />", "<EduCardValidFrom>20260901</EduCardValidFrom>", "<EduCardValidTo />", "<EduCardValidTo>20270731</EduCardValidTo>",
+                        "<UseOdbc>true</UseOdbc>", "<UseOdbc>false</UseOdbc>", "<WebUrl>https://</WebUrl>", "<WebUrl>" + url + "</WebUrl>",
+                        "UniCardServiceV2", "StudierendenAusweis", "<TestId />", "<TestId>1234567</TestId>", "<PortConfig>127.0.0.7</PortConfig>", "<PortConfig>127.0.0.8</PortConfig>"));
+                    app.Start();
+                    try
+                    {
+                        Assert.True(WaitFor(() => emu.Lines.Contains("FEED front")));
+                        emu.Send("insert");
+                        Assert.NotNull(emu.WaitFor("CARD ejected", 40000));
+                        Assert.Contains(emu.Lines, l => l.StartsWith("TEXT") && l.EndsWith("'30.09.2027'"));
+                        Assert.Contains("QuickChipCoding returns: 0", Log("eduws"));
+                    }
+                    finally
+                    {
+                        app.Stop();
+                    }
+                }
+            }
+            finally
+            {
+                PcscFixture.Remove(card);
+                ws.Kill();
+            }
+        }
+
+        [Fact]
         public void SmartOnSerialPortPrintsDateFromDatabase()
         {
             // the SMART port is named "COM" + PortNr; Mono opens that name in the working directory, where the pty link lies

@@ -518,6 +518,7 @@ namespace Validation
                         listitem.Value = _ChipReader.CardNrId;
                         break;
                     case "CC_EDU_CARD_NR":
+                        listitem.Value = "";
                         if (_ChipReader is ACS_ACR38U_PCSCReader)
                         {
                             listitem.Value = (_ChipReader as ACS_ACR38U_PCSCReader).ReadEduCardNummer();
@@ -529,7 +530,6 @@ namespace Validation
                                 listitem.Value = _EduVersion;
                             }
                         }
-                        listitem.Value = "";
                         break;
                     case "CC_EDU_CARD_VERSION":
                         if (_ChipReader is ACS_ACR38U_PCSCReader)
@@ -979,11 +979,11 @@ namespace Validation
                                 RecordItem record = null;
                                 if (this.DatabaseWebService != null)
                                 {
-                                    if (_DatabaseWebService.QueryResults != null)
+                                    if ((_DatabaseWebService.QueryResults != null) && (_DatabaseWebService.QueryResults.Records != null) && (_DatabaseWebService.QueryResults.Records.Count > 0))
                                     {
                                         record = _DatabaseWebService.QueryResults.Records[0].RecordItems.Find(x => x.Name == ((ChipcardReaderData)_ChipReaderData).EduCardKlasse);
                                     }
-                                    Klasse = record.Value;
+                                    Klasse = (record != null) ? record.Value : @"";
                                 }
                             }
                         }
