@@ -185,9 +185,9 @@ namespace Validation
             var buf = new byte[16];
 
             Buffer.BlockCopy(_DateBuffer, 0, buf, 0, _DateBuffer.Length);
-            // A library number shorter than 10 characters throws here, because exactly LEN_LIB_NR
-            // bytes are copied.
-            Buffer.BlockCopy(Encoding.ASCII.GetBytes(LibraryNumber), 0, buf, 0, LEN_LIB_NR);
+            // At most LEN_LIB_NR bytes of the library number are copied.
+            var libBytes = Encoding.ASCII.GetBytes(LibraryNumber);
+            Buffer.BlockCopy(libBytes, 0, buf, 0, Math.Min(libBytes.Length, LEN_LIB_NR));
 
             var iRet = _ChipReader.AuthenticateToWrite(SEC_LIB_NR * 4, 'B', 1);
             if (iRet == 0)
@@ -327,8 +327,10 @@ namespace Validation
                     iRet = -2;
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                LogToFile("Error: Datenbankabfrage " + ex.Message);
+                iRet = -4;
             }
 
             LogToFile("DB-Data GueltigBis: " + dbValidDate);
