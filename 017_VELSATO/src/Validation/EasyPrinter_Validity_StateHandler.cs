@@ -490,7 +490,11 @@ namespace Validation
                 _AlreadyInStateHandler = true;
                 ResetTimeout();
                 StartTimeout(30000);
-                if (_bRun == false) return;
+                if (_bRun == false)
+                {
+                    _AlreadyInStateHandler = false;
+                    return;
+                }
                 Thread.Sleep(250);
                 
                 if (e.ErrorNumber != 0)
@@ -588,6 +592,8 @@ namespace Validation
                         catch
                         {
                             _FWVersion = 0;
+                            _printerDispatcher.Printer.WaitForAnswer = false;
+                            _printerDispatcher.Printer.MessageToStateHandler = true;
                         }
 
                         if (_InsertFromFrontSlot)
@@ -631,7 +637,7 @@ namespace Validation
 
                                 if (_PrinterSettings.DD_Settings.DD_Type == 1)
                                     retcode = (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).ReadSensorValue();
-                                if (_PrinterSettings.DD_Settings.DD_Type == 2)
+                                else if (_PrinterSettings.DD_Settings.DD_Type == 2)
                                     retcode = (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).ReadSensorBuffer();
                                 else
                                     retcode = _printerDispatcher.ReadDirectionDetection();
@@ -946,7 +952,7 @@ namespace Validation
                     string szDD_Value = e.Message;
                     char[] charSeparators = new char[] { ')', '(' };
                     string[] ssData = szDD_Value.Split(charSeparators, StringSplitOptions.RemoveEmptyEntries);
-                    string[] ssToken = new string[(ssData[0].Length/4)+1];
+                    string[] ssToken = new string[ssData[0].Length/4];
                     int i = 0;
                     for (int pos=0; pos < ssData[0].Length; pos += 4)
                     {
