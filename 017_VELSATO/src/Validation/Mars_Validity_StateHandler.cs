@@ -421,9 +421,17 @@ namespace Validation
                 }
                 else if (result == -4) 		// Karte laesst sich nicht mehr verlängern
                 {
+                    (_printerDispatcher.Printer as MarsComm).InitPrintData();
                     (_printerDispatcher.Printer as MarsComm).AddText(_vrf.TextInvalid, _PrinterMars.InvalidText.XPos, _PrinterMars.InvalidText.YPos, _PrinterMars.InvalidText.Landscape, _PrinterMars.InvalidText.Rotate180Degrees, _PrinterMars.InvalidText.TextXZoom, _PrinterMars.InvalidText.TextYZoom, _PrinterMars.InvalidText.TextPitch);
                     LogToFile("Print: " + _vrf.TextInvalid);
                     this.UdpMessageError(PrinterErrors.ExtendNotPossible, "");
+
+                    (_printerDispatcher.Printer as MarsComm).AddPrintArea(_PrinterMars.EraseXStart, _PrinterMars.EraseXEnd, _PrinterMars.EraseYStart, _PrinterMars.EraseYEnd);
+                    _printerDispatcher.SetPrintEnergy(_PrinterMars.PrintEnergy);
+                    _printerDispatcher.PrintCard();
+
+                    _iRetryCount = 0;		// und gib dem Drucker Zeit zum aktuallisieren (reset der LS)
+                    _AutoState = 10;		// zum auswerfen der (gedruckten) Karte warten 
                 }
                 else
                 {
