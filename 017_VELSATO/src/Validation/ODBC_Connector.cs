@@ -105,7 +105,7 @@ namespace Validation
                 {
                     conn.Open();
 
-                    string odbcCommand = this._OdbcSettings.ODBC_Command.Replace("%1%", Mifarenummer.Trim());
+                    string odbcCommand = this._OdbcSettings.ODBC_Command.Replace("%1%", Mifarenummer.Trim().Replace("'", "''"));
                     if (this._log != null)
                     {
                         this._log.LogToFile(odbcCommand);
@@ -301,7 +301,7 @@ namespace Validation
 
             try
             {
-                string odbcCommand = this._OdbcSettings.ODBC_Command.Replace("%1%", Mifarenummer.Trim());
+                string odbcCommand = this._OdbcSettings.ODBC_Command.Replace("%1%", Mifarenummer.Trim().Replace("'", "''"));
                 this._Intf.ConnectionString = this._OdbcSettings.ODBC_ConnectionName;
                 if (this._log != null) this._log.LogToFile("ODBC-Command: " + odbcCommand);
 
@@ -562,9 +562,9 @@ namespace Validation
             // date in standard localized format
             str = str.Replace("%D%", System.DateTime.Now.ToShortDateString());
             // serial number
-            str = str.Replace("%I%", IdNummer);
+            str = str.Replace("%I%", IdNummer.Replace("'", "''"));
 
-            str = str.Replace("%H%", HoneywellID);
+            str = str.Replace("%H%", HoneywellID.Replace("'", "''"));
             return str;
         }
         #endregion
