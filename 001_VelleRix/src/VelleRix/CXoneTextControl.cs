@@ -784,8 +784,8 @@ namespace VelleRix
             {
                 // The two fixed texts cannot be deleted. Only additional texts enable the button.
                 this.btnDelete.Enabled = false;
-                this.numXPos.Value = (decimal)(_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.ValidityText.XPos;
-                this.numYPos.Value = (decimal)(_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.ValidityText.YPos;
+                ProtectMinMaxNumBoxValue((_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.ValidityText.XPos, this.numXPos);
+                ProtectMinMaxNumBoxValue((_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.ValidityText.YPos, this.numYPos);
                 this.chkLandscape.Checked = (_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.ValidityText.Landscape;
                 this.chkRotate180Degrees.Checked = (_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.ValidityText.Rotate180Degrees;
                 this.chkTextFromDatabase.Checked = (_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.ValidityText.SourceDB;
@@ -795,8 +795,8 @@ namespace VelleRix
             else if (this.cmbFieldSelection.SelectedIndex == 1)  // Ungueltig
             {
                 this.btnDelete.Enabled = false;
-                this.numXPos.Value = (decimal)(_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.InvalidText.XPos;
-                this.numYPos.Value = (decimal)(_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.InvalidText.YPos;
+                ProtectMinMaxNumBoxValue((_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.InvalidText.XPos, this.numXPos);
+                ProtectMinMaxNumBoxValue((_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.InvalidText.YPos, this.numYPos);
                 this.chkLandscape.Checked = (_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.InvalidText.Landscape;
                 this.chkRotate180Degrees.Checked = (_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.InvalidText.Rotate180Degrees;
                 this.chkTextFromDatabase.Checked = (_AusweisConfigTmp as VELSATO_GlobalConfig).CXoneConfig.InvalidText.SourceDB;
