@@ -309,6 +309,7 @@ namespace VELSATO.Interface.XPort
             catch (Exception ex)
             {
                 LogDataToFile(ex.Message);
+                if (ret == 0) ret = -1;
             }
             finally
             {
@@ -367,6 +368,7 @@ namespace VELSATO.Interface.XPort
             catch (Exception ex)
             {
                 LogDataToFile(ex.Message);
+                if (ret == 0) ret = -1;
             }
             finally
             {
