@@ -150,6 +150,7 @@ namespace VELSATO.Printer
         /// revised starting time for the first event
         /// and a revised time interval between events. 
         private System.Threading.Timer timerWork;
+        private int _iTimerBusy = 0;
 
         private CommandState _CommandState;
 
@@ -164,7 +165,7 @@ namespace VELSATO.Printer
         public SmartComm()
         {
             // Activate and start the Timer
-            timerWork = new Timer(this.TimerWorkCallbackFunc, null, 100, 100);
+            timerWork = new Timer(this.TimerWorkGuardedFunc, null, 100, 100);
 
             _ListPrinterText = new List<SmartPrinterText>();
 
@@ -196,6 +197,21 @@ namespace VELSATO.Printer
         protected override void DoLog(string strLog)
         {
             DoMessageEvent(this, new PrinterMessageEventArgs(PrinterMessageEventArgs.PrinterMessageType.msgSMART, strLog, null, 0, 0));
+        }
+
+        private void TimerWorkGuardedFunc(Object state)
+        {
+            // A tick that arrives while an earlier one is still parsing is skipped.
+            if (Interlocked.CompareExchange(ref _iTimerBusy, 1, 0) != 0)
+                return;
+            try
+            {
+                TimerWorkCallbackFunc(state);
+            }
+            finally
+            {
+                Interlocked.Exchange(ref _iTimerBusy, 0);
+            }
         }
 
         /// <summary>
