@@ -425,8 +425,7 @@ namespace VELSATO.Printer
             // The payload is taken from strCommand as set by the base class, not from strInData.
             // The pack id is whatever the last public command stored in _iID.
             iCmdLen = PackCommand(strCommand, _iID);
-            _comPort.Send(bCmdData, iCmdLen);
-            return 0;
+            return _comPort.Send(bCmdData, iCmdLen);
         }
 
         protected override int DataToSend(byte[] bInData, int iInDataLen, int iRecvLen, int iID, int iTimeout)
@@ -436,8 +435,7 @@ namespace VELSATO.Printer
 
             // Binary data is always sent with STD_ID, whatever pack id the caller's command chose.
             iCmdLen = PackCommand(bCopyData, iInDataLen, STD_ID);
-            _comPort.Send(bCmdData, iCmdLen);
-            return 0;
+            return _comPort.Send(bCmdData, iCmdLen);
         }
 
         #endregion
