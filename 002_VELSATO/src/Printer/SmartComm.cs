@@ -291,8 +291,7 @@ namespace VELSATO.Printer
         {
             // Ignores its arguments and re-sends strCommand with the id last set in _iID.
             iCmdLen = PackCommand(strCommand, _iID);
-            _comPort.Send(bCmdData, iCmdLen);
-            return 0;
+            return _comPort.Send(bCmdData, iCmdLen);
         }
         protected override int DataToSend(byte[] bInData, int iInDataLen, int iRecvLen, int iID, int iTimeout)
         {
@@ -301,8 +300,7 @@ namespace VELSATO.Printer
             byte[] np = new byte[bInData.Length];
             bInData.CopyTo(np, 0);
             iCmdLen = PackCommand(np, iInDataLen, STD_ID);
-            _comPort.Send(bCmdData, iCmdLen);
-            return 0;
+            return _comPort.Send(bCmdData, iCmdLen);
         }
 
         public override int Open()
