@@ -412,6 +412,10 @@ namespace VELSATO.Printer
                     Error = -9;
                 }
             }
+            else
+            {
+                Error = (int)MarsErrors.BufError;
+            }
             return Error;
         }
 
