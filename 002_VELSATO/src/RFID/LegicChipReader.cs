@@ -96,6 +96,7 @@ namespace VELSATO.RFID
                 m_cSerialPort.Parity = System.IO.Ports.Parity.None;
                 m_cSerialPort.StopBits = System.IO.Ports.StopBits.One;
                 m_cSerialPort.Handshake = System.IO.Ports.Handshake.None;
+                m_cSerialPort.DataReceived -= new SerialDataReceivedEventHandler(sp_DataReceived);
                 m_cSerialPort.DataReceived += new SerialDataReceivedEventHandler(sp_DataReceived);
 
                 m_cSerialPort.ReadTimeout = 1500;
