@@ -72,7 +72,7 @@ namespace VELSATO.RFID
         /// </summary>
         ~MifareChipReaderData()
         {
-            Clear();
+            if (_Keys != null) Clear();
             _Keys = null;
         }
 
