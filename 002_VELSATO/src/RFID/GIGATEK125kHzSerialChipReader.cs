@@ -97,7 +97,14 @@ namespace VELSATO.RFID
                 //1.5 Sekunden lesetimeout
                 _SerialPort.ReadTimeout = 1500;
                 _SerialPort.WriteTimeout = 1500;
-                _SerialPort.Open();
+                try
+                {
+                    _SerialPort.Open();
+                }
+                catch
+                {
+                    return -1;
+                }
                 if (!_SerialPort.IsOpen)
                 {
                     iRetVal = -1;
