@@ -135,9 +135,7 @@ namespace VELSATO.RFID
             BatchNr = "";
             ProdWWYY = "";
 
-            // This guard fires only when there is no card object but a card is flagged present.
-            // With iCard null and no card flagged, execution continues to Transmit.
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -240,7 +238,7 @@ namespace VELSATO.RFID
 			int iReturn = 0;
             AppIDs = null;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -353,7 +351,7 @@ namespace VELSATO.RFID
 		{
 			int iReturn = 0;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -401,7 +399,7 @@ namespace VELSATO.RFID
             int iReturn = 0;
             FIDs = null;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -438,7 +436,7 @@ namespace VELSATO.RFID
             KeySettings = 0xFF;
             MaxNrOfKeys = 0xFF;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -493,7 +491,7 @@ namespace VELSATO.RFID
             RW = 0xFF;
             ChangeAccessRights = 0xFF;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -549,7 +547,7 @@ namespace VELSATO.RFID
         {
             int iReturn = 0;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -616,7 +614,7 @@ namespace VELSATO.RFID
             int iReturn = 0;
             byte[] EncData = null;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -809,7 +807,7 @@ namespace VELSATO.RFID
                 Challenge = new byte[32];
             }
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
 			{
 				_ErrorState = ChipcardErrors.NO_CARD;
 				iReturn = (int)_ErrorState;
@@ -1113,7 +1111,7 @@ namespace VELSATO.RFID
         {
             int iReturn = 0;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -1185,7 +1183,7 @@ namespace VELSATO.RFID
         {
             int iReturn = 0;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -1231,7 +1229,7 @@ namespace VELSATO.RFID
         {
             int iReturn = 0;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -1266,7 +1264,7 @@ namespace VELSATO.RFID
             int iReturn = 0;
             FS = null;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -1333,7 +1331,7 @@ namespace VELSATO.RFID
         {
             int iReturn = 0;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -1420,7 +1418,7 @@ namespace VELSATO.RFID
         {
             int iReturn = 0;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -1487,7 +1485,7 @@ namespace VELSATO.RFID
         {
             int iReturn = 0;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -1545,7 +1543,7 @@ namespace VELSATO.RFID
         {
             int iReturn = 0;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -1621,7 +1619,7 @@ namespace VELSATO.RFID
             ListFileData.Clear();
             bFileData = null;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -1867,7 +1865,7 @@ namespace VELSATO.RFID
         {
             int iReturn = 0;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
@@ -2224,7 +2222,7 @@ namespace VELSATO.RFID
         {
             int iReturn = 0;
 
-            if (iCard == null && _CardInReader)
+            if (iCard == null)
             {
                 _ErrorState = ChipcardErrors.NO_CARD;
                 iReturn = (int)_ErrorState;
