@@ -738,9 +738,9 @@ namespace VELSATO.RFID
         public int ReadSegment(ushort Offset, ushort Length, ref byte[] Data)
         {
             int iReturn = 0;
-            // -99 is set for lengths over 128, but the command is only skipped when iReturn is
+            // -99 is set for lengths over 128 or offsets over 255, but the command is only skipped when iReturn is
             // nonzero, which the check below does.
-            if (Length > 128)
+            if (Length > 128 || Offset > 0xFF)
             {
                 iReturn = -99;
             }
@@ -755,7 +755,6 @@ namespace VELSATO.RFID
                 String strCommand = "";
                 // write header first
                 strCommand += 'R';
-                // Only the low byte of Offset is sent, so offsets above 255 wrap.
                 strCommand += StringUtils.ConvertDataToHexStringWo0x(new byte[] { (byte)(Offset & 0xFF) }, 1);
                 strCommand += StringUtils.ConvertDataToHexStringWo0x(new byte[] { (byte)(Length & 0xFF) }, 1);
                 // For 128 bytes, 2*128 = 256 masks to 00 in this header field.
@@ -809,7 +808,7 @@ namespace VELSATO.RFID
         public int WriteSegment(ushort Offset, ushort Length, byte[] Data)
         {
             int iReturn = 0;
-            if (Length > 128)
+            if (Length > 128 || Offset > 0xFF)
             {
                 iReturn = -99;
             }
