@@ -146,8 +146,7 @@ namespace VELSATO.RFID
                                 {
                                     this._CardNrId = StringUtils.ConvertDataToString(bRetData, CardIdLen * 2);
                                     // Reverses the UID byte order. An 8-character (4-byte) UID is
-                                    // fully reversed. Any other length is handled as at least 7
-                                    // bytes, and only the first 7 bytes are taken and reversed.
+                                    // fully reversed, and so is any other length, byte by byte.
                                     if (this._UseReverseUID == true)
                                     {
                                         string strSnr = this._CardNrId;
@@ -157,8 +156,11 @@ namespace VELSATO.RFID
                                         }
                                         else
                                         {
-                                            this._CardNrId = strSnr.Substring(12, 2) + strSnr.Substring(10, 2) + strSnr.Substring(8, 2) +
-                                                strSnr.Substring(6, 2) + strSnr.Substring(4, 2) + strSnr.Substring(2, 2) + strSnr.Substring(0, 2);
+                                            this._CardNrId = "";
+                                            for (int i = 0; i + 1 < strSnr.Length; i += 2)
+                                            {
+                                                this._CardNrId = strSnr.Substring(i, 2) + this._CardNrId;
+                                            }
                                         }
                                     }
 
