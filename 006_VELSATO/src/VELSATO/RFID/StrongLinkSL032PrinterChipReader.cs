@@ -93,7 +93,11 @@ namespace VELSATO.RFID
                             }
                             else
                             {
-                                _CardNrId = s.Substring(12, 2) + s.Substring(10, 2) + s.Substring(8, 2) + s.Substring(6, 2) + s.Substring(4, 2) + s.Substring(2, 2) + s.Substring(0, 2);
+                                _CardNrId = "";
+                                for (int i = 0; i + 1 < s.Length; i += 2)
+                                {
+                                    _CardNrId = s.Substring(i, 2) + _CardNrId;
+                                }
                             }
                         }
                         FormatCardIdNr();
