@@ -268,7 +268,16 @@ namespace VELSATO.Database
                 CloseAll();
             }
 
-            Schema = TableSchemaToXml();
+            try
+            {
+                Schema = TableSchemaToXml();
+            }
+            catch (Exception Exep)
+            {
+                DeleteResult();
+                _ErrorMsg = Exep.Message;
+                Schema = TableSchemaToXml();
+            }
 
             return Schema;
         }
@@ -424,7 +433,7 @@ namespace VELSATO.Database
             foreach (BasicTypeEntry entry in _Result)
             {
                 // Column names become XML element names. A name with spaces or a leading digit
-                // makes XElement throw, and this method does not catch that.
+                // makes XElement throw, and the caller reports that through ErrorMsg.
                 element = new XElement(entry.Name);
                 element.SetAttributeValue("Type", entry.GetXMLTypeString());
                 table.Add(element);
