@@ -501,10 +501,8 @@ namespace VELSATO.XML
             {
                 foreach (XmlNode chile in ele.ChildNodes)
                 {
-                    if (ele.Name.ToString().Contains("xsd:element"))
+                    if (ele.Name.ToString().Contains("xsd:element") && chile.Attributes != null)
                     {
-                        // Text or comment children have null Attributes, so an xsd:element with
-                        // such a child throws. The caller's catch then returns null.
                         foreach (XmlAttribute att in chile.Attributes)
                         {
                             if (att.Name == "name")
