@@ -55,7 +55,7 @@ namespace VELSATO.Macro
                         int index = -1;
                         for (int j = 0; j < MacroCommands.Count; j++)
                         {
-                            if (MacroCommands[j].Trim().ToUpper() == result.Trim().ToUpper())
+                            if (MacroCommands[j] != null && MacroCommands[j].Trim().ToUpper() == result.Trim().ToUpper())
                             {
                                 index = j;
                                 break;
