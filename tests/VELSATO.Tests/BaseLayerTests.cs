@@ -75,7 +75,7 @@ namespace VELSATO.Tests
         [Fact]
         public void MacroWithTextAfterACommandGivesTheErrorText()
         {
-            Assert.Equal("MACRO UNBEKANNT!", new MacroProcessor().Process("MC(LEN;\"abc\")xyz"));
+            Assert.Equal("3MACRO UNBEKANNT!", new MacroProcessor().Process("MC(LEN;\"abc\")xyz"));
         }
 
         [Fact]

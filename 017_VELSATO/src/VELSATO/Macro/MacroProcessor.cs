@@ -144,17 +144,15 @@ namespace VELSATO.Macro
 					}
 					else
 					{
-						// Remaining text that does not start with "MC(" is not consumed and
-						// replaces the collected result. Only the cap of 1000 passes then ends the
-						// loop.
 						if (_ErrorMessage == true)
 						{
-							strResult = "MACRO UNBEKANNT!";
+							strResult += "MACRO UNBEKANNT!";
 						}
 						else
 						{
-							strResult = MacroCommand;
+							strResult += MacroCommand;
 						}
+						break;
 					}
 
 					// Zählt eins hoch, die Begrenzung verhindert eine endlose Schleife
