@@ -45,7 +45,7 @@ namespace VELSATO.WebService
         System.Net.NetworkCredential crdtl = new System.Net.NetworkCredential(_WebUser, _WebPassword);
         _WebService.Credentials = crdtl;
 
-				System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls;
+				System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls;
       }
     }
 
@@ -56,7 +56,7 @@ namespace VELSATO.WebService
       VELSATO.WebService.UniCardV2WS.cardType crd = null;
       String sErrorMessage = String.Empty;
 
-			System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls;
+			System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls;
 			
       //1. Karte aussuchen
       VELSATO.WebService.UniCardV2WS.getCardByIDRequest RequestCard = new VELSATO.WebService.UniCardV2WS.getCardByIDRequest();
