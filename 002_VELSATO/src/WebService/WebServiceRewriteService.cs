@@ -144,7 +144,7 @@ namespace VELSATO.WebService
          catch (Exception _Ex)
          {
             LogIt("Exception at WebService CampusCard: " + _Ex.Message);
-            _RetVal = string.Empty;
+            _RetVal = "SYSTEMERROR";
          }
 
          _QueryResults.AddRecord(newRecord);
