@@ -140,11 +140,11 @@ namespace VELSATO.WebService
                     LogIt("Exception at WebService VelrenexCard - Matrikelnummer: " + ex.Message);
                     iMatrNr = 0;
                     iRet = false;
+                    return iRet;
                 }
 
                 LogIt("Call WebService VelrenexCard mit Matrikelnummer: " + ClauseMatrNr);
                 webRet = _WebService.getPerson(iMatrNr, true);
-                // A successful call sets true even when the number did not parse.
                 iRet = true;
                 LogIt("Success! Returned: " + webRet);
             }
