@@ -139,9 +139,8 @@ namespace VELSATO.WebService
                 {
                     LogIt("Exception at WebService StudierendenAusweis - Matrikelnummer: " + ex2.Message);
                     iMatNr = 0;
-                    // This value is overwritten on the next line if the service call succeeds, so
-                    // an unparsable number is still sent as 0.
                     blnError = false;
+                    return blnError;
                 }
 
                 LogIt("Call WebService StudierendenAusweis mit Matrikelnummer: " + strMatrikelNummer);
