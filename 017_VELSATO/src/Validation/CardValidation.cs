@@ -826,7 +826,7 @@ namespace Validation
 
         /// <summary>
         /// Runs the macro file over the expiry value from the database query. A missing or empty
-        /// file returns GueltigBis unchanged, and any exception returns an empty string.
+        /// file returns GueltigBis unchanged, and any exception returns SYSTEMERROR.
         /// </summary>
         protected override string PostDbQuery(string GueltigBis)
         {
@@ -896,7 +896,7 @@ namespace Validation
             } catch (Exception ex)
             {
                 LogToFile("PostDbQuery Exception: " + ex.Message);
-                ret = "";
+                ret = "SYSTEMERROR";
             }
             return ret;
         }
