@@ -355,7 +355,7 @@ namespace VELSATO.RFID
             
             StringUtils.ConvertAsciiHexString2ByteArray(ref key, _TransportKeyA);
             StringUtils.ConvertAsciiHexString2ByteArray(ref accesssbits, _TransportAccessBits);
-            StringUtils.ConvertAsciiHexString2ByteArray(ref SectorAccessBits, _TransportKeyA);
+            StringUtils.ConvertAsciiHexString2ByteArray(ref SectorAccessBits, _TransportKeyB);
 
             Buffer.BlockCopy(key, 0, block, 0, key.Length);
             Buffer.BlockCopy(accesssbits, 0, block, key.Length, accesssbits.Length);
@@ -368,7 +368,7 @@ namespace VELSATO.RFID
             {
                 StringUtils.ConvertAsciiHexString2ByteArray(ref key, _TransportKeyA);
                 StringUtils.ConvertAsciiHexString2ByteArray(ref accesssbits, _TransportAccessBits);
-                StringUtils.ConvertAsciiHexString2ByteArray(ref SectorAccessBits, _TransportKeyA);
+                StringUtils.ConvertAsciiHexString2ByteArray(ref SectorAccessBits, _TransportKeyB);
                 
                 Buffer.BlockCopy(key, 0, block, 0, key.Length);
                 Buffer.BlockCopy(accesssbits, 0, block, key.Length, accesssbits.Length);
