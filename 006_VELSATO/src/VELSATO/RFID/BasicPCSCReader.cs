@@ -405,7 +405,7 @@ namespace VELSATO.RFID
                             string strtmpCardNrId = _CardNrId;
 
                             // Reverses byte by byte, not character by character: "04A1B2C3"
-                            // becomes "C3B2A104". Any other length is handled as a 7-byte UID.
+                            // becomes "C3B2A104", and so any other length.
                             if (strtmpCardNrId.Length == 8)
                             {
                                 _CardNrId = strtmpCardNrId.Substring(6, 2) + strtmpCardNrId.Substring(4, 2) +
@@ -413,10 +413,11 @@ namespace VELSATO.RFID
                             }
                             else
                             {
-                                _CardNrId = strtmpCardNrId.Substring(12, 2) + strtmpCardNrId.Substring(10, 2) +
-                                    strtmpCardNrId.Substring(8, 2) + strtmpCardNrId.Substring(6, 2) +
-                                    strtmpCardNrId.Substring(4, 2) + strtmpCardNrId.Substring(2, 2) +
-                                    strtmpCardNrId.Substring(0, 2);
+                                _CardNrId = "";
+                                for (int j = 0; j + 1 < strtmpCardNrId.Length; j += 2)
+                                {
+                                    _CardNrId = strtmpCardNrId.Substring(j, 2) + _CardNrId;
+                                }
                             }
                         }
                         _ErrorState = ChipcardErrors.NO_ERROR;
@@ -474,10 +475,11 @@ namespace VELSATO.RFID
                             }
                             else
                             {
-                                _CardNrId = strtmpCardNrId.Substring(12, 2) + strtmpCardNrId.Substring(10, 2) +
-                                    strtmpCardNrId.Substring(8, 2) + strtmpCardNrId.Substring(6, 2) +
-                                    strtmpCardNrId.Substring(4, 2) + strtmpCardNrId.Substring(2, 2) +
-                                    strtmpCardNrId.Substring(0, 2);
+                                _CardNrId = "";
+                                for (int j = 0; j + 1 < strtmpCardNrId.Length; j += 2)
+                                {
+                                    _CardNrId = strtmpCardNrId.Substring(j, 2) + _CardNrId;
+                                }
                             }
                         }
                         _ErrorState = ChipcardErrors.NO_ERROR;
@@ -534,10 +536,11 @@ namespace VELSATO.RFID
                             }
                             else
                             {
-                                _CardNrId = strtmpCardNrId.Substring(12, 2) + strtmpCardNrId.Substring(10, 2) +
-                                    strtmpCardNrId.Substring(8, 2) + strtmpCardNrId.Substring(6, 2) +
-                                    strtmpCardNrId.Substring(4, 2) + strtmpCardNrId.Substring(2, 2) +
-                                    strtmpCardNrId.Substring(0, 2);
+                                _CardNrId = "";
+                                for (int j = 0; j + 1 < strtmpCardNrId.Length; j += 2)
+                                {
+                                    _CardNrId = strtmpCardNrId.Substring(j, 2) + _CardNrId;
+                                }
                             }
                         }
                         _ErrorState = ChipcardErrors.NO_ERROR;
