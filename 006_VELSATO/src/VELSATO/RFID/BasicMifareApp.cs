@@ -140,10 +140,10 @@ namespace VELSATO.RFID
             // The definitions must exist before SetToTransportKeys pushes _MfSysData to the
             // reader.
             this._MfSysData.AddDataDef("T_MAD", "A", 1, 0, 4);
-            this._MfSysData.AddDataDef("T_ACB", "A", 3, 7, 4);
+            this._MfSysData.AddDataDef("T_ACB", "A", 3, 0, 16);
             this._MfSysData.AddDataDef("T_ACB_S1", "A", 7, 0, 16);
             this._MfSysData.AddDataDef("C_MAD", "B", 1, 0, 4);
-            this._MfSysData.AddDataDef("C_ACB", "B", 3, 7, 4);
+            this._MfSysData.AddDataDef("C_ACB", "B", 3, 0, 16);
             this._MfSysData.AddDataDef("C_ACB_S1", "B", 7, 0, 16);
             this.SetToTransportKeys();
             this._DataFields = new List<BasicTypeEntry>();
