@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace VELSATO
 {
     /// <summary>
-    /// Calls into the Windows system (017 EasyPrinter_Validity_StateHandler keeps the display on).
+    /// Calls into the Windows system (EasyPrinter_Validity_StateHandler keeps the display on).
     /// Where kernel32 is missing (Mono on Linux) the call throws and the caller's catch takes it.
     /// </summary>
     public static class WinOS

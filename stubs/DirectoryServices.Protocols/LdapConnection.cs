@@ -1,4 +1,4 @@
-// Stand-in for the members of System.DirectoryServices.Protocols that 007's Ldap.cs calls (Mono's own
+// Stand-in for the members of System.DirectoryServices.Protocols that Ldap.cs calls (Mono's own
 // LdapConnection throws NotImplementedException); compiled into VELSATO.dll in place of the framework
 // reference. The directory work is handed on to Mono's Novell.Directory.Ldap.
 using System;

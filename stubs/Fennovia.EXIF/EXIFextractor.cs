@@ -1,4 +1,4 @@
-// Stand-in for the EXIF extractor of the Fennovia.EXIF code (its Rational.cs is in 017; the extractor is not):
+// Stand-in for the EXIF extractor of the Fennovia.EXIF code (its Rational.cs is in src/VELSATO/Fennovia/EXIF; the extractor is not):
 // only what CardCreator calls, read from the image's System.Drawing property items.
 using System;
 using System.Collections;

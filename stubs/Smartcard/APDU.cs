@@ -1,5 +1,5 @@
 // Stand-in for the missing part of the outside PC/SC wrapper "Core.Smartcard" (APDU command and
-// response). Written from its callers in 006 and 015; no registry serves the original.
+// response). Written from its callers in the RFID readers; no registry serves the original.
 using System;
 
 namespace Core.Smartcard

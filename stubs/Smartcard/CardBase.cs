@@ -1,5 +1,5 @@
 // Stand-in for the missing part of the outside PC/SC wrapper "Core.Smartcard": the card base class
-// with the inserted/removed events. Written from its callers in 006 and 015.
+// with the inserted/removed events. Written from its callers in the RFID readers.
 using System;
 using System.Threading;
 

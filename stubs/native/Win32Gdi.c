@@ -1,5 +1,5 @@
 /* Stand-in for the Win32 GDI calls (gdi32.dll, user32.dll) that EasyPrinterComm.CopyToBpp and
- * SmartComm.CopyToBpp (014) make to turn a card bitmap into a 1-bit palette bitmap; not Windows GDI,
+ * SmartComm.CopyToBpp make to turn a card bitmap into a 1-bit palette bitmap; not Windows GDI,
  * only what these two callers use. VELSATO.dll.config maps gdi32.dll and user32.dll here under Mono.
  *
  * Under Mono an HBITMAP (Bitmap.GetHbitmap, Image.FromHbitmap) is a libgdiplus bitmap. CreateDIBSection
@@ -9,7 +9,7 @@
  * nearest palette colour. A transparent source pixel counts as the light grey (211,211,211) that
  * GetHbitmap lays under transparency on Windows.
  *
- * For WindriverInterface (002): CreateDC makes a printer DC that keeps the printer's name (the
+ * For WindriverInterface: CreateDC makes a printer DC that keeps the printer's name (the
  * dralefen-uapi.c stand-in reads it), and ExtEscape(QUERYESCSUPPORT) names escape 9001, the printer
  * driver's API, as supported. */
 #include <dlfcn.h>

@@ -1,5 +1,5 @@
 /* Stand-in for the printer driver's API library dralefen-uapi.dll (not the driver), as
- * WindriverInterface (002) calls it: the printer DC that Win32Gdi.c's CreateDC made names the
+ * WindriverInterface calls it: the printer DC that Win32Gdi.c's CreateDC made names the
  * printer, which is looked up in VELSATO_DRIVER_PRINTERS ("name=host:port;name2=host:port"); the
  * session is a TCP link to that address (the printer emulator), so SendData/ReadData carry the
  * printer protocol as the driver would. 0 = success; -1 timeout, -5 printer not found, -6 link error. */

@@ -2,7 +2,7 @@
 """Stand-in for the card web services the VELSATO web-service clients call (not the real services).
 
 One small HTTP server on 127.0.0.1. It answers the SOAP operations that the clients in
-017_VELSATO/src/VELSATO/WebService call when they look a card up or confirm a validation, and looks the
+src/VELSATO/WebService call when they look a card up or confirm a validation, and looks the
 card up in its own data file (cards.csv beside this file: card id, valid-until date, person fields).
 An unknown card gets the answer a card service gives for that. The JSON services (Ixnetia, CyraVo) are
 served under /ixnetia/ and /ucard/, the CyraVo OAuth token under /oauth/token; the Paycaso login and the

@@ -114,7 +114,7 @@ namespace VELSATO.Tests
             Assert.Equal("SYSTEMERROR", ws.GetValidDateString(Known));
         }
 
-        // The editor (001 Main) stores the type and search field by name; the service (017) switches on its own
+        // The editor (VelleRix's Main) stores the type and search field by name; the service switches on its own
         // names. A name the editor writes must come back as the member the service's switch takes.
         [Theory]
         [InlineData("UniCardServiceV2", WebServiceTypes.UniCardV2)]

@@ -31,8 +31,8 @@ namespace VELSATO.RFID
     ,SMARTCARD_DLL=26       // 26   // SMARTCARD Javacard Interface for Electronic signatures
     ,UID_TWN4=27            // 27   returns the uid only for Mifare cards, for EPS compatibility
     ,TWN4SimpleProtocol=28  // 28
-    // GlobalConfig.xml stores the reader type by name; VelleRix (001), MainApplication and
-    // CardValidation (017) name the same readers differently. These names share the value of the
+    // GlobalConfig.xml stores the reader type by name; VelleRix, MainApplication and
+    // CardValidation name the same readers differently. These names share the value of the
     // reader that the code around each use sets up.
     ,MarsMifare = MIFARE_MARS, MARS = MIFARE_MARS                                  // MarsMifareReader
     ,EasyPrinterLegic = LEGIC_TAGNOLOGY, LEGIC = LEGIC_TAGNOLOGY, LogITLegicPrime = LEGIC_TAGNOLOGY // LegicReader on COM

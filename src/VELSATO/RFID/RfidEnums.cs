@@ -22,13 +22,13 @@ namespace VELSATO.RFID
         LEGIC_SN_HEX,           // Legic-Kartennform-Hexawert
         CHIPID,                 // Chip-ID
         CardNr,                 // Kartennummer
-        // names that 017 CardValidation uses for the fields above
+        // names that CardValidation uses for the fields above
         EduCardIdentificationNumber = CC_EDU_CARD_NR,
         EduCardVersion = CC_EDU_CARD_VERSION,
         EduCardIepNumber = CC_IEP,
         EduCardMatNr = CC_MAT_NR,
         ChipCardNumberLegic = LEGIC_CARD_NR,
-        ExpireDate = CardNr + 1,     // the validity date itself (017 BaseCardValidation default)
+        ExpireDate = CardNr + 1,     // the validity date itself (BaseCardValidation default)
         TerminalId,
         TerminalIdHex,
         GidAscii,
@@ -48,6 +48,6 @@ namespace VELSATO.RFID
         DesfireEV1,
         PlusS,
         UltralightC,
-        TYPE_NFC_T2 = UltralightC,  // NFC Forum type 2 tag (017 CardValidationBrinetor)
+        TYPE_NFC_T2 = UltralightC,  // NFC Forum type 2 tag (CardValidationBrinetor)
     }
 }

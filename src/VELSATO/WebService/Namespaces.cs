@@ -1,4 +1,4 @@
-// Namespaces that the web-service clients of 017 name only in using lines.
+// Namespaces that the web-service clients name only in using lines.
 namespace VELSATO.Cfg { }
 namespace VELSATO.RestServer { }
 namespace CS_SharedLibrary { }

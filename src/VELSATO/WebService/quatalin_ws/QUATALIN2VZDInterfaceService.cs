@@ -1,5 +1,5 @@
 // Proxy code for the QUATALIN card service (the part of the generated Reference.cs that
-// 017's quatalin_ws/Reference.cs and WebServiceQUATALINWs call and the first commit lacks).
+// Reference.cs beside it and WebServiceQUATALINWs call and the first commit lacks).
 namespace VELSATO.Webservice.quatalin_ws {
     using System;
     using System.ComponentModel;
