@@ -165,12 +165,12 @@ namespace VELSATO.RFID
                 {
                     StartReceiving();
 
-                    int moonicounter = 0;
+                    int scanCount = 0;
                     while (_WaitingForAnswer)
                     {
                         System.Threading.Thread.Sleep(ReceiveIntervall);
-                        moonicounter++;
-                        if (_ReceiveTimeout >= 0 && moonicounter > _ReceiveTimeout / ReceiveIntervall)
+                        scanCount++;
+                        if (_ReceiveTimeout >= 0 && scanCount > _ReceiveTimeout / ReceiveIntervall)
                         {
                             returncode = -1;
                             break;
