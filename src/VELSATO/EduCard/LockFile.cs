@@ -5,19 +5,19 @@ namespace EduCardLibrary {
     public class LockFile {
 
         public void LockEfGuelt() {
-            myLockFile(0xDF80, 0x02, 0xFF);
+            myLockFile(KEYS.DF_AUSWEIS, KEYS.EF_GUELT, KEYS.FILELOCK);
         }
 
         public void UnLockEfGuelt() {
-            myLockFile(0xDF80, 0x02, 0x00);
+            myLockFile(KEYS.DF_AUSWEIS, KEYS.EF_GUELT, KEYS.FILEUNLOCK);
         }
 
         public void LockEfId() {
-            myLockFile(0xDF80, 0x01, 0xFF);
+            myLockFile(KEYS.DF_AUSWEIS, KEYS.EF_ID, KEYS.FILELOCK);
         }
 
         public void UnLockEfId() {
-            myLockFile(0xDF80, 0x01, 0x00);
+            myLockFile(KEYS.DF_AUSWEIS, KEYS.EF_ID, KEYS.FILEUNLOCK);
         }
 
         private void myLockFile (uint DfId, uint EfId, byte Action) {
