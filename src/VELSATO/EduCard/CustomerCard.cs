@@ -71,7 +71,7 @@ namespace EduCardLibrary{
                     
             if(CardHandle != IntPtr.Zero) {
                 Debug.WriteLine(Convert.ToString(DateTime.Now) + "." +  String.Format("{0:d3}", DateTime.Now.Millisecond) + " KK deactivated");
-                int rc = SCardDisconnect (CardHandle, 0);
+                int rc = SCardDisconnect (CardHandle, SCARD_LEAVE_CARD);
                 if(0 != rc) {
                     throw new Win32Exception(rc);
                 }
@@ -291,7 +291,7 @@ namespace EduCardLibrary{
             }
             Debug.WriteLine(TempString);
 
-            SCardEndTransaction(CardHandle, 0);
+            SCardEndTransaction(CardHandle, SCARD_LEAVE_CARD);
 
             // PInvoke-Return Error Handling
             if (0 != rc) {
@@ -301,7 +301,7 @@ namespace EduCardLibrary{
             // Antwortbytes sw1, sw2 dekodieren
             SW1SW2 = Convert.ToUInt16((Response[ResponseLength - 2] << 8) + (Response[ResponseLength - 1]));
 
-            if (SW1SW2 != 0x9000) {
+            if (SW1SW2 != SW1SW2_NORMAL) {
                 throw new AcosErrorException("PCSCRequest meldet ACOS Fehler ", SW1SW2);
             }
 
