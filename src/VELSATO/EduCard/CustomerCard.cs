@@ -98,7 +98,7 @@ namespace EduCardLibrary{
 
             if (Counter < 1 || Counter > 8) { return true; }
 
-            SelectFile(0x3F00);
+            SelectFile(KEYS.MASTERFILE);
 
             if (Counter > 6) {
                 SelectFile(0xDF90);
@@ -149,7 +149,7 @@ namespace EduCardLibrary{
             bool AuthError = true;
 
             if (MfId != 0) {
-                SelectFile(0x3F00);
+                SelectFile(KEYS.MASTERFILE);
             }
 
             TerminalCard Tk = new TerminalCard();
@@ -194,7 +194,7 @@ namespace EduCardLibrary{
             byte KkKeyId = 0;
 
             if (MfId != 0) {
-                SelectFile(0x3F00);
+                SelectFile(KEYS.MASTERFILE);
             }
 
             switch (DfId) {
@@ -375,7 +375,7 @@ namespace EduCardLibrary{
             Buffer.BlockCopy(CardResponse, 0, TerminalChallange, 0, 8);
          
             Tk.GetAuflage(Auflage, out IntTkDfId);
-            Tk.SelectFile(0x3F00);
+            Tk.SelectFile(KEYS.MASTERFILE);
             Ret = Tk.SelectFile(IntTkDfId);
             CardResponseLength = CardResponse.Length;
             Tk.MutAuthRequest(CardNumber, IntTkDfId, TkKeyId, ServiceSector, TerminalChallange, CardResponse, out CardResponseLength);
@@ -447,7 +447,7 @@ namespace EduCardLibrary{
             bool AuthError = true;
 
             if (MfId != 0) {
-                SelectFile(0x3F00);
+                SelectFile(KEYS.MASTERFILE);
             }
 
             TerminalCard Tk = new TerminalCard();
@@ -505,7 +505,7 @@ namespace EduCardLibrary{
             bool Ret = true;
 
             if (MfId != 0) {
-                Ret = SelectFile(0x3F00);
+                Ret = SelectFile(KEYS.MASTERFILE);
                 if (Ret) {
                     ResponseLength = 0;
                     return Ret;
@@ -638,7 +638,7 @@ namespace EduCardLibrary{
 
         internal bool UnsecureDecrease(ushort DF_ID, ushort EF_ID, byte[] Amount, ref byte[] Response, out int ResponseLength) {
 
-            SelectFile(0x3F00);
+            SelectFile(KEYS.MASTERFILE);
             bool Ret = SelectFile(DF_ID);
             Ret = SelectFile(EF_ID);
 
@@ -679,7 +679,7 @@ namespace EduCardLibrary{
 
             //   Sucht die Datei mit der Pin
 
-            SelectFile(0x3F00);
+            SelectFile(KEYS.MASTERFILE);
             SelectFile(DfId);
 
             //   Pruefung der Pin
@@ -727,7 +727,7 @@ namespace EduCardLibrary{
             }
 
             //   Sucht die Datei mit der Pin
-            SelectFile(0x3F00);
+            SelectFile(KEYS.MASTERFILE);
             SelectFile(DfId);
 
             //   Pruefung der Pin
@@ -802,7 +802,7 @@ namespace EduCardLibrary{
             }
 
             //   Sucht die Datei mit der Pin
-            SelectFile(0x3F00);
+            SelectFile(KEYS.MASTERFILE);
             SelectFile(DfId);
 
             //   Pruefung der Pin
