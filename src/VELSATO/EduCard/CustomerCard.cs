@@ -198,15 +198,15 @@ namespace EduCardLibrary{
             }
 
             switch (DfId) {
-                case 0xDF80:
+                case KEYS.DF_AUSWEIS:
                     switch (EfId) {
-                        case 1:
-                            TkKeyId = 0x96;
-                            KkKeyId = 0x0D;
+                        case KEYS.EF_ID:
+                            TkKeyId = KEYS.KM_W_ID;
+                            KkKeyId = KEYS.KID_KD_W_ID;
                             break;
-                        case 2:
-                            TkKeyId = 0x97;
-                            KkKeyId = 0x15;
+                        case KEYS.EF_GUELT:
+                            TkKeyId = KEYS.KM_W_GUELT;
+                            KkKeyId = KEYS.KID_KD_W_GUELT;
                             break;
                     }
                     break;
@@ -838,7 +838,7 @@ namespace EduCardLibrary{
             TerminalCard Tk = new TerminalCard();
             try {
                 Tk.Activate(TcReaderNumber);
-                AuthError = Authenticate(Tk, 0x1D, 0x98, DfId, EfId);
+                AuthError = Authenticate(Tk, KEYS.KID_KD_UNLOCK, KEYS.KM_UNLOCK, DfId, EfId);
             }
             finally {
                 Tk.Deactivate();
