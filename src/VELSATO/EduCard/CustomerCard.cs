@@ -850,7 +850,7 @@ namespace EduCardLibrary{
             return LockFileRequest(EfId, Action);
         }
         
-        private bool LockFileRequest(uint DfId, byte Action) {
+        private bool LockFileRequest(uint EfId, byte Action) {
 
             int ResponseLength = 32;
             byte[] Response = new byte[32];
@@ -858,8 +858,8 @@ namespace EduCardLibrary{
             byte[] Request = {0x80, 0x76, 0x03, 0x00, 0x02, 0x00, 0x00};
 
             Request[3] = Action;
-            Request[5] = Convert.ToByte((DfId) >> 8);
-            Request[6] = Convert.ToByte((DfId) & 0xFF);
+            Request[5] = Convert.ToByte((EfId) >> 8);
+            Request[6] = Convert.ToByte((EfId) & 0xFF);
 
             int RequestLength = Request.Length;
 
