@@ -252,9 +252,9 @@ namespace EduCardLibrary{
         private bool SelectFile (uint File_ID) {
 
             byte[] Request= {0x00, 0xA4, 0x00, 0x00, 0x02, 0x3F, 0x00};
-            int RequestLength = Convert.ToInt32(Request.Length);
+            int RequestLength = Request.Length;
             byte[] Response = new byte[16];
-            int ResponseLength = Convert.ToInt32(Response.Length);
+            int ResponseLength = Response.Length;
 
             Request[5] = Convert.ToByte(File_ID >> 8);
             Request[6] = Convert.ToByte(File_ID & 0xFF);
