@@ -402,9 +402,7 @@ namespace EduCardLibrary{
             int RequestLength = 5;
             StaticRequest[3] = KkKeyId; 
 
-            byte[] TempRequest = StaticRequest;
-
-            Buffer.BlockCopy(TempRequest, 0, Request, 0, TempRequest.Length);
+            Buffer.BlockCopy(StaticRequest, 0, Request, 0, StaticRequest.Length);
      
             for (int i = 0; i < DataLength; i++, RequestLength++) Request[RequestLength] = Data[i];
             Request[RequestLength++] = 0x10;
@@ -589,15 +587,13 @@ namespace EduCardLibrary{
             byte[] StaticRequest = {0x80, 0x36, 0x00, 0x00, 0x0F};
             StaticRequest[3] = KkKeyID; //KkKeyID
 
-            byte[] TempRequest = StaticRequest;
-
             int RequestLength = 0;
             int MacLength = 0;
             int AmountLength = 0;
             int RifdLength = 0;
             int TempBuffLength = 0;
 
-            for (MacLength = 0; MacLength < 5; MacLength++) Request[RequestLength++] = TempRequest[MacLength];
+            for (MacLength = 0; MacLength < 5; MacLength++) Request[RequestLength++] = StaticRequest[MacLength];
             for (AmountLength = 0; AmountLength < 3; AmountLength++) Request[RequestLength++] = Amount[AmountLength];
             for (RifdLength = 0; RifdLength < 4; RifdLength++) Request[RequestLength++] = MacIfd[RifdLength];
             for (TempBuffLength = 0; TempBuffLength < 8; TempBuffLength++) Request[RequestLength++] = RIfd[TempBuffLength];
@@ -616,8 +612,6 @@ namespace EduCardLibrary{
             byte[] StaticRequest = {0x80, 0x34, 0x00, 0x00, 0x0F};
             StaticRequest[3] = KkKeyID; //KkKeyID
 
-            byte[] TempRequest = StaticRequest;
-
             int RequestLength = 0;
 
             int MacLength = 0;
@@ -625,7 +619,7 @@ namespace EduCardLibrary{
             int RifdLength = 0;
             int TempBuffLength = 0;
 
-            for (MacLength = 0; MacLength < 5; MacLength++) Request[RequestLength++] = TempRequest[MacLength];
+            for (MacLength = 0; MacLength < 5; MacLength++) Request[RequestLength++] = StaticRequest[MacLength];
             for (AmountLength = 0; AmountLength < 3; AmountLength++) Request[RequestLength++] = Amount[AmountLength];
             for (RifdLength = 0; RifdLength < 4; RifdLength++) Request[RequestLength++] = MacIfd[RifdLength];
             for (TempBuffLength = 0; TempBuffLength < 8; TempBuffLength++) Request[RequestLength++] = RIfd[TempBuffLength];
@@ -646,14 +640,12 @@ namespace EduCardLibrary{
 
             byte[] StaticRequest = {0x80, 0x30, 0x00, 0x00, 0x03}; //DecreaseUnsecure mit Transaktionmac
 
-            byte[] TempRequest = StaticRequest;
-
             int RequestLength = 0;
             int TempBuffLength = 0;
             int AmountLength = 0;
 
-            for (TempBuffLength = 0; TempBuffLength < TempRequest.Length; TempBuffLength++)
-                Request[RequestLength++] = TempRequest[TempBuffLength];
+            for (TempBuffLength = 0; TempBuffLength < StaticRequest.Length; TempBuffLength++)
+                Request[RequestLength++] = StaticRequest[TempBuffLength];
             for (AmountLength = 0; AmountLength < 3; AmountLength++) Request[RequestLength++] = Amount[AmountLength];
             Request[RequestLength++] = 0x00;
 
@@ -745,10 +737,9 @@ namespace EduCardLibrary{
             StaticRequest[3] = Kid;
 
             int RequestLength = 0;
-            byte[] TempRequest = StaticRequest;
             byte[] Request = new byte[32];
 
-            for (int i = 0; i < TempRequest.Length; i++) Request[RequestLength++] = TempRequest[i];
+            for (int i = 0; i < StaticRequest.Length; i++) Request[RequestLength++] = StaticRequest[i];
             for (int i = 0; i < 8; i++) Request[RequestLength++] = PackedPin[i];
 
             PCSCRequest(Request, RequestLength, ref Response, out ResponseLength);
@@ -820,10 +811,9 @@ namespace EduCardLibrary{
             StaticRequest[3] = Kid;
 
             int RequestLength = 0;
-            byte[] TempRequest = StaticRequest;
             byte[] Request = new byte[32];
 
-            for (int i = 0; i < TempRequest.Length; i++) Request[RequestLength++] = TempRequest[i];
+            for (int i = 0; i < StaticRequest.Length; i++) Request[RequestLength++] = StaticRequest[i];
             for (int i = 0; i < 8; i++) Request[RequestLength++] = OldPackedPin[i];
             for (int i = 0; i < 8; i++) Request[RequestLength++] = NewPackedPin[i];
 
