@@ -588,15 +588,15 @@ namespace EduCardLibrary{
             StaticRequest[3] = KkKeyID; //KkKeyID
 
             int RequestLength = 0;
-            int MacLength = 0;
+            int HeaderIndex = 0;
             int AmountLength = 0;
-            int RifdLength = 0;
-            int TempBuffLength = 0;
+            int MacIndex = 0;
+            int RifdIndex = 0;
 
-            for (MacLength = 0; MacLength < 5; MacLength++) Request[RequestLength++] = StaticRequest[MacLength];
+            for (HeaderIndex = 0; HeaderIndex < 5; HeaderIndex++) Request[RequestLength++] = StaticRequest[HeaderIndex];
             for (AmountLength = 0; AmountLength < 3; AmountLength++) Request[RequestLength++] = Amount[AmountLength];
-            for (RifdLength = 0; RifdLength < 4; RifdLength++) Request[RequestLength++] = MacIfd[RifdLength];
-            for (TempBuffLength = 0; TempBuffLength < 8; TempBuffLength++) Request[RequestLength++] = RIfd[TempBuffLength];
+            for (MacIndex = 0; MacIndex < 4; MacIndex++) Request[RequestLength++] = MacIfd[MacIndex];
+            for (RifdIndex = 0; RifdIndex < 8; RifdIndex++) Request[RequestLength++] = RIfd[RifdIndex];
 
             Request[RequestLength++] = 0x00;
 
@@ -614,15 +614,15 @@ namespace EduCardLibrary{
 
             int RequestLength = 0;
 
-            int MacLength = 0;
+            int HeaderIndex = 0;
             int AmountLength = 0;
-            int RifdLength = 0;
-            int TempBuffLength = 0;
+            int MacIndex = 0;
+            int RifdIndex = 0;
 
-            for (MacLength = 0; MacLength < 5; MacLength++) Request[RequestLength++] = StaticRequest[MacLength];
+            for (HeaderIndex = 0; HeaderIndex < 5; HeaderIndex++) Request[RequestLength++] = StaticRequest[HeaderIndex];
             for (AmountLength = 0; AmountLength < 3; AmountLength++) Request[RequestLength++] = Amount[AmountLength];
-            for (RifdLength = 0; RifdLength < 4; RifdLength++) Request[RequestLength++] = MacIfd[RifdLength];
-            for (TempBuffLength = 0; TempBuffLength < 8; TempBuffLength++) Request[RequestLength++] = RIfd[TempBuffLength];
+            for (MacIndex = 0; MacIndex < 4; MacIndex++) Request[RequestLength++] = MacIfd[MacIndex];
+            for (RifdIndex = 0; RifdIndex < 8; RifdIndex++) Request[RequestLength++] = RIfd[RifdIndex];
 
             Request[RequestLength++] = 0x00;
 
