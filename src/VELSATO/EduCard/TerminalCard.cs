@@ -157,8 +157,7 @@ namespace EduCardLibrary
 
             if (CardHandle != IntPtr.Zero)
             {
-                // Disposition 1 is SCARD_RESET_CARD in WinSCard.
-                int Ret = SCardDisconnect(CardHandle, 1);
+                int Ret = SCardDisconnect(CardHandle, SCARD_RESET_CARD);
 
                 // The handle is cleared before the error check, so a second call, e.g. from the
                 // finalizer, does not disconnect the same handle again.
