@@ -216,7 +216,7 @@ namespace EduCardLibrary
                                  + Response[ResponseLength - 1]);
             if (SW1SW2 != SW1SW2_NORMAL)
             {
-                throw new AcosErrorException("TkPCSCRequest meldet ACOS Fehler ", (ushort)SW1SW2);
+                throw new AcosErrorException("TkPCSCRequest meldet ACOS Fehler ", SW1SW2);
             }
             }
             finally
@@ -238,9 +238,9 @@ namespace EduCardLibrary
             // ISO 7816 SELECT by file ID with P2 0x0C (no file info returned). Bytes 5 and 6 take
             // the ID high byte first, e.g. 0xDF82 becomes DF 82.
             byte[] SelFile = new byte[] { 0x00, 0xA4, 0x00, 0x0C, 0x02, 0x3F, 0x00 };
-            int SelFileLength = Convert.ToInt32(SelFile.Length);
+            int SelFileLength = SelFile.Length;
             byte[] RBuf = new byte[16];
-            int RBufLength = Convert.ToInt32(RBuf.Length);
+            int RBufLength = RBuf.Length;
 
             SelFile[5] = Convert.ToByte(File_ID >> 8);
             SelFile[6] = Convert.ToByte(File_ID & 0xFF);
