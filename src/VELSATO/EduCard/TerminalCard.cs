@@ -334,7 +334,7 @@ namespace EduCardLibrary
         /// </summary>
         /// <param name="CardNumber" type="byte []">Cardnum as byte stream</param>
         /// <param name="TkAuflageId" type="uint">Auflageid</param> 
-        /// <param name="TkKeyId" type="uint">Kkey id</param> 
+        /// <param name="TkKeyId" type="uint">Terminal card key id</param> 
         /// <param name="CardData" type="byte []">CardData as byte stream</param> 
         /// <param name="RIcc" type="byte []">RIcc data as byte stream</param> 
         /// <param name="Response" type="byte []">Response returned as byte stream</param>
