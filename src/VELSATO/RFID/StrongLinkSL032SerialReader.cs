@@ -164,13 +164,13 @@ namespace VELSATO.RFID
               byte[] b = new byte[4];
               System.Buffer.BlockCopy(answerBuff, 4, b, 0, 4);
 
-              char a = ' ', bb = ' ';
+              char highDigit = ' ', lowDigit = ' ';
               _CardNrId = "";
               for (int i = 0; i < 4; i++)
               {
-                ConvertBinToAsciiHex(b[i], out a, out bb);
-                _CardNrId += a;
-                _CardNrId += bb;
+                ConvertBinToAsciiHex(b[i], out highDigit, out lowDigit);
+                _CardNrId += highDigit;
+                _CardNrId += lowDigit;
               }
             }
             else if (answerLen == 11)
@@ -178,13 +178,13 @@ namespace VELSATO.RFID
               byte[] b = new byte[7];
               System.Buffer.BlockCopy(answerBuff, 4, b, 0, 7);
 
-              char a = ' ', bb = ' ';
+              char highDigit = ' ', lowDigit = ' ';
               _CardNrId = "";
               for (int i = 0; i < 7; i++)
               {
-                ConvertBinToAsciiHex(b[i], out a, out bb);
-                _CardNrId += a;
-                _CardNrId += bb;
+                ConvertBinToAsciiHex(b[i], out highDigit, out lowDigit);
+                _CardNrId += highDigit;
+                _CardNrId += lowDigit;
               }
             }
             else
