@@ -2007,18 +2007,18 @@ namespace VELSATO.RFID
                     }
                 }
 
-                int iz = 0;
+                int iBytesSent = 0;
                 // 40-byte frames: the first goes with 0x3D and the rest with 0xAF while the card
                 // answers 91AF. Example: 100 bytes → 40, 40, 20.
                 if (Data.Length > 40)
                 {
-                    byte[] tmp = new byte[40];
-                    System.Buffer.BlockCopy(Data, iz, tmp, 0, tmp.Length);
-                    iz = iz + tmp.Length;
+                    byte[] bFrame = new byte[40];
+                    System.Buffer.BlockCopy(Data, iBytesSent, bFrame, 0, bFrame.Length);
+                    iBytesSent = iBytesSent + bFrame.Length;
 
                     //Initial WRITE
                     APDU_CMD = new APDUCommand(0x90, 0x3D, 0, 0,
-                                               tmp, 0);
+                                               bFrame, 0);
                     APDU_RSP = iCard.Transmit(APDU_CMD);
                     if ((APDU_RSP != null) && ((APDU_RSP.SW == 0x9100) || (APDU_RSP.SW == 0x91AF)))
                     {
@@ -2026,24 +2026,24 @@ namespace VELSATO.RFID
                         // before the last chunk also ends the loop, with iReturn still 0.
                         while ((APDU_RSP != null) && (APDU_RSP.SW == 0x91AF))
                         {
-                            if (Data.Length - iz >= 40)
+                            if (Data.Length - iBytesSent >= 40)
                             {
-                                System.Buffer.BlockCopy(Data, iz, tmp, 0, tmp.Length);
+                                System.Buffer.BlockCopy(Data, iBytesSent, bFrame, 0, bFrame.Length);
                             }
                             else
                             {
-                                tmp = new byte[Data.Length - iz];
-                                System.Buffer.BlockCopy(Data, iz, tmp, 0, Data.Length - iz);
+                                bFrame = new byte[Data.Length - iBytesSent];
+                                System.Buffer.BlockCopy(Data, iBytesSent, bFrame, 0, Data.Length - iBytesSent);
                             }
-                            iz = iz + tmp.Length;
+                            iBytesSent = iBytesSent + bFrame.Length;
 
                             //Addition DATA-Command
                             APDU_CMD = new APDUCommand(0x90, 0xAF, 0, 0,
-                                                   tmp, 0);
+                                                   bFrame, 0);
                             APDU_RSP = iCard.Transmit(APDU_CMD);
                             if ((APDU_RSP != null) && ((APDU_RSP.SW == 0x9100) || (APDU_RSP.SW == 0x91AF)))
                             {
-                                if (iz == Data.Length)
+                                if (iBytesSent == Data.Length)
                                 {
                                     iReturn = 0;
                                     break;
