@@ -255,7 +255,7 @@ namespace VELSATO.RFID
           else if (_acData[0] == 3)
           {
             // Ende char
-            _StartReceived = false;   // set mactive: we don't want to receive any more chars
+            _StartReceived = false;   // set inactive: we don't want to receive any more chars
             
             bool validData = false;
             for (int i = 0; i < _PayloadDataCount; i++)
