@@ -12,7 +12,7 @@ namespace VELSATO.RFID
     {
         public enum ReaderInterface { SerialInterface, PrinterInterface };
 
-        protected int _PrinterCommMode = 0;
+        protected int _PrinterCommMode = PrinterCommModeEnum.MODE_232;
         protected Semaphore _SemSyncAnswer = null;
         protected bool _WaitForAnswer = true;
         protected bool _WaitForAnswerBAK = false;
@@ -51,7 +51,7 @@ namespace VELSATO.RFID
         {
             int RetVal = 0;
             _ActiveCom = ReaderInterface.SerialInterface;
-            _PrinterCommMode = 0;
+            _PrinterCommMode = PrinterCommModeEnum.MODE_232;
             if (_comPort == null)
             {
                 _comPort = new SerialInterface();
@@ -118,7 +118,7 @@ namespace VELSATO.RFID
             int RetVal = 0;
             string strData = "";
 
-            if (_PrinterCommMode == 1)
+            if (_PrinterCommMode == PrinterCommModeEnum.MODE_PRINTER)
             {
                 string strTimeout = "";
                 if (iTimeout == -1)
@@ -172,7 +172,7 @@ namespace VELSATO.RFID
             int RetVal = 0;
             string strData = "";
 
-            if (_PrinterCommMode == 1)
+            if (_PrinterCommMode == PrinterCommModeEnum.MODE_PRINTER)
             {
                 string strTimeout = "";
                 if (iTimeout == -1)
@@ -427,7 +427,7 @@ namespace VELSATO.RFID
         {
             int RetVal = 0;
             _ActiveCom = ReaderInterface.PrinterInterface;
-            _PrinterCommMode = 0;
+            _PrinterCommMode = PrinterCommModeEnum.MODE_232;
             try
             {
                 if (Printer != null)
@@ -458,11 +458,11 @@ namespace VELSATO.RFID
                         }
                         if (lFirmwareVers >= 419)
                         {
-                            _PrinterCommMode = 1;
+                            _PrinterCommMode = PrinterCommModeEnum.MODE_PRINTER;
                         }
                         else
                         {
-                            _PrinterCommMode = 0;
+                            _PrinterCommMode = PrinterCommModeEnum.MODE_232;
                             RetVal = _Printer.TransparentMode(true);
                             if (RetVal == 0)
                             {
@@ -490,7 +490,7 @@ namespace VELSATO.RFID
             {
                 _Printer.WaitForAnswer = _WaitForAnswerBAK;
                 _Printer.MessageToStateHandler = _MessageToStateHandlerBAK;
-                if (_PrinterCommMode == 0)
+                if (_PrinterCommMode == PrinterCommModeEnum.MODE_232)
                 {
                     RetVal = _Printer.TransparentMode(false);
                     if (RetVal == 0)
@@ -539,7 +539,7 @@ namespace VELSATO.RFID
                         {
                             if (iRetLen >= iRecvLen)
                             {
-                                if (_PrinterCommMode == 1)
+                                if (_PrinterCommMode == PrinterCommModeEnum.MODE_PRINTER)
                                 {
                                     bRetDataTmp.FlushBuffer();
                                     byte[] bIV = new byte[IV.Length];
@@ -581,7 +581,7 @@ namespace VELSATO.RFID
             int RetVal = 0;
             if (Cnt > 0)
             {
-                if (_PrinterCommMode == 1)
+                if (_PrinterCommMode == PrinterCommModeEnum.MODE_PRINTER)
                 {
                     if (bRetDataTmp.DataCount >= Cnt)
                     {

@@ -355,7 +355,7 @@ namespace VELSATO.RFID
 
             try
             {
-                if (_PrinterCommMode == 1)
+                if (_PrinterCommMode == PrinterCommModeEnum.MODE_PRINTER)
                 {
                     iRetVal = ReceiveData(2);
                     int iBytesRead = System.Convert.ToInt16(StringUtils.ConvertDataToHexStringWo0x(bRetData, 2), 16);
