@@ -75,26 +75,26 @@ namespace VELSATO.RFID
                         strPortName = _Settings.ReaderName;
                     }
 
-                    string[] rN = iCard.ListReaders();
-                    string rdN = "";
-                    if (rN != null && rN.Length > 0)
+                    string[] readerNames = iCard.ListReaders();
+                    string readerName = "";
+                    if (readerNames != null && readerNames.Length > 0)
                     {
-                        rdN = rN[0];
+                        readerName = readerNames[0];
                     }
-                    // rN is iterated even when null. A null list from ListReaders would throw here
+                    // readerNames is iterated even when null. A null list from ListReaders would throw here
                     // and be reported as -2 through the catch.
-                    foreach (string reader in rN)
+                    foreach (string reader in readerNames)
                     {
                         if (reader.Contains(strPortName))
                         {
-                            rdN = reader;
+                            readerName = reader;
                             break;
                         }
                     }
 
                     if (iCard != null)
                     {
-                        iCard.StartCardEvents(rdN);
+                        iCard.StartCardEvents(readerName);
                         _ReaderStarted = true;
                     }
                     else
