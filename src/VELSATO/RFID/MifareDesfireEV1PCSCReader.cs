@@ -1885,25 +1885,25 @@ namespace VELSATO.RFID
                     {
                         // CRC32 input is cmd byte 0x3D, file no, offset LE24, length LE24 and
                         // data: 8 + Length bytes. Length must not exceed bFileData.Length.
-                        byte[] Dataz = new byte[8 + Length];
+                        byte[] CrcData = new byte[8 + Length];
                         z = 0;
-                        Dataz[z++] = 0x3D; //3DCmd.Write.Encrypt
-                        Dataz[z++] = FileNumber;
+                        CrcData[z++] = 0x3D; //3DCmd.Write.Encrypt
+                        CrcData[z++] = FileNumber;
 
-                        Dataz[z++] = (byte)(Offset & 0x000000FF);
-                        Dataz[z++] = (byte)((Offset & 0x0000FF00) >> 8);
-                        Dataz[z++] = (byte)((Offset & 0x00FF0000) >> 16);
+                        CrcData[z++] = (byte)(Offset & 0x000000FF);
+                        CrcData[z++] = (byte)((Offset & 0x0000FF00) >> 8);
+                        CrcData[z++] = (byte)((Offset & 0x00FF0000) >> 16);
 
-                        Dataz[z++] = (byte)(Length & 0x000000FF);
-                        Dataz[z++] = (byte)((Length & 0x0000FF00) >> 8);
-                        Dataz[z++] = (byte)((Length & 0x00FF0000) >> 16);
+                        CrcData[z++] = (byte)(Length & 0x000000FF);
+                        CrcData[z++] = (byte)((Length & 0x0000FF00) >> 8);
+                        CrcData[z++] = (byte)((Length & 0x00FF0000) >> 16);
 
                         for (uint k = 0; k < Length; k++)
                         {
-                            Dataz[z++] = bFileData[k];
+                            CrcData[z++] = bFileData[k];
                         }
 
-                        UInt32 crc32 = Crc32.Compute(Dataz);
+                        UInt32 crc32 = Crc32.Compute(CrcData);
 
                         // Data plus 4 CRC bytes, rounded up to whole AES blocks. For example,
                         // Length 30 → 34 → 3 blocks = 48 bytes.
