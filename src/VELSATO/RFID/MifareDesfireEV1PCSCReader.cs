@@ -1908,7 +1908,7 @@ namespace VELSATO.RFID
                         // Data plus 4 CRC bytes, rounded up to whole AES blocks. For example,
                         // Length 30 → 34 → 3 blocks = 48 bytes.
                         int total = (int)Length + 4; 
-                        int OutLength = (int)(total / 16);
+                        int OutLength = total / 16;
                         if ((total % 16) > 0)
                         {
                             OutLength++;
@@ -1954,7 +1954,7 @@ namespace VELSATO.RFID
                         byte[] Plain = new byte[Length];
                         System.Buffer.BlockCopy(bFileData, 0, Plain, 0, (int)Length);
                         int total = (int)Length + 2;
-                        int OutLength = (int)(total / 8);
+                        int OutLength = total / 8;
                         if ((total % 8) > 0)
                         {
                             OutLength++;
