@@ -648,7 +648,7 @@ namespace VELSATO.RFID
                         CmdTrans = new byte[34];
                         for (int i = 0; i < 34; i++)
                         {
-                            CmdTrans[i] = (byte)0x00;
+                            CmdTrans[i] = 0x00;
                         }
                         System.Buffer.BlockCopy(CryptoRequest, 0, CmdTrans, 0, CryptoRequest.Length);
                         CmdTrans[19] = (byte)(crc32 & 0x000000FF);
@@ -670,7 +670,7 @@ namespace VELSATO.RFID
                         CmdTrans = new byte[24];
                         for (int i = 0; i < 24; i++)
                         {
-                            CmdTrans[i] = (byte)0x00;
+                            CmdTrans[i] = 0x00;
                         }
                         byte[] CRC16 = CRC16_ISO14443.iso14443a_crc(NewKey);
 
@@ -704,7 +704,7 @@ namespace VELSATO.RFID
                         CmdTrans = new byte[32];
                         for (int i = 0; i < 32; i++)
                         {
-                            CmdTrans[i] = (byte)0x00;
+                            CmdTrans[i] = 0x00;
                         }
                         // Copies the XOR key and the version (17 bytes) and then appends the two
                         // CRC32s. 17+4+4 = 25 bytes, zero-padded to 32 = two AES blocks.
