@@ -139,7 +139,7 @@ namespace VELSATO.RFID
             string szHelpData = "";
 
             // we deal with Desfire only, so we need a test a little bit longer 
-            string szHelp3 = "";
+            string szIdBitLength = "";
 
             // we need more retries for Desfire
             int iRetries = 3;
@@ -174,14 +174,14 @@ namespace VELSATO.RFID
             {
                 szData.Substring(0, 2);
                 szData.Substring(2, 2);
-                szHelp3 = szData.Substring(4, 2); // 2 Byte IDnr.T-Lenght
+                szIdBitLength = szData.Substring(4, 2); // 2 Byte IDnr.T-Lenght
                 szData.Substring(6, 2);
                 //this is the length in bit -> /8 for byte
-                int iHelp = System.Convert.ToInt16("0x" + szHelp3, 16);
+                int iIdBitLength = System.Convert.ToInt16("0x" + szIdBitLength, 16);
                 // Dividing the bit count by 4 gives hex characters: 0x20 = 32 bits gives 8 chars
                 // (4 bytes). There is no try here, so a reply shorter than 8 + bits/4 chars throws
                 // out of this method.
-                szHelpData = szData.Substring(8, iHelp / 4);
+                szHelpData = szData.Substring(8, iIdBitLength / 4);
             }
 
             _CardNrId = "";
