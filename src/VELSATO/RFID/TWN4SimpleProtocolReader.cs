@@ -212,19 +212,19 @@ namespace VELSATO.RFID
                 szHelpData = "";
                 iHelpDataLen = 0;
 
-                string szHelp = System.Convert.ToString(TagMaskLF, 16);
-                while (szHelp.Length < 8)
+                string szMaskLF = System.Convert.ToString(TagMaskLF, 16);
+                while (szMaskLF.Length < 8)
                 {
-                    szHelp = "0" + szHelp;
+                    szMaskLF = "0" + szMaskLF;
                 }
 
-                string szHelp2 = System.Convert.ToString(TagMaskHF, 16);
-                while (szHelp2.Length < 8)
+                string szMaskHF = System.Convert.ToString(TagMaskHF, 16);
+                while (szMaskHF.Length < 8)
                 {
-                    szHelp2 = "0" + szHelp2;
+                    szMaskHF = "0" + szMaskHF;
                 }
 
-                iRetVal = ReadData("0502" + szHelp + szHelp2, ref szHelpData, ref iHelpDataLen);
+                iRetVal = ReadData("0502" + szMaskLF + szMaskHF, ref szHelpData, ref iHelpDataLen);
                 iRetries--;
             }
 
