@@ -158,7 +158,7 @@ namespace EduCardLibrary
             _IncValueBuf[0] = Convert.ToByte(_ActValue & 0xFF);
 
             // Snapshot of the balance before the change, kept for the result check at the end.
-            uint CurrentValue2 = CurrentValue;
+            uint PreviousValue = CurrentValue;
 
             // The purse number picks the key and the EF. Anything outside 1–7 throws before the
             // card is touched again.
@@ -259,7 +259,7 @@ namespace EduCardLibrary
 
                     // From here on, if an exception is thrown, Value holds the balance read before
                     // the change, not the amount.
-                    Value = CurrentValue2;
+                    Value = PreviousValue;
                     ResponseLength = 32;
                     if (mode == INC_VAL)
                     {
@@ -318,14 +318,14 @@ namespace EduCardLibrary
             {
                 // The result must equal the snapshot plus or minus the amount, e.g. 500 + 250 =
                 // 750.
-                if ((CurrentValue2 + _UseValue) != CurrentValue)
+                if ((PreviousValue + _UseValue) != CurrentValue)
                 {
                     throw new TransactionErrorException("Es wurde falsch inkrementiert!");
                 }
             }
             else
             {
-                if ((CurrentValue2 - _UseValue) != CurrentValue)
+                if ((PreviousValue - _UseValue) != CurrentValue)
                 {
                     throw new TransactionErrorException("Es wurde falsch dekrementiert!");
                 }
