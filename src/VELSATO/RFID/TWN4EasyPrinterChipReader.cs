@@ -203,10 +203,10 @@ namespace VELSATO.RFID
 	            {
                     System.Threading.Thread.Sleep(2000);
                 }
-                int iRc2 = _Printer.ReadRfidCardData(ref buffer, _Config.ReaderMode);
+                int iPrinterRetCode = _Printer.ReadRfidCardData(ref buffer, _Config.ReaderMode);
                 _Printer.WaitForAnswer = false;
                 _Printer.MessageToStateHandler = true;
-                if (iRc2 == 0)
+                if (iPrinterRetCode == 0)
                 {
                     // Modes 2 and above return only the card type and the number, separated by
                     // "<cr>" or CR, and need at least 12 characters.
@@ -474,10 +474,10 @@ namespace VELSATO.RFID
                 _Printer.MessageToStateHandler = false;
                 // mehr Zeit geben, die Mifare Karte auszulesen
                 System.Threading.Thread.Sleep(200);
-                int iRc2 = _Printer.MifareUid(ref MifareResult);
+                int iPrinterRetCode = _Printer.MifareUid(ref MifareResult);
                 _Printer.WaitForAnswer = false;
                 _Printer.MessageToStateHandler = true;
-                if (iRc2 == 0)
+                if (iPrinterRetCode == 0)
                 {
                     _CardNrId = MifareResult;
                     UID = MifareResult;
@@ -538,10 +538,10 @@ namespace VELSATO.RFID
                 System.Threading.Thread.Sleep(2000);
                 // Data is filled by the printer call; on failure its contents are whatever the
                 // call left.
-                int iRc2 = _Printer.MifareRead(BlockNr, ref Data);
+                int iPrinterRetCode = _Printer.MifareRead(BlockNr, ref Data);
                 _Printer.WaitForAnswer = false;
                 _Printer.MessageToStateHandler = true;
-                if (iRc2 == 0)
+                if (iPrinterRetCode == 0)
                 {
                     iRc = 0;
                 }
@@ -572,10 +572,10 @@ namespace VELSATO.RFID
                 _Printer.MessageToStateHandler = false;
                 // mehr Zeit geben, die Mifare Karte auszulesen
                 System.Threading.Thread.Sleep(2000);
-                int iRc2 = _Printer.MifareWrite(BlockNr, Data);
+                int iPrinterRetCode = _Printer.MifareWrite(BlockNr, Data);
                 _Printer.WaitForAnswer = false;
                 _Printer.MessageToStateHandler = true;
-                if (iRc2 == 0)
+                if (iPrinterRetCode == 0)
                 {
                     iRc = 0;
                 }
@@ -612,10 +612,10 @@ namespace VELSATO.RFID
                 {
                     KeyBytectype = 1;
                 }
-                int iRc2 = _Printer.MifareAuthenticate(BlockNr, KeyBytectype, Key);
+                int iPrinterRetCode = _Printer.MifareAuthenticate(BlockNr, KeyBytectype, Key);
                 _Printer.WaitForAnswer = false;
                 _Printer.MessageToStateHandler = true;
-                if (iRc2 == 0)
+                if (iPrinterRetCode == 0)
                 {
                     iRc = 0;
                 }
