@@ -603,7 +603,7 @@ namespace VELSATO.Printer
             if (_comPort != null && _comPort.IsOpen)
             {
                 _comPort.FlushBuffer();
-                strCommand = "" + (char)('\x001B') + "a";
+                strCommand = "" + '\x001B' + "a";
                 iRet = DataToSend(strCommand, 2, 10, 0);
                 Version = StringUtils.ConvertDataToString(bRetData, 10, false);
             }
@@ -618,7 +618,7 @@ namespace VELSATO.Printer
             if (_comPort != null && _comPort.IsOpen)
             {
                 _comPort.FlushBuffer();
-                strCommand = "" + (char)('\x001B') + "$E";
+                strCommand = "" + '\x001B' + "$E";
                 iRet = DataToSend(strCommand, 3, 5, 0);
                 ErrorNumber = StringUtils.ConvertDataToString(bRetData, 4, false);
             }
@@ -631,7 +631,7 @@ namespace VELSATO.Printer
         {
             if (_comPort != null && _comPort.IsOpen)
             {
-                strCommand = "" + (char)('\x001B') + "2"; // ESC 2
+                strCommand = "" + '\x001B' + "2"; // ESC 2
                 return DataToSend(strCommand, 2, 0, 0);
             }
             return (int)PrinterError.NOT_OPENED;
@@ -641,7 +641,7 @@ namespace VELSATO.Printer
         {
             if (_comPort != null && _comPort.IsOpen)
             {
-                strCommand = "" + (char)('\x001B') + "1"; // ESC 1
+                strCommand = "" + '\x001B' + "1"; // ESC 1
                 return DataToSend(strCommand, 2, 0, 0);
             }
             return (int)PrinterError.NOT_OPENED;
@@ -651,7 +651,7 @@ namespace VELSATO.Printer
         {
             if (_comPort != null && _comPort.IsOpen)
             {
-                strCommand = "" + (char)('\x001B') + "c"; // ESC c
+                strCommand = "" + '\x001B' + "c"; // ESC c
                 return DataToSend(strCommand, 2, 0, 0);
             }
             return (int)PrinterError.NOT_OPENED;
@@ -661,7 +661,7 @@ namespace VELSATO.Printer
         {
             if (_comPort != null && _comPort.IsOpen)
             {
-                strCommand = "" + (char)('\x001B') + "2"; // ESC 2
+                strCommand = "" + '\x001B' + "2"; // ESC 2
                 return DataToSend(strCommand, 2, 0, 0);
             }
             return (int)PrinterError.NOT_OPENED;
@@ -672,7 +672,7 @@ namespace VELSATO.Printer
         {
             if (_comPort != null && _comPort.IsOpen)
             {
-                strCommand = "" + (char)('\x001B') + "3"; // ESC 3
+                strCommand = "" + '\x001B' + "3"; // ESC 3
                 return DataToSend(strCommand, 2, 0, 0);
             }
             return (int)PrinterError.NOT_OPENED;
@@ -680,7 +680,7 @@ namespace VELSATO.Printer
 
         public virtual int PrintCard()
         {
-            strCommand = strCommand + (char)('\x000C');
+            strCommand = strCommand + '\x000C';
             return DataToSend(strCommand, strCommand.Length, 0, 0);
 
         }
@@ -699,7 +699,7 @@ namespace VELSATO.Printer
                 {
                     iTrack = 3;
                     iErg = (int)PrinterError.NO_ERROR;
-                    strCommand = "" + (char)('\x001B') + "$Mr" + iTrack.ToString();
+                    strCommand = "" + '\x001B' + "$Mr" + iTrack.ToString();
 
                 }
                 else
@@ -760,7 +760,7 @@ namespace VELSATO.Printer
             if (_comPort != null && _comPort.IsOpen)
             {
                 _comPort.FlushBuffer();
-                strCommand = "" + (char)('\x001B') + (char)('#');
+                strCommand = "" + '\x001B' + '#';
                 iErg = DataToSend(strCommand, strCommand.Length, 8, 0);
                 Data = StringUtils.ConvertDataToString(bRetData, 8, false);
                 return (iErg);
@@ -873,7 +873,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001A');//Printer Status
+                strCommand = strCommand + '\x001A';//Printer Status
                 iErg = DataToSend(strCommand, strCommand.Length, 1, 0);
                 State = bRetData[0];
                 return (iErg);
@@ -892,7 +892,7 @@ namespace VELSATO.Printer
             if (_comPort != null && _comPort.IsOpen)
             {
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "r1";//Reset
+                strCommand = strCommand + '\x001B' + "r1";//Reset
                 iErg = DataToSend(strCommand, strCommand.Length, 0, 0);
                 return (iErg);
 
@@ -910,7 +910,7 @@ namespace VELSATO.Printer
             if (_comPort != null && _comPort.IsOpen)
             {
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "r2";//Reset
+                strCommand = strCommand + '\x001B' + "r2";//Reset
                 iErg = DataToSend(strCommand, strCommand.Length, 0, 240);
                 return (iErg);
 
@@ -928,7 +928,7 @@ namespace VELSATO.Printer
             if (_comPort != null && _comPort.IsOpen)
             {
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "r3";//Reset
+                strCommand = strCommand + '\x001B' + "r3";//Reset
                 iErg = DataToSend(strCommand, strCommand.Length, 0, 240);
                 return (iErg);
 
@@ -946,7 +946,7 @@ namespace VELSATO.Printer
             if (_comPort != null && _comPort.IsOpen)
             {
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "$R";//Printersoftware restart
+                strCommand = strCommand + '\x001B' + "$R";//Printersoftware restart
                 bool EncOld = _EncryptData;
                 _EncryptData = false;
                 iErg = DataToSend(strCommand, strCommand.Length, 0, 0);
@@ -969,7 +969,7 @@ namespace VELSATO.Printer
 
             if (_comPort != null && _comPort.IsOpen)
             {
-                strCommand = "" + (char)('\x001B') + "d" + From.ToString("D3") + To.ToString("D3");
+                strCommand = "" + '\x001B' + "d" + From.ToString("D3") + To.ToString("D3");
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
             return (int)PrinterError.NOT_OPENED;
@@ -982,7 +982,7 @@ namespace VELSATO.Printer
 
             if (_comPort != null && _comPort.IsOpen)
             {
-                strCommand = "" + (char)('\x001B') + "e" + From.ToString("D3") + To.ToString("D3");
+                strCommand = "" + '\x001B' + "e" + From.ToString("D3") + To.ToString("D3");
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
             return (int)PrinterError.NOT_OPENED;
@@ -993,7 +993,7 @@ namespace VELSATO.Printer
             if (_comPort != null && _comPort.IsOpen)
             {
                 strCommand = "";
-                strCommand += "" + (char)('\x001B') + "j" + (char)((iSteps & 0xFF0000) >> 16) + (char)((iSteps & 0xFF00) >> 8) + (char)(iSteps & 0xFF);
+                strCommand += "" + '\x001B' + "j" + (char)((iSteps & 0xFF0000) >> 16) + (char)((iSteps & 0xFF00) >> 8) + (char)(iSteps & 0xFF);
 
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
@@ -1005,7 +1005,7 @@ namespace VELSATO.Printer
             if (_comPort != null && _comPort.IsOpen)
             {
                 strCommand = "";
-                strCommand += "" + (char)('\x001B') + "k" + (char)((iSteps & 0xFF0000) >> 16) + (char)((iSteps & 0xFF00) >> 8) + (char)(iSteps & 0xFF);
+                strCommand += "" + '\x001B' + "k" + (char)((iSteps & 0xFF0000) >> 16) + (char)((iSteps & 0xFF00) >> 8) + (char)(iSteps & 0xFF);
 
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
@@ -1028,11 +1028,11 @@ namespace VELSATO.Printer
                 strCommand = "";
                 if (iValue >= 0)
                 {
-                    strCommand = strCommand + (char)('\x001B') + "%Oc+" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "%Oc+" + iValue.ToString("D3");
                 }
                 else
                 {
-                    strCommand = strCommand + (char)('\x001B') + "%Oc" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "%Oc" + iValue.ToString("D3");
                 }
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
@@ -1050,7 +1050,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%oc";
+                strCommand = strCommand + '\x001B' + "%oc";
                 iErg = DataToSend(strCommand, strCommand.Length, -1, 0);
                 string strData = StringUtils.ConvertDataToString(bRetData, iRetLen, false);
                 try
@@ -1077,11 +1077,11 @@ namespace VELSATO.Printer
                 strCommand = "";
                 if (iValue >= 0)
                 {
-                    strCommand = strCommand + (char)('\x001B') + "%Or+" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "%Or+" + iValue.ToString("D3");
                 }
                 else
                 {
-                    strCommand = strCommand + (char)('\x001B') + "%Or" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "%Or" + iValue.ToString("D3");
                 }
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
@@ -1099,7 +1099,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%or";
+                strCommand = strCommand + '\x001B' + "%or";
                 iErg = DataToSend(strCommand, strCommand.Length, -1, 0);
                 string strData = StringUtils.ConvertDataToString(bRetData, iRetLen, false);
                 try
@@ -1126,11 +1126,11 @@ namespace VELSATO.Printer
                 strCommand = "";
                 if (iValue >= 0)
                 {
-                    strCommand = strCommand + (char)('\x001B') + "%OP+" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "%OP+" + iValue.ToString("D3");
                 }
                 else
                 {
-                    strCommand = strCommand + (char)('\x001B') + "%OP" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "%OP" + iValue.ToString("D3");
                 }
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
@@ -1148,7 +1148,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%oP";
+                strCommand = strCommand + '\x001B' + "%oP";
                 iErg = DataToSend(strCommand, strCommand.Length, -1, 0);
                 string strData = StringUtils.ConvertDataToString(bRetData, iRetLen, false);
                 try
@@ -1175,11 +1175,11 @@ namespace VELSATO.Printer
                 strCommand = "";
                 if (iValue >= 0)
                 {
-                    strCommand = strCommand + (char)('\x001B') + "%Op+" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "%Op+" + iValue.ToString("D3");
                 }
                 else
                 {
-                    strCommand = strCommand + (char)('\x001B') + "%Op" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "%Op" + iValue.ToString("D3");
                 }
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
@@ -1197,7 +1197,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%op";
+                strCommand = strCommand + '\x001B' + "%op";
                 iErg = DataToSend(strCommand, strCommand.Length, -1, 0);
                 string strData = StringUtils.ConvertDataToString(bRetData, iRetLen, false);
                 try
@@ -1235,11 +1235,11 @@ namespace VELSATO.Printer
                 strCommand = "";
                 if (iValue >= 0)
                 {
-                    strCommand = strCommand + (char)('\x001B') + "$Op+" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "$Op+" + iValue.ToString("D3");
                 }
                 else
                 {
-                    strCommand = strCommand + (char)('\x001B') + "$Op" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "$Op" + iValue.ToString("D3");
                 }
 
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
@@ -1256,11 +1256,11 @@ namespace VELSATO.Printer
                 strCommand = "";
                 if (iValue >= 0)
                 {
-                    strCommand = strCommand + (char)('\x001B') + "$Oe+" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "$Oe+" + iValue.ToString("D3");
                 }
                 else
                 {
-                    strCommand = strCommand + (char)('\x001B') + "$Oe" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "$Oe" + iValue.ToString("D3");
                 }
 
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
@@ -1277,7 +1277,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "$op";
+                strCommand = strCommand + '\x001B' + "$op";
                 iErg = DataToSend(strCommand, strCommand.Length, -1, 0);
                 string strData = StringUtils.ConvertDataToString(bRetData, iRetLen, false);
                 try
@@ -1304,11 +1304,11 @@ namespace VELSATO.Printer
                 strCommand = "";
                 if (iValue >= 0)
                 {
-                    strCommand = strCommand + (char)('\x001B') + "$OP+" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "$OP+" + iValue.ToString("D3");
                 }
                 else
                 {
-                    strCommand = strCommand + (char)('\x001B') + "$OP" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "$OP" + iValue.ToString("D3");
                 }
 
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
@@ -1325,11 +1325,11 @@ namespace VELSATO.Printer
                 strCommand = "";
                 if (iValue >= 0)
                 {
-                    strCommand = strCommand + (char)('\x001B') + "$OT+" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "$OT+" + iValue.ToString("D3");
                 }
                 else
                 {
-                    strCommand = strCommand + (char)('\x001B') + "$OT" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "$OT" + iValue.ToString("D3");
                 }
 
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
@@ -1346,7 +1346,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "$oP";
+                strCommand = strCommand + '\x001B' + "$oP";
                 iErg = DataToSend(strCommand, strCommand.Length, -1, 0);
                 string strData = StringUtils.ConvertDataToString(bRetData, iRetLen, false);
                 try
@@ -1370,7 +1370,7 @@ namespace VELSATO.Printer
             {
                 strCommand = "";
 
-                strCommand = strCommand + (char)('\x001B') + "%OC" + (char)(bValue);
+                strCommand = strCommand + '\x001B' + "%OC" + (char)(bValue);
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
             return (int)PrinterError.NOT_OPENED;
@@ -1385,7 +1385,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%oC";
+                strCommand = strCommand + '\x001B' + "%oC";
                 iErg = DataToSend(strCommand, strCommand.Length, 1, 0);
                 Value = bRetData[0];
                 return (iErg);
@@ -1400,7 +1400,7 @@ namespace VELSATO.Printer
             {
                 strCommand = "";
 
-                strCommand = strCommand + (char)('\x001B') + "%OL" + (char)(bValue);
+                strCommand = strCommand + '\x001B' + "%OL" + (char)(bValue);
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
             return (int)PrinterError.NOT_OPENED;
@@ -1412,7 +1412,7 @@ namespace VELSATO.Printer
             {
                 strCommand = "";
 
-                strCommand = strCommand + (char)('\x001B') + "%Ol" + (char)(bValue);
+                strCommand = strCommand + '\x001B' + "%Ol" + (char)(bValue);
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
             return (int)PrinterError.NOT_OPENED;
@@ -1428,7 +1428,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%oL";
+                strCommand = strCommand + '\x001B' + "%oL";
                 iErg = DataToSend(strCommand, strCommand.Length, 1, 0);
                 Value = bRetData[0];
                 return (iErg);
@@ -1446,7 +1446,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%ol";
+                strCommand = strCommand + '\x001B' + "%ol";
                 iErg = DataToSend(strCommand, strCommand.Length, 1, 0);
                 Value = bRetData[0];
                 return (iErg);
@@ -1464,11 +1464,11 @@ namespace VELSATO.Printer
                 strCommand = "";
                 if (iValue >= 0)
                 {
-                    strCommand = strCommand + (char)('\x001B') + "%OB+" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "%OB+" + iValue.ToString("D3");
                 }
                 else
                 {
-                    strCommand = strCommand + (char)('\x001B') + "%OB" + iValue.ToString("D3");
+                    strCommand = strCommand + '\x001B' + "%OB" + iValue.ToString("D3");
                 }
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
@@ -1487,7 +1487,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%oB";
+                strCommand = strCommand + '\x001B' + "%oB";
                 iErg = DataToSend(strCommand, strCommand.Length, 5, 0);
                 strData = StringUtils.ConvertDataToString(bRetData, iRetLen, false);
                 try
@@ -1515,7 +1515,7 @@ namespace VELSATO.Printer
                     SerialNumber10Digit = "0" + SerialNumber10Digit;
                 }
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%OS" + (SerialNumber10Digit.Substring(0, 10));
+                strCommand = strCommand + '\x001B' + "%OS" + (SerialNumber10Digit.Substring(0, 10));
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
             return (int)PrinterError.NOT_OPENED;
@@ -1532,7 +1532,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%oS";
+                strCommand = strCommand + '\x001B' + "%oS";
                 iErg = DataToSend(strCommand, strCommand.Length, 10, 0);
                 Value = StringUtils.ConvertDataToString(bRetData, 10, false);
                 return (iErg);
@@ -1550,7 +1550,7 @@ namespace VELSATO.Printer
                     MacNumber12Digit = "0" + MacNumber12Digit;
                 }
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%OM" + (MacNumber12Digit.Substring(0, 12));
+                strCommand = strCommand + '\x001B' + "%OM" + (MacNumber12Digit.Substring(0, 12));
                 return DataToSend(strCommand, strCommand.Length, 0, 0);
             }
             return (int)PrinterError.NOT_OPENED;
@@ -1567,7 +1567,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%oM";
+                strCommand = strCommand + '\x001B' + "%oM";
                 iErg = DataToSend(strCommand, strCommand.Length, 12, 0);
                 Value = StringUtils.ConvertDataToString(bRetData, 12, false);
                 return (iErg);
@@ -1588,7 +1588,7 @@ namespace VELSATO.Printer
                 if (iErg == (int)PrinterError.NO_ERROR)
                 {
                     strCommand = "";
-                    strCommand = strCommand + (char)('\x001B') + "%OI";
+                    strCommand = strCommand + '\x001B' + "%OI";
                     strCommand = strCommand + (char)(Values[0]);
                     strCommand = strCommand + (char)(Values[1]);
                     strCommand = strCommand + (char)(Values[2]);
@@ -1614,7 +1614,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%oI";
+                strCommand = strCommand + '\x001B' + "%oI";
                 iErg = DataToSend(strCommand, strCommand.Length, 4, 0);
                 Value = "";
                 Value += (int)bRetData[0] + ".";
@@ -1639,7 +1639,7 @@ namespace VELSATO.Printer
                 if (iErg == (int)PrinterError.NO_ERROR)
                 {
                     strCommand = "";
-                    strCommand = strCommand + (char)('\x001B') + "%OG";
+                    strCommand = strCommand + '\x001B' + "%OG";
                     strCommand = strCommand + (char)(Values[0]);
                     strCommand = strCommand + (char)(Values[1]);
                     strCommand = strCommand + (char)(Values[2]);
@@ -1665,7 +1665,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%oG";
+                strCommand = strCommand + '\x001B' + "%oG";
                 iErg = DataToSend(strCommand, strCommand.Length, 4, 0);
                 Value = "";
                 Value += (int)bRetData[0] + ".";
@@ -1690,7 +1690,7 @@ namespace VELSATO.Printer
                 if (iErg == (int)PrinterError.NO_ERROR)
                 {
                     strCommand = "";
-                    strCommand = strCommand + (char)('\x001B') + "%ON";
+                    strCommand = strCommand + '\x001B' + "%ON";
                     strCommand = strCommand + (char)(Values[0]);
                     strCommand = strCommand + (char)(Values[1]);
                     strCommand = strCommand + (char)(Values[2]);
@@ -1716,7 +1716,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%oN";
+                strCommand = strCommand + '\x001B' + "%oN";
                 iErg = DataToSend(strCommand, strCommand.Length, 4, 0);
                 Value = "";
                 Value += (int)bRetData[0] + ".";
@@ -1833,7 +1833,7 @@ namespace VELSATO.Printer
             {
                 _comPort.FlushBuffer();
                 strCommand = "";
-                strCommand = strCommand + (char)('\x001B') + "%A" + Channel.ToString();
+                strCommand = strCommand + '\x001B' + "%A" + Channel.ToString();
                 iErg = DataToSend(strCommand, strCommand.Length, 5, 0);
                 string strData = StringUtils.ConvertDataToString(bRetData, iRetLen, false);
                 try
