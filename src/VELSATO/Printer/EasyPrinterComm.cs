@@ -163,7 +163,7 @@ namespace VELSATO.Printer
         public override int SendEraseArea(int From, int To)
         {
             // The default erase spans the full width of 96 bytes (768 dots / 8).
-            return SendEraseArea(From, To, 0, (int)(96));  // ganze Kartenbreite
+            return SendEraseArea(From, To, 0, 96);  // ganze Kartenbreite
         }
         public int SendEraseArea(int FromY, int ToY, int FromX, int ToX)
         {
@@ -1669,7 +1669,7 @@ namespace VELSATO.Printer
                 strCommand = (char)0x1b + "a"; // ESC a
                 // Sends 2 characters and reads a 10-byte reply. The version is parsed as hex from
                 // the 3rd character on. A parse failure leaves _Version at 0, and 0 means unknown.
-                iRet = DataToSend(strCommand, (int)2, (int)10, 0);
+                iRet = DataToSend(strCommand, 2, 10, 0);
 
                 Version = StringUtils.ConvertDataToString(bRetData, 10, false);
                 if (WaitForAnswer)

@@ -111,7 +111,7 @@ namespace VELSATO.Printer
         public int ShowFlashImage(int Index)
         {
             int Counter;
-            int RetVal = (int)0;
+            int RetVal = 0;
             int ExpBytes = 0;
             int RecBytes = 0;
             if (_Interface != null)
@@ -132,10 +132,10 @@ namespace VELSATO.Printer
                 SendBuf[Counter++] = (Byte)(Index);
 
 
-                if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     // ExpBytes is 0 here, so no reply is read. The check below then passes,
                     // because a freshly allocated RecBuf starts at 0, and success means only that
@@ -150,7 +150,7 @@ namespace VELSATO.Printer
                 }
 
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     // A reply counts as success only when all expected bytes arrived and the first
                     // one is 0.
@@ -170,7 +170,7 @@ namespace VELSATO.Printer
         public int ShowText(String Text, Color Foreground, Color Background, int PosX, int PosY)
         {
             int Counter;
-            int RetVal = (int)0;
+            int RetVal = 0;
             int ExpBytes = 0;
             int RecBytes = 0;
             if (_Interface != null)
@@ -199,8 +199,8 @@ namespace VELSATO.Printer
                 SendBuf[Counter++] = 0x01;
                 SendBuf[Counter++] = 0x10;
 
-                if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
                 Counter = 0x00;
                 SendBuf[Counter++] = 0x1b;
@@ -215,8 +215,8 @@ namespace VELSATO.Printer
                 SendBuf[Counter++] = (Byte)((Background.G & 0xFF));
                 SendBuf[Counter++] = (Byte)((Background.B & 0xFF));
 
-                if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
                 Counter = 0x00;
                 SendBuf[Counter++] = 0x1b;
@@ -232,11 +232,11 @@ namespace VELSATO.Printer
                     SendBuf[Counter++] = (Byte)Text[CounterX];
                 }
 
-                if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if (ExpBytes > 0)
                     {
@@ -246,7 +246,7 @@ namespace VELSATO.Printer
                 }
 
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if ((RecBytes < ExpBytes) || (RecBuf[0] != 0x00))
                     { RetVal = -2; }
@@ -268,7 +268,7 @@ namespace VELSATO.Printer
         public int ShowRectangle(Color Foreground, Color Background, int PosX, int PosY, int Width, int Height, Byte BoundingLinePixels)
         {
             int Counter;
-            int RetVal = (int)0;
+            int RetVal = 0;
             int ExpBytes = 0;
             int RecBytes = 0;
             if (_Interface != null)
@@ -294,8 +294,8 @@ namespace VELSATO.Printer
                 SendBuf[Counter++] = (Byte)((Height & 0xFF00) >> 8);
                 SendBuf[Counter++] = (Byte)((Height & 0x00FF));
 
-                if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
                 Counter = 0x00;
                 SendBuf[Counter++] = 0x1b;
@@ -309,8 +309,8 @@ namespace VELSATO.Printer
                 SendBuf[Counter++] = (Byte)((Background.G & 0xFF));
                 SendBuf[Counter++] = (Byte)((Background.B & 0xFF));
 
-                if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
                 Counter = 0x00;
                 SendBuf[Counter++] = 0x1b;
@@ -321,11 +321,11 @@ namespace VELSATO.Printer
                 SendBuf[Counter++] = BoundingLinePixels;
 
 
-                if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if (ExpBytes > 0)
                     {
@@ -335,7 +335,7 @@ namespace VELSATO.Printer
                 }
 
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if ((RecBytes < ExpBytes) || (RecBuf[0] != 0x00))
                     { RetVal = -2; }
@@ -358,7 +358,7 @@ namespace VELSATO.Printer
         public int ClearScreen(Layers Layer, int PosX, int PosY, int Width, int Height)
         {
             int Counter;
-            int RetVal = (int)0;
+            int RetVal = 0;
             int ExpBytes = 0;
             int RecBytes = 0;
             if (_Interface != null)
@@ -382,8 +382,8 @@ namespace VELSATO.Printer
                 SendBuf[Counter++] = (Byte)((Height & 0xFF00) >> 8);
                 SendBuf[Counter++] = (Byte)((Height & 0x00FF));
 
-                if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
                 Counter = 0x00;
                 SendBuf[Counter++] = 0x1b;
@@ -407,11 +407,11 @@ namespace VELSATO.Printer
                         break;
                 }
 
-                if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if (ExpBytes > 0)
                     {
@@ -421,7 +421,7 @@ namespace VELSATO.Printer
                 }
 
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if ((RecBytes < ExpBytes) || (RecBuf[0] != 0x00))
                     { RetVal = -2; }
@@ -442,7 +442,7 @@ namespace VELSATO.Printer
         public int EraseFlash()
         {
             int Counter;
-            int RetVal = (int)0;
+            int RetVal = 0;
             int ExpBytes = 1;
             int RecBytes = 0;
             if (_Interface != null)
@@ -459,10 +459,10 @@ namespace VELSATO.Printer
                 SendBuf[Counter++] = 0x44;
                 SendBuf[Counter++] = 0x78;
 
-                if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if (ExpBytes > 0)
                     {
@@ -479,7 +479,7 @@ namespace VELSATO.Printer
                 }
 
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if ((RecBytes < ExpBytes) || (RecBuf[0] != 0x00))
                     { RetVal = -2; }
@@ -531,7 +531,7 @@ namespace VELSATO.Printer
         public int LoadImageToFlash(Bitmap Source)
         {
             NotifyProgress(0, "");
-            int RetVal = (int)0x00;
+            int RetVal = 0x00;
             Byte[] Data = null;
 
             // Only an exact 480 x 272 bitmap is accepted. Any other size, or null, returns -99
@@ -541,7 +541,7 @@ namespace VELSATO.Printer
                 RetVal = -99;
             }
 
-            if (RetVal == (int)0x00)
+            if (RetVal == 0x00)
             {
                 int Mult = 2;
                 // Two bytes per pixel, so a full screen is 480 * 272 * 2 = 261120 bytes.
@@ -568,21 +568,21 @@ namespace VELSATO.Printer
 
 
                 //----------------------------
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     // The rate change is sent before any image data. A failure here stops the
                     // upload before the start command.
                     RetVal = SendChangeBaudrateHigh();
                 }
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     RetVal = SendImageStart();
                 }
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     RetVal = SendImageData(Data);
                 }
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     RetVal = SendImageEnd();
                 }
@@ -611,7 +611,7 @@ namespace VELSATO.Printer
         private int SendChangeBaudrateHigh()
         {
             int Counter;
-            int RetVal = (int)0;
+            int RetVal = 0;
             int ExpBytes = 1;
             int RecBytes = 0;
             if (_Interface != null)
@@ -629,10 +629,10 @@ namespace VELSATO.Printer
                 SendBuf[Counter++] = 0x44;
                 SendBuf[Counter++] = 0x42;
 
-                if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if (ExpBytes > 0)
                     {
@@ -645,7 +645,7 @@ namespace VELSATO.Printer
                     }
                 }
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if ((RecBytes < ExpBytes) || (RecBuf[0] != 0x00))
                     { RetVal = -2; }
@@ -670,7 +670,7 @@ namespace VELSATO.Printer
         private int SendImageStart()
         {
             int Counter;
-            int RetVal = (int)0;
+            int RetVal = 0;
             int ExpBytes = 1;
             int RecBytes = 0;
             if (_Interface != null)
@@ -688,10 +688,10 @@ namespace VELSATO.Printer
                 SendBuf[Counter++] = 0x44;
                 SendBuf[Counter++] = 0x53;
 
-                if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if (ExpBytes > 0)
                     {
@@ -704,7 +704,7 @@ namespace VELSATO.Printer
                     }
                 }
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if ((RecBytes < ExpBytes) || (RecBuf[0] != 0x00))
                     { RetVal = -2; }
@@ -727,7 +727,7 @@ namespace VELSATO.Printer
         private int SendImageEnd()
         {
             int Counter;
-            int RetVal = (int)0;
+            int RetVal = 0;
             int ExpBytes = 1;
             int RecBytes = 0;
             if (_Interface != null)
@@ -745,10 +745,10 @@ namespace VELSATO.Printer
                 SendBuf[Counter++] = 0x44;
                 SendBuf[Counter++] = 0x45;
 
-                if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if (ExpBytes > 0)
                     {
@@ -761,7 +761,7 @@ namespace VELSATO.Printer
                     }
                 }
 
-                if (RetVal == (int)0x00)
+                if (RetVal == 0x00)
                 {
                     if ((RecBytes < ExpBytes) || (RecBuf[0] != 0x00))
                     { RetVal = -2; }
@@ -784,7 +784,7 @@ namespace VELSATO.Printer
         private int SendImageData(Byte[] ImageDataRGB565)
         {
             int Counter;
-            int RetVal = (int)0;
+            int RetVal = 0;
             if (_Interface != null)
             {
                 DisableStateHandler();
@@ -803,7 +803,7 @@ namespace VELSATO.Printer
                 // Sends the pixel data in chunks of at most 200 bytes. Each chunk waits for a
                 // one-byte reply of 0 before the next one goes out, and the loop stops at the
                 // first failure.
-                while ((RetVal == (int)0x00) && (SendCounter < ImageDataRGB565.Length))
+                while ((RetVal == 0x00) && (SendCounter < ImageDataRGB565.Length))
                 {
                     ExpBytes = 1;
                     RecBytes = 0;
@@ -876,10 +876,10 @@ namespace VELSATO.Printer
                         SendBuf[Counter++] = 0x0D;
                     }
 
-                    if (RetVal == (int)0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
-                    if (RetVal == (int)0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
+                    if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
+                    if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
-                    if (RetVal == (int)0x00)
+                    if (RetVal == 0x00)
                     {
                         if (ExpBytes > 0)
                         {
@@ -895,7 +895,7 @@ namespace VELSATO.Printer
                         }
                     }
 
-                    if (RetVal == (int)0x00)
+                    if (RetVal == 0x00)
                     {
                         if ((RecBytes < ExpBytes) || (RecBuf[0] != 0x00))
                         { RetVal = -2; }
