@@ -88,7 +88,7 @@ namespace VELSATO.Printer
             XDocument book = XDocument.Parse(_PageData);
             try
             {
-                int z = 0;
+                int attempts = 0;
                 do
                 {
                     _Valid = true;
@@ -96,9 +96,9 @@ namespace VELSATO.Printer
                     if (!_Valid)
                     {
                         book = XDocument.Parse(_PageData);
-                        z++;
+                        attempts++;
                     }
-                } while (!_Valid && z < 999);
+                } while (!_Valid && attempts < 999);
             }
             catch(Exception)
             {
