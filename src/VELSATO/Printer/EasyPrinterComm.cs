@@ -1425,30 +1425,30 @@ namespace VELSATO.Printer
 
             for (int i = 0; i < _ListBitmap.Count; i++)
             {
-                BasicPrinterBitmap pr = _ListBitmap[i];
-                if (pr.PosY < StartY)
-                    StartY = pr.PosY;
-                if (pr.PosY + pr.Height > EndY)
-		            EndY = pr.PosY + pr.Height;
-                if (pr.PosX * 8 + pr.Width * 8 > Width)
-                    Width = pr.PosX * 8 + pr.Width * 8;
+                BasicPrinterBitmap printBitmap = _ListBitmap[i];
+                if (printBitmap.PosY < StartY)
+                    StartY = printBitmap.PosY;
+                if (printBitmap.PosY + printBitmap.Height > EndY)
+		            EndY = printBitmap.PosY + printBitmap.Height;
+                if (printBitmap.PosX * 8 + printBitmap.Width * 8 > Width)
+                    Width = printBitmap.PosX * 8 + printBitmap.Width * 8;
 
-                Bitmap btemp = ImageSizer.ResizeImageBySize(pr.Bitmap, (int)pr.Height, (int)pr.Width * 8);
+                Bitmap btemp = ImageSizer.ResizeImageBySize(printBitmap.Bitmap, (int)printBitmap.Height, (int)printBitmap.Width * 8);
                 // Each image is rotated 180 degrees and flipped in X, which amounts to a vertical
                 // flip. The Y origin is then mirrored with CARD_HEIGHT - Height - PosY, so card
                 // row 0 ends up at the bottom of _PrintDC.
                 btemp.RotateFlip(RotateFlipType.Rotate180FlipX);
                 Dither d = new Dither();
                 Bitmap dBitmap;
-                if (pr.Dither != Ditheringalgorithm.NODITHERING)
-                    dBitmap = d.Dithering(btemp, pr.Dither);
+                if (printBitmap.Dither != Ditheringalgorithm.NODITHERING)
+                    dBitmap = d.Dithering(btemp, printBitmap.Dither);
                 else
                     dBitmap = btemp.Clone(new Rectangle(0, 0, btemp.Width, btemp.Height), btemp.PixelFormat);
 
                 d = null;
                 btemp.Dispose();
                 // PosX is in bytes, so it is multiplied by 8 to give dots.
-                g.DrawImage(dBitmap, pr.PosX * 8, CARD_HEIGHT - pr.Height - pr.PosY);
+                g.DrawImage(dBitmap, printBitmap.PosX * 8, CARD_HEIGHT - printBitmap.Height - printBitmap.PosY);
                 dBitmap.Dispose();
             }
             g.Dispose();
@@ -1552,26 +1552,26 @@ namespace VELSATO.Printer
 
             for (int i = 0; i < _ListBitmap.Count; i++)
             {
-                BasicPrinterBitmap pr = _ListBitmap[i];
-                if (pr.PosY < StartY)
-                    StartY = pr.PosY;
-                if (pr.PosY + pr.Height > EndY)
-                    EndY = pr.PosY + pr.Height;
-                if (pr.PosX * 8 + pr.Width * 8 > Width)
-                    Width = pr.PosX * 8 + pr.Width * 8;
+                BasicPrinterBitmap printBitmap = _ListBitmap[i];
+                if (printBitmap.PosY < StartY)
+                    StartY = printBitmap.PosY;
+                if (printBitmap.PosY + printBitmap.Height > EndY)
+                    EndY = printBitmap.PosY + printBitmap.Height;
+                if (printBitmap.PosX * 8 + printBitmap.Width * 8 > Width)
+                    Width = printBitmap.PosX * 8 + printBitmap.Width * 8;
 
-                Bitmap btemp = ImageSizer.ResizeImageBySize(pr.Bitmap, (int)pr.Height, (int)pr.Width * 8);
+                Bitmap btemp = ImageSizer.ResizeImageBySize(printBitmap.Bitmap, (int)printBitmap.Height, (int)printBitmap.Width * 8);
                 btemp.RotateFlip(RotateFlipType.Rotate180FlipX);
                 Dither d = new Dither();
                 Bitmap dBitmap;
-                if (pr.Dither != Ditheringalgorithm.NODITHERING)
-                    dBitmap = d.Dithering(btemp, pr.Dither);
+                if (printBitmap.Dither != Ditheringalgorithm.NODITHERING)
+                    dBitmap = d.Dithering(btemp, printBitmap.Dither);
                 else
                     dBitmap = btemp.Clone(new Rectangle(0, 0, btemp.Width, btemp.Height), btemp.PixelFormat);
 
                 d = null;
                 btemp.Dispose();
-                g.DrawImage(dBitmap, pr.PosX * 8, CARD_HEIGHT - pr.Height - pr.PosY);
+                g.DrawImage(dBitmap, printBitmap.PosX * 8, CARD_HEIGHT - printBitmap.Height - printBitmap.PosY);
                 dBitmap.Dispose();
             }
             g.Dispose();
