@@ -83,17 +83,17 @@ namespace VELSATO.Printer
         /// Values are stored as given, with no check that tDataCount fits tData or that tData is
         /// non-null.
         /// </summary>
-        public PrinterMessageEventArgs(PrinterMessageType tMessageType, string tMessag, byte[] tData, int tDataCount, int tErrorNumber)
+        public PrinterMessageEventArgs(PrinterMessageType tMessageType, string tMessage, byte[] tData, int tDataCount, int tErrorNumber)
         {
             _MessageType = tMessageType;
-            _Message = tMessag;
+            _Message = tMessage;
             _Data = tData;
             _DataCount = tDataCount;
             _ErrorNumber = tErrorNumber;
         }
 
-        public PrinterMessageEventArgs(PrinterMessageType tMessageType, string tMessag, byte[] tData)
-            : this(tMessageType, tMessag, tData, tData == null ? 0 : tData.Length, 0)
+        public PrinterMessageEventArgs(PrinterMessageType tMessageType, string tMessage, byte[] tData)
+            : this(tMessageType, tMessage, tData, tData == null ? 0 : tData.Length, 0)
         {
         }
     }
