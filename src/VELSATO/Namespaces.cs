@@ -1,3 +1,3 @@
-// Namespaces that the first commit names only in using lines.
+// Namespaces that are named only in using lines; declared here so those lines compile.
 namespace VELSATO.Base { }
 namespace VELSATO.XML.Parser { }
