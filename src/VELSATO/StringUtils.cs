@@ -244,8 +244,7 @@ namespace VELSATO
 
     public static String ConvertColorToString(Color cColor)
     {
-      String dummy = StringUtils.ConvertDataToHexStringWo0x(new byte[] { cColor.R, cColor.G, cColor.B }, 3);
-      return dummy;
+      return StringUtils.ConvertDataToHexStringWo0x(new byte[] { cColor.R, cColor.G, cColor.B }, 3);
     }
 
 
