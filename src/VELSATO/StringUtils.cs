@@ -239,7 +239,7 @@ namespace VELSATO
       Byte[] colorArray = new Byte[3];
       StringUtils.ConvertAsciiHexString2ByteArray(ref colorArray, sColor);
 
-      return Color.FromArgb((int)colorArray[0], (int)colorArray[1], (int)colorArray[2]);
+      return Color.FromArgb(colorArray[0], colorArray[1], colorArray[2]);
     }
 
     public static String ConvertColorToString(Color cColor)
