@@ -965,8 +965,7 @@ namespace VELSATO.Printer
 			var imageBytes = Convert.FromBase64String(strImage);
 			var ms = new MemoryStream(imageBytes, 0, imageBytes.Length);
 			ms.Write(imageBytes, 0, imageBytes.Length);
-            var image = Image.FromStream(ms, true);
-			return image;
+            return Image.FromStream(ms, true);
 		}
 
 		public void SetData(string strSchema, string strData)
