@@ -94,8 +94,7 @@ namespace VELSATO.Printer
         }
         public override int Open()
         {
-            int iResult = 0;         
-            return iResult;
+            return 0;
         }
         public override int Close()
         {
