@@ -214,7 +214,7 @@ namespace VELSATO.XML
                                     bool bfMissing = true;
                                     foreach (string strElementName in ElementNames)
                                     {
-                                        if ((string)strElementName == MyElement.Name)
+                                        if (strElementName == MyElement.Name)
                                         {
                                             bfMissing = false;
                                             break;
