@@ -243,15 +243,15 @@ namespace VELSATO.Interface
       int iRetVal = 0;
       int iBytesRemaining = iBytesToSend;
       int iStartPos = 0;
-      byte[] Dummy = new byte[250];
+      byte[] PartBuffer = new byte[250];
       while (true)
       {
         if (iBytesRemaining < 250)
         {
           try
           {
-            Buffer.BlockCopy(SendBuffer, iStartPos, Dummy, 0, iBytesRemaining);
-            iRetVal = SendData(_hPrinterSession, Dummy, iBytesRemaining);
+            Buffer.BlockCopy(SendBuffer, iStartPos, PartBuffer, 0, iBytesRemaining);
+            iRetVal = SendData(_hPrinterSession, PartBuffer, iBytesRemaining);
             
 
             if (iRetVal != 0)
@@ -272,8 +272,8 @@ namespace VELSATO.Interface
         {
           try
           {
-            Buffer.BlockCopy(SendBuffer, iStartPos, Dummy, 0, 250);
-            iRetVal = SendData(_hPrinterSession, Dummy, 250);
+            Buffer.BlockCopy(SendBuffer, iStartPos, PartBuffer, 0, 250);
+            iRetVal = SendData(_hPrinterSession, PartBuffer, 250);
 
             if (iRetVal != 0)
             {
@@ -294,7 +294,7 @@ namespace VELSATO.Interface
         if (iBytesRemaining <= 0) break;
         Thread.Sleep(1);
       }
-      Dummy = null;
+      PartBuffer = null;
       return iRetVal;
     }
 
