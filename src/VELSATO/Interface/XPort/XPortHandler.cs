@@ -44,7 +44,7 @@ namespace VELSATO.Interface.XPort
         /// </summary>
         private Semaphore      _semDevices;
 
-        private List<Thread>   _tha;
+        private List<Thread>   _searchThreads;
 
         /// <summary>
         /// Creates a XPortHandler to use with VELSATO XPort-PowerSupply devices.
@@ -74,8 +74,8 @@ namespace VELSATO.Interface.XPort
             {
                 if (ret == 0)
                 {
-                    _tha = new List<Thread>();
-                    _tha.Clear();
+                    _searchThreads = new List<Thread>();
+                    _searchThreads.Clear();
 
                     List<IPAddress> addresses = NetworkCalculations.GetIPListOfSubnet(ipStartAddress.ToString(), SubnetMask.ToString());
                     // The last address returned by GetIPListOfSubnet is never probed, because the
@@ -92,20 +92,20 @@ namespace VELSATO.Interface.XPort
                             if (BitConverter.ToUInt32(addr.GetAddressBytes(), 0) <= BitConverter.ToUInt32(ipEndAddress.GetAddressBytes(), 0))
                             {
                                 // Waits for running probes to finish before starting another; each
-                                // probe removes itself from _tha on exit.
-                                while (_tha.Count >= _MAX_THREADS_)
+                                // probe removes itself from _searchThreads on exit.
+                                while (_searchThreads.Count >= _MAX_THREADS_)
                                 {
                                     Thread.Sleep(300);
                                 }
 
                                 // addr is declared inside the loop body, so each thread captures
                                 // its own address.
-                                Thread tha = new Thread(() => SearchThreadMain(addr));
+                                Thread searchThread = new Thread(() => SearchThreadMain(addr));
                                 // The thread name is the address string; SearchThreadMain finds
-                                // its own entry in _tha by this name.
-                                tha.Name = addr.ToString();
-                                lock (_tha) _tha.Insert(0, tha);
-                                tha.Start();
+                                // its own entry in _searchThreads by this name.
+                                searchThread.Name = addr.ToString();
+                                lock (_searchThreads) _searchThreads.Insert(0, searchThread);
+                                searchThread.Start();
                                 // Spaces thread starts 300 ms apart, so a /24 takes at least about
                                 // 76 seconds to launch.
                                 Thread.Sleep(300);
@@ -116,7 +116,7 @@ namespace VELSATO.Interface.XPort
                     }
                     // Search returns only after every probe thread has removed itself, so Devices
                     // is complete when it returns.
-                    while (_tha.Count > 0)
+                    while (_searchThreads.Count > 0)
                     {
                         Thread.Sleep(300);
                     }
@@ -145,26 +145,26 @@ namespace VELSATO.Interface.XPort
             {
                 if (ret == 0)
                 {
-                    _tha = new List<Thread>();
-                    _tha.Clear();
+                    _searchThreads = new List<Thread>();
+                    _searchThreads.Clear();
 
                     // Unlike the range overload, every address in the subnet except the last is
                     // probed.
                     List<IPAddress> addresses = NetworkCalculations.GetIPListOfSubnet(ipStartAddress.ToString(), SubnetMask.ToString());
                     for (int i = 0; i < addresses.Count - 1; i++)
                     {
-                        while (_tha.Count >= _MAX_THREADS_)
+                        while (_searchThreads.Count >= _MAX_THREADS_)
                         {
                             Thread.Sleep(300);
                         }
                         IPAddress addr = addresses[i];
-                        Thread tha = new Thread(() => SearchThreadMain(addr));
-                        tha.Name = addr.ToString();
-                        lock (_tha) _tha.Insert(0, tha);
-                        tha.Start();
+                        Thread searchThread = new Thread(() => SearchThreadMain(addr));
+                        searchThread.Name = addr.ToString();
+                        lock (_searchThreads) _searchThreads.Insert(0, searchThread);
+                        searchThread.Start();
                         Thread.Sleep(300);
                     }
-                    while (_tha.Count > 0)
+                    while (_searchThreads.Count > 0)
                     {
                         Thread.Sleep(300);
                     }
@@ -201,12 +201,12 @@ namespace VELSATO.Interface.XPort
             {
                 Trace.WriteLine("Exception SearchThreadMain[" + addr.ToString() + "]: " + ex.Message);
             }
-            // Runs even after an exception, so the thread always leaves _tha and the waiting loops
+            // Runs even after an exception, so the thread always leaves _searchThreads and the waiting loops
             // in Search can end.
-            lock (_tha)
+            lock (_searchThreads)
             {
-                Trace.WriteLine("Remove Thread: " + _tha.Find(x => x.Name == addr.ToString()).Name);
-                _tha.Remove(_tha.Find(x => x.Name == addr.ToString()));
+                Trace.WriteLine("Remove Thread: " + _searchThreads.Find(x => x.Name == addr.ToString()).Name);
+                _searchThreads.Remove(_searchThreads.Find(x => x.Name == addr.ToString()));
             }
         }
 
