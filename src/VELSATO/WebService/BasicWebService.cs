@@ -390,13 +390,13 @@ namespace VELSATO.WebService
         /// <summary>
         /// Writes one name=value line for each public property, between delimiter lines.
         /// </summary>
-        protected void LogObjectDump(object atoken)
+        protected void LogObjectDump(object dumpedObject)
         {
             LogItTime(String.Format(DELIMITER_TXT + Environment.NewLine));
-            foreach (PropertyDescriptor descriptor in TypeDescriptor.GetProperties(atoken)) 
+            foreach (PropertyDescriptor descriptor in TypeDescriptor.GetProperties(dumpedObject)) 
             {
                 string name = descriptor.Name;
-                object value = descriptor.GetValue(atoken);
+                object value = descriptor.GetValue(dumpedObject);
                 LogItTime(String.Format("{0}={1}" + Environment.NewLine, name, value));
             }
             LogItTime(String.Format(DELIMITER_TXT + Environment.NewLine));
