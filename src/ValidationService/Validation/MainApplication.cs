@@ -205,20 +205,20 @@ namespace Validation
         /// supplies Bcc recipients. The visible recipient and the sender always come from the SMTP
         /// settings.
         /// </summary>
-        private void SendNotficationEMail(string p)
+        private void SendNotficationEMail(string errorSource)
         {
             if (_conf.ValidationAppConfig.ValidationAdminConfig.ErrorMailReceiver.Count > 0)
             {
                 try
                 {
                     MailMessage msg = new MailMessage();
-                    msg.Subject = _conf.ValidationAppConfig.ValidationAdminConfig.TerminalName + ": " + p;
+                    msg.Subject = _conf.ValidationAppConfig.ValidationAdminConfig.TerminalName + ": " + errorSource;
                     string strBody = "Fehlermeldung!" + Environment.NewLine;
 
                     strBody += Environment.NewLine;
                     strBody += Environment.NewLine;
                     strBody += "***************************************************" + Environment.NewLine;
-                    strBody += "FEHLERQUELLE: " + p.ToUpper() + Environment.NewLine;
+                    strBody += "FEHLERQUELLE: " + errorSource.ToUpper() + Environment.NewLine;
                     strBody += "***************************************************" + Environment.NewLine;
 
                     strBody += Environment.NewLine;
