@@ -611,20 +611,20 @@ namespace Validation
                 else if (msg == "ChipDefekt") { if ((_DisplaySetting.TextChipDefekt != null) && (_DisplaySetting.TextChipDefekt != "")) { msg = _DisplaySetting.TextChipDefekt; } } 
             }
 
-            string b = msg;
+            string translatedMsg = msg;
             try
             {
-                b = _ResMan.GetString(msg);
+                translatedMsg = _ResMan.GetString(msg);
             }
             catch
             {
-                b = msg;
+                translatedMsg = msg;
             }
-            if (b == null)
+            if (translatedMsg == null)
             {
-                b = msg;
+                translatedMsg = msg;
             }
-            base.DoInfo(b, prnfnc, NewWindowState);
+            base.DoInfo(translatedMsg, prnfnc, NewWindowState);
         }
 
         /// <summary>
