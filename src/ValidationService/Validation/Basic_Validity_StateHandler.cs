@@ -651,7 +651,7 @@ namespace Validation
         /// </summary>
         protected string QueryDataValueByName(string Name)
         {
-            string s = "";
+            string value = "";
             if (_vrf.MacroProc != null)
             {
                 if (_vrf.MacroProc.DataList != null)
@@ -660,8 +660,8 @@ namespace Validation
                     {
                         if (d.Name == Name)
                         {
-                            s = d.GetValueString();
-                            _log.LogToFile_Date("WebDB-Value for Condition : " + s);
+                            value = d.GetValueString();
+                            _log.LogToFile_Date("WebDB-Value for Condition : " + value);
                         }
                     }
                 }
@@ -674,8 +674,8 @@ namespace Validation
                     {
                         if ((d.Name == Name) && (d.Type == RecordItemType.Rec))
                         {
-                            s = d.Value;
-                            _log.LogToFile_Date("WebDB-Value for Condition : " + s);
+                            value = d.Value;
+                            _log.LogToFile_Date("WebDB-Value for Condition : " + value);
                             break;
                         }
                     }
@@ -687,13 +687,13 @@ namespace Validation
                 {
                     if (sr.Name == Name)
                     {
-                        s = sr.String;
-                        _log.LogToFile_Date("SQL-DB-Value for Condition : " + s);
+                        value = sr.String;
+                        _log.LogToFile_Date("SQL-DB-Value for Condition : " + value);
                         break;
                     }
                 }
             }
-            return s;
+            return value;
         }
 
         /// <summary>
