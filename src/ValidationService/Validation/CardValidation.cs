@@ -917,10 +917,10 @@ namespace Validation
             {
                 System.Threading.Thread.Sleep(2000);
                 (cr as BasicChipReader).CardIdNrLen = this._CardIdNrLen;
-                string inf = cr.ReadIepNumber();
+                string iepNumber = cr.ReadIepNumber();
                 string ver = cr.ReadEduCardVersion();
                 (cr as BasicChipReader).Close();
-                _HybridData = inf;
+                _HybridData = iepNumber;
                 // An empty version string is treated as V2, and any other value besides V2 counts
                 // as V1.
                 if ((ver == @"") || (ver == @"V2"))
