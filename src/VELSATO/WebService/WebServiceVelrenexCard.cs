@@ -57,7 +57,7 @@ namespace VELSATO.WebService
 
         public override string GetValidDateString(string CardID)
         {
-            var iRet = base.GetValidDateString(CardID);
+            var validDate = base.GetValidDateString(CardID);
             // Old records are cleared first, so a failed call leaves the results empty.
             _QueryResults.DeleteRecords();
             var webRet = "";
@@ -91,15 +91,15 @@ namespace VELSATO.WebService
                     // base result is returned.
                     if (child.Name == "dates")
                     {
-                        iRet = child.InnerText;
+                        validDate = child.InnerText;
                     }
                 }
                 _QueryResults.AddRecord(rec);
             }
 
-            LogIt("Valid Date: " + iRet);
+            LogIt("Valid Date: " + validDate);
 
-            return iRet;
+            return validDate;
         }
 
         /// <summary>
