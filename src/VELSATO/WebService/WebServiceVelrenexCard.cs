@@ -108,7 +108,7 @@ namespace VELSATO.WebService
         /// </summary>
         public override bool GetPersonData(string SearchClause)
         {
-            var iRet = base.GetPersonData(SearchClause);
+            var success = base.GetPersonData(SearchClause);
             _QueryResults.DeleteRecords();
 
             // Remove everything before and after '
@@ -139,23 +139,23 @@ namespace VELSATO.WebService
                 {
                     LogIt("Exception at WebService VelrenexCard - Matrikelnummer: " + ex.Message);
                     iMatrNr = 0;
-                    iRet = false;
-                    return iRet;
+                    success = false;
+                    return success;
                 }
 
                 LogIt("Call WebService VelrenexCard mit Matrikelnummer: " + ClauseMatrNr);
                 webRet = _WebService.getPerson(iMatrNr, true);
-                iRet = true;
+                success = true;
                 LogIt("Success! Returned: " + webRet);
             }
             catch (Exception ex)
             {
                 LogIt("Exception at WebService VelrenexCard: " + ex.Message);
                 webRet = "";
-                iRet = false;
+                success = false;
             }
 
-            if (iRet && !string.IsNullOrEmpty(webRet))
+            if (success && !string.IsNullOrEmpty(webRet))
             {
                 var xDoc = new XmlDocument();
                 xDoc.XmlResolver = null;
@@ -183,12 +183,12 @@ namespace VELSATO.WebService
                 _QueryResults.AddRecord(rec);
             }
 
-            return iRet;
+            return success;
         }
 
         public override bool SetCardData(BasicCardData CardData)
         {
-            var iRet = base.SetCardData(CardData);
+            var success = base.SetCardData(CardData);
             var CardID = CardData.CardUID;
             var iStudentnumber = 0;
             try
@@ -203,10 +203,10 @@ namespace VELSATO.WebService
 
             var checkurl = false;
 
-            // iRet is replaced by the service result.
-            _WebService.setCardnr(iStudentnumber, true, CardID, out iRet, out checkurl);
+            // success is replaced by the service result.
+            _WebService.setCardnr(iStudentnumber, true, CardID, out success, out checkurl);
 
-            return iRet;
+            return success;
         }
 
         private bool OnCheckSSLCert(
