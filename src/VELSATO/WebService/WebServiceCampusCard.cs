@@ -39,10 +39,9 @@ namespace VELSATO.WebService
 				_WebService.Proxy = null;
 				System.Net.NetworkCredential Creds = new System.Net.NetworkCredential(_WebUser,_WebPassword);
 				_WebService.Credentials = Creds;
-				// The casts add the protocol values 768 and 3072 to Tls, because .NET Framework
-				// 4.0 has no named members for them. This sets process-wide state that every
+				// Tls11 and Tls12 are added to Tls. This sets process-wide state that every
 				// HttpWebRequest in the application shares.
-				System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | (System.Net.SecurityProtocolType)768 | (System.Net.SecurityProtocolType)3072;
+				System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
 				// This uses += on a static event, so every new instance adds another handler to
 				// the process-wide list.
 				System.Net.ServicePointManager.ServerCertificateValidationCallback += OnCheckSSLCert;

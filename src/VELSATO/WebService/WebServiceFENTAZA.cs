@@ -56,8 +56,8 @@ namespace VELSATO.WebService
                 System.Net.NetworkCredential SvcCred = new System.Net.NetworkCredential(_WebUser, _WebPassword);
                 _WebService.Credentials = SvcCred;
 
-                // TLS 1.0, TLS 1.1 (768) und TLS 1.2 (3072)
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | (SecurityProtocolType)768 | (SecurityProtocolType)3072;
+                // TLS 1.0, TLS 1.1 und TLS 1.2
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 ServicePointManager.ServerCertificateValidationCallback += OnCheckSSLCert;
 
             }

@@ -45,10 +45,8 @@ namespace VELSATO.WebService
                 _WebService.Proxy = null;
                 System.Net.NetworkCredential cr = new System.Net.NetworkCredential(_WebUser, _WebPassword);
                 _WebService.Credentials = cr;
-                // 3072 and 768 are the numeric SecurityProtocolType values for TLS 1.2 and 1.1,
-                // cast because the .NET 4.0 enum has no named members for them; this setting is
-                // process-wide and affects every other client in the service.
-                System.Net.ServicePointManager.SecurityProtocol = (System.Net.SecurityProtocolType)3072 | (System.Net.SecurityProtocolType)768 | System.Net.SecurityProtocolType.Tls;
+                // This setting is process-wide and affects every other client in the service.
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls;
                 // The handler is added to a static, process-wide event, so it also judges
                 // certificates for other clients; it passes only certificates without policy
                 // errors.

@@ -45,10 +45,9 @@ namespace VELSATO.WebService
                 _WebService.Credentials = authCredentials;
 
                 // Configure the ServicePointManager for SSL encryption
-                // 768 = TLS 1.1, 3072 = TLS 1.2 (no named members for these in .NET Framework 4.0)
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls
-                                                       | (SecurityProtocolType)768
-                                                       | (SecurityProtocolType)3072;
+                                                       | SecurityProtocolType.Tls11
+                                                       | SecurityProtocolType.Tls12;
                 // Registration happens only while _WebService is null, so the handler is added
                 // once per instance; it accepts only certificates with no policy errors.
                 ServicePointManager.ServerCertificateValidationCallback += OnCheckSSLCert;

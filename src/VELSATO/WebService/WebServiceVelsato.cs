@@ -94,7 +94,7 @@ namespace VELSATO.WebService
                 _WebService.Proxy = null;
                 System.Net.NetworkCredential cr = new System.Net.NetworkCredential(_WebUser, _WebPassword);
                 _WebService.Credentials = cr;
-                System.Net.ServicePointManager.SecurityProtocol = (System.Net.SecurityProtocolType)3072 | (System.Net.SecurityProtocolType)768 | System.Net.SecurityProtocolType.Tls;
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls;
                 System.Net.ServicePointManager.ServerCertificateValidationCallback += new System.Net.Security.RemoteCertificateValidationCallback(OnCheckSSLCert);
             }
         }

@@ -50,13 +50,12 @@ namespace VELSATO.WebService.Paycaso
                 // Turned off process-wide so POST requests send their body at once instead of
                 // first waiting for a 100-Continue reply.
                 System.Net.ServicePointManager.Expect100Continue = false;
-                // The flags are ORed, so the plain Tls value and both cast values are all offered
-                // during the handshake. The numeric values are cast because this framework's enum
-                // has no named members for them. The setting is process-wide on
+                // The flags are ORed, so Tls, Tls11 and Tls12 are all offered during the
+                // handshake. The setting is process-wide on
                 // ServicePointManager and affects every other HTTPS call in the application.
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls
-                    | (System.Net.SecurityProtocolType)768
-                    | (System.Net.SecurityProtocolType)3072;
+                    | System.Net.SecurityProtocolType.Tls11
+                    | System.Net.SecurityProtocolType.Tls12;
                 // The callback is added to a static, process-wide event, so it also decides
                 // certificate acceptance for every other HTTPS connection in the process. It runs
                 // only when _WebService is still null, so one instance registers it at most once.
