@@ -19,7 +19,7 @@ namespace Validation
         /// Pixel tolerance for the mouse-move check. Movements within this range in both axes do
         /// not count as activity.
         /// </summary>
-        private const int diff= 10;
+        private const int MouseMoveTolerance= 10;
         /// <summary>
         /// Filled only by ScanXmlToText during construction, and consumed once by
         /// OverloadByDeviceConfigurationFile.
@@ -1510,7 +1510,7 @@ namespace Validation
             // Activity means the pointer moved more than 10 pixels from the last recorded position
             // on either axis. For example, from (100,100) a move to (105,108) is ignored, and a
             // move to (111,100) is recorded. Small jitter therefore never resets the timer.
-            if (e.X + diff < oldX || e.X - diff > oldX || e.Y + diff < oldY || e.Y - diff > oldY)
+            if (e.X + MouseMoveTolerance < oldX || e.X - MouseMoveTolerance > oldX || e.Y + MouseMoveTolerance < oldY || e.Y - MouseMoveTolerance > oldY)
             {
                 oldX = e.X;
                 oldY = e.Y;
