@@ -217,13 +217,13 @@ namespace VELSATO.WebService.CyraVo
         /// Logs every public property of the object as name=value between delimiter lines; the
         /// access_token value is masked as "***".
         /// </summary>
-        private void LogMe(Object atoken)
+        private void LogMe(Object dumpedObject)
         {
             LogItTime(string.Format(DELIMITER_TXT + "\r\n"));
-            foreach (PropertyDescriptor descriptor in TypeDescriptor.GetProperties(atoken))
+            foreach (PropertyDescriptor descriptor in TypeDescriptor.GetProperties(dumpedObject))
             {
                 string name = descriptor.Name;
-                object value = descriptor.GetValue(atoken);
+                object value = descriptor.GetValue(dumpedObject);
                 if (name == "access_token") { value = "***"; }
                 LogItTime(string.Format("{0}={1}" + "\r\n", name, value));
             }
