@@ -320,7 +320,7 @@ namespace Validation
                 (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_SinglePlayMode();
                 Thread.Sleep(200);
 
-                (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle((byte)1, (byte)Audio_TrackNumber.tnErrorOutOfOrder);
+                (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle(1, (byte)Audio_TrackNumber.tnErrorOutOfOrder);
                 Thread.Sleep(200);
 
                 (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_ContinousPlayMode();
@@ -417,7 +417,7 @@ namespace Validation
                     (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_SinglePlayMode();
                     Thread.Sleep(200);
 
-                    (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle((byte)1, (byte)Audio_TrackNumber.tnErrorOutOfOrder);
+                    (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle(1, (byte)Audio_TrackNumber.tnErrorOutOfOrder);
                     Thread.Sleep(200);
 
                     (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_ContinousPlayMode();
@@ -1794,7 +1794,7 @@ namespace Validation
                     (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_SinglePlayMode();
                     Thread.Sleep(100);
 
-                    (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle((byte)1, (byte)Audio_TrackNumber.tnInvalidCard);
+                    (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle(1, (byte)Audio_TrackNumber.tnInvalidCard);
                     // _AudioEndTime makes WaitForAudioReady hold back the next announcement until
                     // this track has had time to play.
                     _AudioEndTime = DateTime.Now.AddSeconds(6);
@@ -1824,7 +1824,7 @@ namespace Validation
                         (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_SinglePlayMode();
                         Thread.Sleep(100);
 
-                        (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle((byte)1, (byte)Audio_TrackNumber.tnPrintCard);
+                        (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle(1, (byte)Audio_TrackNumber.tnPrintCard);
                     }
                 }
                 else if (szLines == szReadCard)
@@ -1845,7 +1845,7 @@ namespace Validation
                         (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_SinglePlayMode();
                         Thread.Sleep(100);
 
-                        (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle((byte)1, (byte)Audio_TrackNumber.tnReadCard);
+                        (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle(1, (byte)Audio_TrackNumber.tnReadCard);
                         _AudioEndTime = DateTime.Now.AddSeconds(5);
                     }
                 }
@@ -1867,7 +1867,7 @@ namespace Validation
                         (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_SinglePlayMode();
                         Thread.Sleep(200);
 
-                        (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle((byte)1, (byte)Audio_TrackNumber.tnWaitForCard);
+                        (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle(1, (byte)Audio_TrackNumber.tnWaitForCard);
                         // The wait-for-card track switches to continuous mode so it repeats until
                         // the next announcement stops it.
                         Thread.Sleep(200);
@@ -1893,7 +1893,7 @@ namespace Validation
                         (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_SinglePlayMode();
                         Thread.Sleep(100);
 
-                        (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle((byte)1, (byte)Audio_TrackNumber.tnTakeCard);
+                        (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle(1, (byte)Audio_TrackNumber.tnTakeCard);
                         _AudioEndTime = DateTime.Now.AddSeconds(6);
                     }
                 }
@@ -1915,7 +1915,7 @@ namespace Validation
                         (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_SinglePlayMode();
                         Thread.Sleep(100);
 
-                        (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle((byte)1, (byte)Audio_TrackNumber.tnNonCompatibleCard);
+                        (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle(1, (byte)Audio_TrackNumber.tnNonCompatibleCard);
                         _AudioEndTime = DateTime.Now.AddSeconds(15);
                     }
                 }
@@ -1936,7 +1936,7 @@ namespace Validation
                         (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_SinglePlayMode();
                         Thread.Sleep(100);
 
-                        (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle((byte)1, (byte)Audio_TrackNumber.tnErrorChipreader);
+                        (_printerDispatcher.Printer as VELSATO.Printer.EasyPrinterComm).Audio_PlayTitle(1, (byte)Audio_TrackNumber.tnErrorChipreader);
                         _AudioEndTime = DateTime.Now.AddSeconds(16);
 
                     }
