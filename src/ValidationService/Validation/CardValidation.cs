@@ -674,7 +674,7 @@ namespace Validation
                 _log.LogToFile("ExpireDate lesen...");
                 // The block is read into _DateBuffer rather than a local buffer, so
                 // SetExpireDateOnMifare can keep its trailing bytes on the next write.
-                ret = _ChipReader.Read(BLK_GUELTIG_BIS, (byte)16, ref _DateBuffer);
+                ret = _ChipReader.Read(BLK_GUELTIG_BIS, 16, ref _DateBuffer);
                 if (ret == 0)
                 {
                     System.Text.ASCIIEncoding encodedtext = new System.Text.ASCIIEncoding();
@@ -736,7 +736,7 @@ namespace Validation
             if (ret == 0)
             {
                 _log.LogToFile("UNICODE lesen...");
-                ret = _ChipReader.Read(BLK_UNI_CODE, (byte)16, ref buffer);
+                ret = _ChipReader.Read(BLK_UNI_CODE, 16, ref buffer);
                 if (ret == 0)
                 {
                     System.Text.ASCIIEncoding encodedtext = new System.Text.ASCIIEncoding();
