@@ -912,14 +912,14 @@ namespace Validation
             // A separate ACR38U reader is opened on the port given in HybridData, apart from
             // _ChipReader.
             ACS_ACR38U_PCSCReader cr = new ACS_ACR38U_PCSCReader();
-            ret = (cr as BasicChipReader).Open(this._ChipReaderData.HybridData);
+            ret = cr.Open(this._ChipReaderData.HybridData);
             if (ret == 0)
             {
                 System.Threading.Thread.Sleep(2000);
-                (cr as BasicChipReader).CardIdNrLen = this._CardIdNrLen;
+                cr.CardIdNrLen = this._CardIdNrLen;
                 string iepNumber = cr.ReadIepNumber();
                 string ver = cr.ReadEduCardVersion();
-                (cr as BasicChipReader).Close();
+                cr.Close();
                 _HybridData = iepNumber;
                 // An empty version string is treated as V2, and any other value besides V2 counts
                 // as V1.
