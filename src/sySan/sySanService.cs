@@ -484,11 +484,11 @@ namespace VELSATO.Application
         private void DecodeXml( byte[] DataToShow )
         {
             SystemInfo info= null;
-            string hallo = StringUtils.ByteArrayToString(DataToShow);
+            string message = StringUtils.ByteArrayToString(DataToShow);
 
-            Logg(hallo);
+            Logg(message);
             XmlDocument xd = new XmlDocument();
-            xd.LoadXml(hallo);
+            xd.LoadXml(message);
 
             if (xd.DocumentElement.Name == "printerMessage")
             {
@@ -496,7 +496,7 @@ namespace VELSATO.Application
             try
             {
 
-                    Logg("printerMessage received: " + hallo);
+                    Logg("printerMessage received: " + message);
 
                     string Name = xd.SelectSingleNode("/printerMessage").Attributes["ID"].InnerText;
 
@@ -618,7 +618,7 @@ namespace VELSATO.Application
                 try
                 {
 
-                    Logg("readerMessage received: " + hallo);
+                    Logg("readerMessage received: " + message);
 
                     string Name = xd.SelectSingleNode("/readerMessage").Attributes["ID"].InnerText;
 
@@ -689,7 +689,7 @@ namespace VELSATO.Application
             }
             else
             {
-                Logg("unknownMessage received: " + hallo );
+                Logg("unknownMessage received: " + message );
             }
 
 
