@@ -481,10 +481,10 @@ namespace VELSATO.Application
             }
         }
 
-        private void DecodeXml( byte[] DataToShow )
+        private void DecodeXml( byte[] receivedData )
         {
             SystemInfo info= null;
-            string message = StringUtils.ByteArrayToString(DataToShow);
+            string message = StringUtils.ByteArrayToString(receivedData);
 
             Logg(message);
             XmlDocument xd = new XmlDocument();
