@@ -248,8 +248,8 @@ namespace VelleRix
         /// </summary>
         private void ProtectMinMaxNumBoxValue(uint SollValue, NumericUpDown ctrl)
         {
-            uint TmpUint = (uint)SollValue > ctrl.Maximum ? (uint)ctrl.Maximum : SollValue;
-            TmpUint = (uint)TmpUint < ctrl.Minimum ? (uint)ctrl.Minimum : TmpUint;
+            uint TmpUint = SollValue > ctrl.Maximum ? (uint)ctrl.Maximum : SollValue;
+            TmpUint = TmpUint < ctrl.Minimum ? (uint)ctrl.Minimum : TmpUint;
             ctrl.Value = TmpUint;
         }
 
