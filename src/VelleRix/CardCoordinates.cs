@@ -229,8 +229,8 @@ namespace VelleRix
 			if(panImage.Height < 1) {panImage.Height = 1;}
 
 			// The ellipse is a tenth of the marker's size; below 10 px it shrinks to 0.
-			int pD = (int)(panImage.Width/10);
-			int pH = (int)(panImage.Height/10);
+			int pD = panImage.Width/10;
+			int pH = panImage.Height/10;
 			Bitmap bmp = new Bitmap(panImage.Width, panImage.Height);
 			Graphics panImageGraphics = Graphics.FromImage(bmp);
 						
@@ -447,8 +447,8 @@ namespace VelleRix
 			if(panImage.Width < 1) {panImage.Width = 1;}
 			if(panImage.Height < 1) {panImage.Height = 1;}
 
-			int pD = (int)(panImage.Width/10);
-			int pH = (int)(panImage.Height/10);
+			int pD = panImage.Width/10;
+			int pH = panImage.Height/10;
 			Bitmap bmp = new Bitmap(panImage.Width, panImage.Height);
 			Graphics panImageGraphics = Graphics.FromImage(bmp);
 			
