@@ -229,15 +229,15 @@ namespace VelleRix
 			if(panImage.Height < 1) {panImage.Height = 1;}
 
 			// The ellipse is a tenth of the marker's size; below 10 px it shrinks to 0.
-			int pD = panImage.Width/10;
-			int pH = panImage.Height/10;
+			int ellipseWidth = panImage.Width/10;
+			int ellipseHeight = panImage.Height/10;
 			Bitmap bmp = new Bitmap(panImage.Width, panImage.Height);
 			Graphics panImageGraphics = Graphics.FromImage(bmp);
 						
 			//Simulate Pen and Image location
 			panImageGraphics.DrawLine(Pens.Blue, new Point(1,1), new Point(panImage.Width - 1, panImage.Height/2));
 			panImageGraphics.DrawLine(Pens.Blue, new Point(1,panImage.Height - 1), new Point(panImage.Width - 1, panImage.Height/2));
-			panImageGraphics.DrawEllipse(Pens.Blue, panImage.Width - 2 - pD, 2, pD, pH); 
+			panImageGraphics.DrawEllipse(Pens.Blue, panImage.Width - 2 - ellipseWidth, 2, ellipseWidth, ellipseHeight); 
 			panImageGraphics.Dispose();
 
 			// Order matters: the 180° turn for an unturned card comes first, then the printer's
@@ -447,15 +447,15 @@ namespace VelleRix
 			if(panImage.Width < 1) {panImage.Width = 1;}
 			if(panImage.Height < 1) {panImage.Height = 1;}
 
-			int pD = panImage.Width/10;
-			int pH = panImage.Height/10;
+			int ellipseWidth = panImage.Width/10;
+			int ellipseHeight = panImage.Height/10;
 			Bitmap bmp = new Bitmap(panImage.Width, panImage.Height);
 			Graphics panImageGraphics = Graphics.FromImage(bmp);
 			
 			//Simulate Pen and Image location
 			panImageGraphics.DrawLine(Pens.Blue, new Point(1,1), new Point(panImage.Width - 1, panImage.Height/2));
 			panImageGraphics.DrawLine(Pens.Blue, new Point(1,panImage.Height - 1), new Point(panImage.Width - 1, panImage.Height/2));
-			panImageGraphics.DrawEllipse(Pens.Blue, panImage.Width - 2 - pD, 2, pD, pH); 
+			panImageGraphics.DrawEllipse(Pens.Blue, panImage.Width - 2 - ellipseWidth, 2, ellipseWidth, ellipseHeight); 
 			panImageGraphics.Dispose();
 
 			if (!CardRotate180) { bmp.RotateFlip(RotateFlipType.Rotate180FlipNone); }
