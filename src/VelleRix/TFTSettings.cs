@@ -500,8 +500,8 @@ namespace VelleRix
                         // 1041, the lowest value accepted, and "0410" (1040) is rejected. The
                         // string needs at least 8 characters, but the check above only guarantees
                         // 5 before trimming.
-                        Int32 v = Convert.ToInt32(Result.Substring(4, 4), 16);
-                        if (v < 1041)
+                        Int32 firmwareVersion = Convert.ToInt32(Result.Substring(4, 4), 16);
+                        if (firmwareVersion < 1041)
                         {
                             com = null;
                             MessageBox.Show("ANCONF Error Firmware (Wrong version or printer not detected!): " + error.ToString());
