@@ -108,7 +108,7 @@ namespace VelleRix
             {
                 if (C is TextBox)
                 {
-                    if ((C as TextBox).Text.Trim() == "")
+                    if (C.Text.Trim() == "")
                     {
                         result = true;
                     }
@@ -147,7 +147,7 @@ namespace VelleRix
                 {
                     if (C.Text.Trim() != "")
                     {
-                        tmp.Add((C as TextBox).Text);
+                        tmp.Add(C.Text);
                     }
                 }
             }
