@@ -981,14 +981,12 @@ namespace VelleRix
         {
             // Enum.Parse ignores case and throws ArgumentException for a name that is not a
             // member. The combo holds only enum names, so its selected text always parses.
-            PrinterDispatcher.PrinterType pt = (PrinterDispatcher.PrinterType)Enum.Parse(typeof(PrinterDispatcher.PrinterType), Name, true);
-            return pt;
+            return (PrinterDispatcher.PrinterType)Enum.Parse(typeof(PrinterDispatcher.PrinterType), Name, true);
         }
 
         private WebServiceTypes SaveWebServiceTypeByName(string Name)
         {
-            WebServiceTypes wst = (WebServiceTypes)Enum.Parse(typeof(WebServiceTypes), Name, true);
-            return wst;
+            return (WebServiceTypes)Enum.Parse(typeof(WebServiceTypes), Name, true);
         }
 
         private void SelectWebServiceTypeByName(string Name)
@@ -1024,8 +1022,7 @@ namespace VelleRix
 
         private ValidationDataField SaveSelectCardFieldByName(string Name)
         {
-            ValidationDataField dbf = (ValidationDataField)Enum.Parse(typeof(ValidationDataField), Name, true);
-            return dbf;
+            return (ValidationDataField)Enum.Parse(typeof(ValidationDataField), Name, true);
         }
 
 
@@ -1063,8 +1060,7 @@ namespace VelleRix
 
         private CardByIDRequestType SaveSelectFieldByName(string Name)
         {
-            CardByIDRequestType wst = (CardByIDRequestType)Enum.Parse(typeof(CardByIDRequestType), Name, true);
-            return wst;
+            return (CardByIDRequestType)Enum.Parse(typeof(CardByIDRequestType), Name, true);
         }
 
         private void SelectSelectFieldByName(string Name)
@@ -1099,8 +1095,7 @@ namespace VelleRix
         }
         private Languages SaveLanguagesByName(string Name)
         {
-            Languages wst = (Languages)Enum.Parse(typeof(Languages), Name, true);
-            return wst;
+            return (Languages)Enum.Parse(typeof(Languages), Name, true);
         }
 
         private void SelectLanguagesByName(string Name)
@@ -1177,8 +1172,7 @@ namespace VelleRix
 
         private ChipReaderTypes SaveChipReaderTypeByName(string Name)
         {
-            ChipReaderTypes crdt = (ChipReaderTypes)Enum.Parse(typeof(ChipReaderTypes), Name, true);
-            return crdt;
+            return (ChipReaderTypes)Enum.Parse(typeof(ChipReaderTypes), Name, true);
         }
 
 
