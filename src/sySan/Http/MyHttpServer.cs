@@ -115,7 +115,7 @@ namespace VELSATO.Application.Http
 
         private void ServeFile(HttpProcessor p, string filename)
         {
-            string strBytes;
+            string content;
             if (filename.ToUpper().EndsWith(".PNG") || filename.ToUpper().EndsWith(".JPG")
                 || filename.ToUpper().EndsWith(".GIF"))
             {
@@ -141,18 +141,18 @@ namespace VELSATO.Application.Http
             }
             else if (filename.ToUpper().EndsWith(".CSS"))
             {
-                strBytes = File.ReadAllText(filename);
-                p.outputStream.Write(GetHeader("text/css", strBytes.Length));
+                content = File.ReadAllText(filename);
+                p.outputStream.Write(GetHeader("text/css", content.Length));
                 p.outputStream.Flush();
-                p.outputStream.Write(strBytes);
+                p.outputStream.Write(content);
                 p.outputStream.Flush();
             }
             else // HTML
             {
-                strBytes = File.ReadAllText(filename);
+                content = File.ReadAllText(filename);
                 p.writeSuccess("text/html");
                 p.outputStream.Flush();
-                p.outputStream.Write(strBytes);
+                p.outputStream.Write(content);
                 p.outputStream.Flush();
             }
         }
@@ -178,29 +178,29 @@ namespace VELSATO.Application.Http
 
         private void HtmlLoad(HttpProcessor p, string strPath, List<KeyValuePair<string, string>> lnkparam)
         {
-            string strBytes = File.ReadAllText(strPath + "\\http\\www\\Load.htm");
+            string content = File.ReadAllText(strPath + "\\http\\www\\Load.htm");
             string tplInsert = "";
 
-            strBytes = strBytes.Replace("<!-- SITE HEADER -->", "<h2>Terminal Load View</h2>");
-            strBytes = strBytes.Replace("<!-- TEMPLATE INSERT HERE -->", tplInsert);
+            content = content.Replace("<!-- SITE HEADER -->", "<h2>Terminal Load View</h2>");
+            content = content.Replace("<!-- TEMPLATE INSERT HERE -->", tplInsert);
 
             //write license text if trial
             if (this.TrialVersion != "")
             {
-                strBytes = strBytes.Replace("<!-- TEMPLATE LICENSE -->",
+                content = content.Replace("<!-- TEMPLATE LICENSE -->",
                     "<h1>" + this.TrialVersion + "</h1>");
             }
 
             p.writeSuccess("text/html");
             p.outputStream.Flush();
-            p.outputStream.Write(strBytes);
+            p.outputStream.Write(content);
             p.outputStream.Flush();
 
         }
 
         private void HtmlLicense(HttpProcessor p, string strPath, List<KeyValuePair<string, string>> lnkparam)
         {
-            string strBytes = File.ReadAllText(strPath + "\\http\\www\\index.htm");
+            string content = File.ReadAllText(strPath + "\\http\\www\\index.htm");
             string tplInsert = "";
 
             List<string> lstLic = new List<string>();
@@ -228,25 +228,25 @@ namespace VELSATO.Application.Http
                 }
                 tplInsert += "</div>";
             }
-            strBytes = strBytes.Replace("<!-- SITE HEADER -->", "<h2>License View</h2>");
-            strBytes = strBytes.Replace("<!-- TEMPLATE INSERT HERE -->", tplInsert);
+            content = content.Replace("<!-- SITE HEADER -->", "<h2>License View</h2>");
+            content = content.Replace("<!-- TEMPLATE INSERT HERE -->", tplInsert);
 
             //write license text if trial
             if (this.TrialVersion != "")
             {
-                strBytes = strBytes.Replace("<!-- TEMPLATE LICENSE -->",
+                content = content.Replace("<!-- TEMPLATE LICENSE -->",
                     "<h1>" + this.TrialVersion + "</h1>");
             }
 
             p.writeSuccess("text/html");
             p.outputStream.Flush();
-            p.outputStream.Write(strBytes);
+            p.outputStream.Write(content);
             p.outputStream.Flush();
         }
 
         private void HtmlIndex(HttpProcessor p, string strPath, List<KeyValuePair<string, string>> lnkparam)
         {
-            string strBytes = File.ReadAllText(strPath + "\\http\\www\\index.htm");
+            string content = File.ReadAllText(strPath + "\\http\\www\\index.htm");
             string tplInsert = "";
             //write license text if trial
             if (this.TrialVersion != "")
@@ -468,10 +468,10 @@ namespace VELSATO.Application.Http
                 tplInsert += "<h1>" + this.TrialVersion + "</h1>";
             }
 
-            strBytes = strBytes.Replace("<!-- TEMPLATE INSERT HERE -->", tplInsert);
+            content = content.Replace("<!-- TEMPLATE INSERT HERE -->", tplInsert);
             p.writeSuccess("text/html");
             p.outputStream.Flush();
-            p.outputStream.Write(strBytes);
+            p.outputStream.Write(content);
             p.outputStream.Flush();
         }
 
