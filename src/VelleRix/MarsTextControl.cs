@@ -97,7 +97,7 @@ namespace VelleRix
         {
             uint temp = (SollValue > ctrl.Maximum) ? (uint)ctrl.Maximum : SollValue;
             temp = (SollValue < ctrl.Minimum) ? (uint)ctrl.Minimum : temp;
-            ctrl.Value = (decimal)temp;
+            ctrl.Value = temp;
         }
 
 
