@@ -90,7 +90,7 @@ namespace VelleRix
 
 
         /// <summary>
-        /// Returns SollValue limited to the box's range before assigning it. For example, 600 on a
+        /// Sets the box to SollValue limited to its range. For example, 600 on a
         /// Y box with Maximum 575 becomes 575, and an X position of 50 becomes 38.
         /// </summary>
         private void ProtectMinMaxNumBoxValue(uint SollValue, NumericUpDown ctrl)
