@@ -190,17 +190,17 @@ namespace VELSATO.Application
             if (args.Length > 0)
             {
                 //cfg file exists
-                if (System.IO.File.Exists((string)args.GetValue(0)))
+                if (System.IO.File.Exists(args[0]))
                 {
                     Logg("Read Config!");
-                    _Cfg.ReadFromFile((string)args.GetValue(0));
+                    _Cfg.ReadFromFile(args[0]);
                     Logg("Read Config end!");
                 }
                 else
                 {
                     Logg("Create Config!");
                     _Cfg = new sySanCfg();
-                    _Cfg.WriteToFile((string)args.GetValue(0));
+                    _Cfg.WriteToFile(args[0]);
                 }
             }
             else
