@@ -137,7 +137,7 @@ namespace VelleRix
 
         private void Main_Load(object sender, EventArgs e)
         {
-            Text = Text + " v" + System.Windows.Forms.Application.ProductVersion.ToString();
+            Text = Text + " v" + System.Windows.Forms.Application.ProductVersion;
             tslblStatus.Text = STD_TXT_IDLE;
             string Path = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
             // Cuts the last folder off the executable's directory. For example, "C:\Tool\bin"
