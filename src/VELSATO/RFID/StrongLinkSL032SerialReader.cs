@@ -133,8 +133,8 @@ namespace VELSATO.RFID
               answerBuff[i] = (byte)(_comPort.ReadByte());
             }
 
-            // The length counts the two header bytes already read, so only answerLen - 2 more
-            // bytes follow.
+            // The length counts the bytes that follow it, as in the command frame; the loop below
+            // reads all but the last two of them.
             answerLen = answerBuff[1];
 
             while (_comPort.BytesToRead < answerLen)
