@@ -156,11 +156,7 @@ namespace VELSATO.RFID
                                         }
                                         else
                                         {
-                                            this._CardNrId = "";
-                                            for (int i = 0; i + 1 < strSnr.Length; i += 2)
-                                            {
-                                                this._CardNrId = strSnr.Substring(i, 2) + this._CardNrId;
-                                            }
+                                            this._CardNrId = ChangeStringNumberEndianness(strSnr);
                                         }
                                     }
 
