@@ -321,6 +321,13 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void DesfireAccessRightOfAKeyIsItsKeyNumber()
+        {
+            for (byte k = 0; k < 14; k++)
+                Assert.Equal(k, (byte)(MifareDesfireAccessRight)Enum.Parse(typeof(MifareDesfireAccessRight), "Key" + k));
+        }
+
+        [Fact]
         public void IniFileReaderGivesCardNumber()
         {
             IniFileReader reader = new IniFileReader();

@@ -20,9 +20,9 @@ namespace VELSATO.RFID
         Key8 = 0x08,
         Key9 = 0x09,
         Key10 = 0x0A,
-        Key12 = 0x0B,
-        Key13 = 0x0C,
-        Key14 = 0x0D,
+        Key11 = 0x0B,
+        Key12 = 0x0C,
+        Key13 = 0x0D,
         Free = 0x0E,
         Deny = 0x0F,
     }
