@@ -328,6 +328,12 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void GigatekSerialReaderWithClosedPortReportsError()
+        {
+            Assert.Equal(-1, new GIGATEK125kHzSerialChipReader().ReadChipCardNumber());
+        }
+
+        [Fact]
         public void IniFileReaderGivesCardNumber()
         {
             IniFileReader reader = new IniFileReader();

@@ -176,6 +176,11 @@ namespace VELSATO.RFID
                     iRetVal = -2;
                 }
             }
+            else
+            {
+                _CardNrId = string.Empty;
+                iRetVal = -1;
+            }
             return iRetVal;
         }
 

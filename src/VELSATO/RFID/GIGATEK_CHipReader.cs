@@ -157,8 +157,7 @@ namespace VELSATO.RFID
       int eReturn = 0;
       _ReadCardNrError = false;
 
-      // A closed port returns 0 without reading anything, so the caller sees success with the
-      // previous _CardNrId.
+      // A closed port returns -1 and clears _CardNrId without reading anything.
       if(_SerialPort.IsOpen)
       {
         try
@@ -203,6 +202,11 @@ namespace VELSATO.RFID
           _CardNrId = string.Empty;
           eReturn = -2;
         }
+      }
+      else
+      {
+        _CardNrId = string.Empty;
+        eReturn = -1;
       }
 
       return eReturn;
