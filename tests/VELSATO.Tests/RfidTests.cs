@@ -334,6 +334,15 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void MifareBase64ConversionRoundTrips()
+        {
+            byte[] raw = { 0x56, 0x45, 0x00, 0xFF };
+            string text = MifareConversionFuncs.ConvertData(raw, MifareConversion.BASE64);
+            Assert.Equal("VkUA/w==", text);
+            Assert.Equal(raw, MifareConversionFuncs.ConvertData(text, MifareConversion.BASE64));
+        }
+
+        [Fact]
         public void IniFileReaderGivesCardNumber()
         {
             IniFileReader reader = new IniFileReader();

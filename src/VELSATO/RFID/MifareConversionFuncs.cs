@@ -6,9 +6,8 @@ namespace VELSATO.RFID
     public static class MifareConversionFuncs
     {
         /// <summary>
-        /// Only ASCII_HEX yields hex text. None, ASCII and every other value, BASE64 included, go
-        /// through the plain byte-to-string conversion, so BASE64 is not produced in this
-        /// direction.
+        /// ASCII_HEX yields hex text and BASE64 yields BASE64 text. None, ASCII and every other
+        /// value go through the plain byte-to-string conversion.
         /// </summary>
         public static string ConvertData(byte[] bData, MifareConversion conv)
         {
@@ -23,6 +22,9 @@ namespace VELSATO.RFID
                     break;
                 case MifareConversion.ASCII_HEX:
                     data = StringUtils.ByteArrayToHexString(bData);
+                    break;
+                case MifareConversion.BASE64:
+                    data = Convert.ToBase64String(bData);
                     break;
                 default:
                     data = StringUtils.ByteArrayToString(bData);
