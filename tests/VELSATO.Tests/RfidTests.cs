@@ -343,6 +343,18 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void EduCardContainerImportsFilesByPlaceholder()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "educard-" + Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(dir, "a.txt"), "first");
+            File.WriteAllText(Path.Combine(dir, "b.xml"), "<b/>");
+            var box = new VELSATO.Files.ANEduCardContainer();
+            box.ImportBaseDirectory(dir, new[] { "*.xml" });
+            Assert.Equal("<b/>", box.GetXmlData());
+            Assert.Single(box.GetFileList());
+        }
+
+        [Fact]
         public void IniFileReaderGivesCardNumber()
         {
             IniFileReader reader = new IniFileReader();

@@ -79,7 +79,9 @@ namespace VELSATO.Files
 		{
 			try
 			{
-				if (filter == IncludeFilter.Text && fileName.ToUpper().EndsWith(".TXT")
+				if (filter == IncludeFilter.Placeholder)
+					base.ImportFile(filter, Placeholder, fileName);
+				else if (filter == IncludeFilter.Text && fileName.ToUpper().EndsWith(".TXT")
 					|| filter == IncludeFilter.Xml && fileName.ToUpper().EndsWith(".XML") || filter == IncludeFilter.None)
 				{
 					byte[] buffer = File.ReadAllBytes(fileName);
