@@ -150,7 +150,7 @@ namespace VELSATO.RFID
         }
 
         /// <summary>
-        /// Returns 0 on success, -1 on timeout, -2 on an exception, and -3 when the last poll did
+        /// Returns 0 on success, -1 on timeout or a closed port, -2 on an exception, and -3 when the last poll did
         /// not complete a number. A tick without a complete frame sets the error flag, so a timeout
         /// usually ends as -3.
         /// </summary>
@@ -199,6 +199,11 @@ namespace VELSATO.RFID
                     _CardNrId = string.Empty;
                     returncode = -2;
                 }
+            }
+            else
+            {
+                _CardNrId = string.Empty;
+                returncode = -1;
             }
             return returncode;
         }

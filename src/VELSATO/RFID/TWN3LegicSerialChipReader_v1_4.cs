@@ -185,7 +185,7 @@ namespace VELSATO.RFID
         /// <summary>
         /// Reads the 12-character card number with 'N'. Returns 0 on success, -1 on timeout, -2 on
         /// exception, -3 for a reply without CR at the expected place (overrides -1). With the port
-        /// closed, nothing is sent, 0 is returned and _CardNrId keeps its value.
+        /// closed, nothing is sent, -1 is returned and _CardNrId is cleared.
         /// </summary>
         public virtual int ReadChipCardNumber(CardType Type = TWN3LegicSerialChipReader_v1_4.CardType.Legic)
         {
@@ -283,6 +283,11 @@ namespace VELSATO.RFID
                     _CardNrId = string.Empty;
                     iRetVal = -2;
                 }
+            }
+            else
+            {
+                _CardNrId = string.Empty;
+                iRetVal = -1;
             }
 
             return iRetVal;
