@@ -171,6 +171,16 @@ namespace VELSATO.Tests
             }
         }
 
+        // SoldaVia hands its answer on as one record with all the answer's fields.
+        [Fact]
+        public void SoldaViaAnswerIsOneRecord()
+        {
+            BasicWebService ws = Create(WebServiceTypes.SoldaVia);
+            ws.GetValidDateString(Known);
+            Assert.Single(ws.QueryResults.Records);
+            Assert.Equal("30.09.2027", ws.QueryData.Find(i => i.Name == "staZEILE5").Value);
+        }
+
         [Fact]
         public void PaycasoLoginRefused()
         {

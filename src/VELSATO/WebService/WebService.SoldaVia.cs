@@ -72,39 +72,30 @@ namespace VELSATO.WebService
 
                     base.LogIt("Add Result: uniResponse.baZEILE1 = " + uniResponse.baZEILE1); 
                     rsRecord.AddRecordItem(new VELSATO.RecordItem("baZEILE1", uniResponse.baZEILE1));
-                    _QueryResults.AddRecord(rsRecord);
 
                     base.LogIt("Add Result: uniResponse.staZEILE1 = " + uniResponse.staZEILE1);
                     rsRecord.AddRecordItem(new VELSATO.RecordItem("staZEILE1", uniResponse.staZEILE1));
-                    _QueryResults.AddRecord(rsRecord);
 
                     base.LogIt("Add Result: uniResponse.staZEILE2 = " + uniResponse.staZEILE2);
                     rsRecord.AddRecordItem(new VELSATO.RecordItem("staZEILE2", uniResponse.staZEILE2));
-                    _QueryResults.AddRecord(rsRecord);
 
                     base.LogIt("Add Result: uniResponse.staZEILE3 = " + uniResponse.staZEILE3);
                     rsRecord.AddRecordItem(new VELSATO.RecordItem("staZEILE3", uniResponse.staZEILE3));
-                    _QueryResults.AddRecord(rsRecord);
 
                     base.LogIt("Add Result: uniResponse.staZEILE4 = " + uniResponse.staZEILE4);
                     rsRecord.AddRecordItem(new VELSATO.RecordItem("staZEILE4", uniResponse.staZEILE4));
-                    _QueryResults.AddRecord(rsRecord);
 
                     base.LogIt("Add Result: uniResponse.staZEILE5 = " + uniResponse.staZEILE5);
                     rsRecord.AddRecordItem(new VELSATO.RecordItem("staZEILE5", uniResponse.staZEILE5));
-                    _QueryResults.AddRecord(rsRecord);
 
                     base.LogIt("Add Result: uniResponse.lLAYOUTID = " + uniResponse.lLAYOUTID);
                     rsRecord.AddRecordItem(new VELSATO.RecordItem("lLAYOUTID", uniResponse.lLAYOUTID));
-                    _QueryResults.AddRecord(rsRecord);
 
                     base.LogIt("Add Result: uniResponse.mVVGUELTIG = " + uniResponse.mVVGUELTIG);
                     rsRecord.AddRecordItem(new VELSATO.RecordItem("mVVGUELTIG", uniResponse.mVVGUELTIG));
-                    _QueryResults.AddRecord(rsRecord);
 
                     base.LogIt("Add Result: uniResponse.mVV1 = " + uniResponse.mVV1);
                     rsRecord.AddRecordItem(new VELSATO.RecordItem("mVV1", uniResponse.mVV1));
-                    _QueryResults.AddRecord(rsRecord);
 
                     base.LogIt("Add Result: uniResponse.mVV2 = " + uniResponse.mVV2);
                     rsRecord.AddRecordItem(new VELSATO.RecordItem("mVV2", uniResponse.mVV2));
