@@ -181,6 +181,44 @@ namespace VELSATO.Tests
             Assert.Equal("30.09.2027", ws.QueryData.Find(i => i.Name == "staZEILE5").Value);
         }
 
+        // A search clause with no quoted number names no person: the client looks none up (not person 0).
+        [Fact]
+        public void VelrenexPersonSearchNeedsAQuotedNumber()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            free.Stop();
+            var service = new HttpListener();
+            service.Prefixes.Add(url);
+            service.Start();
+            Task.Run(() =>
+            {
+                while (service.IsListening)
+                {
+                    HttpListenerContext c = service.GetContext();
+                    byte[] answer = System.Text.Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\">"
+                        + "<soap:Body><getPersonResponse xmlns=\"http://ralredor.example/velrenex\"><return>&lt;person&gt;&lt;name&gt;Muster&lt;/name&gt;&lt;/person&gt;"
+                        + "</return></getPersonResponse></soap:Body></soap:Envelope>");
+                    c.Response.ContentType = "text/xml; charset=utf-8";
+                    c.Response.OutputStream.Write(answer, 0, answer.Length);
+                    c.Response.Close();
+                }
+            });
+            try
+            {
+                var ws = new WebServiceUniGarmeza(url, "terminal", "secret");
+                Assert.True(ws.GetPersonData("nr = '4711'"));
+                Assert.Equal("4711", ws.QueryData.Find(i => i.Name == "matriculationNumber").Value);
+                Assert.False(ws.GetPersonData("nr = 4711"));
+                Assert.Null(ws.QueryData);
+            }
+            finally
+            {
+                service.Stop();
+            }
+        }
+
         [Fact]
         public void PaycasoLoginRefused()
         {

@@ -120,8 +120,8 @@ namespace VELSATO.WebService
             }
             else
             {
-                // Without a quoted value, number 0 is queried.
-                ClauseMatrNr = "0";
+                // Without a quoted value there is no number to query.
+                return false;
             }
 
             var webRet = "";
