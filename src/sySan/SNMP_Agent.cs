@@ -63,10 +63,6 @@ namespace VELSATO.Application
     #region Events ---------------------------------------------------------------------
     private void RequestHandler(Agent source, RequestMessage request, object notUsed)
     {
-      // The response is created from the request before UpdateAll runs, so whether it carries the
-      // refreshed values depends on the Dart library.
-      ResponseMessage response = _Agent.CreateResponse(request);
-
       // Every request writes all variables to the trace output, so the log grows with each query.
       foreach (var entry in _Agent.Variables.ToArray())
       {
@@ -85,6 +81,8 @@ namespace VELSATO.Application
         OnValidationAction(null);
       }
 
+      // The response is created after the handlers refreshed the values, so it carries them.
+      ResponseMessage response = _Agent.CreateResponse(request);
       _Agent.Send(response, request.Origin);
     }
     #endregion

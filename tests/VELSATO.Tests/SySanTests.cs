@@ -273,6 +273,10 @@ namespace VELSATO.Tests
                 Assert.Contains(".2.1.0 = INTEGER: 1", walk);
                 Assert.Contains(".2.2.1.6.0 = STRING: \"TerminalT2\"", walk);
                 Assert.Contains("sySan SNMP Agent", Run("snmpget", "-v1 -c public -r0 127.0.0.1 1.3.6.1.2.1.1.1.0"));
+                // a get answers with the values refreshed for it: the device now online
+                SendUdp(58131, "<printerMessage ID=\"Snmp1\"><event>Ready</event></printerMessage>");
+                WaitFor(() => s.Infos[0].Online);
+                Assert.Contains("STRING: \"True\"", Run("snmpget", "-v1 -c public -r0 127.0.0.1 " + SNMP_Agent.STR_MIB_BASE + ".2.2.1.3.0"));
             }
             finally { s.Stop(); }
         }
