@@ -215,7 +215,7 @@ namespace VELSATO.Tests
             Assert.Equal("READY xport 127.0.0.4", xport.StandardOutput.ReadLine());
             var s = Start(18103, false, false,
                 Dev("Strip", 58121, IP_Powersupply.ResetModes.LINDY_IPowerStrip4v2, "127.0.0.2"),
-                Dev("Din", 58122, IP_Powersupply.ResetModes.LINDY_IPowerControl4_DINs, "127.0.0.3"),
+                Dev("Din (2)", 58122, IP_Powersupply.ResetModes.LINDY_IPowerControl4_DINs, "127.0.0.3"),
                 Dev("XPort", 58123, IP_Powersupply.ResetModes.VELSATO_IP_PowerSupply, "127.0.0.4"),
                 Dev("Printer", 58124, IP_Powersupply.ResetModes.VELSATO_IP_PowerSupply_Printer, "127.0.0.5"));
             try
@@ -228,7 +228,7 @@ namespace VELSATO.Tests
                 Assert.Contains(sets, b => Hex(b).Contains("2B0601040181DE5B2B01030102010702" + "020106"));
                 Assert.Contains("040770726976617465A3", Hex(sets[0])); // community "private", SetRequest
 
-                Get(18103, "/", "action=reset&device=Din");
+                Get(18103, "/", "action=reset&device=Din+%282%29"); // as a browser encodes the name
                 var dinSets = Enumerable.Range(0, 4).Select(i => din.Receive(ref from)).ToList();
                 Assert.Contains(dinSets, b => Hex(b).Contains("2B0601040181DE5B2401030102010302" + "020100"));
 

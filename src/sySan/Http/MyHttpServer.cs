@@ -512,7 +512,7 @@ namespace VELSATO.Application.Http
                         {
                             String str1 = postStr.Replace("+", " ");
                             String key = str1.Split(new[] { '=' })[0];
-                            String value = str1.Split(new[] { '=' })[1];
+                            String value = Uri.UnescapeDataString(str1.Split(new[] { '=' })[1]);
                             outputPost.Add(new KeyValuePair<string, string>(key, value));
                         }
                     }
