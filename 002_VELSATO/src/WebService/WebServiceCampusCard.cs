@@ -103,7 +103,7 @@ namespace VELSATO.WebService
       }
       else
       {
-        MatrikelNr = "0";
+        return false;
       }
 
       string XmlResult = "";

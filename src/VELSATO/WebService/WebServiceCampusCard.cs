@@ -129,8 +129,8 @@ namespace VELSATO.WebService
 			LogItTime("Searchstring: " + SearchClause);
 
 			// The matriculation number is the text between the first and the last single quote.
-			// For example, "mnr = '12345'" gives "12345". With fewer than two quotes the number
-			// becomes "0".
+			// For example, "mnr = '12345'" gives "12345". With fewer than two quotes there is no
+			// number to query.
 			String strMatNr = SearchClause;
 			Int32 pos1 = SearchClause.IndexOf('\'');
 			Int32 pos2 = SearchClause.LastIndexOf('\'');
@@ -140,7 +140,7 @@ namespace VELSATO.WebService
 			}
 			else
 			{
-				strMatNr = "0";
+				return false;
 			}
 
 			LogItTime("MatNr: " + strMatNr);

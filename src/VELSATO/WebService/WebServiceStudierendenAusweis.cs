@@ -111,7 +111,7 @@ namespace VELSATO.WebService
             string strMatrikelNummer = SearchClause;
 
             // The number is taken between the first and the last apostrophe, e.g. "matnr =
-            // '12345'" gives "12345"; with fewer than two apostrophes it becomes "0".
+            // '12345'" gives "12345"; with fewer than two apostrophes there is no number to query.
             int posA = SearchClause.IndexOf("'");
             int posE = SearchClause.LastIndexOf("'");
             if (posE > posA)
@@ -120,7 +120,7 @@ namespace VELSATO.WebService
             }
             else
             {
-                strMatrikelNummer = "0";
+                return false;
             }
 
             string strResponse = "";
