@@ -11,7 +11,7 @@ using SearchScope = System.DirectoryServices.Protocols.SearchScope;
 
 namespace VELSATO.Tests
 {
-    /// <summary>The library's links that no program of the project calls: the printer's Windows driver and LDAP.</summary>
+    /// <summary>The library's links that no program of the project calls: the printer's Windows driver, LDAP and RSA key strings.</summary>
     public class LibraryLinkTests
     {
         [Fact]
@@ -75,6 +75,17 @@ namespace VELSATO.Tests
                     Directory.Delete(dir, true);
                 }
             }
+        }
+
+        [Fact]
+        public void KeysToStringsHandsBackTheGeneratedKeyPair()
+        {
+            string pub = "", priv = "";
+            VELSATO.Crypto.AsymKeyGen.KeysToStrings(ref pub, ref priv);
+            Assert.StartsWith("<RSAKeyValue><Modulus>", pub);
+            Assert.DoesNotContain("<D>", pub);
+            Assert.StartsWith(pub.Substring(0, pub.IndexOf("</Exponent>")), priv);
+            Assert.Contains("<D>", priv);
         }
     }
 }

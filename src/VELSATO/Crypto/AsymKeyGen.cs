@@ -140,7 +140,7 @@ namespace VELSATO.Crypto
          * <param name="PublicKeyString">contains public key as string</param>
          * <returns>void</returns> 
          */
-        public static void KeysToStrings(string publicKeyString, string privateKeyString)
+        public static void KeysToStrings(ref string publicKeyString, ref string privateKeyString)
         {
             CspParameters cspParams = null;
             RSACryptoServiceProvider rsaProvider = null;
