@@ -131,7 +131,7 @@ namespace VELSATO.Database
 
                 iRetCode = _Command.ExecuteNonQuery();
 
-                if (iRetCode == 1)
+                if (iRetCode >= 1)
                 {
                     _ErrorMsg = "Databaseaction OK!";
                     iRetCode = 0;
@@ -183,7 +183,7 @@ namespace VELSATO.Database
                 }
                 iRetCode = _Command.ExecuteNonQuery();
 
-                if (iRetCode == 1)
+                if (iRetCode >= 1)
                 {
                     _ErrorMsg = "Databaseaction OK!";
                     iRetCode = 0;
