@@ -479,6 +479,7 @@ namespace VelleRix
         {
             // The user may save, discard or cancel first. On Cancel, or when the save dialog is
             // dismissed, the current file stays open.
+            _ShowSaveQuestion = true;
             if (SaveDataAndGetClose())
             {
                 return;
@@ -507,6 +508,7 @@ namespace VelleRix
 
         private void MenuItemNew_Click(object sender, EventArgs e)
         {
+            _ShowSaveQuestion = true;
             if (SaveDataAndGetClose())
             {
                 return;

@@ -127,6 +127,15 @@ namespace VELSATO.Tests
             Assert.Equal(f1, hist[0].Text);
             Call(main, "HistItem_Click", hist[0], EventArgs.Empty);
             Assert.Equal("UNI-7", C<TextBox>("txtUniCode").Text);
+
+            // an edit asks before another recent file opens; closing the question cancels
+            var texts = new List<string>();
+            C<TextBox>("txtUniCode").Text = "UNI-9";
+            OnModal(MessageBoxStep(texts));
+            Call(main, "HistItem_Click", C<ToolStripMenuItem>("Datei").DropDownItems.Find("HistItem2", true)[0], EventArgs.Empty);
+            Assert.Equal(new[] { "Die Einstellungen wurden geändert. Speichern?" }, texts);
+            Assert.Equal("UNI-7", Read(f1).CustomerConfig.UniCode);
+            Assert.Equal("UNI-9", C<TextBox>("txtUniCode").Text);
         }
 
         [Fact]
@@ -149,7 +158,11 @@ namespace VELSATO.Tests
             c.WriteToFile(f1);
             Open(f1);
             Assert.Equal("LOADED", C<TextBox>("txtUniCode").Text);
+            // an edit asks first; No discards it and leaves the file as it was
+            C<TextBox>("txtUniCode").Text = "EDITED";
+            OnModal(Step(f => f.GetType().Name == "MessageBoxForm", f => f.DialogResult = DialogResult.No));
             Click(main, "MenuItemNew_Click");
+            Assert.Equal("LOADED", Read(f1).CustomerConfig.UniCode);
             Assert.Equal(new VELSATO_GlobalConfig().CustomerConfig.UniCode, C<TextBox>("txtUniCode").Text);
             Assert.Equal("-", C<OpenFileDialog>("OpenDialog").FileName);
         }
