@@ -456,6 +456,11 @@ namespace VelleRix
 
         private void MenuOpen_Click(object sender, EventArgs e)
         {
+            _ShowSaveQuestion = true;
+            if (SaveDataAndGetClose())
+            {
+                return;
+            }
             OpenDialog.Filter = OpenFileFilter;
 
             if (OpenDialog.ShowDialog() == DialogResult.OK)

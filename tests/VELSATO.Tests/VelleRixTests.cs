@@ -136,6 +136,11 @@ namespace VELSATO.Tests
             Assert.Equal(new[] { "Die Einstellungen wurden geändert. Speichern?" }, texts);
             Assert.Equal("UNI-7", Read(f1).CustomerConfig.UniCode);
             Assert.Equal("UNI-9", C<TextBox>("txtUniCode").Text);
+            // so does File > Open, before its file dialog
+            texts.Clear();
+            OnModal(Step(f => f.Modal, f => { texts.Add(f.GetType().Name); f.Close(); }));
+            Click(main, "MenuOpen_Click");
+            Assert.Equal(new[] { "MessageBoxForm" }, texts);
         }
 
         [Fact]
