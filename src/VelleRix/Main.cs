@@ -519,9 +519,9 @@ namespace VelleRix
                 return;
             }
 
-            // "-" marks that no file is attached yet. The two flags stay set until the next
-            // SaveDataAndGetClose, so the next Save asks first and offers a file dialog instead of
-            // writing to "-".
+            // "-" marks that no file is attached yet. The question flag stays set until the next
+            // SaveDataAndGetClose, the file dialog until a file is saved, so a Save asks first and
+            // offers a file dialog instead of writing to "-".
             OpenDialog.FileName = "-";
             _ShowSaveDialog = true;
             _ShowSaveQuestion = true;
@@ -1417,9 +1417,10 @@ namespace VelleRix
                     Abort = true;
                 }
             }
-            // Both flags are cleared after every call. A question or save dialog requested by New,
-            // Save As, closing or an old-format import therefore applies to one save round only.
-            _ShowSaveDialog = false;
+            // Both flags are cleared after every call, so a question or save dialog requested by
+            // New, Save As, closing or an old-format import applies to one save round only; while
+            // no file is attached ("-"), the save dialog stays.
+            _ShowSaveDialog = OpenDialog.FileName == "-";
             _ShowSaveQuestion = false;
             return Abort;
         }

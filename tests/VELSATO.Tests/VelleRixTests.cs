@@ -170,6 +170,14 @@ namespace VELSATO.Tests
             Assert.Equal("LOADED", Read(f1).CustomerConfig.UniCode);
             Assert.Equal(new VELSATO_GlobalConfig().CustomerConfig.UniCode, C<TextBox>("txtUniCode").Text);
             Assert.Equal("-", C<OpenFileDialog>("OpenDialog").FileName);
+            // a cancelled question keeps the save dialog for the next Save of the new file
+            C<TextBox>("txtUniCode").Text = "NEW";
+            OnModal(Step(f => f.GetType().Name == "MessageBoxForm", f => f.DialogResult = DialogResult.Cancel));
+            Click(main, "Save_Click");
+            string f2 = Path.Combine(dir, "b.xml");
+            OnModal(SaveDialogStep(f2));
+            Click(main, "Save_Click");
+            Assert.Equal("NEW", Read(f2).CustomerConfig.UniCode);
         }
 
         [Fact]
