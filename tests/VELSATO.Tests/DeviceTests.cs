@@ -355,6 +355,15 @@ namespace VELSATO.Tests
                 Assert.True(handler.SwitchOff(3));
                 Assert.NotNull(xport.WaitFor("PINS state=0x0a"));
                 Assert.NotNull(xport.WaitFor("PINS state=0x0b"));
+
+                // a port left open answers one request after another
+                var com = new NetworkBaseComm { ComPort = new NetworkInterface { Port = "127.0.0.5", UdpPort = 30704, Asyncron = false }, WaitForAnswer = true };
+                Assert.Equal(0, com.OpenPort());
+                byte[] ask = { 0x13, 0, 0, 0, 0, 0, 0, 0, 0 }, answer = null;
+                for (int i = 0; i < 2; i++)
+                    Assert.Equal(0, com.DataToSend(ask, ask.Length, 5, ref answer, 0, 2000));
+                Assert.Equal(new byte[] { 0x13, 0x0b, 0, 0, 0 }, answer);
+                com.ClosePort();
             }
         }
 

@@ -406,10 +406,6 @@ namespace VELSATO.Interface
                         Byte[] rcvBuffer = new Byte[1024];
                         _uc.BeginReceive(rcvBuffer, 0, rcvBuffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), rcvBuffer);
                     }
-                    else 
-                    {
-                        _uc.Close();
-                    }
 
                     DoDataReceived(ReceivedYetBytes, nrOfBytesReceived, bReceivedBuffer, false);
                 }
