@@ -271,6 +271,8 @@ namespace VELSATO.Tests
                 usb = new UsbInterface { Port = "USB:EP0815", Asyncron = false, Timeout = 2000 };
                 Assert.Equal(0, usb.OpenPort());
                 EasyPrinterJob(PrinterDispatcher.PrinterType.EasyPrinterUsb, usb, emu);
+                // the packed raster ends in white rows: the printer unpacks all 40 of them
+                Assert.NotNull(emu.WaitFor("PRINT raster_lines=40 width=768 black=800"));
             }
         }
 

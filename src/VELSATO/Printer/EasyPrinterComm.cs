@@ -1639,7 +1639,7 @@ namespace VELSATO.Printer
                     iStart = iPos;
 
                 // A run ends at the first non-zero byte or when it grows past 0xEFFF. A run that
-                // reaches the end of the string is never closed, so trailing zeros stay unpacked.
+                // reaches the end of the string is packed after the loop.
                 if (iStart != -1 && strCommand[iPos] != Filler || (iStart != -1 && iPos - iStart > 0xEFFF))
                 {
                     iEnd = iPos;
@@ -1656,6 +1656,8 @@ namespace VELSATO.Printer
                 }
                 iPos++;
             }
+            if (iStart != -1)
+                strCommand = strCommand.Remove(iStart) + Filler + (char)(((iPos - iStart - 1) & 0xFF00) >> 8) + (char)((iPos - iStart - 1) & 0xFF);
         }
 
         public override int GetFirmware(ref string Version)
