@@ -295,6 +295,9 @@ namespace VELSATO.Tests
                 Assert.Equal("TFT IMAGE bytes=261120", emu.WaitFor("TFT IMAGE"));
                 Assert.Equal(100, progress.Last());
                 Assert.Equal(-99, tft.LoadImageToFlash(new System.Drawing.Bitmap(10, 10)));
+                string text = new string('x', 300);
+                Assert.Equal(0, tft.ShowText(text, System.Drawing.Color.Black, System.Drawing.Color.White, 0, 0));
+                Assert.NotNull(emu.WaitFor("TFT TEXT '" + text + "'"));
                 pd.ComPort.ClosePort();
             }
         }

@@ -218,6 +218,9 @@ namespace VELSATO.Printer
                 if (RetVal == 0x00) { RetVal = _Interface.FlushReceiveBuffer(); }
                 if (RetVal == 0x00) { RetVal = _Interface.SendPrinterData(ref SendBuf, Counter, false); }
 
+                // The text frame gets a buffer of its own size, so any text its 16-bit length can
+                // carry fits.
+                SendBuf = new Byte[6 + Text.Length];
                 Counter = 0x00;
                 SendBuf[Counter++] = 0x1b;
                 SendBuf[Counter++] = 0x25;
