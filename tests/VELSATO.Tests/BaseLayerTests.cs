@@ -86,6 +86,7 @@ namespace VELSATO.Tests
             var rec = new Record();
             rec.AddRecordItem(new RecordItem("CardNr", "4711"));
             rec.AddRecordItem(new RecordItem("Name", "Anna"));
+            rec.AddRecordItem(new RecordItem("Note", "a<b"));
             list.AddRecord(rec);
             Assert.Equal(0, list.SaveToFile(file));
 
@@ -93,7 +94,15 @@ namespace VELSATO.Tests
             Assert.Equal(0, read.ReadFromFile(file));
             Assert.Single(read.Records);
             Assert.Equal("Anna", read.Records[0].GetItemValueStringByName("Name"));
+            Assert.Equal("a<b", read.Records[0].GetItemValueStringByName("Note"));
             Assert.Equal(-2, read.ReadFromFile(file + ".missing"));
+        }
+
+        [Fact]
+        public void HtmlEncodedTextDecodesBack()
+        {
+            string text = "<a & \"b\">" + Environment.NewLine + "c\\";
+            Assert.Equal(text, XmlUtils.HtmlDecodeSpecialChars(XmlUtils.HtmlEncodeSpecialChars(text)));
         }
 
         [Fact]

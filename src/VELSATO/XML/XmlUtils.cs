@@ -72,8 +72,8 @@ namespace VELSATO.XML
             // do a little replacing for some of the special chars
             // that xml won't like
             strValue = strValue.Replace(@"&gt;", @">");
-            // Order matters: "&amp;" is decoded after "&lt;"/"&gt;", so "&amp;lt;" becomes "<"
-            // rather than "&lt;".
+            // Order matters: "&amp;" is decoded after "&lt;"/"&gt;", so "&amp;lt;" becomes "&lt;"
+            // rather than "<".
             strValue = strValue.Replace(@"&lt;", @"<");
             strValue = strValue.Replace(@"&amp;", @"&");
             strValue = strValue.Replace(@"&quot;", @"""");
@@ -92,11 +92,11 @@ namespace VELSATO.XML
             // do a little replacing for some of the special chars
             // that xml won't like
             strValue = strValue.Replace(Environment.NewLine, @"<br/>");
-            // "&" is replaced after "<" and ">", so the "&" of the "&gt;"/"&lt;" just produced is
-            // escaped again: ">" ends up as "&amp;gt;". Decoding that once yields "&gt;", not ">".
+            // "&" is replaced before "<" and ">", so the "&" of the "&gt;"/"&lt;" produced next
+            // (the "<br/>" included) is not escaped again, and one decode restores the text.
+            strValue = strValue.Replace(@"&", @"&amp;");
             strValue = strValue.Replace(@">", @"&gt;");
             strValue = strValue.Replace(@"<", @"&lt;");
-            strValue = strValue.Replace(@"&", @"&amp;");
             strValue = strValue.Replace(@"""", @"&quot;");
             // A backslash becomes "&#92;". Its "&" is not re-escaped because this runs after the
             // "&" step.
