@@ -103,6 +103,7 @@ namespace VELSATO.Tests
         {
             string text = "<a & \"b\">" + Environment.NewLine + "c\\";
             Assert.Equal(text, XmlUtils.HtmlDecodeSpecialChars(XmlUtils.HtmlEncodeSpecialChars(text)));
+            Assert.Equal("a&#60;b&#62;", XmlUtils.HtmlEncodeSpecialCharEx("a<b>"));
         }
 
         [Fact]

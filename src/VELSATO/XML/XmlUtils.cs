@@ -115,11 +115,9 @@ namespace VELSATO.XML
             for (int i = 0; i < strValue.Length; i++)
             {
                 char ch = strValue[i];
-                // Only 0-9, A-Z and a-z pass through unchanged. The ASCII punctuation between '9'
-                // and 'A' (":;<=>?@") also passes, because the test only excludes the range
-                // between 'Z' and 'a'. Everything else becomes a decimal character reference, e.g.
-                // ' ' -> "&#32;", 'ä' -> "&#228;".
-                if (ch < '0' || ch > 'z' || (ch > 'Z' && ch < 'a'))
+                // Only 0-9, A-Z and a-z pass through unchanged. Everything else becomes a decimal
+                // character reference, e.g. ' ' -> "&#32;", '<' -> "&#60;", 'ä' -> "&#228;".
+                if (ch < '0' || ch > 'z' || (ch > '9' && ch < 'A') || (ch > 'Z' && ch < 'a'))
                 {
                     // Repeated string concatenation makes this quadratic in the input length.
                     strTemp = strTemp + @"&#" + Convert.ToString((int)ch) + @";";
