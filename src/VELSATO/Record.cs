@@ -304,11 +304,11 @@ namespace VELSATO
             }
         }
         /// <summary>
-        /// The finalizer clears the list, which may be shared through the RecordItems getter.
+        /// The finalizer only drops its reference: the list may be shared through the RecordItems
+        /// getter, so it is not cleared.
         /// </summary>
         ~Record()
         {
-            DeleteRecordItems();
             _RecordItems = null;
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using Xunit;
 using VELSATO.Crypto;
@@ -96,6 +97,23 @@ namespace VELSATO.Tests
             Assert.Equal("Anna", read.Records[0].GetItemValueStringByName("Name"));
             Assert.Equal("a<b", read.Records[0].GetItemValueStringByName("Note"));
             Assert.Equal(-2, read.ReadFromFile(file + ".missing"));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static List<RecordItem> ItemsOfADroppedRecord()
+        {
+            var rec = new Record();
+            rec.AddRecordItem(new RecordItem("Name", "Anna"));
+            return rec.RecordItems;
+        }
+
+        [Fact]
+        public void FinalizersLeaveWhatTheCallerStillHolds()
+        {
+            List<RecordItem> items = ItemsOfADroppedRecord();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.Single(items);
         }
 
         [Fact]

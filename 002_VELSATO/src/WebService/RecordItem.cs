@@ -92,7 +92,6 @@ namespace VELSATO.WebService
 
     ~Record()
     {
-      DeleteRecordItems();
       _RecordItems = null;
     }
 
