@@ -27,16 +27,13 @@ namespace VELSATO
             _Entry = null;
         }
         /// <summary>
-        /// Runs on the finalizer thread. It clears the shared Entry, which may still be referenced
-        /// elsewhere, for example by copies made with Record(Record).
+        /// Runs on the finalizer thread. It only drops its references: the Entry may still be
+        /// referenced elsewhere (the caller's entry, or one handed out by Entry), so it is not
+        /// cleared.
         /// </summary>
         ~RecordItem()
         {
             _ImageData = null;
-            if (this.Entry != null)
-            {
-                _Entry.Clear();
-            }
             _Entry = null;
         }
 

@@ -107,13 +107,22 @@ namespace VELSATO.Tests
             return rec.RecordItems;
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void DropItemOf(BasicTypeEntry entry)
+        {
+            new RecordItem(entry);
+        }
+
         [Fact]
         public void FinalizersLeaveWhatTheCallerStillHolds()
         {
             List<RecordItem> items = ItemsOfADroppedRecord();
+            var entry = new StringEntry("Name") { Value = "Anna" };
+            DropItemOf(entry);
             GC.Collect();
             GC.WaitForPendingFinalizers();
             Assert.Single(items);
+            Assert.Equal("Anna", entry.GetValueString());
         }
 
         [Fact]
