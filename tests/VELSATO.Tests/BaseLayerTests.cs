@@ -113,16 +113,25 @@ namespace VELSATO.Tests
             new RecordItem(entry);
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void DropReaderDataWith(List<VELSATO.RFID.MifareKey> keys)
+        {
+            new VELSATO.RFID.MifareChipReaderData { Keys = keys };
+        }
+
         [Fact]
         public void FinalizersLeaveWhatTheCallerStillHolds()
         {
             List<RecordItem> items = ItemsOfADroppedRecord();
             var entry = new StringEntry("Name") { Value = "Anna" };
             DropItemOf(entry);
+            var keys = new List<VELSATO.RFID.MifareKey> { new VELSATO.RFID.MifareKey() };
+            DropReaderDataWith(keys);
             GC.Collect();
             GC.WaitForPendingFinalizers();
             Assert.Single(items);
             Assert.Equal("Anna", entry.GetValueString());
+            Assert.Single(keys);
         }
 
         [Fact]

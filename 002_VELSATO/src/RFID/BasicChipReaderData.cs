@@ -68,11 +68,11 @@ namespace VELSATO.RFID
         }
 
         /// <summary>
-        /// The finalizer empties the key list and runs on the finalizer thread.
+        /// The finalizer runs on the finalizer thread and only drops its reference: the key list
+        /// may be shared through Keys, so it is not emptied.
         /// </summary>
         ~MifareChipReaderData()
         {
-            if (_Keys != null) Clear();
             _Keys = null;
         }
 

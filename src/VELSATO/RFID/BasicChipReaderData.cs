@@ -47,8 +47,6 @@ namespace VELSATO.RFID
 
         ~MifareChipReaderData()
         {
-            if (_Keys != null) ClearKeys();
-            if (_DataDef != null) ClearDataDef();
             _Keys = null;
             _DataDef = null;
         }
