@@ -43,7 +43,14 @@ namespace VELSATO.Database
         {
             if (_ldapConnection != null)
             {
-                _ldapConnection.Dispose();
+                try
+                {
+                    _ldapConnection.Dispose();
+                }
+                catch (NullReferenceException)
+                {
+                    // Mono's LDAP client can race with its own reader thread while it shuts down.
+                }
                 _ldapConnection = null;
             }
             _Connected = false;
