@@ -185,10 +185,7 @@ namespace VELSATO.Tests
         [Fact]
         public void VelrenexPersonSearchNeedsAQuotedNumber()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
-            free.Stop();
+            string url = "http://127.0.0.1:" + StubProcess.FreePort() + "/";
             var service = new HttpListener();
             service.Prefixes.Add(url);
             service.Start();
