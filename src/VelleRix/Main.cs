@@ -1417,9 +1417,9 @@ namespace VelleRix
                     Abort = true;
                 }
             }
-            // Both flags are cleared after every call, so a question or save dialog requested by
-            // New, Save As, closing or an old-format import applies to one save round only; while
-            // no file is attached ("-"), the save dialog stays.
+            // The question flag is cleared after every call, the save-dialog flag too unless no file
+            // is attached ("-"): what New, Save As, closing or an old-format import request applies
+            // to one save round only, but a file not yet saved keeps its dialog.
             _ShowSaveDialog = OpenDialog.FileName == "-";
             _ShowSaveQuestion = false;
             return Abort;

@@ -150,9 +150,9 @@ namespace VELSATO.RFID
         }
 
         /// <summary>
-        /// Returns 0 on success, -1 on timeout or a closed port, -2 on an exception, and -3 when the last poll did
-        /// not complete a number. A tick without a complete frame sets the error flag, so a timeout
-        /// usually ends as -3.
+        /// Returns 0 on success, -1 on timeout or a closed port, -2 on an exception, and -3 when the
+        /// last poll did not complete a number. A tick without a complete frame sets the error
+        /// flag, so a timeout usually ends as -3.
         /// </summary>
         public override int ReadChipCardNumber()
         {
