@@ -480,6 +480,8 @@ namespace VELSATO.Tests
                 string[] lines = File.ReadAllLines(log);
                 Assert.Contains("RF CARDNO 04D5E6F7", lines);
                 Assert.Contains("TEXT 0 '30.09.2026'", lines);
+                // the print energy 0 of MarsConfig is the density the card is printed with
+                Assert.Equal("DENSITY 16", Array.FindLast(lines, l => l.StartsWith("DENSITY")));
             }
             finally
             {

@@ -775,8 +775,10 @@ namespace VELSATO.Printer {
 
         public override int SetPrintEnergy(int Value) {
             // The energy level runs from -6 to 6 and is mirrored into the density table: 6 maps to
-            // index 0, which is 22, and -6 maps to index 12, which is 10.
+            // index 0, which is 22, and -6 maps to index 12, which is 10. Density keeps the index,
+            // because PrintCard sends it again before printing.
             Value = ((Value < -6) ? (-6) : ((Value > 6) ? (6) : (Value)));
+            _Density = (uint)(-1 * Value + 6);
 
             int iResult = (int)(MarsErrors.Success);
             int iRetVal = 0;
