@@ -319,6 +319,14 @@ namespace VELSATO.Tests
                 for (int i = 0; i < 50 && !progress.Contains(100); i++) Thread.Sleep(100);
                 lock (progress) Assert.Equal(100, progress.Last());
                 loader.StopPrintJob();
+                // a file without 32-bit addresses goes to the AT loader after the erase, which gets no CR here: the job ends with an error
+                string hex16 = Path.GetTempFileName();
+                File.WriteAllLines(hex16, new[] { ":10200000000102030405060708090A0B0C0D0E0F58", ":00000001FF" });
+                Assert.Equal(0, loader.AvrBootloaderProgram(hex16));
+                for (int i = 0; i < 100 && loader.Run; i++) Thread.Sleep(100);
+                Assert.False(loader.Run);
+                Assert.StartsWith("FEHLER:", loader.ErrorMessage);
+                File.Delete(hex16);
                 pd.ComPort.ClosePort();
             }
         }

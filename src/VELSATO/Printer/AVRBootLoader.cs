@@ -545,6 +545,23 @@ namespace VELSATO.Printer
                         StopPrintJob();
                     }
                 }
+                else
+                {
+                    // The AT loader sends the whole file in one call and waits for each CR
+                    // itself; only the exit command is left for the state machine. Not every
+                    // failure in it names itself, so one without a message gets the general one.
+                    if (SendDataBytesAT() == 0)
+                    {
+                        _AutoState = (int)BootState.Boot_Exit;
+                        SendBootloaderExit();
+                    }
+                    else
+                    {
+                        if (String.IsNullOrEmpty(_ErrorMessage))
+                            _ErrorMessage = "FEHLER: Programm kann nicht gesendet werden!";
+                        StopPrintJob();
+                    }
+                }
             }
             else
             {
