@@ -248,10 +248,8 @@ namespace VELSATO
                 }
                 else if (Type == RecordItemType.Base64Image)
                 {
-                    // Value holds "" for image items, so the image bytes are not carried into this
-                    // entry.
                     Entry = new ByteArrayEntry(Name);
-                    Entry.Value = Value;
+                    Entry.Value = ImageData;
                 }
                 else if (Type == RecordItemType.BasicTypeEntry)
                 {

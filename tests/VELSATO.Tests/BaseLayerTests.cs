@@ -71,6 +71,9 @@ namespace VELSATO.Tests
                 "MC(CAT;\"Hello \";[NAME])",
             });
             Assert.Equal("Hello Anna", result);
+            // an imported image field is its bytes in Base64
+            proc.ImportRecordList(new List<RecordItem> { new RecordItem("Photo", new byte[] { 1, 2, 3 }) });
+            Assert.Equal("AQID", proc.Process("MC(CAT;[Photo];\"\")"));
         }
 
         [Fact]
