@@ -146,6 +146,34 @@ namespace VELSATO.Tests
         }
 
         [Fact]
+        public void SchemaGivesItsElementNamesASkeletonAndTheMissingElement()
+        {
+            // the prefix "xs" of the card layouts, a comment and a uniqueness constraint in the root's definition
+            string xsd = TempFile(".xsd");
+            File.WriteAllText(xsd, "<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\"><xs:element name=\"card\"><!-- c --><xs:complexType><xs:sequence>" +
+                "<xs:element name=\"nr\" type=\"xs:string\" /><xs:element name=\"name\" /></xs:sequence></xs:complexType><xs:unique name=\"oneNr\"><xs:selector xpath=\"nr\" /><xs:field xpath=\".\" /></xs:unique></xs:element></xs:schema>");
+            Assert.Equal(new[] { "card", "nr", "name" }, XmlUtils.CreateElementNameListFromXSDSchema(xsd));
+            Assert.Matches("<card>\\s*<nr value=\"\" />\\s*<name value=\"\" />\\s*</card>", XmlUtils.CreateXmlFromXsdSchemaFile(xsd));
+            // the element missing before the one the error is reported on is inserted; an element not in the schema gets nothing
+            string xml = "<card><name /></card>";
+            Assert.True(XmlUtils.ValidateData(ref xml, xsd));
+            Assert.Matches("<nr />\\s*<name />", xml);
+            xml = "<card><x /><nr /><name /></card>";
+            Assert.False(XmlUtils.ValidateData(ref xml, xsd));
+            Assert.Equal("<card><x /><nr /><name /></card>", xml);
+            File.Delete(xsd);
+        }
+
+        [Fact]
+        public void DataFieldListsTakeANewNameWithItsValue()
+        {
+            string names = "nr,name", values = "4711,Anna";
+            Assert.Equal(0, XmlUtils.Data2Datenfeld("Bonn", "city", ref names, ref values));
+            Assert.Equal("nr,name,city", names);
+            Assert.Equal("4711,Anna,Bonn", values);
+        }
+
+        [Fact]
         public void XmlDecoderTurnsXmlIntoEntries()
         {
             List<BasicTypeEntry> entries = new XMLDecoder().XMLStringData2EntryList("<DATA><CardNr>4711</CardNr><Name>Anna</Name></DATA>");

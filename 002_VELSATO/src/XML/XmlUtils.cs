@@ -178,9 +178,9 @@ namespace VELSATO.XML
         }
         private static void AddChilElementNames(ref List<String> lstStrings, XmlNode ele)
         {
-            // Only nodes named with the "xsd:" prefix count, so schemas using another prefix yield
-            // no names. Names are collected depth first, in document order.
-            if (ele.Name.ToString().Contains("xsd:element"))
+            // Element declarations count with any prefix for the schema namespace. Names are
+            // collected depth first, in document order.
+            if (ele.LocalName == "element" && ele.NamespaceURI == XmlSchema.Namespace)
             {
                 foreach (XmlAttribute attData in ele.Attributes)
                 {
@@ -192,7 +192,7 @@ namespace VELSATO.XML
             }
             foreach (XmlNode node in ele.ChildNodes)
             {
-                if (ele.Name.ToString().Contains("xsd:element") && node.Attributes != null)
+                if (ele.LocalName == "element" && ele.NamespaceURI == XmlSchema.Namespace && node.LocalName == "element")
                 {
                     foreach (XmlAttribute attData in node.Attributes)
                     {

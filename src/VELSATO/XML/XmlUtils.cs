@@ -220,20 +220,22 @@ namespace VELSATO.XML
                                         ElementNameIndex++;
                                     }
                                     //Fehlteam, dann hinzuaügen
-                                    if (bfMissing)
+                                    if (!bfMissing)
                                     {
-                                        // When the offending element's name is not in the list,
-                                        // ElementNameIndex equals the list length, so the last
-                                        // schema name is inserted. An empty list gives index -1,
-                                        // which throws here, and the outer catch reports failure.
+                                        // The element the error is reported on is in the list,
+                                        // so the schema name before it is the one missing, and it
+                                        // is inserted before it. The first name (the root) gives
+                                        // index -1, which throws here, and the outer catch
+                                        // reports failure. An element not in the schema gets no
+                                        // insertion.
                                         String strMissingName = ElementNames[ElementNameIndex - 1];
                                         MyElement.AddBeforeSelf(new XElement(strMissingName));
+                                        bfExtended = true;
                                     }
                                     // Setting ValidateState and bfReturn here means every later
                                     // error in the same pass also takes this branch and may insert
                                     // again.
                                     ValidateState = 1;
-                                    bfExtended = true;
                                     bfReturn = true;
                                     return;
                                 }
@@ -426,8 +428,8 @@ namespace VELSATO.XML
         }
 
         /// <summary>
-        /// Same as the overload above, without XML. Only strDatenfeldWerte is rewritten, so an
-        /// appended name does not appear in strDatenfeldNamen, and the two lists drift apart.
+        /// Same as the overload above, without XML. strDatenfeldWerte is rewritten, and a new name is
+        /// appended to strDatenfeldNamen as it stands.
         /// </summary>
         public static int Data2Datenfeld(string Data, string ElementName, ref string strDatenfeldNamen, ref string strDatenfeldWerte)
         {
@@ -450,6 +452,7 @@ namespace VELSATO.XML
                 Array.Resize(ref strDatenFelder, strDatenFelder.Length + 1);
                 Array.Resize(ref strWerte, strWerte.Length + 1);
                 strDatenFelder[strDatenFelder.Length - 1] = ElementName;
+                strDatenfeldNamen = strDatenfeldNamen + "," + ElementName;
                 iEntryIndex = strWerte.Length - 1;
             }
             if (iEntryIndex >= 0)
@@ -480,13 +483,13 @@ namespace VELSATO.XML
         }
 
         /// <summary>
-        /// Recursively collects element names. A name can be added twice: once as a child of an
-        /// xsd:element, and again when that child is visited.
+        /// Recursively collects element names, with any prefix for the schema namespace. A name can
+        /// be added twice: once as a child of an xsd:element, and again when that child is visited.
         /// </summary>
         private static void AddChilElementNames(ref List<String> lstStrings, XmlNode ele)
         {
 
-            if (ele.Name.ToString().Contains("xsd:element"))
+            if (ele.LocalName == "element" && ele.NamespaceURI == XmlSchema.Namespace)
             {
                 foreach (XmlAttribute att in ele.Attributes)
                 {
@@ -499,7 +502,7 @@ namespace VELSATO.XML
             {
                 foreach (XmlNode chile in ele.ChildNodes)
                 {
-                    if (ele.Name.ToString().Contains("xsd:element") && chile.Attributes != null)
+                    if (ele.LocalName == "element" && ele.NamespaceURI == XmlSchema.Namespace && chile.LocalName == "element")
                     {
                         foreach (XmlAttribute att in chile.Attributes)
                         {
