@@ -432,6 +432,8 @@ namespace VELSATO.Tests
         {
             // Twn4_EpsPrinter: the TWN3 inside (reader mode 0x100) reads the Legic number through ESC $§; TWN4: the Mifare UID (ESC $$U)
             Assert.Contains(ReaderCycle(VELSATO.RFID.ChipReaderTypes.Twn4_EpsPrinter, "--rfid 12345678", "256"), l => l.StartsWith("TEXT") && l.EndsWith("'31.03.2028'"));
+            // reader mode 0 selects no reader and reads the same fields
+            Assert.Contains(ReaderCycle(VELSATO.RFID.ChipReaderTypes.Twn4_EpsPrinter, "--rfid 12345678"), l => l.StartsWith("TEXT") && l.EndsWith("'31.03.2028'"));
             Assert.Contains(ReaderCycle(VELSATO.RFID.ChipReaderTypes.TWN4, "--rfid 04D5E6F7"), l => l.StartsWith("TEXT") && l.EndsWith("'30.09.2026'"));
             // no card in the reader: the TWN4 answers without its "S", the read ends in READ_ERROR and the card goes out unprinted
             Assert.DoesNotContain(ReaderCycle(VELSATO.RFID.ChipReaderTypes.TWN4, ""), l => l.StartsWith("TEXT"));

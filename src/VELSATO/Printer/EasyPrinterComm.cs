@@ -772,6 +772,7 @@ namespace VELSATO.Printer
                 }
                 else // ((Mode & 0xFF) == 0x00)
                 {
+                    iRet = 0;
                     switch ((Mode >> 8) & 0x0F)
                     {
                         case 0x01: // TAGnology TWN3 KFE + LED, ESC $§O00
@@ -787,8 +788,8 @@ namespace VELSATO.Printer
                             iRet = DataToSend(strCommand, strCommand.Length, 2, 0);
                             break;
                     }
-                    // Without a reader selection iRet stays -1, so this block does not run and
-                    // Data is left unchanged.
+                    // Without a reader selection iRet stays 0, and the aux fields are read all the
+                    // same.
                     if (iRet == 0)
                     {
                                 //ESC $§ T  Aux Mode Type   3 Bytes
