@@ -119,9 +119,9 @@ namespace VELSATO.RFID
                 m_cSerialPort.DataReceived += new SerialDataReceivedEventHandler(sp_DataReceived);
                 m_cSerialPort.ReadTimeout = (1500);
                 m_cSerialPort.WriteTimeout = (1500);
-                // SerialPort.Open throws on a missing or busy port, and that exception is not
-                // caught here.
-                m_cSerialPort.Open();
+                // SerialPort.Open throws on a missing or busy port; the port then stays closed and
+                // -1 is returned.
+                try { m_cSerialPort.Open(); } catch { }
 
                 if (!m_cSerialPort.IsOpen)
                 {

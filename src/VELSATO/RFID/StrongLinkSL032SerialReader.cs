@@ -32,7 +32,7 @@ namespace VELSATO.RFID
 
 		/// <summary>
 		/// The name has the form "PORT:BAUD" split at the last colon; if that fails it falls back
-		/// to COM1 or 9600 baud. An exception from Open is not caught here.
+		/// to COM1 or 9600 baud. A missing or busy port gives -1.
 		/// </summary>
 		public override int Open( string strPortName)
 		{
@@ -65,7 +65,7 @@ namespace VELSATO.RFID
 
       _comPort.RtsEnable = true;
       _comPort.DtrEnable = true;
-      _comPort.Open();
+      try { _comPort.Open(); } catch { }
 
       if (!_comPort.IsOpen)
       {

@@ -115,7 +115,7 @@ namespace VELSATO.RFID
                 _SerialPort.ReadTimeout = 1500;
                 _SerialPort.WriteTimeout = 1500;
 
-                _SerialPort.Open();
+                try { _SerialPort.Open(); } catch { } // a busy or missing port stays closed: -1
                 if (!_SerialPort.IsOpen)
                 {
                     returncode = -1;

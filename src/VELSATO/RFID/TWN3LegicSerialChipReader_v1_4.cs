@@ -98,8 +98,7 @@ namespace VELSATO.RFID
         /// Expects "PORT:BAUD", e.g. "COM3:19200". The port name is everything before the last
         /// colon. Without a colon, Substring throws and "COM1" is used, and the whole string then
         /// fails as a baud rate, so "COM3" alone opens COM1 at 9600. An already open port is left
-        /// as it is and 0 is returned. SerialPort.Open throws on a missing or busy port, and that
-        /// is not caught here.
+        /// as it is and 0 is returned. A missing or busy port gives -1.
         /// </summary>
         public override int Open(string strPortName)
         {
@@ -141,7 +140,7 @@ namespace VELSATO.RFID
                 _SerialPort.ReadTimeout = 1500;
                 _SerialPort.WriteTimeout = 1500;
 
-                _SerialPort.Open();
+                try { _SerialPort.Open(); } catch { }
 
                 if (!(_SerialPort.IsOpen))
                 {
