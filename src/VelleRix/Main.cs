@@ -233,7 +233,7 @@ namespace VelleRix
 
                 txtUniCode.Text = (_AusweisConfigTmp as VELSATO.Files.VELSATO_GlobalConfig).CustomerConfig.UniCode;
                 // FindString matches by prefix and ignores case. A card type that matches no entry
-                // gives -1, which clears the selection.
+                // gives -1, which clears the selection; CopyFormToTmpConfig then keeps the type.
                 cmbCardType.SelectedIndex = cmbCardType.FindString((_AusweisConfigTmp as VELSATO.Files.VELSATO_GlobalConfig).CustomerConfig.CardType);
                 txtInvalidText.Text = (_AusweisConfigTmp as VELSATO.Files.VELSATO_GlobalConfig).CustomerConfig.TextInvalid;
                 txtChipDefektText.Text = (_AusweisConfigTmp as VELSATO.Files.VELSATO_GlobalConfig).CustomerConfig.ChipDefekt;
@@ -356,7 +356,9 @@ namespace VelleRix
                 (_AusweisConfigTmp as VELSATO.Files.VELSATO_GlobalConfig).LegicConfig.ReaderMode = cmbTwn3ReaderMode.SelectedIndex;
 
                 (_AusweisConfigTmp as VELSATO.Files.VELSATO_GlobalConfig).CustomerConfig.UniCode = txtUniCode.Text;
-                (_AusweisConfigTmp as VELSATO.Files.VELSATO_GlobalConfig).CustomerConfig.CardType = cmbCardType.Items[cmbCardType.SelectedIndex].ToString();
+                // A card type that matches no entry has no selection and is kept as loaded.
+                if (cmbCardType.SelectedIndex >= 0)
+                    (_AusweisConfigTmp as VELSATO.Files.VELSATO_GlobalConfig).CustomerConfig.CardType = cmbCardType.Items[cmbCardType.SelectedIndex].ToString();
                 (_AusweisConfigTmp as VELSATO.Files.VELSATO_GlobalConfig).CustomerConfig.TextInvalid = txtInvalidText.Text;
                 (_AusweisConfigTmp as VELSATO.Files.VELSATO_GlobalConfig).CustomerConfig.ChipDefekt = txtChipDefektText.Text;
                 (_AusweisConfigTmp as VELSATO.Files.VELSATO_GlobalConfig).CustomerConfig.ReverseUID = chkReverseUID.Checked;

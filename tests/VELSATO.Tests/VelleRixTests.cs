@@ -160,11 +160,13 @@ namespace VELSATO.Tests
             string f1 = NewConfigFile("a.xml");
             var c = Read(f1);
             c.CustomerConfig.UniCode = "LOADED";
+            c.CustomerConfig.CardType = "Gast";
             c.WriteToFile(f1);
             Open(f1);
             Assert.Equal("LOADED", C<TextBox>("txtUniCode").Text);
-            // an edit asks first; No discards it and leaves the file as it was
+            // an edit asks first; No discards it and leaves the file as it was. A card type with no entry stays as it was
             C<TextBox>("txtUniCode").Text = "EDITED";
+            Assert.Equal("Gast", Tmp.CustomerConfig.CardType);
             OnModal(Step(f => f.GetType().Name == "MessageBoxForm", f => f.DialogResult = DialogResult.No));
             Click(main, "MenuItemNew_Click");
             Assert.Equal("LOADED", Read(f1).CustomerConfig.UniCode);
