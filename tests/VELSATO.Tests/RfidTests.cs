@@ -416,9 +416,8 @@ namespace VELSATO.Tests
             using (new StubProcess("reader-emulator/reader_emu.py", "--family twn3 --card 0012345678 --pty " + link))
             {
                 TWN3LegicSerialChipReader reader = new TWN3LegicSerialChipReader { CardIdNrLen = 10, ReceiveTimeout = 3000 };
-                // a missing port is an error code, as for the v1.4 reader
+                // a missing port is an error code
                 Assert.Equal(-1, reader.Open(link + "-missing:9600"));
-                Assert.Equal(-1, new TWN3LegicSerialChipReader_v1_4().Open(link + "-missing:9600"));
                 Assert.Equal(0, reader.Open(link + ":9600"));
                 try
                 {

@@ -420,6 +420,8 @@ namespace VELSATO.Tests
                 foreach (var type in new[] { VELSATO.RFID.ChipReaderTypes.LEGIC, VELSATO.RFID.ChipReaderTypes.Legic, VELSATO.RFID.ChipReaderTypes.Twn4_Legic })
                     using (new StubProcess("reader-emulator/reader_emu.py", "--family " + (type == VELSATO.RFID.ChipReaderTypes.LEGIC ? "legic" : "twn3v14") + " --card 12345678 --pty " + Path.Combine(_Dir, "COM2")))
                         Assert.Contains(ReaderCycle(type, ""), l => l.StartsWith("TEXT") && l.EndsWith("'31.03.2028'"));
+                // without the reader on its port the terminal still starts and its cycle ends with the card unprinted
+                Assert.DoesNotContain(ReaderCycle(VELSATO.RFID.ChipReaderTypes.Legic, ""), l => l.StartsWith("TEXT"));
             }
             finally
             {
