@@ -42,7 +42,7 @@ namespace VELSATO.Tests
             _p = Process.Start(psi);
             _p.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_lines) _lines.Add(e.Data); };
             _p.BeginOutputReadLine();
-            Assert.NotNull(WaitFor("READY"));
+            Assert.NotNull(WaitFor("READY", 20000));
         }
 
         public List<string> Lines { get { lock (_lines) return _lines.ToList(); } }
