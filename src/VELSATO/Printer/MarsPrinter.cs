@@ -784,7 +784,7 @@ namespace VELSATO.Printer {
             int iRetVal = 0;
             
             try {
-                iRetVal = prn_density(this._hPrinter, this._DensityTab[-1 * Value + 6]);
+                iRetVal = prn_density(this._hPrinter, this._DensityTab[this._Density]);
             } catch {
                 iRetVal = (int)(MarsErrors.ParamError);
             }
